@@ -1,0 +1,40 @@
+#define HFSM_SETSTATENAME
+
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// each instance of FSM must be a gameObject
+/// CAUTION: NOT MultipleThread SAFE!!!!!
+/// CAUTION: IFSM interface should not be abused
+/// </summary>
+public abstract class HFSMBase : MonoBehaviour
+{
+    protected HFSMDebugger _hfsmDebugger;
+
+    //Heirachical FSM Interface
+    public delegate void EventHandler(IEvent evt);
+
+    /// <summary>
+    /// Called with the chosen destination before any state exits.
+    /// </summary>
+    public delegate void TransferHandler(IHFSMState nextState);
+
+    /// <summary>
+    /// executeState is the requesting state; WaitThenGoTo cancels if it leaves the active chain.
+    /// </summary>
+    public abstract void GoTo<T>(IHFSMState executeState, int priority = 0, object userData = null);
+    public abstract void GoTo(System.Type stateType, IHFSMState executeState, int priority, object userData = null);
+    public abstract void GoTo(string stateName, IHFSMState executeState, int priority);
+    public abstract IEnumerator WaitThenGoTo<T>(float time, IHFSMState executeState, int priority, object userData = null);
+    public abstract IEnumerator WaitThenGoTo(System.Type stateType, float time, IHFSMState executeState, int priority, object userData = null);
+    
+    public abstract void AddTransition<T>(IHFSMState src);
+    public abstract void AddTransition(IHFSMState src, Type t);
+
+    public abstract void Listen(HFSMState state, string eventName, EventHandler handler);
+
+    public abstract IEnumerator DoDefaultAutoTest(int autoTestID);
+}

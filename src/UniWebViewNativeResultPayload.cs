@@ -1,0 +1,11 @@
+using System;
+
+[Serializable]
+public class UniWebViewNativeResultPayload
+{
+    public string identifier;
+
+    public string resultCode;
+
+    public string data;
+}

@@ -1,0 +1,23 @@
+namespace VeldaNo
+{
+    using ValriZo;
+    using UnityEngine;
+    using UnityEngine.UI;
+
+    /// <summary>
+    /// Sticker cell: name and sprite are looked up by item id in StickerConfig.
+    /// </summary>
+    public class CarStickerItemUI : IBaseItemUI
+    {
+        protected override void setName(ProductProfile data, string itemId)
+        {
+            this.nameText.text = UIConfigMgr.Inst.StickerConfig.GetName(itemId);
+        }
+
+        protected override void setPictureImage(ProductProfile data, string itemId)
+        {
+            // The image stays enabled even when no sprite is found for the id.
+            this.pictureImg.sprite = UIConfigMgr.Inst.StickerConfig.GetIcon<Sprite>(itemId);
+        }
+    }
+}
