@@ -1,7 +1,6 @@
 using ValriZo;
 using VeldaNo;
 using Ark;
-using Fliptop.Client;
 using SD5;
 using System;
 using System.Collections.Generic;

@@ -19,4 +19,6 @@ public enum BtnBGColor
 	/// 灰色
 	/// </summary>
 	Grey,
+	DarkC,
+	OrangeRed,
 }

@@ -77,7 +77,7 @@ public class GachaUIHandler : MonoBehaviour
     [SerializeField]
     Text _btn_PlayGacha_Price_10 = null;
 
-    GachaInfo _targetGacha = null;
+    GachaInfo _targetGacha;
     GachaNum _currenGachaNum;
 
     GachaSystem _gachaSystem = null;
@@ -474,7 +474,7 @@ public class GachaUIHandler : MonoBehaviour
 
         for (int i = 0; i < gachaResults.Length; ++i)
         {
-            if(gachaResults[i].Item.ItemType == ItemType.Car &&
+            if(gachaResults[i].Item.ItemType == VeldaNo.ItemType.Car &&
                 gachaResults[i].ReplaceCount <= 0)
             {
                 CarIdListForRaceHit.Add(gachaResults[i].Item.ID);
@@ -597,7 +597,7 @@ public class GachaUIHandler : MonoBehaviour
                         ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.GachaConfig, $"limit_{(int)_targetGacha.Limit}"));
     }
 
-    void OnGetTeamInfoResponse(TeamInfo playerTeam)
+    void OnGetTeamInfoResponse(VeldaNo.TeamInfo playerTeam)
     {
         ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(_waitingID);
 

@@ -2,6 +2,11 @@ using System;
 using System.Collections;
 using UnityEngine;
 
+/// <summary>
+/// each instance of FSM must be a gameObject
+/// CAUTION: NOT MultipleThread SAFE!!!!!
+/// CAUTION: IFSM interface should not be abused
+/// </summary>
 public abstract class HFSMBase : MonoBehaviour
 {
     protected HFSMDebugger	_hfsmDebugger;
@@ -11,7 +16,11 @@ public abstract class HFSMBase : MonoBehaviour
         set { _hfsmDebugger = value; }
 	}
 
+	//Heirachical FSM Interface
 	public delegate void EventHandler( IEvent evt );
+	/// <summary>
+	/// Called with the chosen destination before any state exits.
+	/// </summary>
 	public delegate void TransferHandler( IHFSMState destState );
 	public abstract void AddTransition<T>( IHFSMState src );
 	public abstract void AddTransition( IHFSMState src, Type t );
@@ -20,6 +29,7 @@ public abstract class HFSMBase : MonoBehaviour
 	/// <summary>
 	/// Priority and userData are passed through to the implementation; executeState defaults to
 	/// null.
+	/// executeState is the requesting state; WaitThenGoTo cancels if it leaves the active chain.
 	/// </summary>
 	public abstract void GoTo<T>( IHFSMState executeState = null, int priority = 0, object userData = null );
 	public abstract void GoTo( string stateName, IHFSMState executeState, int priority );

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SqliteDB;
 using UnityEngine;
 using System.Text;
 using UnityEngine.Events;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Standard;
-using CommonValue.PCConfig;
 using System.Linq;
 using ch.sycoforge.Decal;
 

@@ -1,4 +1,3 @@
-using CommonValue.PCConfig;
 using System.Collections.Generic;
 using UnityEngine;
 

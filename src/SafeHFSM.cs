@@ -1,6 +1,6 @@
 using System;
 
-public abstract class SafeHFSM : SyncableHFSM
+public abstract class SafeHFSM : HFSM
 {
     protected SafeHFSM() : base()
     {

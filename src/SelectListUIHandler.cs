@@ -201,7 +201,7 @@ public class SelectListUIHandler : MonoBehaviour
         public string Text;
         public string LockedMsg;
         public string Category = string.Empty;
-        public ListContentData(int idx, string text, string lockedMsg, string category)
+        public ListContentData(int idx, string text, string lockedMsg = null, string category = null)
         {
             Idx = idx;
             Text = text;

@@ -47,7 +47,7 @@ public class TeamListUIObj : MonoBehaviour
             _requestingBG.enabled = false;
             // View instead of join when joining needs manual approval, the team is full, or the
             // player already belongs to a valid team.
-            if ((teamInfo.JoinSetting == VeldaNo.E_TEAM_JOIN_SET.HAND_AUTH) || 
+            if ((teamInfo.JoinSetting == VeldaNo.TeamJoinSetting.Check) || 
                 (teamInfo.MemberCount >= teamInfo.MemberCountMax) ||
                 (DataMgr.Inst.MyTeam != null && DataMgr.Inst.MyTeam.IsValid()))
             {

@@ -11,6 +11,8 @@ public class VariableImage : MonoBehaviour {
     [SerializeField] Image _target;
     [SerializeField] Sprite[] _spriteArray; // 存放各種 Sprite
 
+    public enum SiriusSkin { NofreetitleSkin, FreetitleSkin }
+
     public Image Target {
         get { return _target; }
     }

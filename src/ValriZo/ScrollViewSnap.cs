@@ -89,9 +89,11 @@ namespace ValriZo {
             }
         }
 
-        public void Refresh(bool hideUnActive) {
+        public void Refresh(bool hideUnActive = false, bool resetNormalizedPos = false) {
             refreshPagePositions(hideUnActive);
             refreshPageSelections(hideUnActive);
+            if (resetNormalizedPos)
+                SetPage(0);
         }
 
         public void SetPage(int pageIndex) {

@@ -137,7 +137,7 @@ namespace ValriZo {
         /// <summary>
         /// 關掉視窗，根據 HideAnimType 決定要顯示的兩種動畫
         /// </summary>
-        public void Hide(bool parentHide = true) {
+        public void Hide(bool parentHide = true, bool immediate = false) {
             if (!isInit)
                 init();
             // A canvas found here may belong to an ancestor, and disabling it hides everything
@@ -157,7 +157,7 @@ namespace ValriZo {
             if (OnHideBefore != null)
                 OnHideBefore();
 
-            switch (hideAnimType) {
+            switch (immediate ? WindowAnimType.None : hideAnimType) {
                 case WindowAnimType.None: //無動畫(直接關掉視窗)
                     togglePanel(false);
                     if (OnAfterHide != null)

@@ -1,4 +1,4 @@
-using Ark.LandeTo;
+using static Ark.LandeTo;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -46,10 +46,10 @@ namespace VeldaNo
         {
             curCarIndexDic.Clear();
 
-            var list = new Dictionary<string, CarProfile>();
+            var list = new Dictionary<string, global::CarProfile>();
             for (int i = 0; i < carIds.Count; i++)
             {
-                CarProfile profile = tempProfile[carIds[i]]; 
+                global::CarProfile profile = tempProfile[carIds[i]]; 
                 // The index is keyed by model name but the selector list by car id, so GetCarIndex
                 // expects a model name here.
                 curCarIndexDic.Add(profile.ModelName, i);
@@ -64,15 +64,15 @@ namespace VeldaNo
         /// Rebuilds the model-name-to-index map from the list order; a duplicate ModelName throws
         /// in Add.
         /// </summary>
-        public void SetPlayerCarProfile(List<UserAccountProto.CarProfile> carProfiles)
+        public void SetPlayerCarProfile(List<CarProfile> carProfiles)
         {
             curCarIndexDic.Clear();
 
-            var list = new Dictionary<string, CarProfile>();
+            var list = new Dictionary<string, global::CarProfile>();
 
             for (int i = 0; i < carProfiles.Count; i++)
             {
-                CarProfile profile = new CarProfile();
+                global::CarProfile profile = new global::CarProfile();
 
                 profile.ModelName = carProfiles[i].ModelName;
                 profile.LicenseNumber = carProfiles[i].LicenseNumber;
@@ -106,15 +106,19 @@ namespace VeldaNo
             showRoomCamera.enabled = active;
         }
 
-        public void SetCamera(ItemType itemType) {
+        public void SetCamera(global::ItemType itemType) {
             showRoom.SetCamera(itemType);
         }
+
+        public void SetCamera(ItemType itemType) { SetCamera((global::ItemType)(int)itemType); }
 
         /// <summary>
         /// Coroutine: points the camera first and turns it on after 0.4 s so the camera move is not
         /// shown.
         /// </summary>
-        public IEnumerator ShowRoomAndSetCamera(ItemType itemType)
+        public IEnumerator ShowRoomAndSetCamera(ItemType itemType) { return ShowRoomAndSetCamera((global::ItemType)(int)itemType); }
+
+        public IEnumerator ShowRoomAndSetCamera(global::ItemType itemType)
         {
             showRoom.SetCamera(itemType);
             yield return new WaitForSeconds(0.4f);
@@ -153,7 +157,9 @@ namespace VeldaNo
                 curCarModel.SetActive(false);
         }
 
-        public void SetPart (ItemType itemType, string itemName)
+        public void SetPart (ItemType itemType, string itemName) { SetPart((global::ItemType)(int)itemType, itemName); }
+
+        public void SetPart (global::ItemType itemType, string itemName)
         {
             // Parts are applied only when the store bundle is present.
             if(ValriZoFlow.Inst.IsStoreBundleExist())
@@ -161,7 +167,7 @@ namespace VeldaNo
         }
 
 
-        CarOutfit getCarOutfit(UserAccountProto.CarOutfitIDProfile data)
+        CarOutfit getCarOutfit(CarOutfitIDProfile data)
         {
             return new CarOutfit
             {
@@ -195,7 +201,7 @@ namespace VeldaNo
             // The showroom becomes the active scene before the controller lookup and before
             // anything is created in it.
             SceneManager.SetActiveScene(SceneManager.GetSceneByName(_showroomName));
-            showRoom = FindObjectOfType<ShowRoomCameraController>();
+            showRoom = UnityEngine.Object.FindObjectOfType<ShowRoomCameraController>();
             showRoomCamera = showRoom.GetComponentInChildren<Camera>();
             // The camera starts off; SwitchShowRoom or ShowRoomAndSetCamera turns it on later.
             showRoomCamera.enabled = false;

@@ -70,6 +70,7 @@ namespace VeldaNo
             public UI Name;
             public UI FromName;
             public bool NeedHideFromUI;
+            public bool IgnoreActivitsStack;
 
             public ShowUIData(UI name, UI fromName, bool needHideFromUI = true)
             {
@@ -112,7 +113,7 @@ namespace VeldaNo
 
         /// <param name="fromName">原本所在的頁面 不提供則無法做返回 ( needHideFromUI = false時使用 )</param>
         /// <param name="needHideFromUI">開啟時 是否需要關閉原頁面</param>
-        public void Show(UI name, UI fromName, bool needHideFromUI = true)
+        public void Show(UI name, UI fromName = UI.None, bool needHideFromUI = true, bool ignoreActivitsStack = false, bool hidePrevious = true)
         {
             //避免在開啟動畫中 造成開啟動畫重複播 如布魯籌資頁面
             if (UIsDic.ContainsKey(name) && !UIsDic[name].IsHiding)
@@ -120,7 +121,7 @@ namespace VeldaNo
                 Debug.LogWarning("[ArkUI][Show](已開啟):" + name);
                 return;
             }
-            showUIDataQueue.Enqueue(new ShowUIData(name, fromName, needHideFromUI));
+            showUIDataQueue.Enqueue(new ShowUIData(name, fromName, needHideFromUI && hidePrevious) { IgnoreActivitsStack = ignoreActivitsStack });
 
             // Only one change runs at a time; later requests wait until delayShowUI finishes the
             // current one.
@@ -151,7 +152,7 @@ namespace VeldaNo
             // Opening from the current page keeps it in history so Back can return to it.
             if (curShowingUIData.FromName == CurUIName)
             {
-                if (curShowingUIData.FromName != UI.None)
+                if (curShowingUIData.FromName != UI.None && !curShowingUIData.IgnoreActivitsStack)
                 {
                     showingUIs.Push(CurUIName);
                 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using ValriZo;
-using ArkUtility;
 using VeldaNo;
 
 namespace VeldaNo
@@ -120,7 +119,7 @@ namespace VeldaNo
         /// Closing goes through a coroutine so the toggle callback that requests it finishes first.
         /// A delay of 0 still waits one frame.
         /// </summary>
-        public IEnumerator CR_ClosePanel(float time)
+        public IEnumerator CR_ClosePanel(float time = 0f)
         {
             yield return new WaitForSeconds(time);
             FilterClosePanel();

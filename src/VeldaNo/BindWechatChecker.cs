@@ -46,9 +46,9 @@ namespace VeldaNo
 
 		public void CheckWechatStatus()
 		{
-			getPlayerProfileWaitingID = Singleton<WaitingUIHandler>.Inst.Show(
+			getPlayerProfileWaitingID = ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 				"獲取玩家資料",
-				Singleton<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
+				ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
 			);
 			playerSystem.OnGetPlayerProfileResponse
 				+= onGetPlayerProfileResponse;
@@ -66,14 +66,14 @@ namespace VeldaNo
 
 			if (isSuccess)
 			{
-				getWechatDataWaitingID = Singleton<WaitingUIHandler>.Inst.Show(
+				getWechatDataWaitingID = ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 					"獲取微信資料",
-					Singleton<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
+					ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
 				);
 
 				IsOpenWechatActivity = true;
 
-				Singleton<LobbyClient>.Inst.LandeTo.GetWeChatData(
+				ISingleton<LobbyClient>.Inst.LandeTo.GetWeChatData(
 					(
 						string arkType,
 						LandeTo.ResultStatus status,
@@ -85,50 +85,50 @@ namespace VeldaNo
 					{
 						if (status == LandeTo.ResultStatus.OK)
 						{
-							getWechatBindStatusWaitingID = Singleton<WaitingUIHandler>.Inst.Show(
+							getWechatBindStatusWaitingID = ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 								"獲取微信綁定狀態",
-								Singleton<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
+								ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
 							);
 
 							playerSystem.OnGetWeChatBindStatusResponse
 								+= onGetWeChatBindStatusResponse;
 							playerSystem.SendGetWeChatBindStatus(
-								Singleton<LobbyClient>.Inst.WechatData.UserId,
-								Singleton<LobbyClient>.Inst.WechatData.AccessToken
+								ISingleton<LobbyClient>.Inst.WechatData.UserId,
+								ISingleton<LobbyClient>.Inst.WechatData.AccessToken
 							);
 						}
 						else if (status == LandeTo.ResultStatus.ThirdPartyError)
 						{
-							Singleton<PopMsgUIHandler>.Inst.Show(
+							ISingletonMono<PopMsgUIHandler>.Inst.Show(
 								PopMsgUIHandler.PopType.NoBtnMsg,
-								Singleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.WechatToAppAccessError).ToString())
+								ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.WechatToAppAccessError).ToString())
 							);
 						}
 						else if (status == LandeTo.ResultStatus.ThirdPartyCancel)
 						{
-							Singleton<PopMsgUIHandler>.Inst.Show(
+							ISingletonMono<PopMsgUIHandler>.Inst.Show(
 								PopMsgUIHandler.PopType.NoBtnMsg,
-								Singleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.WechatToAppAccessCancel).ToString())
+								ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.WechatToAppAccessCancel).ToString())
 							);
 						}
 						else
 						{
-							Singleton<PopMsgUIHandler>.Inst.Show(
+							ISingletonMono<PopMsgUIHandler>.Inst.Show(
 								PopMsgUIHandler.PopType.NoBtnMsg,
-								string.Format(Singleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.WechatToAppPermissionError).ToString()), status)
+								string.Format(ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.WechatToAppPermissionError).ToString()), status)
 							);
 						}
 
-						Singleton<WaitingUIHandler>.Inst.Hide(getWechatDataWaitingID);
+						ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(getWechatDataWaitingID);
 						IsOpenWechatActivity = false;
 					},
-					Singleton<GameManager>.Inst.LobbyConfig.ServerURL
+					ISingletonMonoDynamic<GameManager>.Inst.LobbyConfig.ServerURL
 				);
 			}
 
 			// Hidden on both outcomes; the WeChat data wait UI is closed separately inside the
 			// async callback, since it may still be pending here.
-			Singleton<WaitingUIHandler>.Inst.Hide(getPlayerProfileWaitingID);
+			ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(getPlayerProfileWaitingID);
 		}
 
 		private void onGetWeChatBindStatusResponse(
@@ -148,31 +148,31 @@ namespace VeldaNo
 					// A WeChat account that is already bound, with a local profile present, either
 					// opens the chooser (the WeChat side has a profile) or moves the local guest's
 					// driver data over to WeChat.
-					if (Singleton<DataMgr>.Inst.PlayerProfile != null)
+					if (ISingleton<DataMgr>.Inst.PlayerProfile != null)
 					{
 						if (playerProfileOfWechat != null)
 						{
 							// The chooser reads the car counts from here, keyed by each profile's
 							// ArkId.
-							Singleton<DataMgr>.Inst.BindingCarsProfile = carsProfile;
-							Singleton<ArkUIMgr>.Inst.Show(
+							ISingleton<DataMgr>.Inst.BindingCarsProfile = carsProfile;
+							ISingletonMono<ArkUIMgr>.Inst.Show(
 								UI.BindWechat,
-								Singleton<ArkUIMgr>.Inst.CurUIName
+								ISingletonMono<ArkUIMgr>.Inst.CurUIName
 							);
 						}
 						else
 						{
-							getWechatReBindWaitingID = Singleton<WaitingUIHandler>.Inst.Show(
+							getWechatReBindWaitingID = ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 								"將訪客帳號的車手資料給微信",
-								Singleton<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
+								ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
 							);
 							playerSystem.OnRebindResponse
 								+= onRebindResponse;
 							playerSystem.SendRebind(
-								Singleton<DataMgr>.Inst.PlayerProfile.ArkId,
-								Singleton<LobbyClient>.Inst.WechatData.UserId,
+								ISingleton<DataMgr>.Inst.PlayerProfile.ArkId,
+								ISingleton<LobbyClient>.Inst.WechatData.UserId,
 								"wechat",
-								Singleton<LobbyClient>.Inst.WechatData.AccessToken
+								ISingleton<LobbyClient>.Inst.WechatData.AccessToken
 							);
 						}
 					}
@@ -180,9 +180,9 @@ namespace VeldaNo
 					{
 						// With no local profile there is nothing to merge, so the code just logs
 						// in again with WeChat.
-						Singleton<LobbyClient>.Inst.OnLogin
+						ISingleton<LobbyClient>.Inst.OnLogin
 							+= onLogin;
-						Singleton<LobbyClient>.Inst.ReLogin(
+						ISingleton<LobbyClient>.Inst.ReLogin(
 							LandeTo.LoginType.WeChat,
 							10f
 						);
@@ -190,44 +190,44 @@ namespace VeldaNo
 				}
 				else
 				{
-					getWechatBindWaitingID = Singleton<WaitingUIHandler>.Inst.Show(
+					getWechatBindWaitingID = ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 						"綁定微信",
-						Singleton<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
+						ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
 					);
-					Singleton<LobbyClient>.Inst.OnBindResponse
+					ISingleton<LobbyClient>.Inst.OnBindResponse
 						+= onBindResponse;
-					Singleton<LobbyClient>.Inst.Bind(LandeTo.BindType.WeChat);
+					ISingleton<LobbyClient>.Inst.Bind(LandeTo.BindType.WeChat);
 				}
 			}
 
-			Singleton<WaitingUIHandler>.Inst.Hide(getWechatBindStatusWaitingID);
+			ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(getWechatBindStatusWaitingID);
 		}
 
 		private void onBindResponse(bool isSuccess)
 		{
-			Singleton<LobbyClient>.Inst.OnBindResponse
+			ISingleton<LobbyClient>.Inst.OnBindResponse
 				-= onBindResponse;
 
 			if (isSuccess)
 			{
 				// The login type is set before ReLogin so the new session uses WeChat.
-				Singleton<GameManager>.Inst.LoginType = LandeTo.LoginType.WeChat;
-				Singleton<LobbyClient>.Inst.OnLogin
+				ISingletonMonoDynamic<GameManager>.Inst.LoginType = LandeTo.LoginType.WeChat;
+				ISingleton<LobbyClient>.Inst.OnLogin
 					+= onLogin;
-				Singleton<LobbyClient>.Inst.ReLogin(
-					Singleton<GameManager>.Inst.LoginType,
+				ISingleton<LobbyClient>.Inst.ReLogin(
+					ISingletonMonoDynamic<GameManager>.Inst.LoginType,
 					10f
 				);
 			}
 			else
 			{
-				Singleton<PopMsgUIHandler>.Inst.Show(
+				ISingletonMono<PopMsgUIHandler>.Inst.Show(
 					PopMsgUIHandler.PopType.NoBtnMsg,
-					Singleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindError).ToString())
+					ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindError).ToString())
 				);
 			}
 
-			Singleton<WaitingUIHandler>.Inst.Hide(getWechatBindWaitingID);
+			ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(getWechatBindWaitingID);
 		}
 
 		private void onRebindResponse(bool isSuccess)
@@ -238,57 +238,57 @@ namespace VeldaNo
 			{
 				// Kept in the list that onLogin hides in one call, so retries can add more wait
 				// UIs to the same cleanup.
-				waitingIDList.Add(Singleton<WaitingUIHandler>.Inst.Show(
+				waitingIDList.Add(ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 					"綁定微信後的連線登入",
-					Singleton<GameManager>.Inst.LocalConfig.LoginWaitingUIDuration
+					ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.LoginWaitingUIDuration
 				));
-				Singleton<LobbyClient>.Inst.OnLogin += onLogin;
-				Singleton<LobbyClient>.Inst.ReLogin(
+				ISingleton<LobbyClient>.Inst.OnLogin += onLogin;
+				ISingleton<LobbyClient>.Inst.ReLogin(
 					LandeTo.LoginType.WeChat,
 					10f
 				);
 			}
 			else
 			{
-				Singleton<PopMsgUIHandler>.Inst.Show(
+				ISingletonMono<PopMsgUIHandler>.Inst.Show(
 					PopMsgUIHandler.PopType.NoBtnMsg,
-					Singleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindError).ToString())
+					ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindError).ToString())
 				);
 			}
 
-			Singleton<WaitingUIHandler>.Inst.Hide(getWechatReBindWaitingID);
+			ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(getWechatReBindWaitingID);
 		}
 
 		private void onLogin(bool isSuccess, LandeTo.ResultStatus status)
 		{
-			Singleton<LobbyClient>.Inst.OnLogin -= onLogin;
+			ISingleton<LobbyClient>.Inst.OnLogin -= onLogin;
 			// Every login wait UI gathered so far is hidden, including those from retries.
-			Singleton<WaitingUIHandler>.Inst.Hide(waitingIDList);
+			ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(waitingIDList);
 
 			if (isSuccess)
 			{
-				Singleton<GameManager>.Inst.LoginType = LandeTo.LoginType.WeChat;
+				ISingletonMonoDynamic<GameManager>.Inst.LoginType = LandeTo.LoginType.WeChat;
 
 				OnLoginAfterBind?.Invoke();
 			}
 			else
 			{
-				Singleton<PopMsgUIHandler>.Inst.Show(
+				ISingletonMono<PopMsgUIHandler>.Inst.Show(
 					PopMsgUIHandler.PopType.ConfirmMsg,
-					Singleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.LoginServerError).ToString()),
+					ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.LoginServerError).ToString()),
 					() =>
 					{
 						// A retry subscribes again because the handler removed itself on entry; it
 						// uses Login with the configured timeout rather than ReLogin.
-						Singleton<LobbyClient>.Inst.OnLogin += onLogin;
-						Singleton<LobbyClient>.Inst.Login(
+						ISingleton<LobbyClient>.Inst.OnLogin += onLogin;
+						ISingleton<LobbyClient>.Inst.Login(
 							LandeTo.LoginType.WeChat,
-							Singleton<GameManager>.Inst.LocalConfig.LoginTimeout
+							ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.LoginTimeout
 						);
 						waitingIDList.Add(
-							Singleton<WaitingUIHandler>.Inst.Show(
+							ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 								"連線登入",
-								Singleton<GameManager>.Inst.LocalConfig.LoginWaitingUIDuration
+								ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.LoginWaitingUIDuration
 							)
 						);
 					}

@@ -82,12 +82,12 @@ namespace VeldaNo
 			if (selectingInfo == LocalPlayerProfileInfo)
 			{
 				WechatPlayerProfileInfo.BindInfoUI.gameObject.SetActive(false);
-				bindTargetPlayerProfile = Singleton<DataMgr>.Inst.PlayerProfile;
+				bindTargetPlayerProfile = ISingleton<DataMgr>.Inst.PlayerProfile;
 			}
 			if (selectingInfo == WechatPlayerProfileInfo)
 			{
 				LocalPlayerProfileInfo.BindInfoUI.gameObject.SetActive(false);
-				bindTargetPlayerProfile = Singleton<DataMgr>.Inst.PlayerProfileOfWechat;
+				bindTargetPlayerProfile = ISingleton<DataMgr>.Inst.PlayerProfileOfWechat;
 			}
 			// An empty id stands for a chosen profile that is null.
 			bindTargetId = (bindTargetPlayerProfile != null) ?
@@ -113,17 +113,17 @@ namespace VeldaNo
 		{
 			// When the WeChat profile is kept, no rebind is needed; a fresh WeChat login is
 			// enough. Any other target is rebound to the WeChat user first.
-			if (bindTargetId == Singleton<DataMgr>.Inst.PlayerProfileOfWechat.ArkId)
+			if (bindTargetId == ISingleton<DataMgr>.Inst.PlayerProfileOfWechat.ArkId)
 			{
-				Singleton<LobbyClient>.Inst.OnLogin += onLogin;
-				Singleton<LobbyClient>.Inst.ReLogin(
+				ISingleton<LobbyClient>.Inst.OnLogin += onLogin;
+				ISingleton<LobbyClient>.Inst.ReLogin(
 					LandeTo.LoginType.WeChat,
 					10f
 				);
 				waitingIDs.Add(
-					Singleton<WaitingUIHandler>.Inst.Show(
+					ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 						"重新微信登入",
-						Singleton<GameManager>.Inst.LocalConfig.LoginWaitingUIDuration
+						ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.LoginWaitingUIDuration
 					)
 				);
 			}
@@ -132,15 +132,15 @@ namespace VeldaNo
 				playerSystem.OnRebindResponse += onRebindResponse;
 				playerSystem.SendRebind(
 					bindTargetId,
-					Singleton<LobbyClient>.Inst.WechatData.UserId,
+					ISingleton<LobbyClient>.Inst.WechatData.UserId,
 					"wechat",
-					Singleton<LobbyClient>.Inst.WechatData.AccessToken
+					ISingleton<LobbyClient>.Inst.WechatData.AccessToken
 				);
 
 				waitingIDs.Add(
-					Singleton<WaitingUIHandler>.Inst.Show(
+					ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 						"綁定微信",
-						Singleton<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
+						ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.SendCmdWaitingUIDuration
 					)
 				);
 			}
@@ -188,7 +188,7 @@ namespace VeldaNo
 			};
 			onClose = () =>
 			{
-				Singleton<ArkUIMgr>.Inst.BackPreUI();
+				ISingletonMono<ArkUIMgr>.Inst.BackPreUI();
 			};
 			onToggleLocalInfo = (isOn) =>
 			{
@@ -216,7 +216,7 @@ namespace VeldaNo
 			LocalPlayerProfileInfo.BindInfoUI.gameObject.SetActive(true);
 			WechatPlayerProfileInfo.BindInfoUI.gameObject.SetActive(true);
 
-			var localPlayerProfile = Singleton<DataMgr>.Inst.PlayerProfile;
+			var localPlayerProfile = ISingleton<DataMgr>.Inst.PlayerProfile;
 			// A missing local profile is replaced with an empty one, which leaves the ArkId empty,
 			// so the car lookup is skipped and an empty car list is shown.
 			if (localPlayerProfile == null)
@@ -226,10 +226,10 @@ namespace VeldaNo
 			var localCarsProfile = new Dictionary<string, int>();
 			if (
 				(!string.IsNullOrEmpty(localPlayerProfile.ArkId)) &&
-				Singleton<DataMgr>.Inst.BindingCarsProfile.ContainsKey(localPlayerProfile.ArkId)
+				ISingleton<DataMgr>.Inst.BindingCarsProfile.ContainsKey(localPlayerProfile.ArkId)
 			)
 			{
-				localCarsProfile = Singleton<DataMgr>.Inst.BindingCarsProfile[localPlayerProfile.ArkId];
+				localCarsProfile = ISingleton<DataMgr>.Inst.BindingCarsProfile[localPlayerProfile.ArkId];
 			}
 			LocalPlayerProfileInfo.BindInfoUI.RefreshUI(
 				localPlayerProfile,
@@ -239,14 +239,14 @@ namespace VeldaNo
 
 			// Unlike the local profile, this one is not null-checked; the checker opens this UI
 			// only after getting a WeChat profile.
-			var wechatPlayerProfile = Singleton<DataMgr>.Inst.PlayerProfileOfWechat;
+			var wechatPlayerProfile = ISingleton<DataMgr>.Inst.PlayerProfileOfWechat;
 			var wechatCarsProfile = new Dictionary<string, int>();
 			if (
 				(!string.IsNullOrEmpty(wechatPlayerProfile.ArkId)) &&
-				Singleton<DataMgr>.Inst.BindingCarsProfile.ContainsKey(wechatPlayerProfile.ArkId)
+				ISingleton<DataMgr>.Inst.BindingCarsProfile.ContainsKey(wechatPlayerProfile.ArkId)
 			)
 			{
-				wechatCarsProfile = Singleton<DataMgr>.Inst.BindingCarsProfile[wechatPlayerProfile.ArkId];
+				wechatCarsProfile = ISingleton<DataMgr>.Inst.BindingCarsProfile[wechatPlayerProfile.ArkId];
 			}
 			WechatPlayerProfileInfo.BindInfoUI.RefreshUI(
 				wechatPlayerProfile,
@@ -289,55 +289,55 @@ namespace VeldaNo
 		{
 			playerSystem.OnRebindResponse -= onRebindResponse;
 			// The bind wait UI is hidden before a login wait UI is added to the same list.
-			Singleton<WaitingUIHandler>.Inst.Hide(waitingIDs);
+			ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(waitingIDs);
 
 			if (isSuccess)
 			{
-				Singleton<LobbyClient>.Inst.OnLogin += onLogin;
-				Singleton<LobbyClient>.Inst.ReLogin(
+				ISingleton<LobbyClient>.Inst.OnLogin += onLogin;
+				ISingleton<LobbyClient>.Inst.ReLogin(
 					LandeTo.LoginType.WeChat,
 					10f
 				);
 				waitingIDs.Add(
-					Singleton<WaitingUIHandler>.Inst.Show(
+					ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
 						"重新微信登入",
-						Singleton<GameManager>.Inst.LocalConfig.LoginWaitingUIDuration
+						ISingletonMonoDynamic<GameManager>.Inst.LocalConfig.LoginWaitingUIDuration
 					)
 				);
 			}
 			else
 			{
-				Singleton<PopMsgUIHandler>.Inst.Show(
+				ISingletonMono<PopMsgUIHandler>.Inst.Show(
 					PopMsgUIHandler.PopType.ConfirmMsg,
-					Singleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindError).ToString()),
-					() => { Singleton<ArkUIMgr>.Inst.Hide(UI.BindWechat); }
+					ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindError).ToString()),
+					() => { ISingletonMono<ArkUIMgr>.Inst.Hide(UI.BindWechat); }
 				);
 			}
 		}
 
 		private void onLogin(bool isSuccess, LandeTo.ResultStatus status)
 		{
-			Singleton<LobbyClient>.Inst.OnLogin -= onLogin;
-			Singleton<WaitingUIHandler>.Inst.Hide(waitingIDs);
+			ISingleton<LobbyClient>.Inst.OnLogin -= onLogin;
+			ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(waitingIDs);
 
 			// The window closes before the result popup, whether the login succeeded or failed.
-			Singleton<ArkUIMgr>.Inst.Hide(UI.BindWechat);
+			ISingletonMono<ArkUIMgr>.Inst.Hide(UI.BindWechat);
 
 			if (isSuccess)
 			{
-				Singleton<GameManager>.Inst.LoginType = LandeTo.LoginType.WeChat;
+				ISingletonMonoDynamic<GameManager>.Inst.LoginType = LandeTo.LoginType.WeChat;
 
-				Singleton<PopMsgUIHandler>.Inst.Show(
+				ISingletonMono<PopMsgUIHandler>.Inst.Show(
 					PopMsgUIHandler.PopType.ConfirmMsg,
-					Singleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindFinish).ToString())
+					ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindFinish).ToString())
 				);
 				OnBindFinished?.Invoke();
 			}
 			else
 			{
-				Singleton<PopMsgUIHandler>.Inst.Show(
+				ISingletonMono<PopMsgUIHandler>.Inst.Show(
 					PopMsgUIHandler.PopType.ConfirmMsg,
-					Singleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindError).ToString())
+					ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(((int)LocalMSG.AccountBindError).ToString())
 				);
 			}
 		}

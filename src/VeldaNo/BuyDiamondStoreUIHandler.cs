@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ValriZo;
 using VeldaNo;
-using SD5App.PlayFabMsg;
 
 namespace VeldaNo
 {

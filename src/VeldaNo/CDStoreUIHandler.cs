@@ -2,7 +2,6 @@ using ValriZo;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using VeldaNo.Data;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using ValriZo;
-using NorteVan.App;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

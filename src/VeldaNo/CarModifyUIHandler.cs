@@ -3,11 +3,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using ArkUI.UI;
 using ValriZo;
-using ArkIAP;
 using SuperScrollView;
-using ArkDSJson;
 namespace VeldaNo
 {
     public class CarModifyUIHandler : MonoBehaviour
@@ -185,7 +182,7 @@ namespace VeldaNo
         {
             if (carOutfitListUI == null)
             {
-                GameObject carOutfitListUIGO = ArkUIMgr.Inst.GetUIEntity(ArkUI.UI.UI.CarOutfitList);
+                GameObject carOutfitListUIGO = ArkUIMgr.Inst.GetUIEntity(UI.CarOutfitList);
                 if (carOutfitListUIGO != null)
                 {
                     carOutfitListUI = carOutfitListUIGO.GetComponent<CarOutfitListUIHandler>();
@@ -194,7 +191,7 @@ namespace VeldaNo
 
             if (dashboardUI == null)
             {
-                GameObject dashboardUIGO = ArkUIMgr.Inst.GetUIEntity(ArkUI.UI.UI.CarDashboard);
+                GameObject dashboardUIGO = ArkUIMgr.Inst.GetUIEntity(UI.CarDashboard);
                 if (dashboardUIGO != null)
                 {
                     dashboardUI = dashboardUIGO.GetComponent<DashboardUIHandler>();
@@ -205,10 +202,10 @@ namespace VeldaNo
             // afterwards only if it is still showing.
             onCloseAction = () =>
             {
-                ArkUIMgr.Inst.Hide(ArkUI.UI.UI.CarModify);
-                if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                ArkUIMgr.Inst.Hide(UI.CarModify);
+                if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                 {
-                    ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                    ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                 }
             };
 
@@ -236,10 +233,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarPaintStore);
-                    if(ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarPaintStore);
+                    if(ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -248,10 +245,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarPatternStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarPatternStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -260,10 +257,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarStickerStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarStickerStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -272,10 +269,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarWindShieldStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarWindShieldStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -284,10 +281,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarHeadLightStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarHeadLightStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -296,10 +293,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarTailLightStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarTailLightStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -308,10 +305,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarWheelStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarWheelStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -320,10 +317,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarWingStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarWingStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -332,10 +329,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarLEDPatternStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarLEDPatternStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -344,10 +341,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarLEDColorStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarLEDColorStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -356,10 +353,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarLicensePlateStore);
-                    if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarLicensePlateStore);
+                    if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                     }
                 }
             };
@@ -370,10 +367,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarSpeedometerStore);
-                    if (!ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarSpeedometerStore);
+                    if (!ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.ShowAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.ShowAlone(UI.CarDashboard);
                     }
                     // Skins come from the saved outfit, not the edited copy.
                     resetDashboard();
@@ -385,10 +382,10 @@ namespace VeldaNo
             {
                 if (isOn)
                 {
-                    changePage(ArkUI.UI.UI.CarTachometerStore);
-                    if (!ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                    changePage(UI.CarTachometerStore);
+                    if (!ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                     {
-                        ArkUIMgr.Inst.ShowAlone(ArkUI.UI.UI.CarDashboard);
+                        ArkUIMgr.Inst.ShowAlone(UI.CarDashboard);
                     }
                     resetDashboard();
                 }
@@ -497,9 +494,9 @@ namespace VeldaNo
             tachometerToggle.Toggle.onValueChanged.RemoveListener(onTachometerAction);
 
             // Leaves no dashboard overlay or showroom up after this screen closes.
-            if(ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+            if(ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
             {
-                ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
             }
             
             ValriZo.ISingleton<AppCarMgr>.Inst.SwitchShowRoom(false);
@@ -512,7 +509,7 @@ namespace VeldaNo
         /// </summary>
         private void onUIMgrShowUI(UI ui)
         {
-            if(ui == ArkUI.UI.UI.Profile || ui == ArkUI.UI.UI.ArcadeLogin)
+            if(ui == UI.Profile || ui == UI.ArcadeLogin)
             {
                 checkIsNeedSendChangeOutfit();
             }
@@ -545,7 +542,7 @@ namespace VeldaNo
 
         private void updateUI()
         {
-            changePage(ArkUI.UI.UI.CarPaintStore);
+            changePage(UI.CarPaintStore);
         }
 
         /// <summary>
@@ -560,7 +557,7 @@ namespace VeldaNo
                         outwardScrollRect.gameObject.SetActive(true);
                         outfitScrollRect.gameObject.SetActive(false);
 
-                        changeToggleOn(category, ArkUI.UI.UI.CarPaintStore);
+                        changeToggleOn(category, UI.CarPaintStore);
                     }
                     break;
                 case ProductCategory.CarOutfit: {
@@ -568,7 +565,7 @@ namespace VeldaNo
                         outfitScrollRect.horizontalNormalizedPosition = 0.0f;
                         outfitScrollRect.gameObject.SetActive(true);
 
-                        changeToggleOn(category, ArkUI.UI.UI.CarHeadLightStore);
+                        changeToggleOn(category, UI.CarHeadLightStore);
                     }
                     break;
             }
@@ -578,7 +575,7 @@ namespace VeldaNo
         /// Returns early when the page is already current, so selecting the same toggle again does
         /// not re-show the store or restart the camera coroutine.
         /// </summary>
-        private void changePage(ArkUI.UI.UI page)
+        private void changePage(UI page)
         {
             if (ArkUIMgr.Inst.CurUIName == page)
             {
@@ -586,10 +583,10 @@ namespace VeldaNo
             }
 
             // Shows the store with CarModify as its parent UI.
-            ArkUIMgr.Inst.Show(page, ArkUI.UI.UI.CarModify, false);
+            ArkUIMgr.Inst.Show(page, UI.CarModify, false);
             switch(page)
             {
-                case ArkUI.UI.UI.CarPaintStore:
+                case UI.CarPaintStore:
                     {
                         // Each showroom store starts the camera coroutine for its ItemType on this
                         // MonoBehaviour. The coroutine stops if this object is disabled or
@@ -599,89 +596,89 @@ namespace VeldaNo
                                 ItemType.Paint));
                     }
                     break;
-                case ArkUI.UI.UI.CarPatternStore:
+                case UI.CarPatternStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
-                                ItemType.Decal));
+                                global::ItemType.Decal));
                     }
                     break;
-                case ArkUI.UI.UI.CarStickerStore:
+                case UI.CarStickerStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
                                 ItemType.Sticker));
                     }
                     break;
-                case ArkUI.UI.UI.CarWindShieldStore:
+                case UI.CarWindShieldStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
-                                ItemType.Glass));
+                                global::ItemType.Glass));
                     }
                     break;
-                case ArkUI.UI.UI.CarHeadLightStore:
+                case UI.CarHeadLightStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
                                 ItemType.HeadLight));
                     }
                     break;
-                case ArkUI.UI.UI.CarTailLightStore:
+                case UI.CarTailLightStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
                                 ItemType.TailLight));
                     }
                     break;
-                case ArkUI.UI.UI.CarWheelStore:
+                case UI.CarWheelStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
                                 ItemType.Wheel));
                     }
                     break;
-                case ArkUI.UI.UI.CarWingStore:
+                case UI.CarWingStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
                                 ItemType.Wing));
                     }
                     break;
-                case ArkUI.UI.UI.CarLEDPatternStore:
+                case UI.CarLEDPatternStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
                                 ItemType.LEDPattern));
                     }
                     break;
-                case ArkUI.UI.UI.CarLEDColorStore:
+                case UI.CarLEDColorStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
                                 ItemType.LEDColor));
                     }
                     break;
-                case ArkUI.UI.UI.CarLicensePlateStore:
+                case UI.CarLicensePlateStore:
                     {
                         StartCoroutine(
                             ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(
                                 ItemType.LicensePlate));
                     }
                     break;
-                case ArkUI.UI.UI.CarSpeedometerStore:
+                case UI.CarSpeedometerStore:
                     {
                         // This check runs after Show above. The dashboard is reset only when
                         // CurUIName does not already report this store.
-                        if(ArkUIMgr.Inst.CurUIName != ArkUI.UI.UI.CarSpeedometerStore)
+                        if(ArkUIMgr.Inst.CurUIName != UI.CarSpeedometerStore)
                         {
                             resetDashboard();
                         }
                     }
                     break;
-                case ArkUI.UI.UI.CarTachometerStore:
+                case UI.CarTachometerStore:
                     {
-                        if(ArkUIMgr.Inst.CurUIName != ArkUI.UI.UI.CarTachometerStore)
+                        if(ArkUIMgr.Inst.CurUIName != UI.CarTachometerStore)
                         {
                             resetDashboard();
                         }
@@ -692,20 +689,20 @@ namespace VeldaNo
             // The speedometer and tachometer stores show the 2D dashboard and turn the showroom
             // off. Every other store hides the dashboard and turns the showroom on. The two views
             // are never left up together by this method.
-            if(page == ArkUI.UI.UI.CarSpeedometerStore || page == ArkUI.UI.UI.CarTachometerStore)
+            if(page == UI.CarSpeedometerStore || page == UI.CarTachometerStore)
             {
-                if (!ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                if (!ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                 {
-                    ArkUIMgr.Inst.ShowAlone(ArkUI.UI.UI.CarDashboard);
+                    ArkUIMgr.Inst.ShowAlone(UI.CarDashboard);
                 }
 
                 ValriZo.ISingleton<AppCarMgr>.Inst.SwitchShowRoom(false);
             }
             else
             {
-                if (ArkUIMgr.Inst.IsShowingAlone(ArkUI.UI.UI.CarDashboard))
+                if (ArkUIMgr.Inst.IsShowingAlone(UI.CarDashboard))
                 {
-                    ArkUIMgr.Inst.HideAlone(ArkUI.UI.UI.CarDashboard);
+                    ArkUIMgr.Inst.HideAlone(UI.CarDashboard);
                 }
 
                 ValriZo.ISingleton<AppCarMgr>.Inst.SwitchShowRoom(true);
@@ -716,7 +713,7 @@ namespace VeldaNo
         /// Only the toggle matching the page is turned on. A page that does not belong to the given
         /// category leaves every toggle in that group off.
         /// </summary>
-        public void changeToggleOn(ProductCategory category, ArkUI.UI.UI page)
+        public void changeToggleOn(ProductCategory category, UI page)
         {
             switch (category) {
                 case ProductCategory.CarOutward: {
@@ -725,22 +722,22 @@ namespace VeldaNo
                         paintToggle.Toggle.group.SetAllTogglesOff();
                         switch(page)
                         {
-                            case ArkUI.UI.UI.CarPaintStore:
+                            case UI.CarPaintStore:
                                 {
                                     paintToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarPatternStore:
+                            case UI.CarPatternStore:
                                 {
                                     patternToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarStickerStore:
+                            case UI.CarStickerStore:
                                 {
                                     stickerToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarWindShieldStore:
+                            case UI.CarWindShieldStore:
                                 {
                                     windshieldToggle.Toggle.isOn = true;
                                 }
@@ -753,47 +750,47 @@ namespace VeldaNo
                         headLightToggle.Toggle.group.SetAllTogglesOff();
                         switch (page)
                         {
-                            case ArkUI.UI.UI.CarHeadLightStore:
+                            case UI.CarHeadLightStore:
                                 {
                                     headLightToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarTailLightStore:
+                            case UI.CarTailLightStore:
                                 {
                                     tailLightToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarWheelStore:
+                            case UI.CarWheelStore:
                                 {
                                     wheelToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarWingStore:
+                            case UI.CarWingStore:
                                 {
                                     wingToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarLEDPatternStore:
+                            case UI.CarLEDPatternStore:
                                 {
                                     ledPatternToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarLEDColorStore:
+                            case UI.CarLEDColorStore:
                                 {
                                     ledColorToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarLicensePlateStore:
+                            case UI.CarLicensePlateStore:
                                 {
                                     licensePlateToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarSpeedometerStore:
+                            case UI.CarSpeedometerStore:
                                 {
                                     speedometerToggle.Toggle.isOn = true;
                                 }
                                 break;
-                            case ArkUI.UI.UI.CarTachometerStore:
+                            case UI.CarTachometerStore:
                                 {
                                     tachometerToggle.Toggle.isOn = true;
                                 }
@@ -864,7 +861,7 @@ namespace VeldaNo
             {
                 if(string.IsNullOrEmpty(editingCarOutfit.Decal))
                 {
-                    removeCategoryList.Add((int)ItemType.Decal);
+                    removeCategoryList.Add((int)global::ItemType.Decal);
                 }
                 else
                 {
@@ -888,7 +885,7 @@ namespace VeldaNo
             {
                 if(string.IsNullOrEmpty(editingCarOutfit.Glass))
                 {
-                    removeCategoryList.Add((int)ItemType.Glass);
+                    removeCategoryList.Add((int)global::ItemType.Glass);
                 }
                 else
                 {

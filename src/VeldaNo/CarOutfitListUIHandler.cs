@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using ValriZo;
 using System.Collections.Generic;
 using System.Linq;
-using NetLib;
 
 namespace VeldaNo
 {

@@ -172,7 +172,7 @@ namespace VeldaNo
         /// <param name="profile">車輛資料</param>
         /// <param name="sort">排序索引</param>
         /// <param name="showButton">顯示按鈕</param>
-        public void RefreshUI(CarProfile profile, int sort, bool showButton)
+        public void RefreshUI(CarProfile profile, int sort = -1, bool showButton = true)
         {
             _carProfile = profile;
             _carID = profile.ModelName;

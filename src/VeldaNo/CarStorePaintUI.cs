@@ -22,7 +22,7 @@ namespace VeldaNo
         public void RefreshUI(string paintID)
         {
             PaintID = paintID;
-            UIConfigCarPaint carPaintData = ISingleton<UIConfigMgr>.Inst.CarPaintConfig;
+            BaseUIConfigHandler carPaintData = ISingleton<UIConfigMgr>.Inst.CarPaintConfig;
             paintImg.sprite = carPaintData.GetIcon<Sprite>(paintID);
         }
         #endregion

@@ -1,6 +1,4 @@
 using ValriZo;
-using VeldaNo.Data;
-using VeldaNo.data;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -50,7 +50,7 @@ namespace VeldaNo
             // type label in front of the name.
             if (itemInfo.ItemType >= ItemType.UnitCard && itemInfo.ItemType <= ItemType.NavigatorCard)
             {
-                var textStr = ISingleton<UIConfigMgr>.Inst.ItemTypeTextConfig.GetText(((int)itemInfo.ItemType).ToString());
+                var textStr = ValriZo.ISingleton<UIConfigMgr>.Inst.ItemTypeTextConfig.GetText(((int)itemInfo.ItemType).ToString());
                 if (!string.IsNullOrEmpty(textStr))
                 {
                     _itemText.text = textStr + " " + _itemText.text;

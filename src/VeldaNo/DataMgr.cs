@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using UserAccountProto;
 using VeldaNo;
 
 namespace VeldaNo
@@ -85,7 +84,7 @@ namespace VeldaNo
             }
         }
 
-        public List<UserAccountProto.CarProfile> PlayerCarProfileList;
+        public List<CarProfile> PlayerCarProfileList;
 
         public event Action OnUpdatePlayerRacingCarsId;
 

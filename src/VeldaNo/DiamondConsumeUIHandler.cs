@@ -3,7 +3,6 @@ using ValriZo;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using SD5App.PlayFabMsg;
 
 namespace VeldaNo
 {

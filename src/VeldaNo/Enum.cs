@@ -212,7 +212,8 @@ namespace VeldaNo
         Open,
         Read,
         OpenAndRead,
-        Delete
+        Delete,
+        UnOpen = Init
     }
 
     /// <summary>
@@ -462,6 +463,7 @@ namespace VeldaNo
         Check = 1,
         Directly = 2,
         //发给服务器前先将数字设置+1
+        NotAllowed = No_Or_NoLimit,
     }
 
     public enum TeamLogoPart

@@ -5,10 +5,7 @@ using MiniJSON;
 using UnityEngine;
 using UnityEngine.UI;
 using Ark;
-using Ark.UI;
-using Ark.Debug;
 using AssetBundles.Manager;
-using Ark.Configuration;
 using VeldaNo;
 
 namespace VeldaNo

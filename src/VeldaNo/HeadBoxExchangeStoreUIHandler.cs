@@ -1,8 +1,4 @@
 using System.Collections.Generic;
-using ValriZo.Net;
-using ValriZo.Net.Data;
-using ValriZo.Net.Communication;
-using ValriZo.Car.VirtualUserCar;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

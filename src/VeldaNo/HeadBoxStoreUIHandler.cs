@@ -1,6 +1,5 @@
 using ValriZo;
 using System.Collections.Generic;
-using VeldaNo.Data;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using ValriZo;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using NetworkMsgs;
 using System.Linq;
 using System;
 

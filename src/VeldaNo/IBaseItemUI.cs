@@ -346,7 +346,7 @@ namespace VeldaNo
         /// The first matching state wins: equipped, then owned, then for sale, then neither. Only
         /// the for-sale state shows the price container and the buyable layout.
         /// </summary>
-        public void SetOwn(bool isEquip, bool isOwn, bool isSale)
+        public void SetOwn(bool isEquip, bool isOwn, bool isSale = false)
         {
             this.IsEquip = isEquip;
             this.IsOwning = isOwn;

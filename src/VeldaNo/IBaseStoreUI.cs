@@ -1,4 +1,3 @@
-using VeldaNo.Data;
 using UnityEngine;
 
 namespace VeldaNo

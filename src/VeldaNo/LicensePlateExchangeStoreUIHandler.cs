@@ -1,8 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using ValriZo.Net;
-using ValriZo.Net.Data;
-using ValriZo.Net.Communication;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;

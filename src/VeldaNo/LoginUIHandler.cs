@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Ark.LandeTo;
+using static Ark.LandeTo;
 using VeldaNo;
 
 namespace VeldaNo
@@ -231,7 +231,7 @@ namespace VeldaNo
         {
             // WeChat sign-in starts only when the WeChat app is installed. Otherwise a confirm
             // message is shown and no login handler is registered.
-            if (LandeTo.IsWXAppInstalled)
+            if (Ark.LandeTo.IsWXAppInstalled)
             {
                 loginTimes = 0;
                 isLogin = false;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ArkCore;
 using ValriZo;
 using UnityEngine;
 using Ark;

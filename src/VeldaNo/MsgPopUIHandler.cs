@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using ValriZo;
-using NorteVan.App;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,5 @@
 using Ark;
-using Ark.LandeTo;
+using static Ark.LandeTo;
 using ValriZo;
 using System;
 using System.Collections;

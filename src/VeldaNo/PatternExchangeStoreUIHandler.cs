@@ -1,8 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using ValriZo.Net;
-using ValriZo.Net.Data;
-using ValriZo.Net.Communication;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -75,13 +72,13 @@ namespace VeldaNo
             {
                 id = "Design_Empty";
             }
-            ValriZo.ISingleton<AppCarMgr>.Inst.SetPart(ItemType.Decal, id);
+            ValriZo.ISingleton<AppCarMgr>.Inst.SetPart(global::ItemType.Decal, id);
             ViewName.text = configHandler().GetName(id);
         }
 
         protected override void onshowWindow()
         {
-            StartCoroutine(ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(ItemType.Decal));
+            StartCoroutine(ValriZo.ISingleton<AppCarMgr>.Inst.ShowRoomAndSetCamera(global::ItemType.Decal));
         }
 
         protected override void onshowWindowAddFun()

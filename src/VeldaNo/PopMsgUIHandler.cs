@@ -328,8 +328,50 @@ namespace VeldaNo
             string contentUnderInput = null,
             TextAnchor alignmentUnderInput = TextAnchor.MiddleCenter,
             Color? contentUnderInputTextColor = null,
-            bool autoUseSubMsg = false)
+            bool autoUseSubMsg = false,
+            string btnCancelTxt = null, string giveUpText = null, string canceltext = null, string btn1Txt = null, string btn1Text = null,
+            BtnBGColor? cancelType = null, BtnBGColor? btnCancelBGColor = null, BtnBGColor? giveUpBtnType = null, BtnBGColor? canceBtncolor = null, BtnBGColor? b1Color = null, BtnBGColor? btn1Color = null,
+            UnityAction cancelAction = null, UnityAction btn1Action = null,
+            bool? cancelPlayAudio = null, string cancelAudioName = null, bool? hideOnClickBtn1BG = null,
+            string btnAcceptTxt = null, string okText = null, string btnoktext = null, string btn2Txt = null, string btn2Text = null, bool? btnok = null,
+            BtnBGColor? btnBGColor = null, BtnBGColor? btnConfirmBGColor = null, BtnBGColor? OkBtnType = null, BtnBGColor? btnokcolor = null, BtnBGColor? b2Color = null, BtnBGColor? btn2Color = null,
+            UnityAction acceptAction = null, UnityAction onConfirm = null, UnityAction btnRightClickAction = null, UnityAction OkCallback = null, UnityAction onOkClick = null, UnityAction btn2Action = null, UnityAction btn2Event = null,
+            bool? acceptPlayAudio = null, string acceptAudioName = null, bool? hideOnClickBtn2BG = null,
+            bool? closeBtn = null, UnityAction closeBtnCB = null, UnityAction onCloseBtnClick = null, UnityAction onCloseBtnClick_1 = null, Action hideCurrentCB = null,
+            bool? showName = null, string subMsg = null, int? inputCharLimit = null, UnityAction<string> inputCB = null, bool? autoClose = null, bool? isTopmost = null,
+            bool useNative = false, bool isDimBG = false, string iconName = null)
         {
+            // Other callers' names for the parameters above; useNative, isDimBG and iconName have
+            // nothing on this popup to act on. A button whose colour or action is named here is
+            // shown, with the default text when none is given.
+            BtnBGColor? namedL_bg = cancelType ?? btnCancelBGColor ?? giveUpBtnType ?? canceBtncolor ?? b1Color ?? btn1Color;
+            UnityAction namedL_action = cancelAction ?? btn1Action;
+            btnL_text = btnCancelTxt ?? giveUpText ?? canceltext ?? btn1Txt ?? btn1Text ?? btnL_text ?? (namedL_bg != null || namedL_action != null ? ISingleton<UIConfigMgr>.Inst.GetText_Cancel : null);
+            btnL_bg = namedL_bg ?? btnL_bg;
+            onClick_BtnL = namedL_action ?? onClick_BtnL;
+            btnL_Sound = cancelPlayAudio == false ? string.Empty : cancelAudioName ?? btnL_Sound;
+            closeIfClickBtnL = hideOnClickBtn1BG ?? closeIfClickBtnL;
+            BtnBGColor? namedR_bg = btnConfirmBGColor ?? OkBtnType ?? btnokcolor ?? b2Color ?? btn2Color;
+            UnityAction namedR_action = acceptAction ?? onConfirm ?? btnRightClickAction ?? OkCallback ?? onOkClick ?? btn2Action ?? btn2Event;
+            btnR_text = btnok == false ? null : btnAcceptTxt ?? okText ?? btnoktext ?? btn2Txt ?? btn2Text ?? btnR_text ?? (namedR_bg != null || namedR_action != null ? ISingleton<UIConfigMgr>.Inst.GetText_Confirm : null);
+            btnR_bg = btnBGColor ?? namedR_bg ?? btnR_bg;
+            onClick_BtnR = namedR_action ?? onClick_BtnR;
+            btnR_Sound = acceptPlayAudio == false ? string.Empty : acceptAudioName ?? btnR_Sound;
+            closeIfClickBtnR = hideOnClickBtn2BG ?? closeIfClickBtnR;
+            hasClose = closeBtn ?? (hasClose || onCloseBtnClick != null || onCloseBtnClick_1 != null);
+            onClick_Close += closeBtnCB;
+            onClick_Close += onCloseBtnClick;
+            onClick_Close += onCloseBtnClick_1;
+            onAfterHide += hideCurrentCB;
+            if (showName == false)
+                title = null;
+            contentUnderInput = subMsg ?? contentUnderInput;
+            characterLimit = inputCharLimit ?? characterLimit;
+            onInputResult = inputCB ?? onInputResult;
+            if (autoClose == false)
+                autoHideSec = 0f;
+            autoUseSubMsg = isTopmost ?? autoUseSubMsg;
+
             // A sub message is only used while the common popup is not playing its hide step;
             // during that step the message is queued instead, so it is not covered.
             if (autoUseSubMsg && !commonMsgPopUI.IsHiding) //IsHiding=不能有正在做303退場的流程 (不允許遮蔽)
@@ -380,8 +422,23 @@ namespace VeldaNo
               UnityAction<string> onInputResult = null,
               string contentUnderInput = null,
               TextAnchor alignmentUnderInput = TextAnchor.MiddleCenter,
-              Color? contentUnderInputTextColor = null)
+              Color? contentUnderInputTextColor = null,
+              BtnBGColor? btnCancelBGColor = null, BtnBGColor? btnConfirmBGColor = null, UnityAction onClickBtnConfirm = null,
+              bool? hideOnClickBtn1BG = null, bool? hideOnClickBtn2BG = null, UnityAction onCloseBtnClick = null, UnityAction onCloseBtnClick_1 = null,
+              bool autoClose = false, bool isTopmost = false, string iconName = null)
         {
+            // Other callers' names for the parameters above, as in Show; a sub message has no
+            // duration (autoClose), is always on top (isTopmost) and has no icon (iconName).
+            btnL_text = btnL_text ?? (btnCancelBGColor != null ? ISingleton<UIConfigMgr>.Inst.GetText_Cancel : null);
+            btnL_bg = btnCancelBGColor ?? btnL_bg;
+            btnR_text = btnR_text ?? (btnConfirmBGColor != null || onClickBtnConfirm != null ? ISingleton<UIConfigMgr>.Inst.GetText_Confirm : null);
+            btnR_bg = btnConfirmBGColor ?? btnR_bg;
+            onClick_BtnR = onClickBtnConfirm ?? onClick_BtnR;
+            closeIfClickBtnL = hideOnClickBtn1BG ?? closeIfClickBtnL;
+            closeIfClickBtnR = hideOnClickBtn2BG ?? closeIfClickBtnR;
+            hasClose = hasClose || onCloseBtnClick != null || onCloseBtnClick_1 != null;
+            onClick_Close += onCloseBtnClick;
+            onClick_Close += onCloseBtnClick_1;
             if (contentTextColor == null)
                 contentTextColor = Color.white;
             if (contentUnderInputTextColor == null)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ValriZo;
 using UnityEngine;
 using UnityEngine.UI;
-using Ark.LandeTo;
+using static Ark.LandeTo;
 using UnityEngine.Events;
 
 namespace VeldaNo {

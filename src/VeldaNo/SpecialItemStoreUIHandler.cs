@@ -1,5 +1,3 @@
-using SD.API;
-using SD.Data;
 using UnityEngine;
 using UnityEngine.UI;
 using ValriZo;

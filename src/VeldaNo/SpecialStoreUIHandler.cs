@@ -202,7 +202,7 @@ namespace VeldaNo
             // it without a null check.
             if (lobbyUIHandler == null)
             {
-                var lobby = ValriZo.ArkUIMgr.Inst.GetUIEntity(UI.Lobby);
+                var lobby = ArkUIMgr.Inst.GetUIEntity(UI.Lobby);
 
                 if (lobby != null)
                 {
@@ -218,7 +218,7 @@ namespace VeldaNo
         {
             if (IsSwtichUi == false)
             {
-                ValriZo.ArkUIMgr.Inst.BackPreUI();
+                ArkUIMgr.Inst.BackPreUI();
             }
             else
             {
@@ -226,8 +226,8 @@ namespace VeldaNo
                 // listeners and sends the player back through the shortcut instead of popping the
                 // UI stack.
                 onHideBefore();
-                ValriZo.GameManager.Inst.StoreShortcut.IsNeedBackFromSwitching = true;
-                ValriZo.GameManager.Inst.StoreShortcut.Switch(ValriZo.GameManager.Inst.StoreShortcut.FromType, ValriZo.GameManager.Inst.StoreShortcut.ItemID, ValriZo.GameManager.Inst.StoreShortcut.ItemOwner);
+                GameManager.Inst.StoreShortcut.IsNeedBackFromSwitching = true;
+                GameManager.Inst.StoreShortcut.Switch(GameManager.Inst.StoreShortcut.FromType, GameManager.Inst.StoreShortcut.ItemID, GameManager.Inst.StoreShortcut.ItemOwner);
                 IsSwtichUi = false;
             }
         }
@@ -264,7 +264,7 @@ namespace VeldaNo
 
             updateItemStoreStatus();
 
-            setFirstOpenItemStore(ValriZo.GameManager.Inst.StoreShortcut.IsSwitching);
+            setFirstOpenItemStore(GameManager.Inst.StoreShortcut.IsSwitching);
         }
 
         private void onAfterShow()
@@ -311,14 +311,14 @@ namespace VeldaNo
                     preGetItemType = itemTypeToggle.ItemType;
                     // The timer key is built as "Sale" followed by the item type name, so each
                     // ItemType needs a matching Data member or Enum.Parse will throw.
-                    preDataTimer = ValriZo.DataTimerMgr.Inst.GetDataTimer((Data)Enum.Parse(typeof(Data), $"Sale{itemTypeToggle.ItemType}"));
+                    preDataTimer = DataTimerMgr.Inst.GetDataTimer((Data)Enum.Parse(typeof(Data), $"Sale{itemTypeToggle.ItemType}"));
 
                     if (preDataTimer.ShouldRefresh)
                     {
                         // The handler is subscribed just before each request and unsubscribed
                         // first thing in the response, so only one request is in flight.
                         storeSystem.OnGetListResponse += onPreGetListResponse;
-                        storeSystem.SendGetList(itemTypeToggle.ItemType, ValriZo.GameManager.Inst.GetCashType());
+                        storeSystem.SendGetList(itemTypeToggle.ItemType, GameManager.Inst.GetCashType());
                         break;
                     }
                 }
@@ -339,7 +339,7 @@ namespace VeldaNo
                 if (data != null)
                 {
                     string key = preGetItemType.ToString();
-                    ValriZo.DataMgr.Inst.SalingCarOutfitProductsSetData(key, preGetItemType, data);
+                    DataMgr.Inst.SalingCarOutfitProductsSetData(key, preGetItemType, data);
                 }
 
                 // The refresh flag is cleared only on success; on failure the chain stops and that
@@ -358,7 +358,7 @@ namespace VeldaNo
         {
             if(shouldSwitchToTargetItemType == true)
             {
-                if(ValriZo.GameManager.Inst.StoreShortcut.IsNeedBackFromSwitching == true)
+                if(GameManager.Inst.StoreShortcut.IsNeedBackFromSwitching == true)
                 {
                     IsSwtichUi = true;
                 }
@@ -367,7 +367,7 @@ namespace VeldaNo
                     IsSwtichUi = false;
                 }
 
-                var result = allItemToggles.Where(w => w.ItemType == ValriZo.GameManager.Inst.StoreShortcut.TargetType).FirstOrDefault();
+                var result = allItemToggles.Where(w => w.ItemType == GameManager.Inst.StoreShortcut.TargetType).FirstOrDefault();
                 
                 // If the target tab is hidden because its category has no stock, the first visible
                 // tab is opened instead.
@@ -422,7 +422,7 @@ namespace VeldaNo
 
                 // A stored tab hint takes precedence; the store info flag is checked only when no
                 // hint is logged for the type.
-                if (ValriZo.TabHintHandler.Inst.GetTabHitLog(itemToggle.ItemType, itemToggle.ItemType.ToString(), out isHint))
+                if (TabHintHandler.Inst.GetTabHitLog(itemToggle.ItemType, itemToggle.ItemType.ToString(), out isHint))
                 {
                     if (isHint && itemToggle.ToggleRemind.Toggle.isOn == false)
                     {
@@ -433,7 +433,7 @@ namespace VeldaNo
                         itemToggle.ToggleRemind.RemindUI.HideRemind();
                     }
                 }
-                else if (ValriZo.DataMgr.Inst.StoreInfo.GetHitDisplayIsItem(itemToggle.ItemType) && !itemToggle.ToggleRemind.Toggle.isOn)
+                else if (DataMgr.Inst.StoreInfo.GetHitDisplayIsItem(itemToggle.ItemType) && !itemToggle.ToggleRemind.Toggle.isOn)
                 {
                     itemToggle.ToggleRemind.RemindUI.ShowRemind();
                 }
@@ -449,9 +449,9 @@ namespace VeldaNo
         /// </summary>
         private void updateItemStoreStatus()
         {
-            if (ValriZo.DataMgr.Inst.StoreInfo != null)
+            if (DataMgr.Inst.StoreInfo != null)
             {
-                var storeinfo = ValriZo.DataMgr.Inst.StoreInfo;
+                var storeinfo = DataMgr.Inst.StoreInfo;
 
                 for (int i = 0; i < allItemToggles.Length; i++)
                 {

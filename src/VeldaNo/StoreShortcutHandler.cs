@@ -25,7 +25,7 @@ namespace VeldaNo
         /// Marks that the shop should return to fromType afterwards and keeps the product, then
         /// performs the normal switch.
         /// </summary>
-        public void SwithchBackFrom(ItemType type, ItemType fromType, ProductProfile productProfile, string itemID, string ownerID)
+        public void SwithchBackFrom(ItemType type, ItemType fromType, ProductProfile productProfile, string itemID, string ownerID = "")
         {
             IsNeedBackFromSwitching = true;
             FromType = fromType;

@@ -156,7 +156,7 @@ namespace VeldaNo
             sendCmd("appCmd_SetViewLogReply", json);
         }
 
-        public void SendChangeItem(string id, string owner, bool remove)
+        public void SendChangeItem(string id, string owner, bool remove = false)
         {
             JSON json = new JSON();
             json["id"] = id;

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using TMPro;
 using ValriZo;
 using VeldaNo;
-using SD5App.PlayFabMsg;
 
 namespace VeldaNo
 {

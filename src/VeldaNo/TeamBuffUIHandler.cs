@@ -33,7 +33,7 @@ namespace VeldaNo
         private TeamSystem _teamSystem = null;
         
         // 這邊暫存buy buff window的資料
-        private TeamBuff _buyWindowTargetBuff = null;
+        private TeamBuff _buyWindowTargetBuff;
         /// <summary>
         /// Days start at 1, never 0, so NeedCost() is the price of at least one day; the day list
         /// maps index 0 to day 1.

@@ -410,6 +410,7 @@ namespace VeldaNo
 			ChallengeCar,
 			ChallengeStage,
 			UseSpecialCar,
+			Automotive,
 		}
 
 		public struct UnlockData

@@ -36,6 +36,7 @@ namespace VeldaNo
             /// Count of colour states, not a state itself.
             /// </summary>
             Max,
+            Normal = Single,
         }
 
         /// <summary>

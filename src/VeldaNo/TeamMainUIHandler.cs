@@ -236,7 +236,7 @@ namespace VeldaNo
 			_tempInputStr = string.Empty;
 			// Single-line input limited to 7 characters. The dialog shows the diamond cost of
 			// renaming.
-			ISingletonMono<PopMsgUIHandler>.Inst.Show(ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_5"), ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_11"), TextAnchor.MiddleLeft, null, null, BtnBGColor.Red, null, showCloseBtn: true, "app_check", ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_12"), BtnBGColor.Green, OnClick_ModifyTeamNameConfirm, false, "app_check", true, null, 0f, lockClick: false, null, CommonMsgPopUIHandler.InputText.SingleLine, InputField.ContentType.Standard, 7, string.Empty, null, OnInputResult, ISingleton<UIConfigMgr>.Inst.GetPayDiamondStr(ISingleton<DataMgr>.Inst.TeamConfig.Cost_ModifyTeamName));
+			ISingletonMono<PopMsgUIHandler>.Inst.Show(ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_5"), ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_11"), TextAnchor.MiddleLeft, null, null, BtnBGColor.Red, null, closeIfClickBtnL: true, "app_check", ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_12"), BtnBGColor.Green, OnClick_ModifyTeamNameConfirm, false, "app_check", true, null, 0f, closeIfClickBlack: false, null, CommonMsgPopUIHandler.InputText.SingleLine, InputField.ContentType.Standard, 7, string.Empty, null, OnInputResult, ISingleton<UIConfigMgr>.Inst.GetPayDiamondStr(ISingleton<DataMgr>.Inst.TeamConfig.Cost_ModifyTeamName));
 		}
 
 		private void OnClick_ModifyTeamNameConfirm()
@@ -245,11 +245,11 @@ namespace VeldaNo
 			// name rejected here sends no request.
 			if (string.IsNullOrEmpty(_tempInputStr))
 			{
-				ISingletonMono<PopMsgUIHandler>.Inst.ShowSubMsg(ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_10"), null, TextAnchor.MiddleCenter, null, null, BtnBGColor.Blue, null, showCloseBtn: true, "app_check", null, BtnBGColor.Green, null, showConfirmBtn: true, "app_check", stayAfterClickConfirmBtn: false, null, closeByClickBG: true);
+				ISingletonMono<PopMsgUIHandler>.Inst.ShowSubMsg(ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_10"), null, TextAnchor.MiddleCenter, null, null, BtnBGColor.Blue, null, closeIfClickBtnL: true, "app_check", null, BtnBGColor.Green, null, closeIfClickBtnR: true, "app_check", hasClose: false, null, closeIfClickBlack: true);
 			}
 			else if (_tempInputStr == ISingleton<DataMgr>.Inst.MyTeam.TeamName)
 			{
-				ISingletonMono<PopMsgUIHandler>.Inst.ShowSubMsg(ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "editName_1"), null, TextAnchor.MiddleCenter, null, null, BtnBGColor.Blue, null, showCloseBtn: true, "app_check", null, BtnBGColor.Green, null, showConfirmBtn: true, "app_check", stayAfterClickConfirmBtn: false, null, closeByClickBG: true);
+				ISingletonMono<PopMsgUIHandler>.Inst.ShowSubMsg(ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "editName_1"), null, TextAnchor.MiddleCenter, null, null, BtnBGColor.Blue, null, closeIfClickBtnL: true, "app_check", null, BtnBGColor.Green, null, closeIfClickBtnR: true, "app_check", hasClose: false, null, closeIfClickBlack: true);
 			}
 			else if (NGWord.Check(_tempInputStr))
 			{
@@ -309,7 +309,7 @@ namespace VeldaNo
 		{
 			_tempInputStr = string.Empty;
 			// Multi-line input of up to 80 characters, prefilled with the current notice.
-			ISingletonMono<PopMsgUIHandler>.Inst.Show(string.Empty, ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "editAnnoun_1"), TextAnchor.MiddleLeft, null, null, BtnBGColor.Red, null, showCloseBtn: true, "app_check", ISingleton<UIConfigMgr>.Inst.GetText_Confirm, BtnBGColor.Green, OnClick_ModifyBulletinConfirm, false, "app_check", true, null, 0f, lockClick: false, null, CommonMsgPopUIHandler.InputText.MultiLine, InputField.ContentType.Standard, 80, ISingleton<DataMgr>.Inst.MyTeam.Bulletin, null, OnInputResult);
+			ISingletonMono<PopMsgUIHandler>.Inst.Show(string.Empty, ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "editAnnoun_1"), TextAnchor.MiddleLeft, null, null, BtnBGColor.Red, null, closeIfClickBtnL: true, "app_check", ISingleton<UIConfigMgr>.Inst.GetText_Confirm, BtnBGColor.Green, OnClick_ModifyBulletinConfirm, false, "app_check", true, null, 0f, closeIfClickBlack: false, null, CommonMsgPopUIHandler.InputText.MultiLine, InputField.ContentType.Standard, 80, ISingleton<DataMgr>.Inst.MyTeam.Bulletin, null, OnInputResult);
 		}
 
 		private void OnClick_ModifyBulletinConfirm()
@@ -378,7 +378,7 @@ namespace VeldaNo
 			else if (errorCode == "1100342" || errorCode == "1100310")
 			{
 				ISingletonMono<PopMsgUIHandler>.Inst.HideCurrent();
-				ISingletonMono<PopMsgUIHandler>.Inst.Show(ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(48.ToString()), null, TextAnchor.MiddleCenter, null, null, BtnBGColor.Red, null, showCloseBtn: true, "app_check", null, BtnBGColor.Green, null, true, "app_check", false, RefreshMyMemberInfo);
+				ISingletonMono<PopMsgUIHandler>.Inst.Show(ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(48.ToString()), null, TextAnchor.MiddleCenter, null, null, BtnBGColor.Red, null, closeIfClickBtnL: true, "app_check", null, BtnBGColor.Green, null, true, "app_check", false, RefreshMyMemberInfo);
 			}
 		}
 

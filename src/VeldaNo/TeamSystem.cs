@@ -565,9 +565,9 @@ namespace VeldaNo
                     ISingletonMono<PopMsgUIHandler>.Inst.ShowSubMsg(
                             ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_7"),
                             btnCancelBGColor: BtnBGColor.Blue,
-                            btnCancelText: "app_check",
+                            btnL_Sound: "app_check",
                             btnConfirmBGColor: BtnBGColor.Green,
-                            btnConfirmText: "app_check",
+                            btnR_Sound: "app_check",
                             autoClose: false,
                             onClickBtnConfirm: ISingletonMono<PopMsgUIHandler>.Inst.HideCurrent);
                 }
@@ -608,9 +608,9 @@ namespace VeldaNo
                     ISingletonMono<PopMsgUIHandler>.Inst.Show(
                         ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "list_18"),
                         btnCancelBGColor: BtnBGColor.Red,
-                        btnCancelText: "app_check",
+                        btnL_Sound: "app_check",
                         btnConfirmBGColor: BtnBGColor.Green,
-                        btnConfirmText: "app_check",
+                        btnR_Sound: "app_check",
                         autoClose: false);
                 }
                 else if (code == "1100846")
@@ -618,9 +618,9 @@ namespace VeldaNo
                     ISingletonMono<PopMsgUIHandler>.Inst.Show(
                         ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_13"),
                         btnCancelBGColor: BtnBGColor.Red,
-                        btnCancelText: "app_check",
+                        btnL_Sound: "app_check",
                         btnConfirmBGColor: BtnBGColor.Green,
-                        btnConfirmText: "app_check",
+                        btnR_Sound: "app_check",
                         autoClose: false);
                 }
                 else
@@ -786,9 +786,9 @@ namespace VeldaNo
                     ISingletonMono<PopMsgUIHandler>.Inst.ShowSubMsg(
                             ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_7"),
                             btnCancelBGColor: BtnBGColor.Blue,
-                            btnCancelText: "app_check",
+                            btnL_Sound: "app_check",
                             btnConfirmBGColor: BtnBGColor.Green,
-                            btnConfirmText: "app_check",
+                            btnR_Sound: "app_check",
                             autoClose: false);
                 }
                 else if (code == "1100335")

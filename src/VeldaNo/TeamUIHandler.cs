@@ -133,7 +133,7 @@ namespace VeldaNo
 			{
 				bool hasJoinTeam = DataMgr.Inst.MyTeamMemberInfo != null && DataMgr.Inst.MyTeamMemberInfo.IsValid();
 
-				ArkUIMgr.Inst.Show(hasJoinTeam ? UI.TeamPlayerInfo : UI.TeamStart, UI.Team, true);
+				ArkUIMgr.Inst.Show(hasJoinTeam ? UI.TeamMain : UI.TeamList, UI.Team, true);
 
 				//離隊後清除隊伍資訊並標記需要更新，下次 UI_OnShowBefore -> CheckUIData 時直接重新取得資料
 				if (!hasJoinTeam && DataMgr.Inst.MyTeam != null && DataMgr.Inst.MyTeam.IsValid())

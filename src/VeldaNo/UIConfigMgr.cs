@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ValriZo;
-using excel;
 using UnityEngine;
 using UnityEngine.U2D;
 

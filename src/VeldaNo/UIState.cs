@@ -116,6 +116,8 @@ namespace VeldaNo
 		Exchange_Secretary = 563,         //秘书
 		Exchange_SecretarySkin = 564,     //秘书皮肤
 
+		UnitCard = 80,
+		NavigatorCard = 81,
 	}
 
 	public enum GameSettingType
@@ -201,6 +203,7 @@ namespace VeldaNo
 		Trial = 3,//试驾车
 		TeamFullLv = 4,	//战队满级
 		Null = 5,	//老服车
+		Once = 6,
 	}
 
 	/// <summary>

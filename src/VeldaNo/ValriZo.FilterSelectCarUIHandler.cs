@@ -135,7 +135,7 @@ namespace VeldaNo
 			chooseFilterBtn.onClick.RemoveListener(onChooseFilter);
 		}
 
-		public void SetShowingCarData(List<CarSelectItem> cars, List<string> racingCars, bool showAllCarBtn)
+		public void SetShowingCarData(List<CarSelectItem> cars, List<string> racingCars, bool showAllCarBtn = false)
 		{
 			CarSelectListDatas = cars;
 			RacingCarsDatas = racingCars;

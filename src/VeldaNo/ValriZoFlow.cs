@@ -1,6 +1,6 @@
 using AssetBundles.Manager;
 using Ark;
-using Ark.LandeTo;
+using static Ark.LandeTo;
 using ValriZo;
 using System.Collections;
 using System;

@@ -1,0 +1,76 @@
+using System;
+using UnityEngine;
+using ValriZo;
+using VeldaNo;
+
+namespace Host
+{
+    /// <summary>
+    /// The boot scene "MainScene", built in code since no scene file exists: the objects the game
+    /// expects to find in it, with their serialized settings.
+    /// </summary>
+    public static class BootScene
+    {
+        public const string Name = "MainScene";
+
+        /// <summary>Pages that sit in the scene from the start (ArkUIMgr.preloadUINames).</summary>
+        static readonly UI[] preloadPages = { UI.Loading };
+
+        public static void Build(Config config)
+        {
+            // Awake order matters where one singleton reads another in its Awake (a page's
+            // WindowHandler reads LocalizationManager), as Unity's script execution order would set.
+            GameObject localization = EngineAssets.BuildPrefab("LocalizationManager", typeof(LocalizationManager));
+            SetField(localization.GetComponent<LocalizationManager>(), "languageMap", Resources.Load<LanguageMap>("LanguageMap"));
+            Place(localization);
+
+            GameObject gameManager = EngineAssets.BuildPrefab("GameManager", typeof(GameManager));
+            SetField(gameManager.GetComponent<GameManager>(), "localConfig", config);
+            Place(gameManager);
+
+            GameObject uiMgr = EngineAssets.BuildPrefab("ArkUIMgr", typeof(ArkUIMgr));
+            SetField(uiMgr.GetComponent<ArkUIMgr>(), "preloadUINames", preloadPages);
+            Place(uiMgr);
+
+            Spawn<AudioManager>("AudioManager");
+            Spawn<AudioDataBase>("AudioDataBase");
+            Spawn("DataTimerMgr", typeof(DataTimerMgr), typeof(DataTimerAutoRefreshItem));
+            Spawn<IAPMgr>("IAPMgr");
+            Spawn<InputMgr>("InputMgr");
+            Spawn<AssetBundles.Manager.AssetBundleManager>("AssetBundleManager");
+
+            Transform uiRoot = Spawn<UIRoot>("UIRoot").transform;
+            foreach (UI page in preloadPages)
+                Place(PageTable.Build(page)).transform.SetParent(uiRoot, false);
+            Spawn("PopMsg", typeof(PopMsgUIHandler)).transform.SetParent(uiRoot, false);
+            Spawn("Waiting", typeof(WaitingUIHandler)).transform.SetParent(uiRoot, false);
+            Spawn("DailyRewardMsg", typeof(DailyRewardMsgUIHandler)).transform.SetParent(uiRoot, false);
+            Spawn<ValriZoFlow>("ValriZoFlow");
+        }
+
+        static GameObject Spawn<T>(string name) where T : Component
+        {
+            return Spawn(name, typeof(T));
+        }
+
+        static GameObject Spawn(string name, params Type[] components)
+        {
+            return Place(EngineAssets.BuildPrefab(name, components));
+        }
+
+        /// <summary>Puts a built object into the scene; its Awake and OnEnable run here.</summary>
+        static GameObject Place(GameObject template)
+        {
+            GameObject go = UnityEngine.Object.Instantiate(template);
+            go.name = template.name;
+            UnityEngine.Object.DestroyImmediate(template);
+            return go;
+        }
+
+        static void SetField(object target, string field, object value)
+        {
+            target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public)
+                .SetValue(target, value);
+        }
+    }
+}

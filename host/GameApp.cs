@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using VeldaNo;
+
+namespace Host
+{
+    /// <summary>
+    /// Does what Unity's player does for this game: starts the server stand-in (unless one runs
+    /// already), builds the boot scene and runs the frame loop in real time. The screen and the
+    /// touch input are plain text: Screen() lists the visible texts and the usable controls with
+    /// their paths, and Do() takes the typed commands.
+    /// </summary>
+    public class GameApp : IDisposable
+    {
+        public const int DefaultPort = 5055;
+
+        public GameServer.Server Server { get; private set; }
+        public int Port { get; private set; }
+
+        readonly string dataPath;
+        readonly bool startServer;
+        readonly SystemLanguage language;
+        readonly Stopwatch clock = Stopwatch.StartNew();
+        double lastFrame;
+
+        public GameApp(string dataPath, int port = 0, bool startServer = true, SystemLanguage language = SystemLanguage.English)
+        {
+            this.dataPath = Path.GetFullPath(dataPath);
+            Port = port;
+            this.startServer = startServer;
+            this.language = language;
+        }
+
+        public void Boot()
+        {
+            Directory.CreateDirectory(dataPath);
+            if (startServer)
+            {
+                Server = new GameServer.Server();
+                Server.Start(Port, Path.Combine(this.dataPath, "server-state.json"));
+                Port = Server.Port;
+            }
+            EngineLoop.Reset();
+            Application.persistentDataPath = dataPath;
+            Application.systemLanguage = language;
+            EngineAssets.PrefabResolver = name => PageTable.TryParse(name, out UI page) ? PageTable.Build(page) : null;
+
+            Config config = Resources.Load<Config>("AppConfig");
+            for (int i = 0; i < config.LobbyConfigURLAry.Length; i++)
+                config.LobbyConfigURLAry[i] = config.LobbyConfigURLAry[i].Replace("127.0.0.1:" + DefaultPort, "127.0.0.1:" + Port);
+            SceneManager.SceneBuilders[BootScene.Name] = () => BootScene.Build(config);
+            SceneManager.LoadScene(BootScene.Name);
+            lastFrame = clock.Elapsed.TotalSeconds;
+        }
+
+        /// <summary>Runs frames in real time for the given seconds.</summary>
+        public void Run(double seconds)
+        {
+            RunUntil(() => false, seconds);
+        }
+
+        /// <summary>Runs frames in real time until the condition holds; false when time ran out.</summary>
+        public bool RunUntil(Func<bool> condition, double maxSeconds)
+        {
+            double end = clock.Elapsed.TotalSeconds + maxSeconds;
+            while (clock.Elapsed.TotalSeconds < end)
+            {
+                Frame();
+                if (condition())
+                    return true;
+                Thread.Sleep(5);
+            }
+            return condition();
+        }
+
+        void Frame()
+        {
+            double now = clock.Elapsed.TotalSeconds;
+            EngineLoop.Step((float)Math.Min(now - lastFrame, 0.1));
+            lastFrame = now;
+        }
+
+        /// <summary>Runs until the screen has stayed the same for a while (at most maxSeconds).</summary>
+        public void Settle(double quietSeconds = 1.5, double maxSeconds = 30)
+        {
+            string last = Screen();
+            double quietSince = clock.Elapsed.TotalSeconds, end = quietSince + maxSeconds;
+            while (clock.Elapsed.TotalSeconds < end && clock.Elapsed.TotalSeconds - quietSince < quietSeconds)
+            {
+                Run(0.1);
+                string now = Screen();
+                if (now != last)
+                {
+                    last = now;
+                    quietSince = clock.Elapsed.TotalSeconds;
+                }
+            }
+        }
+
+        /// <summary>Every GameObject at the top of the loaded scenes, DontDestroyOnLoad ones included.</summary>
+        static IEnumerable<GameObject> Roots()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null)
+                .Select(t => t.gameObject).OrderBy(g => g.name, StringComparer.Ordinal);
+        }
+
+        static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
+        /// <summary>The visible pages, their texts and the controls one can use, each with a path.</summary>
+        public string Screen()
+        {
+            var sb = new StringBuilder();
+            foreach (GameObject root in Roots())
+                Describe(root.transform, sb);
+            return sb.ToString();
+        }
+
+        static void Describe(Transform t, StringBuilder sb)
+        {
+            GameObject go = t.gameObject;
+            if (!go.activeInHierarchy)
+                return;
+            string path = PathOf(t);
+            if (PageTable.TryParse(go.name, out UI page))
+                sb.Append("== page ").Append(page).Append(" ==\n");
+            Text text = go.GetComponent<Text>();
+            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+                sb.Append("  text   ").Append(path).Append(": ").Append(text.text.Replace("\n", " / ")).Append('\n');
+            TMPro.TMP_Text tmp = go.GetComponent<TMPro.TMP_Text>();
+            if (tmp != null && tmp.enabled && !string.IsNullOrEmpty(tmp.text))
+                sb.Append("  text   ").Append(path).Append(": ").Append(tmp.text.Replace("\n", " / ")).Append('\n');
+            Button button = go.GetComponent<Button>();
+            if (button != null && button.IsActive() && button.IsInteractable())
+                sb.Append("  button ").Append(path).Append('\n');
+            Toggle toggle = go.GetComponent<Toggle>();
+            if (toggle != null && toggle.IsActive() && toggle.IsInteractable())
+                sb.Append("  toggle ").Append(path).Append(toggle.isOn ? " [on]" : " [off]").Append('\n');
+            InputField input = go.GetComponent<InputField>();
+            if (input != null && input.IsActive() && input.IsInteractable())
+                sb.Append("  input  ").Append(path).Append(" = \"").Append(input.text).Append("\"\n");
+            for (int i = 0; i < t.childCount; i++)
+                Describe(t.GetChild(i), sb);
+        }
+
+        /// <summary>The active object at a path such as "UIRoot/ArkUI_LoginMenu/panel/guestBtn".</summary>
+        public static GameObject Find(string path)
+        {
+            string[] parts = path.Split(new[] { '/' }, 2);
+            GameObject root = Roots().FirstOrDefault(g => g.name == parts[0]);
+            if (root == null)
+                return null;
+            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+            return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
+        }
+
+        /// <summary>
+        /// Carries out one typed command (click PATH, toggle PATH, type PATH TEXT, wait SECONDS,
+        /// screen) and lets the game run on; returns what it has to say, or null for "quit".
+        /// </summary>
+        public string Do(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                return Screen();
+            string verb = words[0].ToLowerInvariant();
+            if (verb == "quit")
+                return null;
+            if (verb == "wait" && words.Length > 1)
+            {
+                Run(double.Parse(words[1], CultureInfo.InvariantCulture));
+                return Screen();
+            }
+            if (verb == "screen")
+            {
+                Settle();
+                return Screen();
+            }
+            if (words.Length < 2 || (verb == "type" && words.Length < 3))
+                return "usage: click PATH | toggle PATH | type PATH TEXT | wait SECONDS | screen | quit\n";
+            GameObject target = Find(words[1]);
+            if (target == null)
+                return "nothing visible at " + words[1] + "\n";
+            switch (verb)
+            {
+                case "click":
+                case "toggle":
+                    var eventData = new PointerEventData(EventSystem.current);
+                    Selectable selectable = verb == "click" ? (Selectable)target.GetComponent<Button>() : target.GetComponent<Toggle>();
+                    if (selectable == null)
+                        return "no " + (verb == "click" ? "button" : "toggle") + " at " + words[1] + "\n";
+                    ((IPointerClickHandler)selectable).OnPointerClick(eventData);
+                    break;
+                case "type":
+                    InputField input = target.GetComponent<InputField>();
+                    if (input == null || !input.IsInteractable())
+                        return "no input field at " + words[1] + "\n";
+                    input.text = words[2];
+                    input.onEndEdit.Invoke(input.text);
+                    break;
+                default:
+                    return "unknown command: " + verb + "\n";
+            }
+            Settle();
+            return Screen();
+        }
+
+        public void Dispose()
+        {
+            EngineLoop.Quit();
+            if (Server != null)
+                Server.Stop();
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The start: `dotnet run --project host [-- --port N] [--data DIR] [--lang en|zh_Hant|zh_Hans] [--no-server]`.
+    /// Boots the game against the server stand-in on 127.0.0.1 and takes typed commands.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            int port = GameApp.DefaultPort;
+            string data = Path.Combine(Environment.CurrentDirectory, ".gamedata");
+            bool startServer = true;
+            SystemLanguage language = SystemLanguage.English;
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--port": port = int.Parse(args[++i]); break;
+                    case "--data": data = args[++i]; break;
+                    case "--no-server": startServer = false; break;
+                    case "--lang":
+                        string lang = args[++i];
+                        language = lang == "zh_Hant" ? SystemLanguage.ChineseTraditional
+                            : lang == "zh_Hans" ? SystemLanguage.ChineseSimplified : SystemLanguage.English;
+                        break;
+                    default:
+                        System.Console.Error.WriteLine("unknown argument: " + args[i]);
+                        return 2;
+                }
+            }
+
+            using (var app = new GameApp(data, port, startServer, language))
+            {
+                app.Boot();
+                app.Settle();
+                System.Console.WriteLine(app.Screen());
+                System.Console.WriteLine("commands: click PATH | toggle PATH | type PATH TEXT | wait SECONDS | screen | quit");
+                string line;
+                while ((line = System.Console.ReadLine()) != null)
+                {
+                    string answer = app.Do(line);
+                    if (answer == null)
+                        break;
+                    System.Console.WriteLine(answer);
+                }
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,189 @@
+// Stand-in for UnityEngine.Application / Screen / SystemInfo (Unity engine): environment values the
+// host may set; Quit ends the loop at the end of the frame, OpenURL records the address.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform
+	{
+		OSXEditor = 0,
+		OSXPlayer = 1,
+		WindowsPlayer = 2,
+		WindowsEditor = 7,
+		IPhonePlayer = 8,
+		Android = 11,
+		LinuxPlayer = 13,
+		LinuxEditor = 16,
+		WebGLPlayer = 17
+	}
+
+	public enum NetworkReachability
+	{
+		NotReachable = 0,
+		ReachableViaCarrierDataNetwork = 1,
+		ReachableViaLocalAreaNetwork = 2
+	}
+
+	public enum SystemLanguage
+	{
+		Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
+		Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian,
+		Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
+		Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
+		ChineseTraditional, Unknown, Hungarian = 18
+	}
+
+	public static class Application
+	{
+		static string s_PersistentDataPath;
+
+		public static bool isPlaying { get; internal set; } = true;
+		public static bool isEditor { get { return false; } }
+		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
+		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static string version { get; set; } = "1.0.0";
+		public static string identifier { get; set; } = "com.game.client";
+		public static string bundleIdentifier { get { return identifier; } }
+		public static string productName { get; set; } = "Game";
+		public static string companyName { get; set; } = "Company";
+		public static string unityVersion { get { return "2019.4.0f1"; } }
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+
+		/// <summary>Folder for PlayerPrefs and the game's own files; the host sets it (default: a folder in the temp dir).</summary>
+		public static string persistentDataPath
+		{
+			get
+			{
+				if (s_PersistentDataPath == null)
+					s_PersistentDataPath = Path.Combine(Path.GetTempPath(), "unity-standin", "persistent");
+				Directory.CreateDirectory(s_PersistentDataPath);
+				return s_PersistentDataPath;
+			}
+			set
+			{
+				s_PersistentDataPath = value;
+				PlayerPrefs.Reload();
+			}
+		}
+
+		public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+		public static string dataPath { get; set; } = AppContext.BaseDirectory;
+
+		public static string temporaryCachePath
+		{
+			get
+			{
+				string p = Path.Combine(persistentDataPath, "cache");
+				Directory.CreateDirectory(p);
+				return p;
+			}
+		}
+
+		/// <summary>Every address OpenURL was given, oldest first.</summary>
+		public static readonly List<string> OpenedURLs = new List<string>();
+
+		public static void OpenURL(string url)
+		{
+			OpenedURLs.Add(url);
+		}
+
+		public static void Quit()
+		{
+			EngineLoop.QuitRequested = true;
+		}
+
+		public static void Quit(int exitCode)
+		{
+			Quit();
+		}
+
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		public static event LogCallback logMessageReceived;
+
+		internal static void RaiseLog(string condition, string stackTrace, LogType type)
+		{
+			LogCallback cb = logMessageReceived;
+			if (cb != null)
+				cb(condition, stackTrace, type);
+		}
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1920;
+		public static int height { get; set; } = 1080;
+		public static float dpi { get; set; } = 320f;
+		public static bool fullScreen { get; set; } = true;
+		public static int sleepTimeout { get; set; }
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			Screen.width = width;
+			Screen.height = height;
+			fullScreen = fullscreen;
+		}
+	}
+
+	public static class SystemInfo
+	{
+		public static string deviceModel { get; set; } = "StandIn Phone";
+		public static string deviceName { get; set; } = "StandIn";
+		public static string operatingSystem { get; set; } = "Android OS 10 / API-29";
+		public static int systemMemorySize { get; set; } = 4096;
+		public static string graphicsDeviceName { get; set; } = "StandIn GPU";
+
+		/// <summary>A random id kept in a file under persistentDataPath, so it stays the same across restarts.</summary>
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				string file = Path.Combine(Application.persistentDataPath, "device-id.txt");
+				if (!File.Exists(file))
+					File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+				return File.ReadAllText(file).Trim();
+			}
+		}
+	}
+
+	public class UnityException : Exception
+	{
+		public UnityException()
+		{
+		}
+
+		public UnityException(string message) : base(message)
+		{
+		}
+	}
+
+	public static class Random
+	{
+		static System.Random s_Random = new System.Random();
+
+		public static void InitState(int seed)
+		{
+			s_Random = new System.Random(seed);
+		}
+
+		public static float value
+		{
+			get { return (float)s_Random.NextDouble(); }
+		}
+
+		public static int Range(int min, int max)
+		{
+			return max <= min ? min : s_Random.Next(min, max);
+		}
+
+		public static float Range(float min, float max)
+		{
+			return min + (float)s_Random.NextDouble() * (max - min);
+		}
+	}
+}

@@ -1,0 +1,153 @@
+// Stand-in for the game's server side (not the real server): the in-memory accounts and their game
+// data, kept in a file when the server is given one. Callers lock the GameState while they read or change it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+	public class Account
+	{
+		public string ArkId;
+		public string AutoId;
+		public string AppPlayerId;
+		public string DeviceId;
+		public string Token;
+		public int LoginType;
+		public string FromType;
+		public string FromId;
+		public long LastLoginTime;
+
+		public bool Activated;
+		/// <summary>The player profile, keyed as the client's VeldaNo.PlayerProfile fields.</summary>
+		public JObject Profile;
+		/// <summary>Car records, keyed as the client's appCmd_GetPlayerAllCar reader expects.</summary>
+		public List<JObject> Cars = new List<JObject>();
+		public List<JObject> Mails = new List<JObject>();
+		public long VipExpire;
+		public string LastDailyRewardDay;
+		public int GhostScore;
+		public int GhostGold;
+		public int GhostSilver;
+		public int GhostCopper;
+
+		public string AppVersion;
+		public int AppChannel;
+		public string BundleVersion;
+		public List<JObject> Logs = new List<JObject>();
+
+		/// <summary>Replies by request_id, so a resent request is answered without running twice.</summary>
+		public Dictionary<string, JObject> Replies = new Dictionary<string, JObject>();
+	}
+
+	public class Team
+	{
+		/// <summary>The team, keyed as the client's TeamInfo reader expects (team_id, name, level, ...).</summary>
+		public JObject Info;
+		/// <summary>Members: app player id -> position id (TeamConfig team_position).</summary>
+		public Dictionary<string, int> Members = new Dictionary<string, int>();
+		/// <summary>App player ids asking to join.</summary>
+		public List<string> Requests = new List<string>();
+	}
+
+	public class GameState
+	{
+		public readonly List<Account> Accounts = new List<Account>();
+
+		public readonly List<Team> Teams = new List<Team>();
+
+		private int nextAutoId = 1;
+
+		public Account ByDevice(string deviceId)
+		{
+			return Accounts.FirstOrDefault(a => a.DeviceId == deviceId);
+		}
+
+		public Account ByArkId(string arkId)
+		{
+			return Accounts.FirstOrDefault(a => a.ArkId == arkId);
+		}
+
+		public Account ByAppPlayerId(string appPlayerId)
+		{
+			return Accounts.FirstOrDefault(a => a.AppPlayerId == appPlayerId);
+		}
+
+		public Team TeamOf(Account account)
+		{
+			return Teams.FirstOrDefault(t => t.Members.ContainsKey(account.AppPlayerId));
+		}
+
+		/// <summary>
+		/// The account of a signed-in session: the id must exist and the token be its current one.
+		/// </summary>
+		public Account BySession(string arkId, string token)
+		{
+			Account account = ByArkId(arkId);
+			if (account == null || string.IsNullOrEmpty(token) || account.Token != token)
+				return null;
+			return account;
+		}
+
+		public Account Create(string deviceId, int loginType, string fromType, string fromId, ServerSettings settings)
+		{
+			int number = nextAutoId++;
+			var account = new Account();
+			account.AutoId = number.ToString();
+			account.ArkId = "ark" + RandomHex(12);
+			account.AppPlayerId = (100000000 + number).ToString();
+			account.DeviceId = deviceId;
+			account.LoginType = loginType;
+			account.FromType = fromType;
+			account.FromId = fromId;
+
+			JObject start = (JObject)settings["new_account"];
+			account.Activated = (bool)start["activated"];
+			account.Profile = (JObject)start["profile"].DeepClone();
+			account.Profile["ArkId"] = account.ArkId;
+			account.Profile["Name"] = (string)start["name_prefix"] + account.AppPlayerId.Substring(account.AppPlayerId.Length - 4);
+			account.Profile["raw_name"] = account.Profile["Name"];
+
+			Accounts.Add(account);
+			return account;
+		}
+
+		/// <summary>
+		/// Writes the accounts and teams to a file, so a restarted server knows its players again.
+		/// </summary>
+		public void Save(string path)
+		{
+			File.WriteAllText(path, JsonConvert.SerializeObject(new { Accounts, Teams, NextAutoId = nextAutoId }));
+		}
+
+		public void Load(string path)
+		{
+			JObject saved = JObject.Parse(File.ReadAllText(path));
+			Accounts.AddRange(saved["Accounts"].ToObject<List<Account>>());
+			Teams.AddRange(saved["Teams"].ToObject<List<Team>>());
+			nextAutoId = (int)saved["NextAutoId"];
+		}
+
+		public static string NewToken()
+		{
+			return RandomHex(32);
+		}
+
+		public static string RandomHex(int length)
+		{
+			byte[] bytes = RandomNumberGenerator.GetBytes((length + 1) / 2);
+			return Convert.ToHexString(bytes).ToLowerInvariant().Substring(0, length);
+		}
+
+		/// <summary>
+		/// The game's day runs on UTC+8.
+		/// </summary>
+		public static DateTime Utc8Now { get { return DateTime.UtcNow.AddHours(8); } }
+
+		public static long UnixNow { get { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); } }
+	}
+}
