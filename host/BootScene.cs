@@ -16,6 +16,9 @@ namespace Host
         /// <summary>Pages that sit in the scene from the start (ArkUIMgr.preloadUINames).</summary>
         static readonly UI[] preloadPages = { UI.Loading };
 
+        /// <summary>How long fetched server data counts as fresh (each DataTimer's RefreshCD).</summary>
+        const float DataRefreshSeconds = 60;
+
         public static void Build(Config config)
         {
             // Awake order matters where one singleton reads another in its Awake (a page's
@@ -34,7 +37,12 @@ namespace Host
 
             Spawn<AudioManager>("AudioManager");
             Spawn<AudioDataBase>("AudioDataBase");
-            Spawn("DataTimerMgr", typeof(DataTimerMgr), typeof(DataTimerAutoRefreshItem));
+            GameObject timers = EngineAssets.BuildPrefab("DataTimerMgr", typeof(DataTimerMgr), typeof(DataTimerAutoRefreshItem));
+            var dataTimers = new System.Collections.Generic.List<DataTimer>();
+            foreach (Data key in Enum.GetValues(typeof(Data)))
+                dataTimers.Add(new DataTimer { Key = key, RefreshCD = DataRefreshSeconds });
+            SetField(timers.GetComponent<DataTimerMgr>(), "dataTimers", dataTimers);
+            Place(timers);
             Spawn<IAPMgr>("IAPMgr");
             Spawn<InputMgr>("InputMgr");
             Spawn<AssetBundles.Manager.AssetBundleManager>("AssetBundleManager");
@@ -61,7 +69,7 @@ namespace Host
         /// <summary>Puts a built object into the scene; its Awake and OnEnable run here.</summary>
         static GameObject Place(GameObject template)
         {
-            GameObject go = UnityEngine.Object.Instantiate(template);
+            GameObject go = UnityEngine.Object.Instantiate(PrefabContent.Complete(template));
             go.name = template.name;
             UnityEngine.Object.DestroyImmediate(template);
             return go;

@@ -119,7 +119,10 @@ namespace Host
             return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
         }
 
-        /// <summary>The visible pages, their texts and the controls one can use, each with a path.</summary>
+        /// <summary>
+        /// The visible pages (active, on an enabled canvas), their texts and the controls one can
+        /// use, each with a path.
+        /// </summary>
         public string Screen()
         {
             var sb = new StringBuilder();
@@ -131,7 +134,8 @@ namespace Host
         static void Describe(Transform t, StringBuilder sb)
         {
             GameObject go = t.gameObject;
-            if (!go.activeInHierarchy)
+            Canvas canvas = go.GetComponent<Canvas>();
+            if (!go.activeInHierarchy || (canvas != null && !canvas.enabled))
                 return;
             string path = PathOf(t);
             if (PageTable.TryParse(go.name, out UI page))

@@ -28,14 +28,14 @@ namespace Host
             { UI.ConsumeDiamondGiveCar, "DiamondConsumeUIHandler" },
         };
 
-        /// <summary>The component types of a page asset, WindowHandler first.</summary>
+        /// <summary>The component types of a page asset: WindowHandler, the page's Canvas, the handler.</summary>
         public static Type[] Components(UI page)
         {
             string handler;
             if (!handlerByPage.TryGetValue(page, out handler))
                 handler = page + "UIHandler";
             Type type = typeof(UIRoot).Assembly.GetType("VeldaNo." + handler);
-            return type == null ? new[] { typeof(ValriZo.WindowHandler) } : new[] { typeof(ValriZo.WindowHandler), type };
+            return type == null ? new[] { typeof(WindowHandler), typeof(Canvas) } : new[] { typeof(WindowHandler), typeof(Canvas), type };
         }
 
         /// <summary>
@@ -72,16 +72,16 @@ namespace Host
                     child.SetAsFirstSibling();
                 }
             }
-            return go;
+            return PrefabContent.Complete(go);
         }
 
-        /// <summary>Parses an asset name such as "ArkUI_LoginMenu"; false for other names.</summary>
+        /// <summary>Parses an asset or page name such as "ArkUI_LoginMenu(Clone)"; false for other names.</summary>
         public static bool TryParse(string assetName, out UI page)
         {
             page = UI.None;
             const string prefix = "ArkUI_";
             return assetName != null && assetName.StartsWith(prefix)
-                && Enum.TryParse(assetName.Substring(prefix.Length), out page);
+                && Enum.TryParse(assetName.Substring(prefix.Length).Replace("(Clone)", ""), out page);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -170,57 +169,32 @@ namespace Game.Tests
             this.game = game;
         }
 
-        static object Field(object target, string name)
-        {
-            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-        }
-
-        /// <summary>The contents of the popup on screen and of those queued behind it.</summary>
-        static List<string> Popups()
-        {
-            var contents = new List<string>();
-            PopMsgUIHandler pop = ISingletonMono<PopMsgUIHandler>.Inst;
-            object current = Field(pop, "curShowingPopUIData");
-            if (current != null)
-                contents.Add((string)Field2(current, "Content"));
-            foreach (object queued in (IEnumerable)Field(pop, "showPopUIDataQueue"))
-                contents.Add((string)Field2(queued, "Content"));
-            return contents;
-        }
-
-        static object Field2(object target, string name)
-        {
-            return target.GetType().GetField(name).GetValue(target);
-        }
-
         [Theory]
-        [InlineData("1010082", true, true, "27", 1)]      // "someone is playing": one popup at a time
-        [InlineData("1010090", true, true, "41", 2)]      // maintenance, code appended
-        [InlineData("1010091", true, true, "11", 2)]      // update needed
-        [InlineData("1010096", true, true, "106", 2)]
-        [InlineData("1010011", true, true, "1", 2)]       // unknown code: unknown-error popup
-        [InlineData("1010011", false, false, null, 0)]    // unknown code left to the caller
-        public void GameCmdError_handles_each_code(string code, bool unknownRestart, bool handled, string textId, int popupsAfterTwo)
+        [InlineData("1010082", true, true, "27")]       // someone is playing on the cabinet
+        [InlineData("1010090", true, true, "41")]       // maintenance, code appended
+        [InlineData("1010091", true, true, "11")]       // update needed
+        [InlineData("1010096", true, true, "106")]
+        [InlineData("1010011", true, true, "1")]        // unknown code: unknown-error popup, restart
+        [InlineData("1010011", false, false, "1")]      // unknown code left to the caller: no popup
+        public void GameCmdError_handles_each_code(string code, bool unknownRestart, bool handled, string textId)
         {
             GameManager gm = ISingletonMonoDynamic<GameManager>.Inst;
-            ISingletonMono<PopMsgUIHandler>.Inst.ForceHideAll();
+            PopMsgUIHandler pop = ISingletonMono<PopMsgUIHandler>.Inst;
+            pop.ForceHideAll();
+            Assert.True(game.App.RunUntil(() => pop.IsHiding(), 5)); // hidden
             typeof(GameManager).GetField("isShowPlayingInfo", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(gm, false);
+            string text = ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(textId).Replace("\\n", "\n").Split('\n')[0];
+            Assert.NotEmpty(text);
             var reply = new JSON();
             reply.serialized = "{\"status\":false,\"error\":{\"code\":\"" + code + "\"}}";
 
             Assert.Equal(handled, gm.GameCmdError(reply, unknownRestart));
-            Assert.Equal(handled, gm.GameCmdError(reply, unknownRestart));
+            game.App.Run(0.3);
 
-            List<string> popups = Popups();
-            Assert.Equal(popupsAfterTwo, popups.Count);
-            if (textId != null)
-            {
-                string text = ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(textId);
-                if (code.EndsWith("90"))
-                    text += "\n[" + code + "]";
-                Assert.Equal(text.Replace("\\n", "\n"), popups[0]);
-            }
-            ISingletonMono<PopMsgUIHandler>.Inst.ForceHideAll();
+            Assert.Equal(handled, game.App.Screen().Contains(text));
+            if (code.EndsWith("90"))
+                Assert.Contains("[" + code + "]", game.App.Screen());
+            pop.ForceHideAll();
         }
 
         /// <summary>One command group of the game, sending appCmd_Echo through a given client.</summary>

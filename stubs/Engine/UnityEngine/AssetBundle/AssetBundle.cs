@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
-using System.Text;
-using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
@@ -108,7 +106,7 @@ namespace UnityEngine
 			Object asset;
 			if (!_assets.TryGetValue(key, out asset) || asset == null || !type.IsInstanceOfType(asset))
 			{
-				asset = EngineAssets.Create(Path.GetFileName(key), _entries[key], assetType(key, type));
+				asset = EngineAssets.Create(Path.GetFileName(key), _entries[key], type);
 				if (asset == null)
 				{
 					return null;
@@ -175,32 +173,6 @@ namespace UnityEngine
 				}
 			}
 			return null;
-		}
-
-		/// <summary>
-		/// A .asset file names its class in "m_Script" (as Unity's asset files reference their script),
-		/// so it can be loaded as a plain Object and still become the right ScriptableObject.
-		/// </summary>
-		private Type assetType(string key, Type requested)
-		{
-			if (!key.EndsWith(".asset", StringComparison.OrdinalIgnoreCase) || typeof(ScriptableObject).IsAssignableFrom(requested))
-			{
-				return requested;
-			}
-			var match = Regex.Match(Encoding.UTF8.GetString(_entries[key]), "\"m_Script\"\\s*:\\s*\"([^\"]+)\"");
-			if (!match.Success)
-			{
-				return requested;
-			}
-			foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				var found = assembly.GetType(match.Groups[1].Value);
-				if (found != null && requested.IsAssignableFrom(found))
-				{
-					return found;
-				}
-			}
-			return requested;
 		}
 	}
 }

@@ -40,17 +40,12 @@ namespace UnityEngine
 		static string s_PersistentDataPath;
 
 		public static bool isPlaying { get; internal set; } = true;
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static string version { get; set; } = "1.0.0";
 		public static string identifier { get; set; } = "com.game.client";
 		public static string bundleIdentifier { get { return identifier; } }
-		public static string productName { get; set; } = "Game";
-		public static string companyName { get; set; } = "Company";
-		public static string unityVersion { get { return "2019.4.0f1"; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
 
@@ -101,17 +96,6 @@ namespace UnityEngine
 		{
 			Quit();
 		}
-
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-		public static event LogCallback logMessageReceived;
-
-		internal static void RaiseLog(string condition, string stackTrace, LogType type)
-		{
-			LogCallback cb = logMessageReceived;
-			if (cb != null)
-				cb(condition, stackTrace, type);
-		}
 	}
 
 	public static class Screen
@@ -119,24 +103,12 @@ namespace UnityEngine
 		public static int width { get; set; } = 1920;
 		public static int height { get; set; } = 1080;
 		public static float dpi { get; set; } = 320f;
-		public static bool fullScreen { get; set; } = true;
-		public static int sleepTimeout { get; set; }
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			Screen.width = width;
-			Screen.height = height;
-			fullScreen = fullscreen;
-		}
 	}
 
 	public static class SystemInfo
 	{
 		public static string deviceModel { get; set; } = "StandIn Phone";
-		public static string deviceName { get; set; } = "StandIn";
 		public static string operatingSystem { get; set; } = "Android OS 10 / API-29";
-		public static int systemMemorySize { get; set; } = 4096;
-		public static string graphicsDeviceName { get; set; } = "StandIn GPU";
 
 		/// <summary>A random id kept in a file under persistentDataPath, so it stays the same across restarts.</summary>
 		public static string deviceUniqueIdentifier
@@ -164,26 +136,11 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random s_Random = new System.Random();
-
-		public static void InitState(int seed)
-		{
-			s_Random = new System.Random(seed);
-		}
-
-		public static float value
-		{
-			get { return (float)s_Random.NextDouble(); }
-		}
+		static readonly System.Random s_Random = new System.Random();
 
 		public static int Range(int min, int max)
 		{
 			return max <= min ? min : s_Random.Next(min, max);
-		}
-
-		public static float Range(float min, float max)
-		{
-			return min + (float)s_Random.NextDouble() * (max - min);
 		}
 	}
 }

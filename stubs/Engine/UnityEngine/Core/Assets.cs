@@ -19,17 +19,6 @@ namespace UnityEngine
 		{
 			return (T)CreateInstance(typeof(T));
 		}
-
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(className, false);
-				if (t != null)
-					return CreateInstance(t);
-			}
-			return null;
-		}
 	}
 
 	public class TextAsset : Object

@@ -19,17 +19,6 @@ namespace UnityEngine
 			get { return m_GameObject == null ? null : m_GameObject.transform; }
 		}
 
-		public string tag
-		{
-			get { return m_GameObject.tag; }
-			set { m_GameObject.tag = value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return m_GameObject.CompareTag(tag);
-		}
-
 		internal override void DestroyNow()
 		{
 			if (m_GameObject == null)
@@ -62,21 +51,6 @@ namespace UnityEngine
 			return m_GameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(string type)
-		{
-			return m_GameObject.GetComponent(type);
-		}
-
-		public bool TryGetComponent<T>(out T component)
-		{
-			return m_GameObject.TryGetComponent(out component);
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			return m_GameObject.GetComponents(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return m_GameObject.GetComponents<T>();
@@ -85,16 +59,6 @@ namespace UnityEngine
 		public void GetComponents<T>(List<T> results)
 		{
 			m_GameObject.GetComponents(results);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return m_GameObject.GetComponentInChildren(type, false);
-		}
-
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			return m_GameObject.GetComponentInChildren(type, includeInactive);
 		}
 
 		public T GetComponentInChildren<T>()
@@ -117,29 +81,9 @@ namespace UnityEngine
 			return m_GameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			m_GameObject.GetComponentsInChildren(includeInactive, results);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return m_GameObject.GetComponentsInChildren(type, includeInactive);
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			return m_GameObject.GetComponentInParent(type);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return m_GameObject.GetComponentInParent<T>();
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			return m_GameObject.GetComponentsInParent<T>(includeInactive);
 		}
 	}
 

@@ -155,10 +155,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -244,17 +240,6 @@ namespace UnityEngine
 		{
 			get { return m_IsDone; }
 		}
-
-		public float progress
-		{
-			get { return m_IsDone ? 1f : Progress; }
-		}
-
-		internal float Progress { get; set; }
-
-		public int priority { get; set; }
-
-		public bool allowSceneActivation { get; set; } = true;
 
 		public event Action<AsyncOperation> completed
 		{

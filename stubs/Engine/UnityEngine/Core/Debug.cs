@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.Debug (Unity engine): log lines go to Debug.Sink (default: the console)
-// and to Application.logMessageReceived.
+// Stand-in for UnityEngine.Debug (Unity engine): log lines go to Debug.Sink (default: the console).
 using System;
 
 namespace UnityEngine
@@ -19,7 +18,6 @@ namespace UnityEngine
 		public static Action<LogType, string> Sink = DefaultSink;
 
 		public static bool developerConsoleVisible { get; set; }
-		public static bool isDebugBuild { get { return true; } }
 
 		static void DefaultSink(LogType type, string message)
 		{
@@ -34,7 +32,6 @@ namespace UnityEngine
 			Action<LogType, string> sink = Sink;
 			if (sink != null)
 				sink(type, message);
-			Application.RaiseLog(message, type == LogType.Log ? "" : Environment.StackTrace, type);
 		}
 
 		static string Str(object message)
@@ -53,22 +50,6 @@ namespace UnityEngine
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-
-		public static void Assert(bool condition)
-		{
-			if (!condition)
-				Write(LogType.Assert, "Assertion failed");
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition)
-				Write(LogType.Assert, Str(message));
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color)
-		{
-		}
 	}
 
 	public static class StackTraceUtility

@@ -56,6 +56,7 @@ namespace UnityEngine
 				ScriptableObject so = ScriptableObject.CreateInstance(st);
 				if (json.Trim().Length > 0)
 					JsonUtility.FromJsonOverwrite(json, so);
+				EngineClone.Normalize(so, 0);
 				so.name = baseName;
 				return so;
 			}
@@ -257,6 +258,7 @@ namespace UnityEngine
 				if (t.IsAbstract)
 					return null;
 				ScriptableObject so = ScriptableObject.CreateInstance(t);
+				EngineClone.Normalize(so, 0);
 				so.name = childName;
 				return so;
 			}

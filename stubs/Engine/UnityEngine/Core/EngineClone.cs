@@ -89,6 +89,37 @@ namespace UnityEngine
 			}
 		}
 
+		// As Unity's serializer leaves a loaded asset: no null string, array, List or [Serializable] class.
+		internal static void Normalize(object target, int depth)
+		{
+			foreach (FieldInfo f in SerializedFields(target.GetType()))
+			{
+				Type ft = f.FieldType;
+				if (IsEngineType(f.DeclaringType) || ft.IsValueType || typeof(Object).IsAssignableFrom(ft))
+					continue;
+				object cur = f.GetValue(target);
+				if (ft == typeof(string))
+				{
+					if (cur == null)
+						f.SetValue(target, "");
+				}
+				else if (ElementType(ft) != null)
+				{
+					if (cur == null)
+						f.SetValue(target, ft.IsArray ? Array.CreateInstance(ElementType(ft), 0) : Activator.CreateInstance(ft));
+				}
+				else if (depth < 7)
+				{
+					if (cur == null)
+					{
+						cur = CreateInstance(ft);
+						f.SetValue(target, cur);
+					}
+					Normalize(cur, depth + 1);
+				}
+			}
+		}
+
 		internal static object CreateInstance(Type t)
 		{
 			try
@@ -197,7 +228,6 @@ namespace UnityEngine
 			GameObject dst = new GameObject(src.name, src.transform is RectTransform);
 			dst.m_IsActive = src.m_IsActive;
 			dst.layer = src.layer;
-			dst.tag = src.tag;
 			map[src] = dst;
 			map[src.transform] = dst.transform;
 			pairs.Add(new KeyValuePair<Component, Component>(src.transform, dst.transform));

@@ -166,6 +166,15 @@ namespace UnityEngine
 			Application.isPlaying = true;
 		}
 
+		/// <summary>The root objects of every loaded scene and of the DontDestroyOnLoad scene, in order (for the host's screen).</summary>
+		public static GameObject[] RootObjects()
+		{
+			List<GameObject> roots = new List<GameObject>();
+			foreach (SceneData s in SceneManager.AllScenes())
+				roots.AddRange(s.roots);
+			return roots.ToArray();
+		}
+
 		static void DestroyEverything()
 		{
 			foreach (SceneData s in SceneManager.AllScenes())
@@ -206,9 +215,7 @@ namespace UnityEngine
 				}
 				float dt = Time.deltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				Time.inFixedTimeStep = true;
 				Broadcast(m => m.FixedUpdate);
-				Time.inFixedTimeStep = false;
 				Time.deltaTime = dt;
 			}
 		}

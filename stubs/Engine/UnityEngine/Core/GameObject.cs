@@ -14,7 +14,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_Destroying;
 		[SerializeField] internal bool m_IsActive = true;
 		[SerializeField] int m_Layer;
-		[SerializeField] string m_Tag = "Untagged";
 
 		public GameObject() : this("New Game Object")
 		{
@@ -64,17 +63,6 @@ namespace UnityEngine
 		{
 			get { return m_Layer; }
 			set { m_Layer = value; }
-		}
-
-		public string tag
-		{
-			get { return m_Tag; }
-			set { m_Tag = value; }
-		}
-
-		public bool CompareTag(string tag)
-		{
-			return m_Tag == tag;
 		}
 
 		public Scene scene
@@ -165,11 +153,8 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-				{
-					if (r != null && GetComponent(r) == null)
-						AddComponent(r);
-				}
+				if (GetComponent(req.m_Type0) == null)
+					AddComponent(req.m_Type0);
 			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			AddCreatedComponent(c);
@@ -205,33 +190,6 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-			{
-				if (c.GetType().Name == type)
-					return c;
-			}
-			return null;
-		}
-
-		public bool TryGetComponent<T>(out T component)
-		{
-			component = GetComponent<T>();
-			return component != null;
-		}
-
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			foreach (Component c in m_Components)
-			{
-				if (type.IsInstanceOfType(c))
-					list.Add(c);
-			}
-			return list.ToArray();
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
@@ -263,11 +221,6 @@ namespace UnityEngine
 					return found;
 			}
 			return null;
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			return GetComponentInChildren(type, false);
 		}
 
 		public T GetComponentInChildren<T>()
@@ -306,20 +259,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			CollectInChildren(results, includeInactive);
-		}
-
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			List<Component> list = new List<Component>();
-			CollectInChildren(list, includeInactive);
-			list.RemoveAll(c => !type.IsInstanceOfType(c));
-			return list.ToArray();
-		}
-
 		public Component GetComponentInParent(Type type)
 		{
 			for (Transform t = m_Transform; t != null; t = t.m_Parent)
@@ -339,21 +278,6 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-			{
-				if (!includeInactive && !t.m_GameObject.activeInHierarchy)
-					continue;
-				foreach (Component c in t.m_GameObject.m_Components)
-				{
-					if (c is T)
-						list.Add((T)(object)c);
-				}
-			}
-			return list.ToArray();
-		}
 
 		// ---------------------------------------------------------------- destroy
 
@@ -408,32 +332,6 @@ namespace UnityEngine
 					return go;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (Object o in EngineWorld.FindAll(typeof(GameObject), false))
-			{
-				if (((GameObject)o).m_Tag == tag)
-					return (GameObject)o;
-			}
-			return null;
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return FindWithTag(tag);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> list = new List<GameObject>();
-			foreach (Object o in EngineWorld.FindAll(typeof(GameObject), false))
-			{
-				if (((GameObject)o).m_Tag == tag)
-					list.Add((GameObject)o);
-			}
-			return list.ToArray();
 		}
 	}
 }

@@ -18,8 +18,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool m_Registered;
 		[NonSerialized] internal List<Coroutine> m_Coroutines = new List<Coroutine>();
 
-		public bool useGUILayout { get; set; }
-
 		internal EngineMessages Messages
 		{
 			get { return EngineMessages.For(GetType()); }

@@ -35,8 +35,6 @@ namespace UnityEngine
 			}
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		public int GetInstanceID()
 		{
 			return m_InstanceID;
@@ -112,11 +110,6 @@ namespace UnityEngine
 			if (IsNull(obj))
 				return;
 			obj.DestroyNow();
-		}
-
-		public static void DestroyObject(Object obj)
-		{
-			Destroy(obj);
 		}
 
 		internal virtual void DestroyNow()
@@ -219,19 +212,5 @@ namespace UnityEngine
 		{
 			return new List<Object>(EngineWorld.FindAll(type, false)).ToArray();
 		}
-	}
-
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
 	}
 }

@@ -42,11 +42,6 @@ namespace UnityEngine.SceneManagement
 			get { return m_Data == null ? null : m_Data.name; }
 		}
 
-		public string path
-		{
-			get { return m_Data == null ? "" : "Assets/Scenes/" + m_Data.name + ".unity"; }
-		}
-
 		public bool isLoaded
 		{
 			get { return m_Data != null && m_Data.isLoaded; }
@@ -55,16 +50,6 @@ namespace UnityEngine.SceneManagement
 		public int buildIndex
 		{
 			get { return m_Data == null ? -1 : m_Data.buildIndex; }
-		}
-
-		public int handle
-		{
-			get { return m_Data == null ? 0 : m_Data.handle; }
-		}
-
-		public int rootCount
-		{
-			get { return m_Data == null ? 0 : m_Data.roots.Count; }
 		}
 
 		public bool IsValid()
@@ -94,7 +79,7 @@ namespace UnityEngine.SceneManagement
 
 		public override int GetHashCode()
 		{
-			return handle;
+			return m_Data == null ? 0 : m_Data.handle;
 		}
 	}
 
@@ -186,13 +171,6 @@ namespace UnityEngine.SceneManagement
 			return new Scene(null);
 		}
 
-		public static Scene CreateScene(string sceneName)
-		{
-			SceneData s = new SceneData(sceneName) { isLoaded = true };
-			s_Loaded.Add(s);
-			return new Scene(s);
-		}
-
 		public static void LoadScene(string sceneName)
 		{
 			LoadScene(sceneName, LoadSceneMode.Single);
@@ -215,23 +193,6 @@ namespace UnityEngine.SceneManagement
 			return op;
 		}
 
-		public static AsyncOperation UnloadSceneAsync(string sceneName)
-		{
-			return UnloadSceneAsync(GetSceneByName(sceneName));
-		}
-
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
-		{
-			if (scene.m_Data == null || !s_Loaded.Contains(scene.m_Data) || s_Loaded.Count == 1)
-				return null;
-			Unload(scene.m_Data);
-			if (s_Active == scene.m_Data)
-				s_Active = s_Loaded[0];
-			AsyncOperation op = new AsyncOperation();
-			op.SetDone();
-			return op;
-		}
-
 		static void Unload(SceneData s)
 		{
 			foreach (GameObject go in s.roots.ToArray())
@@ -247,19 +208,12 @@ namespace UnityEngine.SceneManagement
 			{
 				PendingLoad p = s_Pending[0];
 				s_Pending.RemoveAt(0);
-				if (p.op != null && !p.op.allowSceneActivation)
-				{
-					p.op.Progress = 0.9f;
-					s_Pending.Add(p);
-					return;
-				}
 				SceneData s = new SceneData(p.name) { isLoaded = true };
 				if (p.mode == LoadSceneMode.Single)
 				{
 					foreach (SceneData old in s_Loaded.ToArray())
 						Unload(old);
 					s_Active = s;
-					Time.LevelLoadTime = Time.time;
 				}
 				s_Loaded.Add(s);
 				Action builder;

@@ -107,8 +107,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool hasChanged { get; set; }
-
 		public Vector3 TransformPoint(Vector3 point)
 		{
 			for (Transform t = this; t != null; t = t.m_Parent)
@@ -131,29 +129,9 @@ namespace UnityEngine
 			return point;
 		}
 
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			position = position + rotation * translation;
-		}
-
-		public void Rotate(Vector3 eulers)
-		{
-			m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
-		}
-
 		public void Rotate(Vector3 axis, float angle)
 		{
 			m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle));
 		}
 
 		public void RotateAround(Vector3 point, Vector3 axis, float angle)
@@ -243,30 +221,21 @@ namespace UnityEngine
 		{
 			if (n == null)
 				throw new ArgumentNullException("name");
-			Transform t = this;
-			foreach (string part in n.Split('/'))
-			{
-				if (part.Length == 0)
-					continue;
-				Transform next = null;
-				foreach (Transform c in t.m_Children)
-				{
-					if (c.name == part)
-					{
-						next = c;
-						break;
-					}
-				}
-				if (next == null)
-					return null;
-				t = next;
-			}
-			return t;
+			return FindPath(n.Trim('/').Split('/'), 0);
 		}
 
-		public Transform FindChild(string n)
+		// Every child with the matching name is tried in turn, as Unity does.
+		Transform FindPath(string[] parts, int i)
 		{
-			return Find(n);
+			foreach (Transform c in m_Children)
+			{
+				if (c.name != parts[i])
+					continue;
+				Transform found = i == parts.Length - 1 ? c : c.FindPath(parts, i + 1);
+				if (found != null)
+					return found;
+			}
+			return null;
 		}
 
 		public bool IsChildOf(Transform p)
@@ -277,12 +246,6 @@ namespace UnityEngine
 					return true;
 			}
 			return false;
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_Children.ToArray())
-				c.SetParent(null);
 		}
 
 		List<Transform> Siblings
@@ -361,20 +324,6 @@ namespace UnityEngine
 
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis
-		{
-			Horizontal = 0,
-			Vertical = 1
-		}
-
-		public enum Edge
-		{
-			Left = 0,
-			Right = 1,
-			Top = 2,
-			Bottom = 3
-		}
-
 		[SerializeField] Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		[SerializeField] Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 		[SerializeField] Vector2 m_SizeDelta = new Vector2(100f, 100f);
@@ -409,12 +358,6 @@ namespace UnityEngine
 		{
 			get { return new Vector2(localPosition.x, localPosition.y); }
 			set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-		}
-
-		public Vector3 anchoredPosition3D
-		{
-			get { return localPosition; }
-			set { localPosition = value; }
 		}
 
 		Vector2 ParentSize
@@ -456,27 +399,6 @@ namespace UnityEngine
 				m_SizeDelta += offset;
 				anchoredPosition += Vector2.Scale(offset, m_Pivot);
 			}
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			int i = (int)axis;
-			Vector2 sd = m_SizeDelta;
-			sd[i] = size - ParentSize[i] * (m_AnchorMax[i] - m_AnchorMin[i]);
-			m_SizeDelta = sd;
-		}
-
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			Rect r = rect;
-			fourCornersArray[0] = TransformPoint(new Vector3(r.x, r.y, 0f));
-			fourCornersArray[1] = TransformPoint(new Vector3(r.x, r.yMax, 0f));
-			fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
-			fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.y, 0f));
-		}
-
-		public void ForceUpdateRectTransforms()
-		{
 		}
 	}
 }

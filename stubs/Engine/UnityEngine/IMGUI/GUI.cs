@@ -127,18 +127,6 @@ namespace UnityEngine
 		}
 	}
 
-	public class GUIContent
-	{
-		public GUIContent() { }
-		public GUIContent(string text) { this.text = text; }
-		public GUIContent(Texture image) { this.image = image; }
-		public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
-
-		public string text { get; set; } = "";
-		public Texture image { get; set; }
-		public string tooltip { get; set; } = "";
-	}
-
 	public sealed class GUILayoutOption
 	{
 		internal GUILayoutOption(float value) { m_Value = value; }
@@ -172,10 +160,6 @@ namespace UnityEngine
 
 		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
-		public static void Label(GUIContent content, params GUILayoutOption[] options) { }
-		public static void Label(GUIContent content, GUIStyle style, params GUILayoutOption[] options) { }
-		public static void Label(Texture image, params GUILayoutOption[] options) { }
-		public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { }
 		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
 		public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
 		public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }

@@ -46,8 +46,6 @@ namespace UnityEngine.Networking
 
 		public DownloadHandlerFile(string path) { m_Path = path; }
 
-		public bool removeFileOnAbort { get; set; }
-
 		protected override byte[] GetData() { throw new NotSupportedException("Raw data access is not supported"); }
 		protected override string GetText() { throw new NotSupportedException("String access is not supported"); }
 
@@ -100,7 +98,6 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequestAsyncOperation : AsyncOperation
 	{
-		public UnityWebRequest webRequest { get; internal set; }
 	}
 
 	public class UnityWebRequest : IDisposable
@@ -115,24 +112,16 @@ namespace UnityEngine.Networking
 		}
 
 		public const string kHttpVerbGET = "GET";
-		public const string kHttpVerbHEAD = "HEAD";
 		public const string kHttpVerbPOST = "POST";
-		public const string kHttpVerbPUT = "PUT";
-		public const string kHttpVerbCREATE = "CREATE";
-		public const string kHttpVerbDELETE = "DELETE";
 
 		static readonly HttpClient s_Client = new HttpClient(new HttpClientHandler { UseProxy = false, AllowAutoRedirect = true }) { Timeout = Timeout.InfiniteTimeSpan };
 
 		readonly Dictionary<string, string> m_RequestHeaders = new Dictionary<string, string>();
-		Dictionary<string, string> m_ResponseHeaders;
 		UnityWebRequestAsyncOperation m_Operation;
 		CancellationTokenSource m_Cancel;
 		bool m_Aborted;
 		bool m_Disposed;
 
-		public UnityWebRequest() { method = kHttpVerbGET; }
-		public UnityWebRequest(string url) : this() { this.url = url; }
-		public UnityWebRequest(Uri uri) : this(uri.AbsoluteUri) { }
 		public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
 		public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler)
@@ -145,14 +134,17 @@ namespace UnityEngine.Networking
 
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer(), null); }
 
+		// As in Unity, the whole string is URL-encoded and sent as a form body.
+		public static UnityWebRequest Post(string uri, string postData)
+		{
+			byte[] payload = string.IsNullOrEmpty(postData) ? null : Encoding.UTF8.GetBytes(Uri.EscapeDataString(postData));
+			UploadHandlerRaw upload = new UploadHandlerRaw(payload) { contentType = "application/x-www-form-urlencoded" };
+			return new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer(), upload);
+		}
+
 		public string url { get; set; }
 		public string method { get; set; }
 		public int timeout { get; set; }
-		public int redirectLimit { get; set; } = 32;
-		public bool chunkedTransfer { get; set; }
-		public bool useHttpContinue { get; set; } = true;
-		public bool disposeDownloadHandlerOnDispose { get; set; } = true;
-		public bool disposeUploadHandlerOnDispose { get; set; } = true;
 		public DownloadHandler downloadHandler { get; set; }
 		public UploadHandler uploadHandler { get; set; }
 		public long responseCode { get; private set; }
@@ -161,38 +153,19 @@ namespace UnityEngine.Networking
 		public bool isDone { get { return m_Operation != null && m_Operation.isDone; } }
 		public bool isNetworkError { get { return result == Result.ConnectionError; } }
 		public bool isHttpError { get { return result == Result.ProtocolError; } }
-		public bool isModifiable { get { return m_Operation == null; } }
-		public float downloadProgress { get { return isDone ? 1f : -1f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
-		public ulong downloadedBytes { get; private set; }
-		public ulong uploadedBytes { get { return isDone && uploadHandler != null && uploadHandler.data != null ? (ulong)uploadHandler.data.Length : 0UL; } }
 
 		public void SetRequestHeader(string name, string value)
 		{
-			if (!isModifiable)
+			if (m_Operation != null)
 				throw new InvalidOperationException("UnityWebRequest has already been sent and its request headers cannot be altered");
 			m_RequestHeaders[name] = value;
 		}
-
-		public string GetRequestHeader(string name) { string v; return m_RequestHeaders.TryGetValue(name, out v) ? v : null; }
-
-		public string GetResponseHeader(string name)
-		{
-			if (m_ResponseHeaders == null)
-				return null;
-			foreach (var kv in m_ResponseHeaders)
-				if (string.Equals(kv.Key, name, StringComparison.OrdinalIgnoreCase))
-					return kv.Value;
-			return null;
-		}
-
-		public Dictionary<string, string> GetResponseHeaders() { return m_ResponseHeaders; }
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
 		{
 			if (m_Operation != null)
 				throw new InvalidOperationException("UnityWebRequest has already been sent; cannot begin sending the request again");
-			m_Operation = new UnityWebRequestAsyncOperation { webRequest = this };
+			m_Operation = new UnityWebRequestAsyncOperation();
 			m_Cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
 			HttpRequestMessage message;
 			try
@@ -201,7 +174,7 @@ namespace UnityEngine.Networking
 			}
 			catch (Exception e)
 			{
-				Finish(Result.ConnectionError, 0, e is UriFormatException || e is ArgumentException || e is InvalidOperationException ? "Cannot resolve destination host" : e.Message, null, null);
+				Finish(Result.ConnectionError, 0, e is UriFormatException || e is ArgumentException || e is InvalidOperationException ? "Cannot resolve destination host" : e.Message, null);
 				return m_Operation;
 			}
 			CancellationToken token = m_Cancel.Token;
@@ -212,27 +185,24 @@ namespace UnityEngine.Networking
 					using (HttpResponseMessage response = await s_Client.SendAsync(message, token).ConfigureAwait(false))
 					{
 						byte[] body = await response.Content.ReadAsByteArrayAsync(token).ConfigureAwait(false);
-						Dictionary<string, string> headers = new Dictionary<string, string>();
-						foreach (var h in response.Headers) headers[h.Key] = string.Join(", ", h.Value);
-						foreach (var h in response.Content.Headers) headers[h.Key] = string.Join(", ", h.Value);
 						int code = (int)response.StatusCode;
 						string err = code >= 400 ? "HTTP/1.1 " + code + " " + response.ReasonPhrase : null;
-						Post(() => Finish(code >= 400 ? Result.ProtocolError : Result.Success, code, err, body, headers));
+						Post(() => Finish(code >= 400 ? Result.ProtocolError : Result.Success, code, err, body));
 					}
 				}
 				catch (OperationCanceledException)
 				{
-					Post(() => Finish(Result.ConnectionError, 0, m_Aborted ? "Request aborted" : "Request timeout", null, null));
+					Post(() => Finish(Result.ConnectionError, 0, m_Aborted ? "Request aborted" : "Request timeout", null));
 				}
 				catch (HttpRequestException e)
 				{
 					string err = e.InnerException is System.Net.Sockets.SocketException && ((System.Net.Sockets.SocketException)e.InnerException).SocketErrorCode == System.Net.Sockets.SocketError.HostNotFound
 						? "Cannot resolve destination host" : "Cannot connect to destination host";
-					Post(() => Finish(Result.ConnectionError, 0, err, null, null));
+					Post(() => Finish(Result.ConnectionError, 0, err, null));
 				}
 				catch (Exception e)
 				{
-					Post(() => Finish(Result.ConnectionError, 0, e.Message, null, null));
+					Post(() => Finish(Result.ConnectionError, 0, e.Message, null));
 				}
 			});
 			return m_Operation;
@@ -260,15 +230,13 @@ namespace UnityEngine.Networking
 			return message;
 		}
 
-		void Finish(Result r, long code, string err, byte[] body, Dictionary<string, string> headers)
+		void Finish(Result r, long code, string err, byte[] body)
 		{
 			if (m_Operation.isDone)
 				return;
 			result = r;
 			responseCode = code;
 			error = err;
-			m_ResponseHeaders = headers;
-			downloadedBytes = body != null ? (ulong)body.Length : 0UL;
 			if (downloadHandler != null)
 			{
 				if (body != null)
@@ -276,14 +244,6 @@ namespace UnityEngine.Networking
 				downloadHandler.m_IsDone = true;
 			}
 			m_Operation.SetDone();
-		}
-
-		public void Abort()
-		{
-			if (m_Operation == null || m_Operation.isDone)
-				return;
-			m_Aborted = true;
-			m_Cancel.Cancel();
 		}
 
 		public void Dispose()
@@ -296,9 +256,9 @@ namespace UnityEngine.Networking
 				m_Aborted = true;
 				m_Cancel.Cancel();
 			}
-			if (disposeDownloadHandlerOnDispose && downloadHandler != null)
+			if (downloadHandler != null)
 				downloadHandler.Dispose();
-			if (disposeUploadHandlerOnDispose && uploadHandler != null)
+			if (uploadHandler != null)
 				uploadHandler.Dispose();
 		}
 	}

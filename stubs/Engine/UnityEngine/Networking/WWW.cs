@@ -29,11 +29,8 @@ namespace UnityEngine
 			m_Operation = m_Request.SendWebRequest();
 		}
 
-		public string url { get { return m_Request.url; } }
 		public bool isDone { get { return m_Operation.isDone; } }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public float uploadProgress { get { return isDone ? 1f : 0f; } }
-		public int bytesDownloaded { get { return (int)m_Request.downloadedBytes; } }
 		public override bool keepWaiting { get { return !isDone; } }
 
 		public string error
@@ -73,11 +70,6 @@ namespace UnityEngine
 				byte[] b = bytes;
 				return b.Length > 0 ? Encoding.UTF8.GetString(b) : "";
 			}
-		}
-
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return isDone ? (m_Request.GetResponseHeaders() ?? new Dictionary<string, string>()) : new Dictionary<string, string>(); }
 		}
 
 		// Images are not decoded: a blank placeholder texture once the download is done.

@@ -9,17 +9,7 @@ namespace UnityEngine
 	public struct UIVertex
 	{
 		public Vector3 position;
-		public Vector3 normal;
-		public Vector4 tangent;
 		public Color32 color;
-		public Vector2 uv0;
-		public Vector2 uv1;
-		public Vector2 uv2;
-		public Vector2 uv3;
-
-		public static UIVertex simpleVert = new UIVertex {
-			position = Vector3.zero, normal = Vector3.back, tangent = new Vector4(1f, 0f, 0f, -1f),
-			color = new Color32(255, 255, 255, 255), uv0 = Vector2.zero, uv1 = Vector2.zero };
 	}
 }
 
@@ -36,34 +26,13 @@ namespace UnityEngine.UI
 		{
 			Vector3[] positions = m.vertices;
 			Color[] colors = m.colors;
-			Vector2[] uvs = m.uv;
 			for (int i = 0; i < positions.Length; i++)
-			{
-				UIVertex v = UIVertex.simpleVert;
-				v.position = positions[i];
-				if (i < colors.Length) v.color = colors[i];
-				if (i < uvs.Length) v.uv0 = uvs[i];
-				m_Verts.Add(v);
-			}
+				m_Verts.Add(new UIVertex { position = positions[i], color = i < colors.Length ? colors[i] : Color.white });
 			m_Indices.AddRange(m.triangles);
 		}
 
-		public int currentVertCount { get { return m_Verts.Count; } }
-		public int currentIndexCount { get { return m_Indices.Count; } }
-
 		public void Clear() { m_Verts.Clear(); m_Indices.Clear(); }
 		public void Dispose() { Clear(); }
-
-		public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = m_Verts[i]; }
-		public void SetUIVertex(UIVertex vertex, int i) { m_Verts[i] = vertex; }
-		public void AddVert(UIVertex v) { m_Verts.Add(v); }
-		public void AddVert(Vector3 position, Color32 color, Vector2 uv0)
-		{
-			UIVertex v = UIVertex.simpleVert;
-			v.position = position; v.color = color; v.uv0 = uv0;
-			m_Verts.Add(v);
-		}
-		public void AddTriangle(int idx0, int idx1, int idx2) { m_Indices.Add(idx0); m_Indices.Add(idx1); m_Indices.Add(idx2); }
 
 		public void AddUIVertexTriangleStream(List<UIVertex> verts)
 		{
@@ -89,28 +58,19 @@ namespace UnityEngine.UI
 			mesh.Clear();
 			Vector3[] positions = new Vector3[m_Verts.Count];
 			Color[] colors = new Color[m_Verts.Count];
-			Vector2[] uvs = new Vector2[m_Verts.Count];
 			for (int i = 0; i < m_Verts.Count; i++)
 			{
 				positions[i] = m_Verts[i].position;
 				colors[i] = m_Verts[i].color;
-				uvs[i] = m_Verts[i].uv0;
 			}
 			mesh.vertices = positions;
 			mesh.colors = colors;
-			mesh.uv = uvs;
 			mesh.triangles = m_Indices.ToArray();
 		}
 	}
 
-	public interface IMeshModifier
-	{
-		void ModifyMesh(Mesh mesh);
-		void ModifyMesh(VertexHelper verts);
-	}
-
 	[ExecuteInEditMode]
-	public abstract class BaseMeshEffect : UIBehaviour, IMeshModifier
+	public abstract class BaseMeshEffect : UIBehaviour
 	{
 		[NonSerialized] Graphic m_Graphic;
 

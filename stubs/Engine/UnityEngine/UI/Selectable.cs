@@ -29,10 +29,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		protected bool isPointerInside { get; set; }
-		protected bool isPointerDown { get; set; }
-		protected bool hasSelection { get; set; }
-
 		// Interactable when the flag is set and no CanvasGroup above (up to one that ignores its parents) forbids it.
 		public virtual bool IsInteractable()
 		{
@@ -62,14 +58,6 @@ namespace UnityEngine.UI
 				targetGraphic = GetComponent<Graphic>();
 		}
 
-		protected override void OnDisable()
-		{
-			isPointerDown = false;
-			isPointerInside = false;
-			hasSelection = false;
-			base.OnDisable();
-		}
-
 		public virtual void Select()
 		{
 			if (EventSystem.current == null || EventSystem.current.alreadySelecting)
@@ -85,20 +73,13 @@ namespace UnityEngine.UI
 				return;
 			if (IsInteractable() && EventSystem.current != null)
 				EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-			isPointerDown = true;
 		}
 
-		public virtual void OnPointerUp(PointerEventData eventData)
-		{
-			if (eventData != null && eventData.button != PointerEventData.InputButton.Left)
-				return;
-			isPointerDown = false;
-		}
-
-		public virtual void OnPointerEnter(PointerEventData eventData) { isPointerInside = true; }
-		public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; }
-		public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; }
-		public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; }
+		public virtual void OnPointerUp(PointerEventData eventData) { }
+		public virtual void OnPointerEnter(PointerEventData eventData) { }
+		public virtual void OnPointerExit(PointerEventData eventData) { }
+		public virtual void OnSelect(BaseEventData eventData) { }
+		public virtual void OnDeselect(BaseEventData eventData) { }
 	}
 
 	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
