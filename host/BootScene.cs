@@ -35,6 +35,7 @@ namespace Host
             SetField(uiMgr.GetComponent<ArkUIMgr>(), "preloadUINames", preloadPages);
             Place(uiMgr);
 
+            Spawn<UnityEngine.EventSystems.EventSystem>("EventSystem");
             Spawn<AudioManager>("AudioManager");
             Spawn<AudioDataBase>("AudioDataBase");
             GameObject timers = EngineAssets.BuildPrefab("DataTimerMgr", typeof(DataTimerMgr), typeof(DataTimerAutoRefreshItem));
@@ -54,6 +55,16 @@ namespace Host
             Spawn("Waiting", typeof(WaitingUIHandler)).transform.SetParent(uiRoot, false);
             Spawn("DailyRewardMsg", typeof(DailyRewardMsgUIHandler)).transform.SetParent(uiRoot, false);
             Spawn<ValriZoFlow>("ValriZoFlow");
+        }
+
+        /// <summary>The garage showroom that the lobby loads beside the boot scene.</summary>
+        public const string Showroom = "Garage_03";
+
+        /// <summary>The showroom's objects that the code looks up: the camera controller and its camera.</summary>
+        public static void BuildShowroom()
+        {
+            GameObject camera = new GameObject("Camera", typeof(Camera));
+            camera.transform.SetParent(Spawn<ShowRoomCameraController>("ShowRoom").transform, false);
         }
 
         static GameObject Spawn<T>(string name) where T : Component

@@ -59,6 +59,7 @@ namespace Host
             for (int i = 0; i < config.LobbyConfigURLAry.Length; i++)
                 config.LobbyConfigURLAry[i] = config.LobbyConfigURLAry[i].Replace("127.0.0.1:" + DefaultPort, "127.0.0.1:" + Port);
             SceneManager.SceneBuilders[BootScene.Name] = () => BootScene.Build(config);
+            SceneManager.SceneBuilders[BootScene.Showroom] = BootScene.BuildShowroom;
             SceneManager.LoadScene(BootScene.Name);
             lastFrame = clock.Elapsed.TotalSeconds;
         }
@@ -88,6 +89,24 @@ namespace Host
             double now = clock.Elapsed.TotalSeconds;
             EngineLoop.Step((float)Math.Min(now - lastFrame, 0.1));
             lastFrame = now;
+            WatchFlow();
+        }
+
+        ValriZoFlow flow;
+
+        /// <summary>Logs each move of the game flow from state to state, as "[Flow] Init -> SetLanguage".</summary>
+        void WatchFlow()
+        {
+            if (flow != null)
+                return;
+            flow = UnityEngine.Object.FindObjectOfType<ValriZoFlow>();
+            if (flow != null)
+                flow.OnTransfer += dest => UnityEngine.Debug.Log("[Flow] " + Name(flow.GetCurrentState()) + " -> " + Name(dest));
+        }
+
+        static string Name(IHFSMState state)
+        {
+            return state == null ? "(none)" : state.GetType().Name;
         }
 
         /// <summary>Runs until the screen has stayed the same for a while (at most maxSeconds).</summary>
@@ -197,22 +216,24 @@ namespace Host
             GameObject target = Find(words[1]);
             if (target == null)
                 return "nothing visible at " + words[1] + "\n";
+            var eventData = new PointerEventData(EventSystem.current);
             switch (verb)
             {
                 case "click":
                 case "toggle":
-                    var eventData = new PointerEventData(EventSystem.current);
-                    Selectable selectable = verb == "click" ? (Selectable)target.GetComponent<Button>() : target.GetComponent<Toggle>();
-                    if (selectable == null)
+                    if (verb == "click" ? target.GetComponent<Button>() == null : target.GetComponent<Toggle>() == null)
                         return "no " + (verb == "click" ? "button" : "toggle") + " at " + words[1] + "\n";
-                    ((IPointerClickHandler)selectable).OnPointerClick(eventData);
+                    // A touch: the press makes the control the selection, the release clicks it.
+                    ExecuteEvents.Execute(target, eventData, ExecuteEvents.pointerDownHandler);
+                    ExecuteEvents.Execute(target, eventData, ExecuteEvents.pointerClickHandler);
                     break;
                 case "type":
                     InputField input = target.GetComponent<InputField>();
                     if (input == null || !input.IsInteractable())
                         return "no input field at " + words[1] + "\n";
+                    input.OnPointerClick(eventData);
                     input.text = words[2];
-                    input.onEndEdit.Invoke(input.text);
+                    input.DeactivateInputField();
                     break;
                 default:
                     return "unknown command: " + verb + "\n";

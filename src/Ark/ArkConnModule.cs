@@ -21,7 +21,7 @@ public class ArkConnModule : CustomYieldInstruction
 
 	public string text { get; private set; }
 	public string error { get; private set; }
-	public bool isTimeOut { get; private set; }
+	internal bool isTimeOut { get; private set; }
 
 	/// <summary>
 	/// GET of the url.
@@ -33,7 +33,7 @@ public class ArkConnModule : CustomYieldInstruction
 	/// <summary>
 	/// POST of postBody as JSON when it is not null, GET otherwise.
 	/// </summary>
-	public ArkConnModule(string url, string postBody, float timeout)
+	internal ArkConnModule(string url, string postBody, float timeout)
 	{
 		this.url = url;
 		this.timeout = timeout;

@@ -43,11 +43,7 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static string version { get; set; } = "1.0.0";
 		public static string identifier { get; set; } = "com.game.client";
-		public static string bundleIdentifier { get { return identifier; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		/// <summary>Folder for PlayerPrefs and the game's own files; the host sets it (default: a folder in the temp dir).</summary>
 		public static string persistentDataPath
@@ -67,17 +63,6 @@ namespace UnityEngine
 		}
 
 		public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-		public static string dataPath { get; set; } = AppContext.BaseDirectory;
-
-		public static string temporaryCachePath
-		{
-			get
-			{
-				string p = Path.Combine(persistentDataPath, "cache");
-				Directory.CreateDirectory(p);
-				return p;
-			}
-		}
 
 		/// <summary>Every address OpenURL was given, oldest first.</summary>
 		public static readonly List<string> OpenedURLs = new List<string>();

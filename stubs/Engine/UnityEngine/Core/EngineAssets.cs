@@ -61,7 +61,16 @@ namespace UnityEngine
 				return so;
 			}
 			if (t == typeof(Object))
-				return new TextAsset(data) { name = baseName };
+			{
+				if (ext == ".png" || ext == ".jpg" || ext == ".tga" || ext == ".psd")
+					t = typeof(Texture2D);
+				else if (ext == ".mat")
+					t = typeof(Material);
+				else if (ext == ".wav" || ext == ".mp3" || ext == ".ogg")
+					t = typeof(AudioClip);
+				else
+					return new TextAsset(data) { name = baseName };
+			}
 			return Placeholder(t, baseName);
 		}
 

@@ -53,7 +53,7 @@ namespace UnityEngine
 				return false;
 			if (t.IsValueType && IsEngineType(t))
 				return true;
-			return IsSerializableClass(t) && !(t.IsGenericType && typeof(IDictionary).IsAssignableFrom(t));
+			return IsSerializableClass(t) && t.Namespace != "System" && (t.Namespace == null || !t.Namespace.StartsWith("System."));
 		}
 
 		// The fields Unity's serializer keeps: public or [SerializeField], not static/readonly/[NonSerialized],

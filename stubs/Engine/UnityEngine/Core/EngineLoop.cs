@@ -4,9 +4,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Reflection;
-using System.Threading;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -41,35 +39,10 @@ namespace UnityEngine
 			s_Posted.Enqueue(action);
 		}
 
-		static int s_InFlight;
-
-		/// <summary>Wall-clock seconds a Step waits for work in flight (WorkStarted without WorkFinished) before it runs, so simulated time does not run past a pending reply; 0 = never wait.</summary>
-		public static float WorkWaitSeconds = 30f;
-
-		/// <summary>Marks the start of outside work (e.g. an HTTP request) whose result will be posted back.</summary>
-		public static void WorkStarted()
-		{
-			Interlocked.Increment(ref s_InFlight);
-		}
-
-		/// <summary>Marks that work as done (call it when the result is posted).</summary>
-		public static void WorkFinished()
-		{
-			Interlocked.Decrement(ref s_InFlight);
-		}
-
-		static void WaitForWork()
-		{
-			Stopwatch sw = Stopwatch.StartNew();
-			while (Volatile.Read(ref s_InFlight) > 0 && s_Posted.IsEmpty && sw.Elapsed.TotalSeconds < WorkWaitSeconds)
-				Thread.Sleep(1);
-		}
-
 		public static void Step(float deltaSeconds)
 		{
 			if (deltaSeconds < 0f)
 				deltaSeconds = 0f;
-			WaitForWork();
 			RunPosted();
 			Time.frameCount++;
 			Time.unscaledDeltaTime = deltaSeconds;
@@ -151,7 +124,6 @@ namespace UnityEngine
 			s_Coroutines.Clear();
 			s_Invokes.Clear();
 			s_Destroys.Clear();
-			s_InFlight = 0;
 			EngineWorld.s_DeferActivation = 0;
 			Action ignored;
 			while (s_Posted.TryDequeue(out ignored))
@@ -161,18 +133,10 @@ namespace UnityEngine
 			Time.ResetAll();
 			PlayerPrefs.Reload();
 			Resources.ClearCache();
+			Application.OpenedURLs.Clear();
 			QuitRequested = false;
 			HasQuit = false;
 			Application.isPlaying = true;
-		}
-
-		/// <summary>The root objects of every loaded scene and of the DontDestroyOnLoad scene, in order (for the host's screen).</summary>
-		public static GameObject[] RootObjects()
-		{
-			List<GameObject> roots = new List<GameObject>();
-			foreach (SceneData s in SceneManager.AllScenes())
-				roots.AddRange(s.roots);
-			return roots.ToArray();
 		}
 
 		static void DestroyEverything()

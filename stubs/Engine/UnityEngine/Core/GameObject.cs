@@ -65,11 +65,6 @@ namespace UnityEngine
 			set { m_Layer = value; }
 		}
 
-		public Scene scene
-		{
-			get { return new Scene(m_Scene); }
-		}
-
 		public bool activeSelf
 		{
 			get { return m_IsActive; }

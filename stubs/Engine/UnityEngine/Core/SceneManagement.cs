@@ -18,7 +18,6 @@ namespace UnityEngine.SceneManagement
 
 		public readonly string name;
 		public readonly int handle = ++s_NextHandle;
-		public int buildIndex = -1;
 		public bool isLoaded;
 		public readonly List<GameObject> roots = new List<GameObject>();
 
@@ -45,11 +44,6 @@ namespace UnityEngine.SceneManagement
 		public bool isLoaded
 		{
 			get { return m_Data != null && m_Data.isLoaded; }
-		}
-
-		public int buildIndex
-		{
-			get { return m_Data == null ? -1 : m_Data.buildIndex; }
 		}
 
 		public bool IsValid()
@@ -114,7 +108,7 @@ namespace UnityEngine.SceneManagement
 			s_Loaded.Clear();
 			s_Pending.Clear();
 			s_DontDestroy = new SceneData("DontDestroyOnLoad") { isLoaded = true };
-			s_Active = new SceneData(FirstSceneName) { isLoaded = true, buildIndex = 0 };
+			s_Active = new SceneData(FirstSceneName) { isLoaded = true };
 			s_Loaded.Add(s_Active);
 			s_Building = null;
 		}

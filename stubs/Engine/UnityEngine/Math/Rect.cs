@@ -23,7 +23,6 @@ namespace UnityEngine
 		public float xMax { get { return m_XMin + m_Width; } }
 		public float yMax { get { return m_YMin + m_Height; } }
 
-
 		public static bool operator ==(Rect lhs, Rect rhs) { return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height; }
 		public static bool operator !=(Rect lhs, Rect rhs) { return !(lhs == rhs); }
 		public override bool Equals(object other) { return other is Rect && Equals((Rect)other); }

@@ -13,7 +13,6 @@ namespace UnityEngine.UI
 	{
 		bool m_Interactable = true;
 
-
 		public Graphic targetGraphic { get; set; }
 
 		public bool interactable
@@ -89,7 +88,6 @@ namespace UnityEngine.UI
 
 		ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
-
 		public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
 
 		void Press()
@@ -118,7 +116,6 @@ namespace UnityEngine.UI
 
 		ToggleGroup m_Group;
 		bool m_IsOn;
-
 
 		public ToggleGroup group
 		{
@@ -193,7 +190,6 @@ namespace UnityEngine.UI
 	{
 		readonly List<Toggle> m_Toggles = new List<Toggle>();
 
-
 		public bool allowSwitchOff { get; set; }
 
 		void ValidateToggleIsInGroup(Toggle toggle)
@@ -230,6 +226,8 @@ namespace UnityEngine.UI
 		}
 
 		public bool AnyTogglesOn() { return m_Toggles.Find(x => x.isOn) != null; }
+
+		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.FindAll(x => x.isOn); }
 
 		public void SetAllTogglesOff(bool sendCallback = true)
 		{

@@ -1,0 +1,79 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One start of the program as a user runs it (`Host.dll --data DIR --port 0`): it boots the
+    /// game against its own server stand-in on 127.0.0.1, takes typed commands on standard input
+    /// and prints the screen and the engine's log on standard output.
+    /// </summary>
+    public sealed class HostRun : IDisposable
+    {
+        readonly Process process;
+        readonly StringBuilder output = new StringBuilder();
+        int mark;
+
+        public HostRun(string dataDir)
+        {
+            var info = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", dataDir, "--port", "0" })
+                info.ArgumentList.Add(arg);
+            process = Process.Start(info);
+            process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+        }
+
+        public string Output
+        {
+            get { lock (output) return output.ToString(); }
+        }
+
+        /// <summary>Waits until the output since the last command holds the text; returns that output.</summary>
+        public string WaitFor(string text, int seconds = 60)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+            while (true)
+            {
+                string since;
+                lock (output)
+                    since = output.ToString(mark, output.Length - mark);
+                if (since.Contains(text))
+                    return since;
+                if (DateTime.UtcNow > end || process.HasExited)
+                    throw new TimeoutException("no \"" + text + "\" in the output:\n" + since);
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>Types a command, as a user would at the prompt.</summary>
+        public void Send(string command)
+        {
+            lock (output)
+                mark = output.Length;
+            process.StandardInput.WriteLine(command);
+        }
+
+        public void Dispose()
+        {
+            if (!process.HasExited)
+            {
+                process.StandardInput.WriteLine("quit");
+                if (!process.WaitForExit(10000))
+                    process.Kill(true);
+            }
+            process.Dispose();
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The jobs of the start, each run as a user runs the program.</summary>
+    public class StartTests : IDisposable
+    {
+        const string DownloadOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
+        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+
+        [Fact]
+        public void BootWalksTheFlowFromInitThroughSetLanguage()
+        {
+            using (var run = new HostRun(data))
+            {
+                run.WaitFor("[Flow] SetLanguage -> DownloadConfig");
+                string output = run.Output;
+                Assert.True(output.IndexOf("[Flow] Init -> SetLanguage") < output.IndexOf("[Flow] SetLanguage -> DownloadConfig"));
+            }
+        }
+
+        /// <summary>Boots a new data folder to the login page: the first-download message, confirmed, then the download.</summary>
+        static void FirstStartToLoginMenu(HostRun run)
+        {
+            run.WaitFor("The first start needs to download the game resources");
+            run.Send(DownloadOk);
+            run.WaitFor("== page LoginMenu ==");
+        }
+
+        [Fact]
+        public void FirstStartDownloadsTheBundlesAndASecondStartReusesThem()
+        {
+            using (var run = new HostRun(data))
+            {
+                string boot = run.WaitFor("== page Loading ==");
+                Assert.Contains("[Flow] CheckVersion -> UpdateBundle", boot);
+                FirstStartToLoginMenu(run);
+                Assert.Contains("[Flow] LoadAsset -> LoginMenu", run.Output);
+            }
+            var cached = Directory.GetFiles(Path.Combine(data, "AssetBundles"), "*", SearchOption.AllDirectories)
+                .ToDictionary(f => f, File.GetLastWriteTimeUtc);
+            Assert.NotEmpty(cached);
+
+            using (var run = new HostRun(data))
+            {
+                string second = run.WaitFor("== page LoginMenu ==");
+                Assert.DoesNotContain("The first start needs to download", second);
+            }
+            foreach (var file in cached)
+                Assert.Equal(file.Value, File.GetLastWriteTimeUtc(file.Key));
+        }
+
+        [Fact]
+        public void GuestSignsInToTheLobbyAndTheNextStartSignsTheSamePlayerIn()
+        {
+            using (var run = new HostRun(data))
+            {
+                FirstStartToLoginMenu(run);
+                run.WaitFor("guestLoginBtn");
+                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/guestLoginBtn");
+                string lobby = run.WaitFor("diamondText");
+                JObject profile = (JObject)((JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "server-state.json")))["Accounts"])[0]["Profile"];
+                Assert.Contains("coinText: " + (int)profile["sdCoin"], lobby);
+                Assert.Contains("diamondText: " + (int)profile["diamond"], lobby);
+            }
+            using (var run = new HostRun(data))
+            {
+                run.WaitFor("enterLobbyBtn");
+                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterLobbyBtn");
+                string lobby = run.WaitFor("== page Lobby ==");
+                Assert.Contains("/game/ark/oldPlayerLogin", lobby);
+            }
+        }
+    }
+}
