@@ -77,7 +77,10 @@ namespace Host
             return Place(EngineAssets.BuildPrefab(name, components));
         }
 
-        /// <summary>Puts a built object into the scene; its Awake and OnEnable run here.</summary>
+        /// <summary>
+        /// Puts a built object into the scene. Its Awake and OnEnable run once the whole scene is
+        /// built, in the order the objects were placed.
+        /// </summary>
         static GameObject Place(GameObject template)
         {
             GameObject go = UnityEngine.Object.Instantiate(PrefabContent.Complete(template));

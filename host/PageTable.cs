@@ -80,8 +80,8 @@ namespace Host
         {
             page = UI.None;
             const string prefix = "ArkUI_";
-            return assetName != null && assetName.StartsWith(prefix)
-                && Enum.TryParse(assetName.Substring(prefix.Length).Replace("(Clone)", ""), out page);
+            return assetName != null && assetName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)
+                && Enum.TryParse(assetName.Substring(prefix.Length).Replace("(Clone)", ""), true, out page);
         }
     }
 }

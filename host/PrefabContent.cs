@@ -9,18 +9,55 @@ using ValriZo;
 namespace Host
 {
     /// <summary>
-    /// What the prefab files hold beyond the fields a builder can see: a component's window and
+    /// What the prefab files hold beyond the fields a builder can see: the rows of the lists' pools,
+    /// a component's window and
     /// its other own components sit on its own object, a window's content sits under its panel on
-    /// its own canvas and starts hidden, a tween sits on the graphic it animates, an input field shows its text
-    /// through a child Text, and the buttons and toggles call the handlers' OnClick_/OnToggle_
+    /// its own canvas and starts hidden, a tween sits on the graphic it animates, and the buttons and toggles call the handlers' OnClick_/OnToggle_
     /// methods as listeners set in the Inspector would.
     /// </summary>
     public static class PrefabContent
     {
         const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
+        /// <summary>The row each list's pool makes ("Owner.poolField" → the row's component type).</summary>
+        static readonly Dictionary<string, string> rowByPool = new Dictionary<string, string>
+        {
+            { "SelectListUIHandler._pool_CategoryObj", "Text" },
+            { "SelectListUIHandler._pool_ListObj", "SelectListUIObj" },
+            { "AudioManager.audioPlayerPool", "AudioSource" },
+            { "BuffUIHandler._pool", "BuffUI" },
+            { "CarExchangeStoreUIHandler.carProductPool", "CarItemUI" },
+            { "CarSelectUIHandler._pool", "CarSelectUI" },
+            { "CarStorePaintListUI.paintPool", "CarStorePaintUI" },
+            { "CarStoreUIHandler.carProductPool", "CarItemUI" },
+            { "DailyRewardMsgUIHandler._itemObjPool", "DailyRewardUIObj" },
+            { "GameSettingUIHandler._carPool", "CarSelectUI" },
+            { "ItemUIHandler._pool", "ItemUI" },
+            { "LocationUIHandler.pool", "LocationUI" },
+            { "LoginUIHandler.activityPool", "ActivityUI" },
+            { "MailUIHandler.pool", "MailUI" },
+            { "NewsUIHandler.activityPool", "ActivityUI" },
+            { "NewsUIHandler.newsPool", "NewsUI" },
+            { "PartnerUIHandler._partnerUIPool", "PartnerUI" },
+            { "StoreEntryUIHandler.activityPool", "ActivityUI" },
+            { "TeamBuffUIHandler._buffObjPool", "TeamBuffUIObj" },
+            { "TeamChallengeUIHandler._gamePool", "TeamChallengeRankUIObj" },
+            { "TeamLevelUIHandler._gamePool_MemberListObj", "TeamLevelUIObj" },
+            { "TeamMemberListUIHandler._gamePool_MemberListObj", "TeamMemberListUIObj" },
+            { "TeamMemberListUIHandler._gamePool_PendingListObj", "TeamPendingListUIObj" },
+            { "TimingGradeUIHandler._gridPool", "TimingGradeGrid" },
+            { "TimingGradeUIHandler._pool", "TimingGradeUI" },
+            { "TitleUIHandler._pool", "TitleUI" },
+            { "FilterSelectCarUIHandler.GamePoolListObj", "FilterSelectListUIObj" },
+        };
+
+        /// <summary>Windows that the player closes with a button of their own (the handler's type).</summary>
+        static readonly string[] closedByButton = { "DailyRewardMsgUIHandler" };
+
         public static GameObject Complete(GameObject root)
         {
+            foreach (MonoBehaviour c in GameComponents(root))
+                MakePoolRows(c);
             foreach (MonoBehaviour c in GameComponents(root))
                 UseOwnComponents(c);
             foreach (WindowHandler window in root.GetComponentsInChildren<WindowHandler>(true))
@@ -35,18 +72,35 @@ namespace Host
                 else if ((tween is ArkColorTween || tween is ArkSpriteAnimTween) && go.GetComponent<MaskableGraphic>() == null)
                     go.AddComponent<Image>();
             }
-            foreach (InputField input in root.GetComponentsInChildren<InputField>(true))
-            {
-                if (input.textComponent == null)
-                {
-                    var text = new GameObject("Text", typeof(RectTransform), typeof(Text));
-                    text.transform.SetParent(input.transform, false);
-                    input.textComponent = text.GetComponent<Text>();
-                }
-            }
             foreach (MonoBehaviour c in GameComponents(root))
+            {
                 InspectorListeners.Wire(c);
+                if (closedByButton.Contains(c.GetType().Name))
+                    InspectorListeners.Add(Panel(c.GetComponent<WindowHandler>()), "closeBtn", c.GetComponent<WindowHandler>(), "Hide");
+            }
             return root;
+        }
+
+        /// <summary>
+        /// A list's pool gets its row: an inactive template beside where the builder put the bare
+        /// one, carrying the row's component with its own content.
+        /// </summary>
+        static void MakePoolRows(MonoBehaviour c)
+        {
+            foreach (FieldInfo f in SerializedFields(c).Where(f => f.FieldType == typeof(GamePool)))
+            {
+                string rowType;
+                GamePool pool = (GamePool)f.GetValue(c);
+                if (pool == null || pool.Prefab == null || !rowByPool.TryGetValue(c.GetType().Name + "." + f.Name, out rowType))
+                    continue;
+                Type type = typeof(WindowHandler).Assembly.GetTypes().FirstOrDefault(t => t.Name == rowType)
+                    ?? typeof(Text).Assembly.GetTypes().First(t => t.Name == rowType);
+                GameObject row = EngineAssets.BuildPrefab(pool.Prefab.name, type);
+                row.transform.SetParent(pool.Prefab.transform.parent, false);
+                row.SetActive(false);
+                UnityEngine.Object.DestroyImmediate(pool.Prefab);
+                pool.Prefab = row;
+            }
         }
 
         static List<MonoBehaviour> GameComponents(GameObject root)
@@ -137,7 +191,7 @@ namespace Host
             if (toggle != null)
                 toggle.onValueChanged.AddListener(isOn => method.Invoke(Target, new object[] { isOn }));
             else
-                GetComponent<Button>().onClick.AddListener(() => method.Invoke(Target, null));
+                GetComponent<Button>().onClick.AddListener(() => method.Invoke(Target, method.GetParameters().Select(p => p.DefaultValue).ToArray()));
         }
 
         /// <summary>
@@ -164,18 +218,29 @@ namespace Host
                         target = go;
                 }
                 if (target == null)
-                {
-                    target = new GameObject(m.Name, typeof(RectTransform));
-                    target.transform.SetParent(handler.transform, false);
-                }
-                if (click && target.GetComponent<Button>() == null)
-                    target.AddComponent<Button>();
-                if (toggle && target.GetComponent<Toggle>() == null)
-                    target.AddComponent<Toggle>();
-                InspectorListeners listener = target.AddComponent<InspectorListeners>();
-                listener.Target = handler;
-                listener.Method = m.Name;
+                    Add(handler.gameObject, m.Name, handler, m.Name, toggle);
+                else
+                    Bind(target, handler, m.Name, toggle);
             }
+        }
+
+        /// <summary>A new button (or toggle) under parent that calls target's method.</summary>
+        public static void Add(GameObject parent, string name, MonoBehaviour target, string method, bool toggle = false)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.transform.SetParent(parent.transform, false);
+            Bind(go, target, method, toggle);
+        }
+
+        static void Bind(GameObject go, MonoBehaviour target, string method, bool toggle)
+        {
+            if (!toggle && go.GetComponent<Button>() == null)
+                go.AddComponent<Button>();
+            if (toggle && go.GetComponent<Toggle>() == null)
+                go.AddComponent<Toggle>();
+            InspectorListeners listener = go.AddComponent<InspectorListeners>();
+            listener.Target = target;
+            listener.Method = method;
         }
 
         static string Normalize(string name)

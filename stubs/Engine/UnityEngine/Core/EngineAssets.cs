@@ -173,7 +173,7 @@ namespace UnityEngine
 			return t == typeof(GameObject) || t == typeof(Transform) || t == typeof(RectTransform);
 		}
 
-		static void Fill(object target, GameObject owner, int depth, List<Type> path)
+		static void Fill(object target, GameObject owner, int depth, List<Type> path, string prefix = "")
 		{
 			Type type = target.GetType();
 			path.Add(type);
@@ -184,7 +184,7 @@ namespace UnityEngine
 				bool engine = EngineClone.IsEngineType(f.DeclaringType);
 				if (engine && !IsHierarchyType(et ?? ft))
 					continue;
-				string fieldName = FieldName(f);
+				string fieldName = prefix + FieldName(f);
 				object cur = f.GetValue(target);
 				if (et != null)
 				{
@@ -226,7 +226,7 @@ namespace UnityEngine
 						cur = EngineClone.CreateInstance(ft);
 						f.SetValue(target, cur);
 					}
-					Fill(cur, owner, depth + 1, path);
+					Fill(cur, owner, depth + 1, path, fieldName + "_");
 				}
 				else if (!ft.IsValueType && cur == null && EngineClone.IsEngineType(ft) && !ft.IsAbstract)
 				{
@@ -259,6 +259,7 @@ namespace UnityEngine
 					return null;
 				GameObject child = NewChild(owner, childName);
 				Component c = child.AddComponent(t);
+				UnityEngine.UI.DefaultControlParts.Add(c);
 				FillComponents(child, depth + 1, path);
 				return c;
 			}

@@ -164,7 +164,7 @@ namespace UnityEngine
 					list.Add(CopyValue(item, map, depth));
 				return list;
 			}
-			if (depth > 10 || !(IsSerializableClass(t) || IsEngineType(t)) || typeof(IDictionary).IsAssignableFrom(t))
+			if (depth > 10 || t.IsArray || !(IsSerializableClass(t) || IsEngineType(t)) || typeof(IDictionary).IsAssignableFrom(t))
 				return v;
 			object copy = CreateInstance(t);
 			CopyFields(v, copy, map, depth + 1);
