@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
+using System.Threading;
 using UnityEngine;
 
 namespace Host
@@ -34,19 +36,43 @@ namespace Host
                 }
             }
 
+            // Typed lines arrive on their own thread, so the game keeps running while nobody types.
+            var lines = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                string typed;
+                while ((typed = System.Console.ReadLine()) != null)
+                    lines.Add(typed);
+                lines.CompleteAdding();
+            }) { IsBackground = true }.Start();
+
             using (var app = new GameApp(data, port, startServer, language))
             {
                 app.Boot();
                 app.Settle();
-                System.Console.WriteLine(app.Screen());
+                string shown = app.Screen();
+                System.Console.WriteLine(shown);
                 System.Console.WriteLine("commands: click PATH | toggle PATH | type PATH TEXT | wait SECONDS | screen | quit");
-                string line;
-                while ((line = System.Console.ReadLine()) != null)
+                while (!lines.IsCompleted)
                 {
-                    string answer = app.Do(line);
-                    if (answer == null)
-                        break;
-                    System.Console.WriteLine(answer);
+                    string line;
+                    if (lines.TryTake(out line))
+                    {
+                        string answer = app.Do(line);
+                        if (answer == null)
+                            break;
+                        System.Console.WriteLine(answer);
+                        shown = app.Screen();
+                        continue;
+                    }
+                    app.Run(0.1);
+                    if (app.Screen() != shown)
+                    {
+                        // The game changed the screen by itself: show it once it has settled.
+                        app.Settle();
+                        shown = app.Screen();
+                        System.Console.WriteLine(shown);
+                    }
                 }
             }
             return 0;

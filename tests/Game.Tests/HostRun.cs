@@ -17,7 +17,8 @@ namespace Game.Tests
         readonly StringBuilder output = new StringBuilder();
         int mark;
 
-        public HostRun(string dataDir)
+        /// <param name="options">the start's options; by default its own server on a free port</param>
+        public HostRun(string dataDir, params string[] options)
         {
             var info = new ProcessStartInfo("dotnet")
             {
@@ -26,7 +27,9 @@ namespace Game.Tests
                 RedirectStandardError = true,
                 UseShellExecute = false,
             };
-            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", dataDir, "--port", "0" })
+            foreach (string arg in new[] { Path.Combine(AppContext.BaseDirectory, "Host.dll"), "--data", dataDir })
+                info.ArgumentList.Add(arg);
+            foreach (string arg in options.Length > 0 ? options : new[] { "--port", "0" })
                 info.ArgumentList.Add(arg);
             process = Process.Start(info);
             process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };

@@ -76,15 +76,16 @@ namespace Game.Tests
     [Collection("Engine")]
     public class LandeToChannelTests
     {
-        static bool Drive(Func<bool> done, double maxSeconds = 10)
+        readonly BootedGame game;
+
+        public LandeToChannelTests(BootedGame game)
         {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed.TotalSeconds < maxSeconds)
-            {
-                EngineLoop.Step(0.05f);
-                Thread.Sleep(5);
-            }
-            return done();
+            this.game = game;
+        }
+
+        bool Drive(Func<bool> done)
+        {
+            return game.App.RunUntil(done, 10);
         }
 
         [Theory]
@@ -93,8 +94,6 @@ namespace Game.Tests
         [InlineData(null, LandeTo.ResultStatus.NetworkError)]
         public void SendCmd_reply_comes_back_through_the_callback(string serverStatus, LandeTo.ResultStatus expected)
         {
-            EngineLoop.Reset();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory("sdk").FullName;
             using var server = new TinyServer((path, body) => path.EndsWith("/ark/getKey")
                 ? "{\"status\":\"Success\",\"data\":{\"key\":\"k1\"}}"
                 : "{\"status\":\"" + serverStatus + "\",\"data\":{\"status\":true,\"data\":{\"echo\":\"" + body.ToJSON("data").ToString("text") + "\"}}}");
@@ -133,6 +132,12 @@ namespace Game.Tests
         }
     }
 
+    /// <summary>The tests that run inside this process share one engine world, so they run one by one.</summary>
+    [CollectionDefinition("Engine")]
+    public class EngineCollection : ICollectionFixture<BootedGame>
+    {
+    }
+
     /// <summary>The game booted once against the server stand-in, up to the sign-in page.</summary>
     public sealed class BootedGame : IDisposable
     {
@@ -160,7 +165,7 @@ namespace Game.Tests
     /// codes it knows, and IBaseHttpSystem resending a lost packet (code ending in 92) after 2 s.
     /// </summary>
     [Collection("Engine")]
-    public class ReplyCodeRulesTests : IClassFixture<BootedGame>
+    public class ReplyCodeRulesTests
     {
         readonly BootedGame game;
 

@@ -29,6 +29,17 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void WithoutTheLobbyConfigTheBootAsksAndTriesAgain()
+        {
+            using (var run = new HostRun(data, "--no-server", "--port", TinyServer.FreePort().ToString()))
+            {
+                run.WaitFor("Could not download the game settings", 90);
+                run.Send(DownloadOk);
+                run.WaitFor("[Flow] DownloadConfig -> DownloadConfig");
+            }
+        }
+
         /// <summary>Boots a new data folder to the login page: the first-download message, confirmed, then the download.</summary>
         static void FirstStartToLoginMenu(HostRun run)
         {
