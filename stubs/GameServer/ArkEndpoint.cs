@@ -10,7 +10,8 @@ namespace GameServer
 	public class ArkEndpoint
 	{
 		private readonly Server server;
-		private readonly Dictionary<string, CmdService> services = new Dictionary<string, CmdService>();
+		/// <summary>The services of each cid; a cid's commands may be split over several services.</summary>
+		private readonly Dictionary<string, List<CmdService>> services = new Dictionary<string, List<CmdService>>();
 
 		public readonly StoreService Store;
 
@@ -33,7 +34,10 @@ namespace GameServer
 
 		private void Add(CmdService service)
 		{
-			services.Add(service.Cid, service);
+			List<CmdService> list;
+			if (!services.TryGetValue(service.Cid, out list))
+				services[service.Cid] = list = new List<CmdService>();
+			list.Add(service);
 		}
 
 		/// <summary>
@@ -114,8 +118,10 @@ namespace GameServer
 
 			// Only the appDirCmd_* commands may come without a signed-in session.
 			Account account = server.State.BySession((string)body["ark_id"], (string)body["ark_token"]);
-			CmdService service;
-			services.TryGetValue(cid ?? string.Empty, out service);
+			CmdService service = null;
+			List<CmdService> list;
+			if (services.TryGetValue(cid ?? string.Empty, out list))
+				service = list.Find(s => s.Knows(cmd)) ?? list[0];
 			if (account == null && !(direct && service != null && service.IsDirect(cmd)))
 				return Reply("InvalidToken", null);
 

@@ -38,6 +38,23 @@ namespace Game.Tests
             process.BeginErrorReadLine();
         }
 
+        /// <summary>
+        /// A first start in a new data folder, signed in as a guest: it confirms the first download,
+        /// signs in, closes the daily reward and waits for the lobby.
+        /// </summary>
+        public static HostRun AtLobby(string dataDir, params string[] options)
+        {
+            var run = new HostRun(dataDir, options);
+            run.WaitFor("The first start needs to download the game resources");
+            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+            run.WaitFor("guestLoginBtn");
+            run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/guestLoginBtn");
+            run.WaitFor("UIRoot/DailyRewardMsg/panel/closeBtn");
+            run.Send("click UIRoot/DailyRewardMsg/panel/closeBtn");
+            run.WaitFor("== page Lobby ==");
+            return run;
+        }
+
         public string Output
         {
             get { lock (output) return output.ToString(); }

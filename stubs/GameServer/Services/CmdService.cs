@@ -48,6 +48,11 @@ namespace GameServer
 			handlers.Add(cmd, new Entry { Number = number, Direct = direct, Handler = handler });
 		}
 
+		public bool Knows(string cmd)
+		{
+			return cmd != null && handlers.ContainsKey(cmd);
+		}
+
 		public bool IsDirect(string cmd)
 		{
 			Entry entry;
