@@ -54,6 +54,7 @@ namespace Host
             Application.persistentDataPath = dataPath;
             Application.systemLanguage = language;
             EngineAssets.PrefabResolver = name => PageTable.TryParse(name, out UI page) ? PageTable.Build(page) : null;
+            EngineAssets.CollectionCount = PrefabContent.CollectionCount;
 
             Config config = Resources.Load<Config>("AppConfig");
             for (int i = 0; i < config.LobbyConfigURLAry.Length; i++)
@@ -90,6 +91,26 @@ namespace Host
             EngineLoop.Step((float)Math.Min(now - lastFrame, 0.1));
             lastFrame = now;
             WatchFlow();
+            LeaveForOpenedURL();
+        }
+
+        int urlsSeen;
+        bool away;
+
+        /// <summary>
+        /// Application.OpenURL hands the address to another app (the browser), so the game goes to
+        /// the background (OnApplicationPause(true)); the next typed command brings it back.
+        /// </summary>
+        void LeaveForOpenedURL()
+        {
+            if (Application.OpenedURLs.Count <= urlsSeen)
+                return;
+            urlsSeen = Application.OpenedURLs.Count;
+            if (!away)
+            {
+                away = true;
+                EngineLoop.Pause(true);
+            }
         }
 
         ValriZoFlow flow;
@@ -135,7 +156,22 @@ namespace Host
 
         static string PathOf(Transform t)
         {
-            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + NameIn(t);
+        }
+
+        /// <summary>
+        /// The name within the parent; a later sibling of the same name (e.g. a list's second row)
+        /// gets "#2", "#3", ... so that each path names one object.
+        /// </summary>
+        static string NameIn(Transform t)
+        {
+            int before = 0;
+            for (int i = 0; i < t.parent.childCount && t.parent.GetChild(i) != t; i++)
+            {
+                if (t.parent.GetChild(i).name == t.name)
+                    before++;
+            }
+            return before == 0 ? t.name : t.name + "#" + (before + 1);
         }
 
         /// <summary>
@@ -185,7 +221,19 @@ namespace Host
             GameObject root = Roots().FirstOrDefault(g => g.name == parts[0]);
             if (root == null)
                 return null;
-            Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+            Transform t = root.transform;
+            foreach (string name in parts.Length == 1 ? new string[0] : parts[1].Split('/'))
+            {
+                if (t == null)
+                    break;
+                Transform parent = t;
+                t = null;
+                for (int i = 0; i < parent.childCount && t == null; i++)
+                {
+                    if (NameIn(parent.GetChild(i)) == name)
+                        t = parent.GetChild(i);
+                }
+            }
             return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
         }
 
@@ -195,6 +243,11 @@ namespace Host
         /// </summary>
         public string Do(string line)
         {
+            if (away)
+            {
+                away = false;
+                EngineLoop.Pause(false);
+            }
             string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0)
                 return Screen();
@@ -217,26 +270,32 @@ namespace Host
             if (target == null)
                 return "nothing visible at " + words[1] + "\n";
             var eventData = new PointerEventData(EventSystem.current);
-            switch (verb)
+            if (verb == "click" ? target.GetComponent<Button>() == null : verb == "toggle" ? target.GetComponent<Toggle>() == null : false)
+                return "no " + (verb == "click" ? "button" : "toggle") + " at " + words[1] + "\n";
+            InputField input = target.GetComponent<InputField>();
+            if (verb == "type" && (input == null || !input.IsInteractable()))
+                return "no input field at " + words[1] + "\n";
+            if (verb != "click" && verb != "toggle" && verb != "type")
+                return "unknown command: " + verb + "\n";
+            // As in Unity's player loop, an exception from the game's code is logged and the game goes on.
+            try
             {
-                case "click":
-                case "toggle":
-                    if (verb == "click" ? target.GetComponent<Button>() == null : target.GetComponent<Toggle>() == null)
-                        return "no " + (verb == "click" ? "button" : "toggle") + " at " + words[1] + "\n";
-                    // A touch: the press makes the control the selection, the release clicks it.
-                    ExecuteEvents.Execute(target, eventData, ExecuteEvents.pointerDownHandler);
-                    ExecuteEvents.Execute(target, eventData, ExecuteEvents.pointerClickHandler);
-                    break;
-                case "type":
-                    InputField input = target.GetComponent<InputField>();
-                    if (input == null || !input.IsInteractable())
-                        return "no input field at " + words[1] + "\n";
+                if (verb == "type")
+                {
                     input.OnPointerClick(eventData);
                     input.text = words[2];
                     input.DeactivateInputField();
-                    break;
-                default:
-                    return "unknown command: " + verb + "\n";
+                }
+                else
+                {
+                    // A touch: the press makes the control the selection, the release clicks it.
+                    ExecuteEvents.Execute(target, eventData, ExecuteEvents.pointerDownHandler);
+                    ExecuteEvents.Execute(target, eventData, ExecuteEvents.pointerClickHandler);
+                }
+            }
+            catch (Exception e)
+            {
+                UnityEngine.Debug.LogException(e);
             }
             Settle();
             return Screen();

@@ -10,7 +10,7 @@ namespace Host
     /// <summary>
     /// What the page prefabs (ArkUI_&lt;UI&gt;.prefab) would hold: each page is a GameObject with a
     /// WindowHandler and the page's handler class. A page named X is handled by VeldaNo.XUIHandler
-    /// unless this table says otherwise; legacy pages with no handler carry only the WindowHandler.
+    /// (or a global XUIHandler) unless this table says otherwise; legacy pages with no handler carry only the WindowHandler.
     /// </summary>
     public static class PageTable
     {
@@ -34,7 +34,7 @@ namespace Host
             string handler;
             if (!handlerByPage.TryGetValue(page, out handler))
                 handler = page + "UIHandler";
-            Type type = typeof(UIRoot).Assembly.GetType("VeldaNo." + handler);
+            Type type = typeof(UIRoot).Assembly.GetType("VeldaNo." + handler) ?? typeof(UIRoot).Assembly.GetType(handler);
             return type == null ? new[] { typeof(WindowHandler), typeof(Canvas) } : new[] { typeof(WindowHandler), typeof(Canvas), type };
         }
 
@@ -53,7 +53,7 @@ namespace Host
                 {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        Component own = typeof(Component).IsAssignableFrom(f.FieldType) ? go.GetComponent(f.FieldType) : null;
+                        Component own = typeof(Component).IsAssignableFrom(f.FieldType) && !PrefabContent.OnOtherObject(t, f.Name) ? go.GetComponent(f.FieldType) : null;
                         Component current = f.GetValue(component) as Component;
                         if (own != null && current != null && current.gameObject != go)
                         {

@@ -19,7 +19,7 @@ namespace Host
     {
         const BindingFlags InstanceFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-        /// <summary>The row each list's pool makes ("Owner.poolField" → the row's component type).</summary>
+        /// <summary>The row each list's pool makes ("Owner.poolField", or "Page/Owner.poolField" for a list part several pages use → the row's component type).</summary>
         static readonly Dictionary<string, string> rowByPool = new Dictionary<string, string>
         {
             { "SelectListUIHandler._pool_CategoryObj", "Text" },
@@ -43,25 +43,318 @@ namespace Host
             { "TeamBuffUIHandler._buffObjPool", "TeamBuffUIObj" },
             { "TeamChallengeUIHandler._gamePool", "TeamChallengeRankUIObj" },
             { "TeamLevelUIHandler._gamePool_MemberListObj", "TeamLevelUIObj" },
+            { "TeamListUIHandler._gamePool_ListObj", "TeamListUIObj" },
             { "TeamMemberListUIHandler._gamePool_MemberListObj", "TeamMemberListUIObj" },
             { "TeamMemberListUIHandler._gamePool_PendingListObj", "TeamPendingListUIObj" },
             { "TimingGradeUIHandler._gridPool", "TimingGradeGrid" },
             { "TimingGradeUIHandler._pool", "TimingGradeUI" },
             { "TitleUIHandler._pool", "TitleUI" },
             { "FilterSelectCarUIHandler.GamePoolListObj", "FilterSelectListUIObj" },
+            { "CarStyleFilterUI.GamePoolListObj", "FilterSelectListUIObj" },
+            { "TitleFilterUI.GamePoolListObj", "FilterSelectListUIObj" },
+            { "GameModeFilterUI.GamePoolListObj", "FilterSelectListUIObj" },
+            { "TimingGradeFilterUI.GamePoolListObj", "FilterSelectListUIObj" },
+            { "CarTypeFilterUI.GamePoolListObj", "FilterSelectListUIObj" },
+            { "GachaEntryUIHandler._gamePool", "Image" },
+            { "GachaUIHandler._prob_groupPool", "GachaProbObj" },
+            { "BuyDiamondStoreUIHandler/ItemUIListHandler.itemPool", "DiamondProductUI" },
+            { "VIPStoreUIHandler/ItemUIListHandler.itemPool", "VIPProductUI" },
+            { "BufferStoreUIHandler/ItemUIListHandler.itemPool", "BufferProductUI" },
+            { "SpecialItemStoreUIHandler/ItemUIListHandler.itemPool", "SpecialProductUI" },
+            { "ClothingStoreUIHandler/ItemUIListHandler.itemPool", "ClothingProductUI" },
+            { "CDStoreUIHandler/ItemUIListHandler.itemPool", "CDProductUI" },
+            { "HeadBoxStoreUIHandler/ItemUIListHandler.itemPool", "HeadBoxProductUI" },
+            { "SecretaryPerformStoreUIHandler/ItemUIListHandler.itemPool", "SecretaryPerformProductUI" },
+            { "SecretarySkinStoreUIHandler/ItemUIListHandler.itemPool", "SecretarySkinProductUI" },
+            { "ClothingExchangeStoreUIHandler/ItemUIListHandler.itemPool", "ClothingProductUI" },
+            { "CDAlbumExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CDProductUI" },
+            { "HeadBoxExchangeStoreUIHandler/ItemUIListHandler.itemPool", "HeadBoxProductUI" },
+            { "SecretaryPerformExchangeStoreUIHandler/ItemUIListHandler.itemPool", "SecretaryPerformProductUI" },
+            { "SecretarySkinExchangeStoreUIHandler/ItemUIListHandler.itemPool", "SecretarySkinProductUI" },
+            { "BufferExchangeStoreUIHandler/ItemUIListHandler.itemPool", "BufferProductUI" },
+            { "SpecialExchangeStoreUIHandler/ItemUIListHandler.itemPool", "SpecialProductUI" },
         };
+
+        /// <summary>The entries of an array or list of references that the code indexes ("Owner.field" → count; others get one).</summary>
+        static readonly Dictionary<string, int> countByCollection = new Dictionary<string, int>
+        {
+            { "LobbyUIHandler.GoBackThisPageFirstPageBtns", 4 },
+            { "DiamondConsumeUIHandler.MoneyScaleText", 6 },
+            { "DiamondConsumeUIHandler.MoneyScaleObj", 6 },
+            { "VIPConsumeProgressUIHandler.MoneyScaleText", 6 },
+            { "VIPConsumeProgressUIHandler.ScaleObj", 6 },
+            { "VIPConsumeProgressUIHandler.AchieveObjs", 6 },
+            { "VIPConsumeProgressUIHandler.CurVIPObjs", 6 },
+            { "VIPConsumeProgressUIHandler.VIPTipBtn", 6 },
+            { "VIPConsumeProgressUIHandler.SampleVIPNumsImg", 7 },
+            { "VIPConsumeProgressUIHandler.SdDiscountListText", 7 },
+            { "VIPConsumeProgressUIHandler.DiamondDiscountListText", 7 },
+            { "GachaUIHandler._prob_rareTotal", 4 },
+            { "GachaUIHandler._prob_groupPool", 4 },
+            { "GachaPlayer._gachaCardObj_10", 10 },
+            { "DiamondStoreUIHandler.allItemToggles", 1 },
+            { "ItemUIListHandler.currentItemUIs", 0 },
+            { "ArkTweenPlayer.tweens", 0 },
+            { "CarOutfitListUIHandler.outfitBtns", 3 },
+            { "PartnerUI._stars", 5 },
+            { "PartnerUI._starsDark", 5 },
+        };
+
+        public static int CollectionCount(Type owner, string field)
+        {
+            int n;
+            string[] tabs;
+            if (tabsByOwner.TryGetValue(owner.Name, out tabs) && tabFields.Contains(field))
+                return tabs.Length;
+            return countByCollection.TryGetValue(owner.Name + "." + field, out n) ? n : -1;
+        }
+
+        /// <summary>
+        /// Store pages with tabs ("Owner" → its tabs in order, "ItemType:panel type"): each tab has an
+        /// entry in each of tabFields, its toggle's ItemType and a panel of its own type.
+        /// </summary>
+        static readonly Dictionary<string, string[]> tabsByOwner = new Dictionary<string, string[]>
+        {
+            { "PropsStoreUIHandler", new[] { "VIP:VIPStoreUIHandler", "Buff:BufferStoreUIHandler", "Special:SpecialItemStoreUIHandler" } },
+            { "SpecialStoreUIHandler", new[] { "Clothing:ClothingStoreUIHandler", "CDAlbum:CDStoreUIHandler", "PhotoFrame:HeadBoxStoreUIHandler",
+                "VictoryPerformance:SecretaryPerformStoreUIHandler", "SecretarySkin:SecretarySkinStoreUIHandler" } },
+            { "ExchangeStoreProductUIHandler", new[] { "Exchange_Clothing:ClothingExchangeStoreUIHandler", "Exchange_CDAlbum:CDAlbumExchangeStoreUIHandler", "Exchange_PhotoFrame:HeadBoxExchangeStoreUIHandler", "Exchange_VictoryPerformance:SecretaryPerformExchangeStoreUIHandler", "Exchange_SecretarySkin:SecretarySkinExchangeStoreUIHandler", "Exchange_Buff:BufferExchangeStoreUIHandler", "Exchange_Special:SpecialExchangeStoreUIHandler" } },
+        };
+
+        static readonly string[] tabFields = { "allItemToggles", "TweenPlayToggleGroup", "SoundPlayToggleGroup", "Panel" };
+
+        static void MakeTabs(MonoBehaviour c)
+        {
+            string[] tabs;
+            if (!tabsByOwner.TryGetValue(c.GetType().Name, out tabs))
+                return;
+            var toggles = (Array)c.GetType().GetField("allItemToggles", InstanceFields).GetValue(c);
+            var panels = (Array)c.GetType().GetField("Panel", InstanceFields).GetValue(c);
+            for (int i = 0; i < tabs.Length; i++)
+            {
+                string[] tab = tabs[i].Split(':');
+                var toggle = (VeldaNo.ItemTypeToggle)toggles.GetValue(i);
+                toggle.ItemType = (VeldaNo.ItemType)Enum.Parse(typeof(VeldaNo.ItemType), tab[0]);
+                toggles.SetValue(toggle, i);
+                GameObject panel = EngineAssets.BuildPrefab(tab[1], typeof(WindowHandler).Assembly.GetType("VeldaNo." + tab[1]));
+                panel.transform.SetParent(c.transform, false);
+                panels.SetValue(panel.GetComponent(panels.GetType().GetElementType()), i);
+            }
+        }
 
         /// <summary>Windows that the player closes with a button of their own (the handler's type).</summary>
         static readonly string[] closedByButton = { "DailyRewardMsgUIHandler" };
 
+        /// <summary>Overlays that a page shows only while it waits for data (the component's type); they start hidden.</summary>
+        static readonly string[] hiddenAtStart = { "LoadingUI", "VIPStoreUIHandler", "BufferStoreUIHandler", "SpecialItemStoreUIHandler",
+            "ClothingStoreUIHandler", "CDStoreUIHandler", "HeadBoxStoreUIHandler", "SecretaryPerformStoreUIHandler", "SecretarySkinStoreUIHandler",
+            "ClothingExchangeStoreUIHandler", "CDAlbumExchangeStoreUIHandler", "HeadBoxExchangeStoreUIHandler", "SecretaryPerformExchangeStoreUIHandler", "SecretarySkinExchangeStoreUIHandler", "BufferExchangeStoreUIHandler", "SpecialExchangeStoreUIHandler" };
+
+        /// <summary>Parts that a page shows only on demand ("Owner.field"), e.g. a web view's panel; they start hidden.</summary>
+        static readonly string[] fieldsHiddenAtStart = { "NewsUIHandler.webviewPanel16x9", "NewsUIHandler.webviewPanel4x3", "RankUIHandler.webviewPanel" };
+
+        /// <summary>Controls that sit on their component's own object ("Owner.field"), e.g. a card that is its own button.</summary>
+        static readonly string[] onOwnObject = { "CarSelectUI._carButton", "FilterSelectListUIObj._toggle" };
+
+        /// <summary>References that point at an object of their own although the page root carries their type ("Owner.field"): a second window, a list's root.</summary>
+        static readonly string[] onOtherObject = { "GameSettingUIHandler._raceCarHintUI", "GameSettingUIHandler._carRoot", "CarSelectUIHandler._root",
+            "CarSelectUI._changeButton", "CarSelectUI._buyButton",
+            "CarOutfitBtn.dragingInfoUI", "CarOutfitBtn.lockInfoUI",
+            "NewsUIHandler.webviewRoot16x9", "NewsUIHandler.webviewRoot4x3", "RankUIHandler.webviewRoot",
+            "TeamListUIHandler._join_Window", "TeamListUIHandler._join_Canvas",
+            "TeamBuffUIHandler._buyWindow",
+            "TitleUIHandler._root", "ItemUIHandler._root", "SelectListUIHandler._canvas_Block", "BuffUIHandler._root", "PartnerUIHandler._partnerUIRoot", "TimingGradeUIHandler._contentRoot",
+            "StoreEntryUIHandler.activityRoot", "StoreEntryUIHandler.activitySelectionRoot", "IBaseStoreUIHandler.window",
+            "CarStoreUIHandler.carProductRoot", "CarStoreUIHandler.tweenCanvas", "CarStoreUIHandler.selectionEffectUI",
+            "ItemUIListHandler.itemRoot", "ItemUIListHandler.tweenCanvas", "ItemUIListHandler.selectionEffectUI",
+            "BuyDiamondStoreUIHandler.window" };
+
+        /// <summary>Objects that sit under another field's object of the same component ("Owner.field" → its content), e.g. a tab's controls.</summary>
+        static readonly Dictionary<string, string[]> contentUnder = new Dictionary<string, string[]>
+        {
+            { "TeamListUIHandler._join_Window", new[] { "_join_Logo", "_join_TeamName", "_join_TeamLevel", "_join_Location", "_join_LeaderName", "_join_Introduction", "_join_JoinBtn" } },
+            { "TeamBuffUIHandler._buyWindow", new[] { "_buyWindow_BuffIcon", "_buyWindow_BuffDesc", "_buyWindow_BuffDescNum", "_buyWindow_Days", "_buyWindow_NeedCost" } },
+            { "GameSettingUIHandler._shortcutSetting", new[] { "_mainSwitchOn", "_carSelectOn", "_gearSelectOn", "_driveAssistOn", "_adjustOn", "_hudOn", "_headPictureOn",
+                "_opponentHeadFrontOn", "_opponentHeadBackOn", "_atmt", "_currentCar", "_gameFlowMask", "_gameInterfaceMask", "_playerHeadMask", "_mainSwitchButton",
+                "_carSelectButton", "_gearSelectButton", "_driveAssistButton", "_adjustButton", "_hudButton", "_headPictureButton", "_opponentHeadFrontButton", "_opponentHeadBackButton" } },
+            { "GameSettingUIHandler._atmt", new[] { "_atmtSwitch", "_atLight", "_mtLight", "_atButton", "_mtButton" } },
+            { "GameSettingUIHandler._currentCar", new[] { "_carNameText", "_selectCarButton" } },
+            { "GameSettingUIHandler._raceCarSetting", new[] { "_scrollRect", "_carRoot", "_changingCarMask", "_openRaceCarhintBtn", "_raceCarHintUI" } },
+            { "GameSettingUIHandler._raceCarHintUI", new[] { "_closeRaceCarhintBtn" } },
+            { "CarOutfitUIInfo.container", new[] { "nameText" } },
+            { "CarSelectUI._frame", new[] { "_changeButton" } },
+            { "CarSelectUI._frameGray", new[] { "_buyButton" } },
+            { "CarModifyUIHandler.outwardScrollRect", new[] { "paintToggle", "patternToggle", "stickerToggle", "windshieldToggle" } },
+            { "CarModifyUIHandler.outfitScrollRect", new[] { "headLightToggle", "tailLightToggle", "wheelToggle", "wingToggle", "ledPatternToggle", "ledColorToggle",
+                "licensePlateToggle", "speedometerToggle", "tachometerToggle" } },
+            { "NewsUIHandler.webviewPanel16x9", new[] { "webviewRoot16x9", "webViewTitle16x9", "closeWebviewBtn16x9" } },
+            { "NewsUIHandler.webviewPanel4x3", new[] { "webviewRoot4x3", "webViewTitle4x3", "closeWebviewBtn4x3" } },
+            { "RankUIHandler.webviewPanel", new[] { "webviewRoot", "closeWebviewBtn" } },
+        };
+
+        /// <summary>
+        /// Toggles that share a ToggleGroup ("Owner.group" → the toggle fields; a field holding
+        /// ToggleRemind-like parts, or an array of them, gives their "Toggle").
+        /// </summary>
+        static readonly Dictionary<string, string[]> toggleGroups = new Dictionary<string, string[]>
+        {
+            { "GameSettingUIHandler.tabs", new[] { "_shortcutToggle", "_raceCarToggle" } },
+            { "TeamListUIHandler.tabs", new[] { "_teamListToggle", "_createTeamToggle" } },
+            { "TeamMemberListUIHandler.tabs", new[] { "_memberToggle", "_pendingToggle" } },
+            { "CarOutfitListUIHandler.slots", new[] { "outfitBtns" } },
+            { "CarModifyUIHandler.categories", new[] { "outwardToggle", "outfitToggle" } },
+            { "CarModifyUIHandler.outward", new[] { "paintToggle", "patternToggle", "stickerToggle", "windshieldToggle" } },
+            { "CarModifyUIHandler.outfit", new[] { "headLightToggle", "tailLightToggle", "wheelToggle", "wingToggle", "ledPatternToggle", "ledColorToggle",
+                "licensePlateToggle", "speedometerToggle", "tachometerToggle" } },
+        };
+
+        public static bool OnOtherObject(Type owner, string field)
+        {
+            return onOtherObject.Contains(owner.Name + "." + field);
+        }
+
+        /// <summary>Buttons and toggles whose Inspector listener calls a handler method not named OnClick_/OnToggle_ ("Owner.field" → method).</summary>
+        static readonly Dictionary<string, string> listenerByField = new Dictionary<string, string>
+        {
+            { "GameSettingUIHandler._shortcutToggle", "OnChangeToShortcutSetting" },
+            { "GameSettingUIHandler._raceCarToggle", "OnChangeToRaceCar" },
+            { "TeamListUIObj._teamName", "ShowJoinWindow" },
+            { "TeamMemberListUIObj._name", "ShowInfoWindow" },
+            { "TeamPendingListUIObj._name", "ShowInfoWindow" },
+            { "StoreEntryUIHandler.GiftCarBtn", "OnGiftCar" },
+            { "VIPStoreUIHandler.VIPBtn", "OnConsumeProgress" },
+        };
+
+        /// <summary>
+        /// OnClick_/OnToggle_ methods whose control is a field not named after them ("Owner.method" →
+        /// field); a list's pool field puts the control in each row, so the row is the control's parent.
+        /// </summary>
+        static readonly Dictionary<string, string> fieldByListenerMethod = new Dictionary<string, string>
+        {
+            { "GachaEntryUIHandler.OnClick_EnterGacha", "_gamePool" },
+            { "SelectListUIObj.OnToggle", "_toggle" },
+            { "GachaUIHandler.OnClick_StartGacha1", "_btnRoot_1" },
+            { "GachaUIHandler.OnClick_StartGacha10", "_btnRoot_10" },
+            { "GachaUIHandler.OnClick_Skip", "_skipBtnRoot" },
+        };
+
+        public static string FieldOfListener(Type owner, string method)
+        {
+            string field;
+            return fieldByListenerMethod.TryGetValue(owner.Name + "." + method, out field) ? field : null;
+        }
+
+        /// <summary>Plain values set in the Inspector ("Owner.field" → the value as JSON), e.g. a list's order or a filter's entries.</summary>
+        static readonly Dictionary<string, string> inspectorValues = new Dictionary<string, string>
+        {
+            { "ItemUIHandler._itemSort", "['Buff_SdCoin_01','Buff_CarExp_01','Buff_PartnerExp_01','Buff_N2O_01','Buff_CarAllMax_01','Special_CarLevel_30','Special_PartnerLevel_5','Special_PlayerRename','CarTrial']" },
+            { "GameModeFilterUI.FilterAry", "[{Mode:0,TextID:'57'},{Mode:2,TextID:'58'},{Mode:3,TextID:'59'},{Mode:4,TextID:'60'},{Mode:5,TextID:'61'}]" },
+            { "TitleFilterUI.FilterAry", "[{Style:0,TextID:'55'},{Style:3,TextID:'91'},{Style:5,TextID:'92'},{Style:6,TextID:'93'}]" },
+            { "VIPStoreUIHandler.itemType", "40" },
+            { "BufferStoreUIHandler.itemType", "46" },
+            { "SpecialItemStoreUIHandler.itemType", "49" },
+            { "VIPStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "BufferStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "SpecialItemStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "ClothingStoreUIHandler.itemType", "41" },
+            { "CDStoreUIHandler.itemType", "45" },
+            { "HeadBoxStoreUIHandler.itemType", "48" },
+            { "SecretaryPerformStoreUIHandler.itemType", "62" },
+            { "SecretarySkinStoreUIHandler.itemType", "64" },
+            { "ClothingStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "CDStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "HeadBoxStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "SecretaryPerformStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "SecretarySkinStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "ClothingExchangeStoreUIHandler.itemType", "541" },
+            { "ClothingExchangeStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "CDAlbumExchangeStoreUIHandler.itemType", "545" },
+            { "CDAlbumExchangeStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "HeadBoxExchangeStoreUIHandler.itemType", "548" },
+            { "HeadBoxExchangeStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "SecretaryPerformExchangeStoreUIHandler.itemType", "562" },
+            { "SecretaryPerformExchangeStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "SecretarySkinExchangeStoreUIHandler.itemType", "564" },
+            { "SecretarySkinExchangeStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "BufferExchangeStoreUIHandler.itemType", "546" },
+            { "BufferExchangeStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "SpecialExchangeStoreUIHandler.itemType", "549" },
+            { "SpecialExchangeStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "CarStyleFilterUI.FilterAry", "[{Style:-1,NameKey:'Style0'},{Style:0,NameKey:'Style1'},{Style:1,NameKey:'Style2'},{Style:2,NameKey:'Style3'},{Style:3,NameKey:'Style4'}]" },
+            { "BuyDiamondStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+        };
+
+        /// <summary>Pages whose window opens with a tween (page asset → its seconds); the others open at once.</summary>
+        static readonly Dictionary<string, float> showTweenByPage = new Dictionary<string, float>
+        {
+            { "ArkUI_SelectList", 0.2f },
+            { "ArkUI_CarStoreNew", 0.2f },
+        };
+
+        static void SetInspectorValues(MonoBehaviour c)
+        {
+            foreach (FieldInfo f in SerializedFields(c))
+            {
+                string json;
+                if ((json = ByOwner(inspectorValues, c, c.GetType().Name + "." + f.Name)) != null)
+                    f.SetValue(c, Newtonsoft.Json.JsonConvert.DeserializeObject(json, f.FieldType));
+            }
+        }
+
+        /// <summary>Content that a page fills before its panel opens (in OnShowBefore), so it sits beside the panel ("Owner.field").</summary>
+        static readonly string[] besidePanel = { "GachaEntryUIHandler._gamePool", "TitleUIHandler._titleFilterUI", "BuffUIHandler._filterUI" };
+
+        /// <summary>References to a component of an object above the owner ("Owner.field"), e.g. a part's page handler.</summary>
+        static readonly string[] inParent = { "GachaPlayer._gachaUIHandler" };
+
         public static GameObject Complete(GameObject root)
         {
             foreach (MonoBehaviour c in GameComponents(root))
+                MakeTabs(c);
+            foreach (MonoBehaviour c in GameComponents(root))
+                SetInspectorValues(c);
+            float showSeconds;
+            if (root.GetComponent<WindowHandler>() != null && showTweenByPage.TryGetValue(root.name, out showSeconds))
+            {
+                root.GetComponent<WindowHandler>().ShowAnimType = WindowAnimType.Tween;
+                var tween = (ArkTweenPlayer)typeof(WindowHandler).GetField("onShowTween", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(root.GetComponent<WindowHandler>());
+                tween.Duration = showSeconds;
+            }
+            foreach (MonoBehaviour c in GameComponents(root))
                 MakePoolRows(c);
             foreach (MonoBehaviour c in GameComponents(root))
+            {
+                foreach (FieldInfo f in SerializedFields(c).Where(f => inParent.Contains(c.GetType().Name + "." + f.Name)))
+                {
+                    Component fresh = f.GetValue(c) as Component;
+                    Transform above = c.transform.parent;
+                    while (above != null && above.GetComponent(f.FieldType) == null)
+                        above = above.parent;
+                    f.SetValue(c, above != null ? above.GetComponent(f.FieldType) : null);
+                    if (fresh != null && fresh.transform.IsChildOf(c.transform))
+                        UnityEngine.Object.DestroyImmediate(fresh.gameObject);
+                }
+            }
+            foreach (MonoBehaviour c in GameComponents(root))
                 UseOwnComponents(c);
+            foreach (MonoBehaviour c in GameComponents(root))
+                PutContentUnder(c);
+            foreach (MonoBehaviour c in GameComponents(root))
+                GroupToggles(c);
+            foreach (MonoBehaviour c in GameComponents(root).Where(c => hiddenAtStart.Contains(c.GetType().Name) && c.gameObject != root))
+                c.gameObject.SetActive(false);
+            foreach (MonoBehaviour c in GameComponents(root))
+            {
+                foreach (FieldInfo f in SerializedFields(c).Where(f => fieldsHiddenAtStart.Contains(c.GetType().Name + "." + f.Name)))
+                    ObjectOf(f.GetValue(c)).SetActive(false);
+            }
             foreach (WindowHandler window in root.GetComponentsInChildren<WindowHandler>(true))
                 PutContentUnderPanel(window);
+            foreach (MonoBehaviour c in GameComponents(root))
+            {
+                foreach (FieldInfo f in SerializedFields(c).Where(f => besidePanel.Contains(c.GetType().Name + "." + f.Name)))
+                    ((Component)f.GetValue(c)).transform.SetParent(c.transform, false);
+            }
             foreach (IArkTween tween in root.GetComponentsInChildren<IArkTween>(true))
             {
                 GameObject go = tween.gameObject;
@@ -75,6 +368,12 @@ namespace Host
             foreach (MonoBehaviour c in GameComponents(root))
             {
                 InspectorListeners.Wire(c);
+                foreach (FieldInfo f in SerializedFields(c))
+                {
+                    string method;
+                    if (listenerByField.TryGetValue(c.GetType().Name + "." + f.Name, out method))
+                        InspectorListeners.Bind(f.GetValue(c) as GameObject ?? ((Component)f.GetValue(c)).gameObject, c, method, f.FieldType == typeof(Toggle));
+                }
                 if (closedByButton.Contains(c.GetType().Name))
                     InspectorListeners.Add(Panel(c.GetComponent<WindowHandler>()), "closeBtn", c.GetComponent<WindowHandler>(), "Hide");
             }
@@ -87,11 +386,11 @@ namespace Host
         /// </summary>
         static void MakePoolRows(MonoBehaviour c)
         {
-            foreach (FieldInfo f in SerializedFields(c).Where(f => f.FieldType == typeof(GamePool)))
+            foreach (FieldInfo f in SerializedFields(c).Where(f => f.FieldType == typeof(GamePool) || f.FieldType == typeof(GamePool[])))
+            foreach (GamePool pool in f.GetValue(c) is GamePool[] ? (GamePool[])f.GetValue(c) : new[] { (GamePool)f.GetValue(c) })
             {
-                string rowType;
-                GamePool pool = (GamePool)f.GetValue(c);
-                if (pool == null || pool.Prefab == null || !rowByPool.TryGetValue(c.GetType().Name + "." + f.Name, out rowType))
+                string rowType = ByOwner(rowByPool, c, c.GetType().Name + "." + f.Name);
+                if (pool == null || pool.Prefab == null || rowType == null)
                     continue;
                 Type type = typeof(WindowHandler).Assembly.GetTypes().FirstOrDefault(t => t.Name == rowType)
                     ?? typeof(Text).Assembly.GetTypes().First(t => t.Name == rowType);
@@ -101,6 +400,23 @@ namespace Host
                 UnityEngine.Object.DestroyImmediate(pool.Prefab);
                 pool.Prefab = row;
             }
+        }
+
+        /// <summary>A table's entry for "Owner.field", else, for a part that several pages use, for "Page/Owner.field" with the handler of an object above it.</summary>
+        static string ByOwner(Dictionary<string, string> table, MonoBehaviour c, string key)
+        {
+            string value;
+            if (table.TryGetValue(key, out value))
+                return value;
+            for (Transform t = c.transform.parent; t != null; t = t.parent)
+            {
+                foreach (MonoBehaviour page in t.GetComponents<MonoBehaviour>())
+                {
+                    if (table.TryGetValue(page.GetType().Name + "/" + key, out value))
+                        return value;
+                }
+            }
+            return null;
         }
 
         static List<MonoBehaviour> GameComponents(GameObject root)
@@ -130,7 +446,7 @@ namespace Host
         {
             foreach (FieldInfo f in SerializedFields(c))
             {
-                if (!typeof(Component).IsAssignableFrom(f.FieldType))
+                if (!typeof(Component).IsAssignableFrom(f.FieldType) || OnOtherObject(f.DeclaringType, f.Name))
                     continue;
                 Component fresh = f.GetValue(c) as Component;
                 if (fresh == null || fresh.gameObject == c.gameObject || fresh.transform.parent != c.transform)
@@ -143,11 +459,55 @@ namespace Host
                     panel.transform.SetParent(c.transform, false);
                     typeof(WindowHandler).GetField("panel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(own, panel);
                 }
+                if (own == null && onOwnObject.Contains(c.GetType().Name + "." + f.Name))
+                    own = c.gameObject.AddComponent(f.FieldType);
                 if (own == null)
                     continue;
                 f.SetValue(c, own);
                 UnityEngine.Object.DestroyImmediate(fresh.gameObject);
             }
+        }
+
+        static void PutContentUnder(MonoBehaviour c)
+        {
+            foreach (FieldInfo f in SerializedFields(c))
+            {
+                string[] content;
+                if (!contentUnder.TryGetValue(c.GetType().Name + "." + f.Name, out content))
+                    continue;
+                Transform holder = ObjectOf(f.GetValue(c)).transform;
+                foreach (string name in content)
+                    ObjectOf(SerializedFields(c).First(x => x.Name == name).GetValue(c)).transform.SetParent(holder, false);
+            }
+        }
+
+        static void GroupToggles(MonoBehaviour c)
+        {
+            foreach (var entry in toggleGroups.Where(e => e.Key.StartsWith(c.GetType().Name + ".")))
+            {
+                var go = new GameObject(entry.Key.Substring(entry.Key.IndexOf('.') + 1), typeof(RectTransform));
+                go.transform.SetParent(c.transform, false);
+                ToggleGroup group = go.AddComponent<ToggleGroup>();
+                foreach (string name in entry.Value)
+                {
+                    foreach (Toggle toggle in TogglesOf(SerializedFields(c).First(f => f.Name == name).GetValue(c)))
+                        toggle.group = group;
+                }
+            }
+        }
+
+        static IEnumerable<Toggle> TogglesOf(object value)
+        {
+            if (value is Toggle)
+                return new[] { (Toggle)value };
+            if (value is Array)
+                return ((Array)value).Cast<object>().SelectMany(TogglesOf);
+            return new[] { (Toggle)value.GetType().GetField("Toggle").GetValue(value) };
+        }
+
+        static GameObject ObjectOf(object value)
+        {
+            return value is GameObject ? (GameObject)value : value is Component ? ((Component)value).gameObject : TogglesOf(value).First().gameObject;
         }
 
         static GameObject Panel(WindowHandler window)
@@ -189,34 +549,48 @@ namespace Host
             MethodInfo method = Target.GetType().GetMethod(Method);
             Toggle toggle = GetComponent<Toggle>();
             if (toggle != null)
-                toggle.onValueChanged.AddListener(isOn => method.Invoke(Target, new object[] { isOn }));
+                toggle.onValueChanged.AddListener(isOn => method.Invoke(Target, method.GetParameters().Length == 0 ? new object[0] : new object[] { isOn }));
             else
                 GetComponent<Button>().onClick.AddListener(() => method.Invoke(Target, method.GetParameters().Select(p => p.DefaultValue).ToArray()));
         }
 
         /// <summary>
-        /// Each public OnClick_X() of the handler goes on the button of its field named like X
-        /// ("xBtn", "_xButton", ...), each OnToggle_X(bool) on such a toggle; a method with no such
-        /// field gets a button or toggle of its own named after it.
+        /// Each public OnClick_X() of the handler (parameters, if any, optional) goes on the button
+        /// of its field named like X ("xBtn", "_xButton", ...; not on a toggle), each
+        /// OnToggle_X(bool) on such a toggle; a method with no such field gets a button or toggle of
+        /// its own named after it.
         /// </summary>
         public static void Wire(MonoBehaviour handler)
         {
             foreach (MethodInfo m in handler.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
             {
                 ParameterInfo[] ps = m.GetParameters();
-                bool click = m.Name.StartsWith("OnClick") && ps.Length == 0;
+                bool click = m.Name.StartsWith("OnClick") && ps.All(p => p.IsOptional);
                 bool toggle = m.Name.StartsWith("OnToggle") && ps.Length == 1 && ps[0].ParameterType == typeof(bool);
                 if (!click && !toggle)
                     continue;
                 string key = Normalize(m.Name.Substring(click ? "OnClick".Length : "OnToggle".Length));
+                string named = PrefabContent.FieldOfListener(handler.GetType(), m.Name);
                 GameObject target = null;
                 foreach (FieldInfo f in PrefabContent.SerializedFields(handler))
                 {
                     object value = f.GetValue(handler);
+                    if (value is GamePool && f.Name == named)
+                    {
+                        // A row's own control, beside the row's text.
+                        GameObject row = ((GamePool)value).Prefab;
+                        Add(row, m.Name, handler, m.Name, toggle);
+                        if (row.GetComponentInChildren<Text>(true) == null)
+                            new GameObject("text", typeof(RectTransform), typeof(Text)).transform.SetParent(row.transform, false);
+                        target = handler.gameObject;
+                        break;
+                    }
                     GameObject go = value is GameObject ? (GameObject)value : value is Component ? ((Component)value).gameObject : null;
-                    if (go != null && go != handler.gameObject && Normalize(f.Name) == key)
+                    if (go != null && go != handler.gameObject && (named != null ? f.Name == named : Normalize(f.Name) == key && (toggle || !(value is Toggle))))
                         target = go;
                 }
+                if (target == handler.gameObject)
+                    continue;
                 if (target == null)
                     Add(handler.gameObject, m.Name, handler, m.Name, toggle);
                 else
@@ -232,7 +606,7 @@ namespace Host
             Bind(go, target, method, toggle);
         }
 
-        static void Bind(GameObject go, MonoBehaviour target, string method, bool toggle)
+        public static void Bind(GameObject go, MonoBehaviour target, string method, bool toggle)
         {
             if (!toggle && go.GetComponent<Button>() == null)
                 go.AddComponent<Button>();

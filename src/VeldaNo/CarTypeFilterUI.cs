@@ -14,7 +14,9 @@ namespace VeldaNo
         List<CarInfo.StyleType> FilterList = new List<CarInfo.StyleType>();
         const CarInfo.StyleType _allStyleID = CarInfo.StyleType.None;
 
-        public CarInfo.StyleType SelectingType { get; private set; }
+        // Starts at all styles, so a list refreshed before Start runs is not filtered to the enum's
+        // first style.
+        public CarInfo.StyleType SelectingType { get; private set; } = CarInfo.StyleType.None;
 
         public event Action OnSelectingStyleChanged;
 

@@ -6,8 +6,8 @@ using UnityEngine.UI;
 namespace VeldaNo
 {
     /// <summary>
-    /// Menu opened from the profile page: mailbox, news and ranking, with the unread-mail remind
-    /// icon on the mail button.
+    /// Menu opened from the profile page: mailbox, news, ranking and the garage, with the
+    /// unread-mail remind icon on the mail button.
     /// </summary>
     public class HomeMenuUIHandler : MonoBehaviour
     {
@@ -22,12 +22,15 @@ namespace VeldaNo
         [SerializeField]
         Button _closeButton;
         [SerializeField]
+        Button _garageButton;
+        [SerializeField]
         GameObject _remindIcon;
 
         UnityAction _onMailAction;
         UnityAction _onNewsAction;
         UnityAction _onRankAction;
         UnityAction _onCloseAction;
+        UnityAction _onGarageAction;
 
         void Start()
         {
@@ -35,6 +38,14 @@ namespace VeldaNo
             _onNewsAction = () => { ISingletonMono<ArkUIMgr>.Inst.Show(UI.News, UI.HomeMenu); };
             _onRankAction = () => { ISingletonMono<ArkUIMgr>.Inst.Show(UI.Rank, UI.HomeMenu); };
             _onCloseAction = () => { ISingletonMono<ArkUIMgr>.Inst.BackPreUI(); };
+            // The garage: the player picks one of their cars, then edits its custom outfit slots.
+            _onGarageAction = () =>
+            {
+                ISingletonMono<ArkUIMgr>.Inst.Show(UI.CarSelect, UI.HomeMenu, false);
+                CarSelectUIHandler carSelect = ISingletonMono<ArkUIMgr>.Inst.GetUIComponent<CarSelectUIHandler>(UI.CarSelect);
+                carSelect.SetRaceCarList(ISingleton<DataMgr>.Inst.PlayerProfile.RaceListCar);
+                carSelect.OnSelectCar = onGarageCarSelected;
+            };
 
             _window.OnShowBefore += onShowBefore;
 
@@ -42,6 +53,7 @@ namespace VeldaNo
             _newsButton.onClick.AddListener(_onNewsAction);
             _rankButton.onClick.AddListener(_onRankAction);
             _closeButton.onClick.AddListener(_onCloseAction);
+            _garageButton.onClick.AddListener(_onGarageAction);
         }
 
         void OnDestroy()
@@ -59,6 +71,12 @@ namespace VeldaNo
             {
                 RefreshRemindIcon(profileUI.IsShowRemindIcon);
             }
+        }
+
+        void onGarageCarSelected(string carID, int carSort, int carLevel)
+        {
+            ISingletonMono<ArkUIMgr>.Inst.Show(UI.CarOutfitList, UI.HomeMenu);
+            ISingletonMono<ArkUIMgr>.Inst.GetUIComponent<CarOutfitListUIHandler>(UI.CarOutfitList).SelectingCarId = carID;
         }
 
         public void RefreshRemindIcon(bool show)

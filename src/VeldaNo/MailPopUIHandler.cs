@@ -171,7 +171,7 @@ namespace VeldaNo
                         lobbyUI.CheckToUpdateUI();
                     }
                 }
-                ISingletonMono<PopMsgUIHandler>.Inst.Show(getAnnexMsg, ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.MailConfig, "18"));
+                ISingletonMono<PopMsgUIHandler>.Inst.Show(getAnnexMsg, ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.MailConfig, "18"), btnR_text: ISingleton<UIConfigMgr>.Inst.GetText_Confirm);
             }
             else
             {

@@ -135,9 +135,9 @@ namespace VeldaNo
                 _buyWindowTargetDay - MIN, 
                 OnModifyDays, 
                 null);
-            // The select list returns to the team buff UI when closed; the chosen index comes back
-            // through OnModifyDays.
-            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamBuff);
+            // The team buff UI stays shown under the select list, so the open buy window takes the
+            // chosen index through OnModifyDays.
+            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamBuff, false);
         }
 
         public void OnClick_Buy()

@@ -262,7 +262,7 @@ namespace VeldaNo
 
             SelectListUIHandler l_SelectListUIHandler = ISingletonMono<ArkUIMgr>.Inst.GetUIComponent<SelectListUIHandler>(UI.SelectList);
             l_SelectListUIHandler.Setup(_setting_CarTitle.Type, _setting_CarTitle.ID, contents, _temp_CarIdx, OnEnd_SelectCar);
-            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamChallenge);
+            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamChallenge, false);
         }
 
         private void OnEnd_SelectCar(int idx)
@@ -314,7 +314,7 @@ namespace VeldaNo
 
             SelectListUIHandler l_SelectListUIHandler = ISingletonMono<ArkUIMgr>.Inst.GetUIComponent<SelectListUIHandler>(UI.SelectList);
             l_SelectListUIHandler.Setup(_setting_StageTitle.Type, _setting_StageTitle.ID, contents, _temp_StageIdx, OnEnd_SelectStage);
-            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamChallenge);
+            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamChallenge, false);
         }
 
         private void OnEnd_SelectStage(int idx)
@@ -343,7 +343,7 @@ namespace VeldaNo
 
             SelectListUIHandler l_SelectListUIHandler = ISingletonMono<ArkUIMgr>.Inst.GetUIComponent<SelectListUIHandler>(UI.SelectList);
             l_SelectListUIHandler.Setup(_setting_DurationTitle.Type, _setting_DurationTitle.ID, DurationList, _temp_DurationDaysIdx, OnEnd_SelectDurationDays);
-            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamChallenge);
+            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamChallenge, false);
         }
 
         private void OnEnd_SelectDurationDays(int idx)
@@ -460,7 +460,7 @@ namespace VeldaNo
 
             SelectListUIHandler l_SelectListUIHandler = ISingletonMono<ArkUIMgr>.Inst.GetUIComponent<SelectListUIHandler>(UI.SelectList);
             l_SelectListUIHandler.Setup(_setting_RewardRankTitle.Type, _setting_RewardRankTitle.ID, l_RankList, _temp_RewardRank, OnEnd_SelectRewardRank);
-            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamChallenge);
+            ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectList, UI.TeamChallenge, false);
         }
 
         private void OnEnd_SelectRewardRank(int idx)

@@ -24,11 +24,18 @@ namespace GameServer
 			Add(new BackendLogService(server));
 			Add(new AchievementService(server));
 			Add(new GhostCarService(server));
+			Add(new ResultService(server));
 			Add(new MailService(server));
+			Add(new BulletinService(server));
+			Add(new RankService(server));
 			Add(new TeamService(server));
 			Add(new ItemStoreService(server));
+			Add(new ConsumeItemService(server));
 			Add(new BannerService(server));
+			Add(new InventoryService(server));
 			Add(new CarService(server));
+			Add(new GashaponService(server));
+			Add(new PlayerGarageService(server));
 			Add(Store);
 		}
 

@@ -28,6 +28,14 @@ namespace GameServer
 		/// <summary>Car records, keyed as the client's appCmd_GetPlayerAllCar reader expects.</summary>
 		public List<JObject> Cars = new List<JObject>();
 		public List<JObject> Mails = new List<JObject>();
+		/// <summary>Consumable items: item id -> {count, auto_use (0|1)}, as appCmd_GetConsumeItem lists them.</summary>
+		public JObject ConsumeItems = new JObject();
+		/// <summary>Race records: "&lt;GameMode int&gt;" -> stage id -> car id -> best time in seconds.</summary>
+		public JObject RaceResults = new JObject();
+		/// <summary>Items bought in the store: {id, type, owner} (owner: the car a part belongs to, else "").</summary>
+		public List<JObject> Inventory = new List<JObject>();
+		/// <summary>Store product ids whose hint (type 1) or unlock mark (type 2) the player has seen: "type:id".</summary>
+		public List<string> ViewedProducts = new List<string>();
 		public long VipExpire;
 		public string LastDailyRewardDay;
 		public int GhostScore;
@@ -98,7 +106,8 @@ namespace GameServer
 			int number = nextAutoId++;
 			var account = new Account();
 			account.AutoId = number.ToString();
-			account.ArkId = "ark" + RandomHex(12);
+			// A plain number: the client's order log reads it with int.Parse (BackendLog.CraeteConsumeOrderLog).
+			account.ArkId = (500000000 + number).ToString();
 			account.AppPlayerId = (100000000 + number).ToString();
 			account.DeviceId = deviceId;
 			account.LoginType = loginType;
@@ -111,9 +120,27 @@ namespace GameServer
 			account.Profile["ArkId"] = account.ArkId;
 			account.Profile["Name"] = (string)start["name_prefix"] + account.AppPlayerId.Substring(account.AppPlayerId.Length - 4);
 			account.Profile["raw_name"] = account.Profile["Name"];
+			account.ConsumeItems = (JObject)start["consume_items"].DeepClone();
+			account.RaceResults = (JObject)start["race_results"].DeepClone();
+			foreach (JToken car in start["cars"])
+				account.Cars.Add(NewCar((string)car, settings));
+			account.Mails.Add(MailService.WelcomeMail(settings));
 
 			Accounts.Add(account);
 			return account;
+		}
+
+		/// <summary>
+		/// A car record from the settings' template: no parts fitted, its custom outfit slots empty.
+		/// </summary>
+		public static JObject NewCar(string modelName, ServerSettings settings)
+		{
+			JObject car = (JObject)settings["car_record"].DeepClone();
+			int slots = (int)car["custom_outfit_slots"];
+			car.Remove("custom_outfit_slots");
+			car["ModelName"] = modelName;
+			car["OutfitList"] = new JArray(Enumerable.Range(0, slots).Select(i => car["OutfitCurrent"].DeepClone()));
+			return car;
 		}
 
 		/// <summary>

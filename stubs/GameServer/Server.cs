@@ -1,6 +1,7 @@
 // Stand-in for the game's server side (not the real server): one HttpListener on 127.0.0.1 that serves
-// the lobby config and NG-word file (/lobby/), the bundles (/bundles/, through BundleHost), and the
-// account, command and pay services (/game/ark/...). State is in memory, and in a file when one is given.
+// the lobby config and NG-word file (/lobby/), the bundles (/bundles/, through BundleHost), the
+// account, command and pay services (/game/ark/...) and the web pages of news and ranks (/game/web/).
+// State is in memory, and in a file when one is given.
 using System;
 using System.IO;
 using System.Net;
@@ -129,6 +130,10 @@ namespace GameServer
 				else if (path.StartsWith("/game/pay/"))
 				{
 					ark.Store.PayPage(ctx, path.Substring("/game/pay/".Length));
+				}
+				else if (path.StartsWith("/game/web/"))
+				{
+					WebPages.Handle(this, ctx, path.Substring("/game/web/".Length));
 				}
 				else if (path.StartsWith("/game/ark/") && ctx.Request.HttpMethod == "POST")
 				{

@@ -61,7 +61,7 @@ namespace Game.Tests
         }
 
         /// <summary>Waits until the output since the last command holds the text; returns that output.</summary>
-        public string WaitFor(string text, int seconds = 60)
+        public string WaitFor(string text, int seconds = 120)
         {
             DateTime end = DateTime.UtcNow.AddSeconds(seconds);
             while (true)

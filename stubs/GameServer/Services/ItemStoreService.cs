@@ -1,5 +1,6 @@
 // Stand-in for the game's server side (not the real server): cid "appCid_ItemStore", the item store
-// (its summary for the store entry page).
+// (its summary for the store entry page, the products on sale, buying, seen marks, equipping).
+using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -12,10 +13,26 @@ namespace GameServer
 
 		public ItemStoreService(Server server) : base(server, "appCid_ItemStore", 6)
 		{
+			On("appCmd_GetList", 1, GetList);
+			On("appCmd_BuyItem", 5, BuyItem);
 			On("appCmd_GetInfo", 3, GetInfo);
+			On("appCmd_SetViewLogReply", 8, SetViewLogReply);
+			On("appCmd_ChangeItem", 9, ChangeItem);
 		}
 
-		/// <summary>The catalogue: {id, type, owner, hint} per product.</summary>
+		/// <summary>ItemType.Car and ItemType.VIP on the client.</summary>
+		public const int TypeCar = 1, TypeVip = 40;
+
+		/// <summary>Error "EE": the item is owned already (or the VIP time is at its limit).</summary>
+		public const int ErrOwned = 20, ErrVipLimit = 22;
+
+		/// <summary>Error "EE": not enough of the price's currency.</summary>
+		public const int ErrNotEnoughMoney = 35;
+
+		/// <summary>Profile field of each price currency (ProductProfile.PriceType: 1 SD coin, 2 diamond, 3 DD coin).</summary>
+		static readonly Dictionary<int, string> currencyField = new Dictionary<int, string> { { 1, "sdCoin" }, { 2, "diamond" }, { 3, "dd_coin" } };
+
+		/// <summary>The catalogue (ServerSettings.json "store_products"): the client's product fields plus type, owner, hint.</summary>
 		private JArray Products { get { return (JArray)Settings["store_products"]; } }
 
 		/// <summary>
@@ -55,6 +72,126 @@ namespace GameServer
 				["button_tag"] = buttonTag,
 				["vip_time"] = account.VipExpire > GameState.UnixNow ? account.VipExpire : 0,
 			});
+		}
+
+		/// <summary>
+		/// {type, cash_type?, owner?:[car ids]} -> {"&lt;type&gt;": [product]}: the products of that type
+		/// (of those cars when owners are given), each with the player's isOwn and isHint.
+		/// </summary>
+		private JObject GetList(Account account, JObject data)
+		{
+			int type = (int)Need(data, "type");
+			var owners = data["owner"] is JArray list ? list.Select(o => (string)o).ToList() : null;
+			var items = new JArray();
+			foreach (JObject p in Products.Where(p => (int)p["type"] == type && (owners == null || owners.Contains((string)p["owner"] ?? ""))))
+			{
+				JObject item = (JObject)p.DeepClone();
+				item["isOwn"] = OwnedCount(account, p);
+				item["isHint"] = (bool?)p["hint"] == true && !account.ViewedProducts.Contains("1:" + p["id"]) ? 1 : 0;
+				items.Add(item);
+			}
+			return Ok(new JObject { [type.ToString()] = items });
+		}
+
+		/// <summary>How many of the product's first item the player holds: cars in the garage, else inventory entries.</summary>
+		private static int OwnedCount(Account account, JToken product)
+		{
+			string itemId = (string)product["content"][0]["itemID"];
+			if ((int)product["type"] == TypeCar)
+				return account.Cars.Count(c => (string)c["ModelName"] == itemId);
+			return account.Inventory.Count(i => (string)i["id"] == itemId && (string)i["owner"] == ((string)product["owner"] ?? ""));
+		}
+
+		/// <summary>
+		/// {item_list:[{id, owner?, paint}], use_currency2, ...} -> the product's sale price is paid
+		/// in its currency (currency2 when use_currency2) and its content given: a car to the garage
+		/// (in the chosen paint, else its first paint on sale), VIP days to the VIP end, anything
+		/// else to the inventory. Replies the balances, the inventory ids of that type and, for VIP,
+		/// vip_time.
+		/// </summary>
+		private JObject BuyItem(Account account, JObject data)
+		{
+			JObject wanted = (JObject)((JArray)Need(data, "item_list")).FirstOrDefault() ?? throw new BusinessError(ErrBadRequest);
+			JObject product = (JObject)Products.FirstOrDefault(p => (string)p["id"] == (string)wanted["id"]) ?? throw new BusinessError(ErrBadRequest);
+			int type = (int)product["type"];
+			JToken price = (bool?)data["use_currency2"] == true ? product["currency2"] : product;
+			string field;
+			if (price == null || !currencyField.TryGetValue((int)price["currency"], out field))
+				throw new BusinessError(ErrBadRequest);
+			if (type != TypeVip && OwnedCount(account, product) > 0)
+				throw new BusinessError(ErrOwned);
+			long days = product["content"].Sum(c => (long)c["itemCount"]);
+			if (type == TypeVip && System.Math.Max(account.VipExpire, GameState.UnixNow) + days * 86400 > GameState.UnixNow + (long)Settings["vip"]["max_days"] * 86400)
+				throw new BusinessError(ErrVipLimit);
+			long cost = (long?)price["sale"] ?? (long)price["price"];
+			if ((long)account.Profile[field] < cost)
+				throw new BusinessError(ErrNotEnoughMoney);
+
+			account.Profile[field] = (long)account.Profile[field] - cost;
+			if (field == "diamond")
+				account.Profile["diamond_Consume"] = (long)account.Profile["diamond_Consume"] + cost;
+			var reply = new JObject();
+			foreach (JToken content in product["content"])
+			{
+				string itemId = (string)content["itemID"];
+				if (type == TypeCar)
+				{
+					JObject car = GameState.NewCar(itemId, Settings);
+					string paint = (string)wanted["paint"];
+					car["OutfitCurrent"]["Paint"] = string.IsNullOrEmpty(paint) ? (string)product["car_paint"]?.FirstOrDefault() ?? "" : paint;
+					account.Cars.Add(car);
+				}
+				else if (type == TypeVip)
+				{
+					account.VipExpire = System.Math.Max(account.VipExpire, GameState.UnixNow) + (long)content["itemCount"] * 86400;
+					reply["vip_time"] = account.VipExpire;
+				}
+				else
+					account.Inventory.Add(new JObject { ["id"] = itemId, ["type"] = ItemTypeOf(type), ["owner"] = (string)product["owner"] ?? "" });
+			}
+			reply["sDCoin"] = account.Profile["sdCoin"];
+			reply["diamond"] = account.Profile["diamond"];
+			reply["dd_coin"] = account.Profile["dd_coin"];
+			reply["inventory"] = new JArray(account.Inventory.Where(i => (int)i["type"] == ItemTypeOf(type)).Select(i => (string)i["id"]));
+			return Ok(reply);
+		}
+
+		/// <summary>An exchange product's type (Exchange_X, 5xx) is its item's type X plus 500.</summary>
+		private static int ItemTypeOf(int productType)
+		{
+			return productType > 500 ? productType - 500 : productType;
+		}
+
+		/// <summary>
+		/// {type: 1 hint | 2 unlock, view_list:[product ids]}: the player has seen those marks.
+		/// </summary>
+		private JObject SetViewLogReply(Account account, JObject data)
+		{
+			int type = (int)Need(data, "type");
+			foreach (JToken id in (JArray)Need(data, "view_list"))
+			{
+				string key = type + ":" + id;
+				if (!account.ViewedProducts.Contains(key))
+					account.ViewedProducts.Add(key);
+			}
+			return Ok();
+		}
+
+		/// <summary>
+		/// {id, owner, remove}: puts an owned cosmetic on (or takes it off) the player's profile
+		/// field of its type.
+		/// </summary>
+		private JObject ChangeItem(Account account, JObject data)
+		{
+			string id = (string)Need(data, "id");
+			JObject item = account.Inventory.FirstOrDefault(i => (string)i["id"] == id) ?? throw new BusinessError(ErrBadRequest);
+			string field = (string)Settings["equip_fields"][(string)item["type"]] ?? throw new BusinessError(ErrBadRequest);
+			JObject target = account.Profile;
+			string[] path = field.Split('.');
+			for (int i = 0; i < path.Length - 1; i++)
+				target = (JObject)target[path[i]];
+			target[path[path.Length - 1]] = (bool?)data["remove"] == true ? "" : id;
+			return Ok();
 		}
 	}
 }

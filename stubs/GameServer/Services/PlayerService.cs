@@ -1,5 +1,6 @@
 // Stand-in for the game's server side (not the real server): cid "appCid_Player", the player profile,
-// the app player id, the app info upload and the VIP state.
+// the app player id, the app info upload, the VIP state, the home region, the titles and the partners.
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -9,6 +10,11 @@ namespace GameServer
 		public PlayerService(Server server) : base(server, "appCid_Player", 2)
 		{
 			On("appCmd_GetPlayerProfile", 1, GetPlayerProfile);
+			On("appCmd_GetLocationList", 6, GetLocationList);
+			On("appCmd_SetLocation", 7, SetLocation);
+			On("appCmd_GetTitleList", 8, GetTitleList);
+			On("appCmd_SetTitle", 9, SetTitle);
+			On("appCmd_GetPartnerList", 15, GetPartnerList);
 			On("appCmd_GetAppPlayerID", 11, GetAppPlayerID);
 			On("appCmd_UpdateAppInfo", 13, UpdateAppInfo);
 			On("appCmd_GetVIPInfo", 16, GetVIPInfo);
@@ -25,6 +31,57 @@ namespace GameServer
 				["activated"] = account.Activated,
 				["player_profile"] = account.Profile.DeepClone(),
 			});
+		}
+
+		/// <summary>Error "EE": a region, title or partner that is not one of the list's (or not owned).</summary>
+		public const int ErrNotInList = 20;
+
+		/// <summary>
+		/// data: the region ids one may pick.
+		/// </summary>
+		private JObject GetLocationList(Account account, JObject data)
+		{
+			return Ok(Settings["locations"].DeepClone());
+		}
+
+		/// <summary>
+		/// {location:int}: one of the list; the profile keeps it as a string.
+		/// </summary>
+		private JObject SetLocation(Account account, JObject data)
+		{
+			int location = (int)Need(data, "location");
+			if (!Settings["locations"].Values<int>().Contains(location))
+				throw new BusinessError(ErrNotInList);
+			account.Profile["location"] = location.ToString();
+			return Ok();
+		}
+
+		/// <summary>
+		/// data: every title id; the player owns those in the profile's Titles.
+		/// </summary>
+		private JObject GetTitleList(Account account, JObject data)
+		{
+			return Ok(Settings["titles"].DeepClone());
+		}
+
+		/// <summary>
+		/// {title:int}: only an owned title can be shown.
+		/// </summary>
+		private JObject SetTitle(Account account, JObject data)
+		{
+			string title = ((int)Need(data, "title")).ToString();
+			if (!account.Profile["Titles"].Values<string>().Contains(title))
+				throw new BusinessError(ErrNotInList);
+			account.Profile["titleCurrent"] = title;
+			return Ok();
+		}
+
+		/// <summary>
+		/// data: every partner id; the player owns those in the profile's RaceListPartner.
+		/// </summary>
+		private JObject GetPartnerList(Account account, JObject data)
+		{
+			return Ok(Settings["partners"].DeepClone());
 		}
 
 		private JObject GetAppPlayerID(Account account, JObject data)

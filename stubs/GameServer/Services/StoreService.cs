@@ -39,6 +39,7 @@ namespace GameServer
 			On("create_order", 2, CreateOrder);
 			On("receive_receipt", 3, ReceiveReceipt);
 			On("terminate_receipt", 4, TerminateReceipt);
+			On("item_given", 5, ItemGiven);
 		}
 
 		private JObject Products(string payType)
@@ -142,6 +143,18 @@ namespace GameServer
 			if (order != null && !order.Paid)
 				order.Terminated = true;
 			return new JObject { ["purchase_id"] = (string)data["purchase_id"] };
+		}
+
+		/// <summary>
+		/// {purchase_id, pay_type}: the client says it gave the order's items -> {status}: 0 for a
+		/// paid order whose receipt the server accepted, 1 while it is not, 2 for an order that is
+		/// not the player's.
+		/// </summary>
+		private JObject ItemGiven(Account account, JObject data)
+		{
+			Order order = OrderOf(account, data);
+			int status = order == null ? ReceiptUnpaid : order.Granted ? ReceiptOk : ReceiptRejected;
+			return new JObject { ["purchase_id"] = (string)data["purchase_id"], ["status"] = status };
 		}
 
 		/// <summary>

@@ -191,16 +191,23 @@ namespace UnityEngine
 					if (cur != null && ((IList)cur).Count > 0)
 						continue;
 					int n = 0;
-					if (typeof(Object).IsAssignableFrom(et))
+					bool plain = !typeof(Object).IsAssignableFrom(et);
+					if (!plain)
 					{
 						n = CollectionCount == null ? -1 : CollectionCount(type, f.Name);
 						if (n < 0)
 							n = 1;
 					}
+					else if (EngineClone.IsSerializableClass(et) && !EngineClone.IsEngineType(et) && CollectionCount != null)
+						n = Math.Max(0, CollectionCount(type, f.Name));
 					IList items = ft.IsArray ? (IList)Array.CreateInstance(et, n) : (IList)Activator.CreateInstance(ft);
 					for (int i = 0; i < n; i++)
 					{
-						Object item = MakeRef(et, owner, fieldName + "_" + i, depth, path);
+						// Entries of plain [Serializable] classes (counted by the asset's maker) are
+						// filled like a plain field.
+						object item = plain ? EngineClone.CreateInstance(et) : MakeRef(et, owner, fieldName + "_" + i, depth, path);
+						if (plain)
+							Fill(item, owner, depth + 1, path, fieldName + "_" + i + "_");
 						if (ft.IsArray)
 							items[i] = item;
 						else
@@ -227,6 +234,12 @@ namespace UnityEngine
 						f.SetValue(target, cur);
 					}
 					Fill(cur, owner, depth + 1, path, fieldName + "_");
+				}
+				else if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && EngineClone.IsSerializableClass(ft) && !EngineClone.IsEngineType(ft) && depth < MaxDepth)
+				{
+					// A [Serializable] struct is filled like a class: in its box, then stored back.
+					Fill(cur, owner, depth + 1, path, fieldName + "_");
+					f.SetValue(target, cur);
 				}
 				else if (!ft.IsValueType && cur == null && EngineClone.IsEngineType(ft) && !ft.IsAbstract)
 				{

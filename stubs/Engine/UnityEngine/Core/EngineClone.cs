@@ -146,6 +146,14 @@ namespace UnityEngine
 			if (v is Object)
 				return map.TryGetValue(v, out mapped) ? mapped : v;
 			Type t = v.GetType();
+			// A [Serializable] struct of the game's own is copied field by field, so its references
+			// point into the clone as a class's do.
+			if (t.IsValueType && !t.IsPrimitive && !t.IsEnum && IsSerializableClass(t) && !IsEngineType(t) && depth <= 10)
+			{
+				object box = CreateInstance(t);
+				CopyFields(v, box, map, depth + 1);
+				return box;
+			}
 			if (t.IsValueType || t == typeof(string))
 				return v;
 			Type e = ElementType(t);

@@ -1,0 +1,144 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The mail, news and leaderboard jobs, each run as a user runs the program from the profile's menu.</summary>
+    public class MailJobTests : IDisposable
+    {
+        const string Mail = "UIRoot/ArkUI_Mail(Clone)/";
+        const string MailPop = "UIRoot/ArkUI_MailPop(Clone)/panel/";
+        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
+        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+
+        /// <summary>Profile's menu button, then one of the home menu's buttons.</summary>
+        static string OpenFromHomeMenu(HostRun run, string button, string page)
+        {
+            run.Send("click UIRoot/ArkUI_Profile(Clone)/panel/_menuButton");
+            run.WaitFor("== page HomeMenu ==");
+            run.Send("click UIRoot/ArkUI_HomeMenu(Clone)/panel/" + button);
+            return run.WaitFor("== page " + page + " ==");
+        }
+
+        /// <summary>The page the web view loaded (the "[Open Webview] URL" log line), fetched as a browser would.</summary>
+        static string WebViewPage(string output)
+        {
+            string url = output.Split('\n').Last(l => l.StartsWith("[Open Webview] ")).Substring("[Open Webview] ".Length).Trim();
+            using (var http = new HttpClient())
+                return http.GetStringAsync(url).Result;
+        }
+
+        static JObject Account(string dataDir)
+        {
+            return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "server-state.json")))["Accounts"][0];
+        }
+
+        [Fact]
+        public void J14_ANewPlayerReadsTheWelcomeMailClaimsItsGiftAndDeletesIt()
+        {
+            using (HostRun run = HostRun.AtLobby(data))
+            {
+                OpenFromHomeMenu(run, "_mailButton", "Mail");
+                run.WaitFor("titleText: Welcome, driver!");
+                run.Send("click " + Mail + "Prefab(Clone)/openBtn");
+                string pop = run.WaitFor("goodsText:");
+                Assert.Contains("contentText: Thank you for joining.", pop);
+                Assert.Contains("goodsText: Diamonds Diamond x50 / SD coins SdCoin x1000", pop);
+
+                run.Send("click " + MailPop + "receiveAnnexBtn");
+                Assert.Contains("50 diamonds / 1000 SD coins", run.WaitFor("diamondText: 150"));
+                run.Send(PopOk);
+                run.Send("click " + MailPop + "deleteBtn");
+                run.WaitFor("totalMailText: 0");
+            }
+            JObject account = Account(data);
+            Assert.Empty(account["Mails"]);
+            Assert.Equal(150, (int)account["Profile"]["diamond"]);
+        }
+
+        [Fact]
+        public void J15_APlayerReadsTheNewsAndOpensAnAnnouncement()
+        {
+            using (HostRun run = HostRun.AtLobby(data))
+            {
+                OpenFromHomeMenu(run, "_newsButton", "News");
+                run.WaitFor("titleText: Weekend time attack");
+                run.Send("click UIRoot/ArkUI_News(Clone)/panel/newsRoots_0/Prefab(Clone)/linkbtn");
+                string shown = run.WaitFor("WebViewFinishCallback");
+                Assert.Contains("Welcome to the companion app", WebViewPage(shown));
+                Assert.Contains(": Announcement", run.WaitFor("closeWebviewBtn"));
+            }
+        }
+
+        [Fact]
+        public void J16_APlayerOpensTheTimeAttackLeaderboardAndFindsThemself()
+        {
+            using (HostRun run = HostRun.AtLobby(data))
+            {
+                OpenFromHomeMenu(run, "_rankButton", "Rank");
+                run.WaitFor("linkActivityRankBtn_Button");
+                run.Send("click UIRoot/ArkUI_Rank(Clone)/panel/linkGlobalTimeAttackRankBtn_Button");
+                string page = WebViewPage(run.WaitFor("載入成功"));
+                Assert.Contains("Global time attack", page);
+                Assert.Contains("Guest0001", page);
+            }
+        }
+
+        /// <summary>
+        /// "Receive all" gives what it can and reports the rest (a car the player owns); "delete
+        /// read" then removes only the mails with nothing left to claim.
+        /// </summary>
+        [Fact]
+        public void ReceiveAllReportsWhatItCouldNotGiveAndDeleteReadKeepsThoseMails()
+        {
+            var server = new GameServer.Server();
+            server.Start(0, Path.Combine(data, "server-state.json"));
+            try
+            {
+                using (HostRun run = HostRun.AtLobby(Path.Combine(data, "player"), "--no-server", "--port", server.Port.ToString()))
+                {
+                    lock (server.State)
+                    {
+                        GameServer.Account account = server.State.Accounts.Single();
+                        foreach (var goods in new[] { new { id = "DdCoin", type = 72 }, new { id = "car01", type = 1 } })
+                        {
+                            JObject mail = GameServer.MailService.WelcomeMail(server.Settings);
+                            mail["goods"] = new JArray(new JObject { ["id"] = goods.id, ["owner"] = "", ["count"] = 30, ["type"] = goods.type });
+                            account.Mails.Add(mail);
+                        }
+                    }
+                    OpenFromHomeMenu(run, "_mailButton", "Mail");
+                    run.WaitFor("totalMailText: 3");
+                    run.Send("click " + Mail + "panel/receiveAllAnnexBtn");
+                    string result = run.WaitFor("Some items were not received because you already own them.");
+                    Assert.Contains("30 DD coins", result);
+                    run.Send(PopOk);
+                    run.WaitFor("totalMailText: 3");
+                    run.Send("click " + Mail + "panel/deleteReadMailBtn");
+                    run.WaitFor("The mail has been deleted.");
+                    run.Send(PopOk);
+                    run.WaitFor("totalMailText: 1");
+                }
+                server.Stop();
+                JObject saved = Account(data);
+                Assert.Equal("car01", (string)saved["Mails"].Single()["goods"][0]["id"]);
+                Assert.Equal(30, (int)saved["Profile"]["dd_coin"]);
+                Assert.Equal(150, (int)saved["Profile"]["diamond"]);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+    }
+}

@@ -1,0 +1,192 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The store jobs, each run as a user runs the program.</summary>
+    public class StoreJobTests : IDisposable
+    {
+        const string Entry = "UIRoot/ArkUI_StoreEntry(Clone)/panel/";
+        const string CarStore = "UIRoot/ArkUI_CarStoreNew(Clone)/panel/";
+        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+
+        /// <summary>A signed-in player opens the store tab and waits for its banner.</summary>
+        HostRun AtStore()
+        {
+            HostRun run = HostRun.AtLobby(data);
+            run.Send("toggle UIRoot/ArkUI_Lobby(Clone)/panel/goToStorePageToggle_Toggle");
+            run.WaitFor(Entry + "activityRoot/Prefab(Clone)/linkBtn");
+            return run;
+        }
+
+        /// <summary>From the store hub through the car shop button to the car store.</summary>
+        static void OpenCarStore(HostRun run)
+        {
+            run.Send("click " + Entry + "CarBtn_ButtonRemind_Button");
+            run.WaitFor("== page StoreNew ==");
+            run.Send("click UIRoot/ArkUI_StoreNew(Clone)/panel/buyCarBtn_ButtonRemind_Button");
+            run.WaitFor(CarStore + "curCarInfoUI/NameText: Car 04");
+        }
+
+        /// <summary>The player's account as the server stand-in saved it (read after the program has quit).</summary>
+        JObject Account()
+        {
+            return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(data, "server-state.json")))["Accounts"][0];
+        }
+
+        [Fact]
+        public void J19_TheStoreHubLeadsToTheCarShopsAndItsBannerToTheCarOnSale()
+        {
+            using (HostRun run = AtStore())
+            {
+                run.Send("click " + Entry + "CarBtn_ButtonRemind_Button");
+                string shops = run.WaitFor("== page StoreNew ==");
+                Assert.Contains("buyCarOutwardBtn_ButtonRemind_Button", shops);
+
+                run.Send("click UIRoot/ArkUI_StoreNew(Clone)/panel/PageTitleUI/BackBtn");
+                run.WaitFor("== page StoreEntry ==");
+                run.Send("click " + Entry + "activityRoot/Prefab(Clone)/linkBtn");
+                run.WaitFor(CarStore + "curCarInfoUI/NameText: Car 04");
+            }
+        }
+
+        [Fact]
+        public void J20_APlayerBuysACarWithSDCoins()
+        {
+            using (HostRun run = AtStore())
+            {
+                OpenCarStore(run);
+                run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
+                run.WaitFor("Choose how to pay");
+                run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/_btnL");
+                run.WaitFor("Pay 8000 SD coins?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.WaitFor("Purchase completed!");
+                run.WaitFor("coinText: 2500");
+            }
+
+            JObject account = Account();
+            JObject car = (JObject)account["Cars"].Single(c => (string)c["ModelName"] == "car04");
+            Assert.Equal("car04_paint01", (string)car["OutfitCurrent"]["Paint"]);
+            Assert.Equal(2500, (int)account["Profile"]["sdCoin"]);
+        }
+
+        [Fact]
+        public void J23_APlayerBuysAPhotoFrameAndPutsItOn()
+        {
+            const string Frames = "UIRoot/ArkUI_SpecialStore(Clone)/panel/HeadBoxStoreUIHandler/";
+            using (HostRun run = AtStore())
+            {
+                run.Send("click " + Entry + "SpecialBtn_ButtonRemind_Button");
+                run.WaitFor("itemRoot/Prefab(Clone)/nameText: Gold frame");
+                run.Send("toggle " + Frames + "productUIList/itemRoot/Prefab(Clone)/toggle");
+                run.WaitFor(Frames + "buyConfirmUI/buyConfirmBtn");
+                run.Send("click " + Frames + "buyConfirmUI/buyConfirmBtn");
+                run.WaitFor("Buy Gold frame?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.WaitFor("Put on Gold frame now?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.WaitFor("[appCmd_ChangeItem]: {\"status\":true");
+            }
+
+            JObject account = Account();
+            Assert.Equal("PhotoFrame_01", (string)account["Profile"]["Avatar"]["photoframe"]);
+            Assert.Equal(9000, (int)account["Profile"]["sdCoin"]);
+        }
+
+        [Fact]
+        public void J24_APlayerBuysVIPWithDiamondsAndSeesTheDiamondsSpent()
+        {
+            const string Props = "UIRoot/ArkUI_PropsStore(Clone)/panel/";
+            using (HostRun run = AtStore())
+            {
+                run.Send("click " + Entry + "PropsBtn_ButtonRemind_Button");
+                run.WaitFor(Props + "VIPStoreUIHandler/buyConfirmUI/buyConfirmBtn");
+                run.Send("click " + Props + "VIPStoreUIHandler/buyConfirmUI/buyConfirmBtn");
+                run.WaitFor("Buy 30-day VIP card?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.WaitFor("Purchase completed!");
+                run.WaitFor("VIPStoreUIHandler/VIPTime: 29 days left");
+                run.Send("click " + Props + "VIPStoreUIHandler/VIPBtn");
+                // VIP progress counts diamonds bought (none here), the gift-car progress diamonds spent.
+                run.WaitFor("ArkUI_VIPConsumeProgress(Clone)/panel/ConsumText: 0");
+                run.Send("click UIRoot/ArkUI_VIPConsumeProgress(Clone)/panel/closeBtn");
+                run.WaitFor("== page PropsStore ==");
+
+                run.Send("click " + Props + "closeBtn");
+                run.WaitFor("== page StoreEntry ==");
+                run.Send("click " + Entry + "GiftCarBtn");
+                run.WaitFor("ArkUI_ConsumeDiamondGiveCar(Clone)/panel/ConsumText: 60");
+            }
+
+            JObject account = Account();
+            Assert.Equal(40, (int)account["Profile"]["diamond"]);
+            Assert.True((long)account["VipExpire"] > DateTimeOffset.UtcNow.AddDays(29).ToUnixTimeSeconds());
+        }
+
+        [Fact]
+        public void J26_APlayerRedeemsAPhotoFrameWithDDCoins()
+        {
+            const string Frames = "UIRoot/ArkUI_ExchangeStoreProduct(Clone)/panel/HeadBoxExchangeStoreUIHandler/";
+            // New players start with DD coins to redeem.
+            var settings = GameServer.ServerSettings.Load();
+            settings.Root["new_account"]["profile"]["dd_coin"] = 100;
+            var server = new GameServer.Server(settings);
+            server.Start(0, Path.Combine(data, "server-state.json"));
+            try
+            {
+                using (HostRun run = HostRun.AtLobby(Path.Combine(data, "player"), "--no-server", "--port", server.Port.ToString()))
+                {
+                    run.Send("toggle UIRoot/ArkUI_Lobby(Clone)/panel/goToStorePageToggle_Toggle");
+                    run.WaitFor("== page StoreEntry ==");
+                    run.Send("click " + Entry + "ExchangeBtn_ButtonRemind_Button");
+                    run.WaitFor("== page ExchangeEntry ==");
+                    run.Send("click UIRoot/ArkUI_ExchangeEntry(Clone)/panel/ProductBtn_ButtonRemind_Button");
+                    run.WaitFor(Frames + "buyConfirmUI/ddCoinText: 50");
+                    run.Send("click " + Frames + "buyConfirmUI/buyConfirmBtn");
+                    run.WaitFor("Buy Silver frame?");
+                    run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                    run.WaitFor("Purchase completed!");
+                    run.WaitFor("ArkUI_Lobby(Clone)/panel/ddCoinText: 50");
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+            JObject account = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(data, "server-state.json")))["Accounts"][0];
+            Assert.Equal(50, (int)account["Profile"]["dd_coin"]);
+            Assert.Contains(account["Inventory"], i => (string)i["id"] == "PhotoFrame_02" && (int)i["type"] == 48);
+        }
+
+        /// <summary>The balance is checked before anything is sent: too few coins or diamonds for Car 05 stop the purchase.</summary>
+        [Theory]
+        [InlineData("_btnL", "Not enough SD coins.")]
+        [InlineData("_btnR", "Not enough diamonds")]
+        public void ACarThePlayerCannotAffordIsNotBought(string payButton, string message)
+        {
+            using (HostRun run = AtStore())
+            {
+                OpenCarStore(run);
+                run.Send("toggle " + CarStore + "carProductRoot/Prefab(Clone)#2/toggle");
+                run.WaitFor("NameText: Car 05");
+                run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
+                run.WaitFor("Choose how to pay");
+                run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/" + payButton);
+                run.WaitFor(message);
+
+                Assert.DoesNotContain("appCmd_BuyItem", run.Output);
+            }
+            Assert.DoesNotContain(Account()["Cars"], c => (string)c["ModelName"] == "car05");
+        }
+    }
+}

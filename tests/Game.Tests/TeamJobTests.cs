@@ -1,0 +1,231 @@
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The team jobs, each run as users run the program: two players against one server stand-in.</summary>
+    public class TeamJobTests : IDisposable
+    {
+        const string TeamList = "UIRoot/ArkUI_TeamList(Clone)/";
+        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
+        readonly string root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        readonly GameServer.Server server;
+
+        public TeamJobTests()
+        {
+            Directory.CreateDirectory(root);
+            // New players start with enough diamonds to found a team.
+            var settings = GameServer.ServerSettings.Load();
+            settings.Root["new_account"]["profile"]["diamond"] = 1000;
+            // A team of one may buy team buffs.
+            settings.Root["team_config"]["sale_buff_member_need"] = 1;
+            server = new GameServer.Server(settings);
+            server.Start(0, Path.Combine(root, "server-state.json"));
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+            Directory.Delete(root, true);
+        }
+
+        HostRun Player(string name)
+        {
+            return HostRun.AtLobby(Path.Combine(root, name), "--no-server", "--port", server.Port.ToString());
+        }
+
+        static void OpenTeamPage(HostRun run, string page)
+        {
+            run.Send("toggle UIRoot/ArkUI_Lobby(Clone)/panel/goToTeamPageToggle");
+            run.WaitFor("== page " + page + " ==");
+        }
+
+        /// <summary>A player founds a team from the team list and lands on the team's page.</summary>
+        static void CreateTeam(HostRun run, string name)
+        {
+            OpenTeamPage(run, "TeamList");
+            run.Send("toggle " + TeamList + "panel/_createTeamToggle");
+            run.Send("type " + TeamList + "panel/_inputField_Create_TeamName " + name);
+            run.Send("click " + TeamList + "OnClick_CreateTeam");
+            run.WaitFor("Create the team \"" + name + "\"?");
+            run.Send(PopOk);
+            run.WaitFor("Your team has been created.");
+            run.Send(PopOk);
+            run.WaitFor("== page TeamMain ==");
+        }
+
+        /// <summary>What the server stand-in keeps in its state file, once it has stopped.</summary>
+        JObject State()
+        {
+            server.Stop();
+            return JObject.Parse(File.ReadAllText(Path.Combine(root, "server-state.json")));
+        }
+
+        /// <summary>The one team the running server stand-in holds, as it is now.</summary>
+        JObject Team()
+        {
+            lock (server.State)
+                return (JObject)server.State.Teams.Single().Info.DeepClone();
+        }
+
+        [Fact]
+        public void J28_APlayerCreatesATeamAndAnotherFindsItAndAsksToJoin()
+        {
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                Assert.Contains("diamondText: 700", leader.WaitFor("diamondText"));
+            }
+            using (HostRun other = Player("b"))
+            {
+                OpenTeamPage(other, "TeamList");
+                other.Send("type " + TeamList + "panel/_inputField_Search Rac");
+                other.Send("click " + TeamList + "OnClick_Search");
+                string list = other.WaitFor("_teamName: Racers");
+                string row = Button(list, "_teamName");
+                other.Send("click " + row);
+                other.Send("click " + Button(other.WaitFor("Ask to join"), "_join_JoinBtn"));
+                other.WaitFor("== page TeamList ==");
+                other.Send("click " + row);
+                other.WaitFor("Cancel request");
+            }
+            JToken team = State()["Teams"].Single();
+            Assert.Equal("Racers", (string)team["Info"]["name"]);
+            Assert.Single(team["Requests"]);
+        }
+
+        [Fact]
+        public void J29_TheLeaderRenamesTheTeamOpensItToAllAndLeavesIt()
+        {
+            const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
+            const string Setting = "UIRoot/ArkUI_TeamSetting(Clone)/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_ModifyTeamName");
+                leader.WaitFor("Rename the team");
+                leader.Send("type " + Pop + "_input_SingleLine Drifts");
+                leader.Send("click " + Pop + "_btnR");
+                string main = leader.WaitFor("_teamName: Drifts");
+                Assert.Contains("diamondText: 600", main);
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamSetting");
+                leader.WaitFor("== page TeamSetting ==");
+                leader.Send("toggle " + Setting + "panel/_joinSetting_DirectlyJoin_Toggle");
+                leader.WaitFor("appCmd_UpdateTeamInfo]: {\"status\":true");
+                Assert.Equal(1, (int)Team()["setting"]["join_type"]);
+                leader.Send("click " + Setting + "OnClick_QuitTeam");
+                leader.WaitFor("Leave the team?");
+                leader.Send("click " + Pop + "_btnR");
+                leader.WaitFor("== page TeamList ==");
+            }
+            Assert.Empty(State()["Teams"]);
+        }
+
+        /// <summary>The path of the first button whose path holds the text, in the output.</summary>
+        static string Button(string output, string text)
+        {
+            return output.Split('\n').First(l => l.Trim().StartsWith("button") && l.Contains(text)).Trim().Split(' ').Last();
+        }
+
+        /// <summary>A later start of a player's data folder, signed in again, at the lobby.</summary>
+        HostRun Again(string name)
+        {
+            var run = new HostRun(Path.Combine(root, name), "--no-server", "--port", server.Port.ToString());
+            run.WaitFor("enterLobbyBtn");
+            run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterLobbyBtn");
+            run.WaitFor("== page Lobby ==");
+            return run;
+        }
+
+        [Fact]
+        public void J31_TheLeaderAcceptsAJoinRequestAndMakesTheNewMemberACadre()
+        {
+            const string Members = "UIRoot/ArkUI_TeamMemberList(Clone)/";
+            using (HostRun leader = Player("a"))
+                CreateTeam(leader, "Racers");
+            using (HostRun other = Player("b"))
+            {
+                OpenTeamPage(other, "TeamList");
+                other.Send("click " + Button(other.WaitFor("_teamName: Racers"), "_teamName"));
+                other.Send("click " + Button(other.WaitFor("Ask to join"), "_join_JoinBtn"));
+                other.WaitFor("appCmd_JoinTeam]: {\"status\":true");
+            }
+            using (HostRun leader = Again("a"))
+            {
+                OpenTeamPage(leader, "TeamMain");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToMemberList");
+                leader.WaitFor("== page TeamMemberList ==");
+                leader.Send("toggle " + Members + "panel/_pendingToggle");
+                leader.Send("click " + Button(leader.WaitFor("_gamePool_PendingListObj/Prefab(Clone)/_name: Guest0002"), "_gamePool_PendingListObj"));
+                leader.Send("click " + Members + "OnClick_Agree");
+                leader.WaitFor("appCmd_CheckRequest]: {\"status\":true");
+                leader.Send("toggle " + Members + "panel/_memberToggle");
+                string list = leader.WaitFor("_name: Guest0002");
+                Assert.Contains("_memberCount: 2/20", list);
+                leader.Send("click " + list.Split('\n').Where(l => l.Contains("button") && l.Contains("_gamePool_MemberListObj")).Last().Trim().Split(' ').Last());
+                leader.WaitFor("== page TeamMemberInfo ==");
+                leader.Send("click UIRoot/ArkUI_TeamMemberInfo(Clone)/OnClick_AssignCadre");
+                leader.WaitFor("Make Guest0002 a cadre?");
+                leader.Send(PopOk);
+                leader.WaitFor("appCmd_SetPosition]: {\"status\":true");
+                leader.WaitFor("Cadre");
+            }
+            JToken members = State()["Teams"].Single()["Members"];
+            Assert.Equal(new[] { 1, 3 }, members.Values().Select(m => (int)m).OrderBy(p => p));
+        }
+
+        [Fact]
+        public void J32_TheLeaderBuysATeamBuffForThreeDays()
+        {
+            const string Buff = "UIRoot/ArkUI_TeamBuff(Clone)/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamBuff");
+                leader.Send("click " + Button(leader.WaitFor("SD coins +"), "OnClick_Buy"));
+                leader.WaitFor("_buyWindow_Days: 1 days");
+                leader.Send("click " + Buff + "OnClick_SelectDays");
+                leader.WaitFor("== page SelectList ==");
+                leader.Send("toggle UIRoot/ArkUI_SelectList(Clone)/panel/_pool_ListObj/Prefab(Clone)#3/_toggle");
+                leader.WaitFor("_buyWindow_Days: 3 days");
+                leader.Send("click " + Buff + "OnClick_Buy");
+                leader.WaitFor("appCmd_BuyTeamBuff]: {\"status\":true");
+                Assert.Contains("diamondText: 640", leader.WaitFor("_total_SDCoinUp: 10%"));
+            }
+            long expire = (long)State()["Teams"].Single()["Info"]["buy_buff"]["team_sd_coin"]["expire_time"];
+            Assert.InRange(expire - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 3 * 86400 - 300, 3 * 86400);
+        }
+
+        [Fact]
+        public void J33_TheLeaderStartsATeamChallengeAndEndsIt()
+        {
+            const string Challenge = "UIRoot/ArkUI_TeamChallenge(Clone)/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamChallenge");
+                leader.WaitFor("== page TeamChallenge ==");
+                foreach (string pick in new[] { "SelectCar", "SelectStage", "SelectDurationDays" })
+                {
+                    leader.Send("click " + Challenge + "OnClick_" + pick);
+                    leader.WaitFor("== page SelectList ==");
+                    leader.Send("toggle UIRoot/ArkUI_SelectList(Clone)/panel/_pool_ListObj/Prefab(Clone)#2/_toggle");
+                    leader.WaitFor("[ArkUI][Hide]:SelectList");
+                }
+                leader.Send("click " + Challenge + "OnClick_StartChallenge");
+                leader.WaitFor("Start the team challenge?");
+                leader.Send(PopOk);
+                Assert.Contains("_setting_Stage: Mountain pass", leader.WaitFor("Time left in the challenge"));
+                Assert.Equal("car02", (string)Team()["challenge"]["car"]);
+                leader.Send("click " + Challenge + "OnClick_StartChallenge");
+                leader.WaitFor("End the team challenge now?");
+                leader.Send(PopOk);
+                Assert.Contains("diamondText: 670", leader.WaitFor("No challenge is running."));
+            }
+            Assert.Null(State()["Teams"].Single()["Info"]["challenge"]);
+        }
+    }
+}
