@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using ValriZo;
 using VeldaNo;
@@ -38,41 +37,10 @@ namespace Host
             return type == null ? new[] { typeof(WindowHandler), typeof(Canvas) } : new[] { typeof(WindowHandler), typeof(Canvas), type };
         }
 
-        /// <summary>
-        /// Builds the page asset: the page's content sits under the WindowHandler's panel, and a
-        /// reference to a component type that the page root carries points at the root's own.
-        /// </summary>
+        /// <summary>Builds the page asset, with what its prefab would hold (PrefabContent).</summary>
         public static GameObject Build(UI page)
         {
-            GameObject go = EngineAssets.BuildPrefab("ArkUI_" + page, Components(page));
-            FieldInfo panelField = typeof(WindowHandler).GetField("panel", BindingFlags.Instance | BindingFlags.NonPublic);
-            Transform panel = ((GameObject)panelField.GetValue(go.GetComponent<WindowHandler>())).transform;
-            foreach (Component component in go.GetComponents<Component>())
-            {
-                for (Type t = component.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    {
-                        Component own = typeof(Component).IsAssignableFrom(f.FieldType) && !PrefabContent.OnOtherObject(t, f.Name) ? go.GetComponent(f.FieldType) : null;
-                        Component current = f.GetValue(component) as Component;
-                        if (own != null && current != null && current.gameObject != go)
-                        {
-                            f.SetValue(component, own);
-                            UnityEngine.Object.DestroyImmediate(current.gameObject);
-                        }
-                    }
-                }
-            }
-            for (int i = go.transform.childCount - 1; i >= 0; i--)
-            {
-                Transform child = go.transform.GetChild(i);
-                if (child != panel)
-                {
-                    child.SetParent(panel, false);
-                    child.SetAsFirstSibling();
-                }
-            }
-            return PrefabContent.Complete(go);
+            return PrefabContent.Complete(EngineAssets.BuildPrefab("ArkUI_" + page, Components(page)));
         }
 
         /// <summary>Parses an asset or page name such as "ArkUI_LoginMenu(Clone)"; false for other names.</summary>

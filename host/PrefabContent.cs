@@ -156,17 +156,17 @@ namespace Host
         /// <summary>Controls that sit on their component's own object ("Owner.field"), e.g. a card that is its own button.</summary>
         static readonly string[] onOwnObject = { "CarSelectUI._carButton", "FilterSelectListUIObj._toggle" };
 
-        /// <summary>References that point at an object of their own although the page root carries their type ("Owner.field"): a second window, a list's root.</summary>
-        static readonly string[] onOtherObject = { "GameSettingUIHandler._raceCarHintUI", "GameSettingUIHandler._carRoot", "CarSelectUIHandler._root",
-            "CarSelectUI._changeButton", "CarSelectUI._buyButton",
-            "CarOutfitBtn.dragingInfoUI", "CarOutfitBtn.lockInfoUI",
-            "NewsUIHandler.webviewRoot16x9", "NewsUIHandler.webviewRoot4x3", "RankUIHandler.webviewRoot",
-            "TeamListUIHandler._join_Window", "TeamListUIHandler._join_Canvas",
+        /// <summary>References that point at an object of their own although the page root carries their type ("Owner.field"): a second window, a list row's own button.</summary>
+        static readonly string[] onOtherObject = { "GameSettingUIHandler._raceCarHintUI",
+            "CarSelectUI._changeButton",
+            "CarSelectUI._buyButton",
+            "CarOutfitBtn.dragingInfoUI",
+            "CarOutfitBtn.lockInfoUI",
+            "TeamListUIHandler._join_Window",
+            "TeamListUIHandler._join_Canvas",
             "TeamBuffUIHandler._buyWindow",
-            "TitleUIHandler._root", "ItemUIHandler._root", "SelectListUIHandler._canvas_Block", "BuffUIHandler._root", "PartnerUIHandler._partnerUIRoot", "TimingGradeUIHandler._contentRoot",
-            "StoreEntryUIHandler.activityRoot", "StoreEntryUIHandler.activitySelectionRoot", "IBaseStoreUIHandler.window",
-            "CarStoreUIHandler.carProductRoot", "CarStoreUIHandler.tweenCanvas", "CarStoreUIHandler.selectionEffectUI",
-            "ItemUIListHandler.itemRoot", "ItemUIListHandler.tweenCanvas", "ItemUIListHandler.selectionEffectUI",
+            "SelectListUIHandler._canvas_Block",
+            "IBaseStoreUIHandler.window",
             "BuyDiamondStoreUIHandler.window" };
 
         /// <summary>Objects that sit under another field's object of the same component ("Owner.field" → its content), e.g. a tab's controls.</summary>
@@ -208,7 +208,7 @@ namespace Host
                 "licensePlateToggle", "speedometerToggle", "tachometerToggle" } },
         };
 
-        public static bool OnOtherObject(Type owner, string field)
+        static bool OnOtherObject(Type owner, string field)
         {
             return onOtherObject.Contains(owner.Name + "." + field);
         }
@@ -446,7 +446,8 @@ namespace Host
         {
             foreach (FieldInfo f in SerializedFields(c))
             {
-                if (!typeof(Component).IsAssignableFrom(f.FieldType) || OnOtherObject(f.DeclaringType, f.Name))
+                // A Transform field names another object (every object has a Transform of its own).
+                if (!typeof(Component).IsAssignableFrom(f.FieldType) || typeof(Transform).IsAssignableFrom(f.FieldType) || OnOtherObject(f.DeclaringType, f.Name))
                     continue;
                 Component fresh = f.GetValue(c) as Component;
                 if (fresh == null || fresh.gameObject == c.gameObject || fresh.transform.parent != c.transform)

@@ -50,7 +50,7 @@ namespace Game.Tests
             {
                 OpenFromHomeMenu(run, "_mailButton", "Mail");
                 run.WaitFor("titleText: Welcome, driver!");
-                run.Send("click " + Mail + "Prefab(Clone)/openBtn");
+                run.Send("click " + Mail + "panel/root/Prefab(Clone)/openBtn");
                 string pop = run.WaitFor("goodsText:");
                 Assert.Contains("contentText: Thank you for joining.", pop);
                 Assert.Contains("goodsText: Diamonds Diamond x50 / SD coins SdCoin x1000", pop);
