@@ -11,21 +11,13 @@ namespace Game.Tests
     /// The garage jobs (quick-start shortcut, race-car line-up, custom outfit slots), each run as a
     /// user runs the program, and the server rules they rest on.
     /// </summary>
-    public class GarageJobTests : IDisposable
+    public class GarageJobTests : DataFolderTest
     {
         const string Setting = "UIRoot/ArkUI_GameSetting(Clone)/panel/";
         const string Shortcut = Setting + "_shortcutSetting/";
         const string RaceCars = Setting + "_raceCarSetting/_carRoot/";
         const string CarSelect = "UIRoot/ArkUI_CarSelect(Clone)/panel/_root/";
         const string OutfitList = "UIRoot/ArkUI_CarOutfitList(Clone)/panel/";
-        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
-        {
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
-        }
-
         string StateFile { get { return Path.Combine(data, "server-state.json"); } }
 
         JObject Account(HostRun run)

@@ -96,4 +96,16 @@ namespace Game.Tests
             process.Dispose();
         }
     }
+
+    /// <summary>A test with a data folder of its own (the player's data, the server's state), deleted afterwards.</summary>
+    public abstract class DataFolderTest : IDisposable
+    {
+        protected readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+    }
 }

@@ -8,19 +8,11 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The mail, news and leaderboard jobs, each run as a user runs the program from the profile's menu.</summary>
-    public class MailJobTests : IDisposable
+    public class MailJobTests : DataFolderTest
     {
         const string Mail = "UIRoot/ArkUI_Mail(Clone)/";
         const string MailPop = "UIRoot/ArkUI_MailPop(Clone)/panel/";
         const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
-        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
-        {
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
-        }
-
         /// <summary>Profile's menu button, then one of the home menu's buttons.</summary>
         static string OpenFromHomeMenu(HostRun run, string button, string page)
         {

@@ -11,18 +11,10 @@ namespace Game.Tests
     /// Buying diamonds with real money (J25) and drawing from a gacha machine (J27), each run as a
     /// user runs the program; then the rules of the draw the server stand-in applies.
     /// </summary>
-    public class PayJobTests : IDisposable
+    public class PayJobTests : DataFolderTest
     {
         const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
         const string Gacha = "UIRoot/ArkUI_Gacha(Clone)/panel/";
-        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
-        {
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
-        }
-
         static JObject Account(string stateFile)
         {
             return (JObject)JObject.Parse(File.ReadAllText(stateFile))["Accounts"][0];

@@ -7,20 +7,12 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The driver profile jobs, each run as a user runs the program.</summary>
-    public class ProfileJobTests : IDisposable
+    public class ProfileJobTests : DataFolderTest
     {
         const string Profile = "UIRoot/ArkUI_Profile(Clone)/panel/";
         const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
         const string Items = "UIRoot/ArkUI_Item(Clone)/panel/";
         const string BackToProfile = "click UIRoot/ArkUI_Lobby(Clone)/panel/goToDriverInfoPageBtn_Button";
-        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
-        {
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
-        }
-
         /// <summary>A signed-in player at the lobby, whose profile page shows the driver.</summary>
         HostRun AtProfile()
         {

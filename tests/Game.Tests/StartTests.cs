@@ -7,17 +7,9 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The jobs of the start, each run as a user runs the program.</summary>
-    public class StartTests : IDisposable
+    public class StartTests : DataFolderTest
     {
         const string DownloadOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
-        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
-        {
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
-        }
-
         [Fact]
         public void BootWalksTheFlowFromInitThroughSetLanguage()
         {
@@ -34,7 +26,7 @@ namespace Game.Tests
         {
             using (var run = new HostRun(data, "--no-server", "--port", TinyServer.FreePort().ToString()))
             {
-                run.WaitFor("Could not download the game settings", 90);
+                run.WaitFor("Could not download the game settings");
                 run.Send(DownloadOk);
                 run.WaitFor("[Flow] DownloadConfig -> DownloadConfig");
             }

@@ -7,18 +7,10 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The store jobs, each run as a user runs the program.</summary>
-    public class StoreJobTests : IDisposable
+    public class StoreJobTests : DataFolderTest
     {
         const string Entry = "UIRoot/ArkUI_StoreEntry(Clone)/panel/";
         const string CarStore = "UIRoot/ArkUI_CarStoreNew(Clone)/panel/";
-        readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-
-        public void Dispose()
-        {
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
-        }
-
         /// <summary>A signed-in player opens the store tab and waits for its banner.</summary>
         HostRun AtStore()
         {
