@@ -137,15 +137,27 @@ namespace Host
             double quietSince = clock.Elapsed.TotalSeconds, end = quietSince + maxSeconds;
             while (clock.Elapsed.TotalSeconds < end && clock.Elapsed.TotalSeconds - quietSince < quietSeconds)
             {
-                Run(0.1);
+                Frame();
+                Thread.Sleep(5);
                 string now = Screen();
                 if (now != last)
                 {
+                    if (ScreenChanged != null)
+                        ScreenChanged(string.Join("\n", now.Split('\n').Except(last.Split('\n'))
+                            .Where(l => l.StartsWith(TextLine)).Select(l => "~ " + l.Substring(TextLine.Length).Replace(": ", " = "))));
                     last = now;
                     quietSince = clock.Elapsed.TotalSeconds;
                 }
             }
         }
+
+        const string TextLine = "  text   ";
+
+        /// <summary>
+        /// Raised while the game runs on after a command, with the texts each new screen changes
+        /// ("~ PATH = TEXT", e.g. a download's progress), before the settled screen is shown.
+        /// </summary>
+        public event Action<string> ScreenChanged;
 
         /// <summary>Every GameObject at the top of the loaded scenes, DontDestroyOnLoad ones included.</summary>
         static IEnumerable<GameObject> Roots()

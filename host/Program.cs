@@ -48,6 +48,11 @@ namespace Host
 
             using (var app = new GameApp(data, port, startServer, language))
             {
+                app.ScreenChanged += lines =>
+                {
+                    if (lines.Length > 0)
+                        System.Console.WriteLine(lines);
+                };
                 app.Boot();
                 app.Settle();
                 string shown = app.Screen();

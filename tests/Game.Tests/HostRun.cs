@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 
@@ -60,7 +61,7 @@ namespace Game.Tests
             get { lock (output) return output.ToString(); }
         }
 
-        /// <summary>Waits until the output since the last command holds the text; returns that output.</summary>
+        /// <summary>Waits until a line of the output since the last command holds the text; returns that output.</summary>
         public string WaitFor(string text, int seconds = 120)
         {
             DateTime end = DateTime.UtcNow.AddSeconds(seconds);
@@ -69,7 +70,8 @@ namespace Game.Tests
                 string since;
                 lock (output)
                     since = output.ToString(mark, output.Length - mark);
-                if (since.Contains(text))
+                // Only settled screens and log lines count, not the texts shown while a screen changes ("~ ...").
+                if (since.Split('\n').Where(l => !l.StartsWith("~ ")).Any(l => l.Contains(text)))
                     return since;
                 if (DateTime.UtcNow > end || process.HasExited)
                     throw new TimeoutException("no \"" + text + "\" in the output:\n" + since);

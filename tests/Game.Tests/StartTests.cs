@@ -48,6 +48,8 @@ namespace Game.Tests
                 string boot = run.WaitFor("== page Loading ==");
                 Assert.Contains("[Flow] CheckVersion -> UpdateBundle", boot);
                 FirstStartToLoginMenu(run);
+                Assert.Contains("/progressText = ", run.Output);
+                Assert.Contains("Downloading game resources", run.Output);
                 Assert.Contains("[Flow] LoadAsset -> LoginMenu", run.Output);
             }
             var cached = Directory.GetFiles(Path.Combine(data, "AssetBundles"), "*", SearchOption.AllDirectories)
