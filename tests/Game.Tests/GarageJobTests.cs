@@ -18,12 +18,10 @@ namespace Game.Tests
         const string RaceCars = Setting + "_raceCarSetting/_carRoot/";
         const string CarSelect = "UIRoot/ArkUI_CarSelect(Clone)/panel/_root/";
         const string OutfitList = "UIRoot/ArkUI_CarOutfitList(Clone)/panel/";
-        string StateFile { get { return Path.Combine(data, "server-state.json"); } }
-
         JObject Account(HostRun run)
         {
             run.Dispose();
-            return (JObject)JObject.Parse(File.ReadAllText(StateFile))["Accounts"][0];
+            return Account();
         }
 
         /// <summary>A signed-in player opens the lobby's game setting tab, which shows the race cars.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using System.Text;
 using System.Threading;
 
@@ -103,6 +104,15 @@ namespace Game.Tests
     public abstract class DataFolderTest : IDisposable
     {
         protected readonly string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>The server stand-in's state file in the data folder.</summary>
+        protected string StateFile { get { return Path.Combine(data, "server-state.json"); } }
+
+        /// <summary>The first account the server stand-in keeps in its state file.</summary>
+        protected JObject Account()
+        {
+            return (JObject)JObject.Parse(File.ReadAllText(StateFile))["Accounts"][0];
+        }
 
         public void Dispose()
         {

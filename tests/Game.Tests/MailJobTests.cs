@@ -30,10 +30,6 @@ namespace Game.Tests
                 return http.GetStringAsync(url).Result;
         }
 
-        static JObject Account(string dataDir)
-        {
-            return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "server-state.json")))["Accounts"][0];
-        }
 
         [Fact]
         public void J14_ANewPlayerReadsTheWelcomeMailClaimsItsGiftAndDeletesIt()
@@ -53,7 +49,7 @@ namespace Game.Tests
                 run.Send("click " + MailPop + "deleteBtn");
                 run.WaitFor("totalMailText: 0");
             }
-            JObject account = Account(data);
+            JObject account = Account();
             Assert.Empty(account["Mails"]);
             Assert.Equal(150, (int)account["Profile"]["diamond"]);
         }
@@ -94,7 +90,7 @@ namespace Game.Tests
         public void ReceiveAllReportsWhatItCouldNotGiveAndDeleteReadKeepsThoseMails()
         {
             var server = new GameServer.Server();
-            server.Start(0, Path.Combine(data, "server-state.json"));
+            server.Start(0, StateFile);
             try
             {
                 using (HostRun run = HostRun.AtLobby(Path.Combine(data, "player"), "--no-server", "--port", server.Port.ToString()))
@@ -122,7 +118,7 @@ namespace Game.Tests
                     run.WaitFor("totalMailText: 1");
                 }
                 server.Stop();
-                JObject saved = Account(data);
+                JObject saved = Account();
                 Assert.Equal("car01", (string)saved["Mails"].Single()["goods"][0]["id"]);
                 Assert.Equal(30, (int)saved["Profile"]["dd_coin"]);
                 Assert.Equal(150, (int)saved["Profile"]["diamond"]);

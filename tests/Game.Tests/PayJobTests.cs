@@ -15,10 +15,6 @@ namespace Game.Tests
     {
         const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
         const string Gacha = "UIRoot/ArkUI_Gacha(Clone)/panel/";
-        static JObject Account(string stateFile)
-        {
-            return (JObject)JObject.Parse(File.ReadAllText(stateFile))["Accounts"][0];
-        }
 
         /// <summary>
         /// From the lobby's diamond button: the first pack is bought, the pay page opens in the
@@ -39,7 +35,7 @@ namespace Game.Tests
         public void ADiamondPackPaidOnThePayPageGivesTheDiamonds()
         {
             var server = new GameServer.Server();
-            server.Start(0, Path.Combine(data, "server-state.json"));
+            server.Start(0, StateFile);
             try
             {
                 using (var run = HostRun.AtLobby(Path.Combine(data, "player"), "--no-server", "--port", server.Port.ToString()))
@@ -49,7 +45,7 @@ namespace Game.Tests
                     run.Send("screen");
                     run.WaitFor("Purchase completed!");
                     run.WaitFor("diamondText: 160");
-                    Assert.Equal(160, (int)Account(Path.Combine(data, "server-state.json"))["Profile"]["diamond"]);
+                    Assert.Equal(160, (int)Account()["Profile"]["diamond"]);
                 }
             }
             finally
@@ -68,7 +64,7 @@ namespace Game.Tests
                 run.WaitFor("\"ErrorCode\":100202");
                 Assert.Contains("diamondText: 100", run.WaitFor("diamondText: "));
                 Assert.DoesNotContain("Purchase completed!", run.Output);
-                Assert.Equal(100, (int)Account(Path.Combine(data, "server-state.json"))["Profile"]["diamond"]);
+                Assert.Equal(100, (int)Account()["Profile"]["diamond"]);
             }
         }
 
@@ -92,7 +88,7 @@ namespace Game.Tests
                 Assert.Contains("coinText: 1500", shown);
 
                 // Each card is a new car in the garage or, for a car owned already, DD coins.
-                JObject account = Account(Path.Combine(data, "server-state.json"));
+                JObject account = Account();
                 int newCars = ((JArray)account["Cars"]).Count - 3;
                 Assert.Equal(1500, (int)account["Profile"]["sdCoin"]);
                 Assert.InRange(newCars, 0, 2);

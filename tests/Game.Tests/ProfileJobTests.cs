@@ -23,11 +23,6 @@ namespace Game.Tests
         }
 
         /// <summary>The player's account as the server stand-in keeps it, read after the program has ended.</summary>
-        JObject Account()
-        {
-            return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(data, "server-state.json")))["Accounts"][0];
-        }
-
         [Fact]
         public void J6_TheProfileShowsTheDriverAndItsMenuButtonOpensTheHomeMenu()
         {

@@ -74,7 +74,7 @@ namespace Game.Tests
                 run.WaitFor("guestLoginBtn");
                 run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/guestLoginBtn");
                 string lobby = run.WaitFor("diamondText");
-                JObject profile = (JObject)((JArray)JObject.Parse(File.ReadAllText(Path.Combine(data, "server-state.json")))["Accounts"])[0]["Profile"];
+                JObject profile = (JObject)Account()["Profile"];
                 Assert.Contains("coinText: " + (int)profile["sdCoin"], lobby);
                 Assert.Contains("diamondText: " + (int)profile["diamond"], lobby);
             }

@@ -30,11 +30,6 @@ namespace Game.Tests
         }
 
         /// <summary>The player's account as the server stand-in saved it (read after the program has quit).</summary>
-        JObject Account()
-        {
-            return (JObject)JObject.Parse(File.ReadAllText(Path.Combine(data, "server-state.json")))["Accounts"][0];
-        }
-
         [Fact]
         public void J19_TheStoreHubLeadsToTheCarShopsAndItsBannerToTheCarOnSale()
         {
@@ -133,7 +128,7 @@ namespace Game.Tests
             var settings = GameServer.ServerSettings.Load();
             settings.Root["new_account"]["profile"]["dd_coin"] = 100;
             var server = new GameServer.Server(settings);
-            server.Start(0, Path.Combine(data, "server-state.json"));
+            server.Start(0, StateFile);
             try
             {
                 using (HostRun run = HostRun.AtLobby(Path.Combine(data, "player"), "--no-server", "--port", server.Port.ToString()))
@@ -155,7 +150,7 @@ namespace Game.Tests
             {
                 server.Stop();
             }
-            JObject account = (JObject)JObject.Parse(File.ReadAllText(Path.Combine(data, "server-state.json")))["Accounts"][0];
+            JObject account = Account();
             Assert.Equal(50, (int)account["Profile"]["dd_coin"]);
             Assert.Contains(account["Inventory"], i => (string)i["id"] == "PhotoFrame_02" && (int)i["type"] == 48);
         }
