@@ -201,6 +201,7 @@ namespace Host
             { "GameSettingUIHandler.tabs", new[] { "_shortcutToggle", "_raceCarToggle" } },
             { "TeamListUIHandler.tabs", new[] { "_teamListToggle", "_createTeamToggle" } },
             { "TeamMemberListUIHandler.tabs", new[] { "_memberToggle", "_pendingToggle" } },
+            { "LobbyUIHandler.bottomBar", new[] { "goToHomePageToggle", "goToSDHelperPageToggle", "goToTeamPageToggle", "goToStorePageToggle", "goToQRCodePageBtn" } },
             { "CarOutfitListUIHandler.slots", new[] { "outfitBtns" } },
             { "CarModifyUIHandler.categories", new[] { "outwardToggle", "outfitToggle" } },
             { "CarModifyUIHandler.outward", new[] { "paintToggle", "patternToggle", "stickerToggle", "windshieldToggle" } },
@@ -213,7 +214,7 @@ namespace Host
             return onOtherObject.Contains(owner.Name + "." + field);
         }
 
-        /// <summary>Buttons and toggles whose Inspector listener calls a handler method not named OnClick_/OnToggle_ ("Owner.field" → method).</summary>
+        /// <summary>Buttons and toggles whose Inspector listener calls a handler method not named OnClick_/OnToggle_ ("Owner.field" → method); a name that is no field of the owner gets a button of its own.</summary>
         static readonly Dictionary<string, string> listenerByField = new Dictionary<string, string>
         {
             { "GameSettingUIHandler._shortcutToggle", "OnChangeToShortcutSetting" },
@@ -223,6 +224,8 @@ namespace Host
             { "TeamPendingListUIObj._name", "ShowInfoWindow" },
             { "StoreEntryUIHandler.GiftCarBtn", "OnGiftCar" },
             { "VIPStoreUIHandler.VIPBtn", "OnConsumeProgress" },
+            { "ArcadeLoginUIHandler.showQRCodeBtn", "ShowQRCode" },
+            { "ArcadeLoginUIHandler.showScannerBtn", "ShowScanner" },
         };
 
         /// <summary>
@@ -374,6 +377,8 @@ namespace Host
                     if (listenerByField.TryGetValue(c.GetType().Name + "." + f.Name, out method))
                         InspectorListeners.Bind(f.GetValue(c) as GameObject ?? ((Component)f.GetValue(c)).gameObject, c, method, f.FieldType == typeof(Toggle));
                 }
+                foreach (var own in listenerByField.Where(e => e.Key.StartsWith(c.GetType().Name + ".") && SerializedFields(c).All(f => c.GetType().Name + "." + f.Name != e.Key)))
+                    InspectorListeners.Add(c.gameObject, own.Key.Substring(own.Key.IndexOf('.') + 1), c, own.Value);
                 if (closedByButton.Contains(c.GetType().Name))
                     InspectorListeners.Add(Panel(c.GetComponent<WindowHandler>()), "closeBtn", c.GetComponent<WindowHandler>(), "Hide");
             }

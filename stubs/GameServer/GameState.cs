@@ -42,6 +42,12 @@ namespace GameServer
 		public int GhostGold;
 		public int GhostSilver;
 		public int GhostCopper;
+		/// <summary>The player's last QR code for a cabinet to scan, and when it expires (unix seconds).</summary>
+		public string QRCode;
+		public long QRCodeExpire;
+		/// <summary>The arcade cabinet the player signed into by QR code, and when.</summary>
+		public string ArcadeDeviceArkId;
+		public long ArcadeLoginTime;
 
 		public string AppVersion;
 		public int AppChannel;

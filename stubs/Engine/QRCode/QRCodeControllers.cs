@@ -1,6 +1,8 @@
-// Stand-in for the QR code asset's controllers (global namespace): encoding answers with a blank texture; there
-// is no camera, so decoding reports a result only when SimulateScan is called while the decoder is working.
+// Stand-in for the QR code asset's controllers (global namespace). Encoding answers with a blank texture and shows
+// the encoded text under the encoder. The camera is a device: what it sees is the text typed into the input field
+// "camera" under the decoder, which the decoder hands on as the decoded result while it is working.
 using UnityEngine;
+using UnityEngine.UI;
 
 public class QRCodeEncodeController : MonoBehaviour
 {
@@ -9,12 +11,20 @@ public class QRCodeEncodeController : MonoBehaviour
 
 	public string LastEncoded { get; private set; }
 
-	// Returns 0 when encoded (the texture is a blank placeholder), -1 for empty content.
+	// Returns 0 when encoded (the texture is a blank placeholder, the text is shown under the encoder), -1 for
+	// empty content.
 	public int Encode(string valueStr)
 	{
 		if (string.IsNullOrEmpty(valueStr))
 			return -1;
 		LastEncoded = valueStr;
+		Transform shown = transform.Find("encoded");
+		if (shown == null)
+		{
+			shown = new GameObject("encoded", typeof(RectTransform), typeof(Text)).transform;
+			shown.SetParent(transform, false);
+		}
+		shown.GetComponent<Text>().text = valueStr;
 		Texture2D tex = new Texture2D(256, 256, TextureFormat.RGBA32, false);
 		if (onQREncodeFinished != null)
 			onQREncodeFinished(tex);
@@ -38,16 +48,20 @@ public class QRCodeDecodeController : MonoBehaviour
 	public void Reset() { m_Decoded = false; }
 	public void SetColorThreshold(float threshold) { ColorThreshold = threshold; }
 
-	// Stands in for the camera seeing a code: reported once until Reset, and only while working.
-	public bool SimulateScan(string text)
+	void Awake()
 	{
-		if (!m_Working || m_Decoded || !isActiveAndEnabledNow())
-			return false;
+		var camera = new GameObject("camera", typeof(RectTransform), typeof(InputField));
+		camera.transform.SetParent(transform, false);
+		camera.GetComponent<InputField>().onEndEdit.AddListener(See);
+	}
+
+	// The camera sees a code: reported once until Reset, and only while working.
+	void See(string text)
+	{
+		if (!m_Working || m_Decoded || string.IsNullOrEmpty(text))
+			return;
 		m_Decoded = true;
 		if (onQRScanFinished != null)
 			onQRScanFinished(text);
-		return true;
 	}
-
-	bool isActiveAndEnabledNow() { return enabled && gameObject.activeInHierarchy; }
 }
