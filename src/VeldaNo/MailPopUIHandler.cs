@@ -118,7 +118,18 @@ namespace VeldaNo
                 {
                     goods += "\n";
                 }
-                goods += ISingleton<UIConfigMgr>.Inst.ItemTypeTextConfig.GetText(((int)item.ItemType).ToString()) + " " + item.ID + " x" + item.ItemCount;
+                // Named as the rest of the mail code names goods: a currency's name is a format
+                // that takes the count; any other item shows its type and name.
+                BaseUIConfigHandler itemConfig = ISingleton<UIConfigMgr>.Inst.GetItemConfigHandler(item.ItemType);
+                string name = itemConfig == null ? item.ID : itemConfig.GetName(item.ID);
+                if (item.ItemType == ItemType.Diamond || item.ItemType == ItemType.SdCoin || item.ItemType == ItemType.DdCoin)
+                {
+                    goods += string.Format(name, item.ItemCount);
+                }
+                else
+                {
+                    goods += ISingleton<UIConfigMgr>.Inst.ItemTypeTextConfig.GetText(((int)item.ItemType).ToString()) + " " + name + " x" + item.ItemCount;
+                }
             }
             goodsText.text = goods;
 

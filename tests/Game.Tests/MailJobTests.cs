@@ -38,10 +38,13 @@ namespace Game.Tests
             {
                 OpenFromHomeMenu(run, "_mailButton", "Mail");
                 run.WaitFor("titleText: Welcome, driver!");
+                run.Send("click " + Mail + "panel/infoBtn");
+                Assert.Contains("_contentText: Mails are kept for a limited time.", run.WaitFor("_title: About the mailbox"));
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_button_Close");
                 run.Send("click " + Mail + "panel/root/Prefab(Clone)/openBtn");
                 string pop = run.WaitFor("goodsText:");
                 Assert.Contains("contentText: Thank you for joining.", pop);
-                Assert.Contains("goodsText: Diamonds Diamond x50 / SD coins SdCoin x1000", pop);
+                Assert.Contains("goodsText: 50 diamonds / 1000 SD coins", pop);
 
                 run.Send("click " + MailPop + "receiveAnnexBtn");
                 Assert.Contains("50 diamonds / 1000 SD coins", run.WaitFor("diamondText: 150"));
@@ -116,6 +119,8 @@ namespace Game.Tests
                     run.WaitFor("The mail has been deleted.");
                     run.Send(PopOk);
                     run.WaitFor("totalMailText: 1");
+                    run.Send("click " + Mail + "panel/root/Prefab(Clone)/openBtn");
+                    run.WaitFor("goodsText: Car Car 01 x30");
                 }
                 server.Stop();
                 JObject saved = Account();

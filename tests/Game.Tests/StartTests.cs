@@ -86,5 +86,20 @@ namespace Game.Tests
                 Assert.Contains("/game/ark/oldPlayerLogin", lobby);
             }
         }
+
+        /// <summary>Sign-out asks first; confirmed, the game starts again on a login page that offers the guest sign-in.</summary>
+        [Fact]
+        public void ASignedInPlayerSignsOutAfterTheQuestion()
+        {
+            using (HostRun.AtLobby(data)) { }
+            using (var run = new HostRun(data))
+            {
+                run.WaitFor("logoutBtn");
+                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/logoutBtn");
+                run.WaitFor("_contentText: Are you sure you want to sign out?");
+                run.Send(DownloadOk);
+                Assert.Contains("[Flow] WaitReset -> Reset", run.WaitFor("guestLoginBtn"));
+            }
+        }
     }
 }

@@ -68,6 +68,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithoutEnoughSDCoinsTheCarIsNotBoughtAndTheTextSaysSo()
+        {
+            using (HostRun run = AtStore())
+            {
+                OpenCarStore(run);
+                run.Send("toggle " + CarStore + "carProductRoot/Prefab(Clone)#2/toggle");
+                run.WaitFor(CarStore + "curCarInfoUI/NameText: Car 05");
+                run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
+                run.WaitFor("Choose how to pay");
+                run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/_btnL");
+                Assert.DoesNotContain("appCmd_BuyItem", run.WaitFor("_contentText: Not enough SD coins."));
+            }
+            Assert.DoesNotContain(Account()["Cars"], c => (string)c["ModelName"] == "car05");
+        }
+
+        [Fact]
         public void J23_APlayerBuysAPhotoFrameAndPutsItOn()
         {
             const string Frames = "UIRoot/ArkUI_SpecialStore(Clone)/panel/HeadBoxStoreUIHandler/";
