@@ -144,7 +144,7 @@ namespace Host
                 {
                     if (ScreenChanged != null)
                         ScreenChanged(string.Join("\n", now.Split('\n').Except(last.Split('\n'))
-                            .Where(l => l.StartsWith(TextLine)).Select(l => "~ " + l.Substring(TextLine.Length).Replace(": ", " = "))));
+                            .Where(l => l.StartsWith(TextLine)).Select(l => "~ " + ChangedText(l.Substring(TextLine.Length)))));
                     last = now;
                     quietSince = clock.Elapsed.TotalSeconds;
                 }
@@ -152,6 +152,13 @@ namespace Host
         }
 
         const string TextLine = "  text   ";
+
+        /// <summary>A screen's "PATH: TEXT" as "PATH = TEXT"; the text keeps its own ": ".</summary>
+        static string ChangedText(string line)
+        {
+            int separator = line.IndexOf(": ", StringComparison.Ordinal);
+            return line.Substring(0, separator) + " = " + line.Substring(separator + 2);
+        }
 
         /// <summary>
         /// Raised while the game runs on after a command, with the texts each new screen changes
@@ -251,7 +258,7 @@ namespace Host
 
         /// <summary>
         /// Carries out one typed command (click PATH, toggle PATH, type PATH TEXT, wait SECONDS,
-        /// screen) and lets the game run on; returns what it has to say, or null for "quit".
+        /// screen, back) and lets the game run on; returns what it has to say, or null for "quit".
         /// </summary>
         public string Do(string line)
         {
@@ -276,8 +283,15 @@ namespace Host
                 Settle();
                 return Screen();
             }
+            if (verb == "back")
+            {
+                // The phone's back key, which Unity reports as Escape.
+                Input.PressKey(KeyCode.Escape);
+                Settle();
+                return Screen();
+            }
             if (words.Length < 2 || (verb == "type" && words.Length < 3))
-                return "usage: click PATH | toggle PATH | type PATH TEXT | wait SECONDS | screen | quit\n";
+                return "usage: click PATH | toggle PATH | type PATH TEXT | wait SECONDS | screen | back | quit\n";
             GameObject target = Find(words[1]);
             if (target == null)
                 return "nothing visible at " + words[1] + "\n";

@@ -151,7 +151,8 @@ namespace Host
             "ClothingExchangeStoreUIHandler", "CDAlbumExchangeStoreUIHandler", "HeadBoxExchangeStoreUIHandler", "SecretaryPerformExchangeStoreUIHandler", "SecretarySkinExchangeStoreUIHandler", "BufferExchangeStoreUIHandler", "SpecialExchangeStoreUIHandler" };
 
         /// <summary>Parts that a page shows only on demand ("Owner.field"), e.g. a web view's panel; they start hidden.</summary>
-        static readonly string[] fieldsHiddenAtStart = { "NewsUIHandler.webviewPanel16x9", "NewsUIHandler.webviewPanel4x3", "RankUIHandler.webviewPanel" };
+        static readonly string[] fieldsHiddenAtStart = { "NewsUIHandler.webviewPanel16x9", "NewsUIHandler.webviewPanel4x3", "RankUIHandler.webviewPanel",
+            "LobbyUIHandler.GoBackThisPageFirstPageBtns" };
 
         /// <summary>Controls that sit on their component's own object ("Owner.field"), e.g. a card that is its own button.</summary>
         static readonly string[] onOwnObject = { "CarSelectUI._carButton", "FilterSelectListUIObj._toggle" };
@@ -190,6 +191,19 @@ namespace Host
             { "NewsUIHandler.webviewPanel16x9", new[] { "webviewRoot16x9", "webViewTitle16x9", "closeWebviewBtn16x9" } },
             { "NewsUIHandler.webviewPanel4x3", new[] { "webviewRoot4x3", "webViewTitle4x3", "closeWebviewBtn4x3" } },
             { "RankUIHandler.webviewPanel", new[] { "webviewRoot", "closeWebviewBtn" } },
+            { "CommonMsgPopUIHandler._btnL_UI", new[] { "_btnL" } },
+            { "CommonMsgPopUIHandler._btnR_UI", new[] { "_btnR" } },
+            { "CommonMsgPopUIHandler._input_MultiLineRoot", new[] { "_input_MultiLine", "_input_MultiLine_CharacterNum" } },
+            { "GachaUIHandler._btnArea", new[] { "_btnRoot_1", "_btnRoot_10" } },
+            { "GachaUIHandler._btnRoot_1", new[] { "_currencyIcon_1", "_price_1" } },
+            { "GachaUIHandler._btnRoot_10", new[] { "_currencyIcon_10", "_price_10" } },
+            { "BaseFilterUI.RootPanel", new[] { "ContentListPanel" } },
+        };
+
+        /// <summary>Scroll views whose content is another field's object ("Owner.scrollView" → the content's field), e.g. where a list's rows are made.</summary>
+        static readonly Dictionary<string, string> scrollContentByField = new Dictionary<string, string>
+        {
+            { "CarStorePaintListUI.paintScrollViewSnap", "paintRoot" },
         };
 
         /// <summary>
@@ -199,6 +213,7 @@ namespace Host
         static readonly Dictionary<string, string[]> toggleGroups = new Dictionary<string, string[]>
         {
             { "GameSettingUIHandler.tabs", new[] { "_shortcutToggle", "_raceCarToggle" } },
+            { "LobbyUIHandler.tabs", new[] { "goToHomePageToggle", "goToSDHelperPageToggle", "goToTeamPageToggle", "goToStorePageToggle", "goToQRCodePageBtn" } },
             { "TeamListUIHandler.tabs", new[] { "_teamListToggle", "_createTeamToggle" } },
             { "TeamMemberListUIHandler.tabs", new[] { "_memberToggle", "_pendingToggle" } },
             { "CarOutfitListUIHandler.slots", new[] { "outfitBtns" } },
@@ -206,6 +221,12 @@ namespace Host
             { "CarModifyUIHandler.outward", new[] { "paintToggle", "patternToggle", "stickerToggle", "windshieldToggle" } },
             { "CarModifyUIHandler.outfit", new[] { "headLightToggle", "tailLightToggle", "wheelToggle", "wingToggle", "ledPatternToggle", "ledColorToggle",
                 "licensePlateToggle", "speedometerToggle", "tachometerToggle" } },
+        };
+
+        /// <summary>Lists whose rows' toggles share a ToggleGroup on the rows' parent ("Owner.poolField" → the row's toggle field).</summary>
+        static readonly Dictionary<string, string> rowToggleGroups = new Dictionary<string, string>
+        {
+            { "SelectListUIHandler._pool_ListObj", "_toggle" },
         };
 
         static bool OnOtherObject(Type owner, string field)
@@ -225,6 +246,12 @@ namespace Host
             { "VIPStoreUIHandler.VIPBtn", "OnConsumeProgress" },
         };
 
+        /// <summary>Buttons of an array whose Inspector listeners call a handler method with a string argument ("Owner.field" → the method, then each button's argument in order).</summary>
+        static readonly Dictionary<string, string[]> listenerWithArgumentByField = new Dictionary<string, string[]>
+        {
+            { "LobbyUIHandler.GoBackThisPageFirstPageBtns", new[] { "GoBackThisPageFirstPage", "Profile", "GameSetting", "Team", "Store" } },
+        };
+
         /// <summary>
         /// OnClick_/OnToggle_ methods whose control is a field not named after them ("Owner.method" →
         /// field); a list's pool field puts the control in each row, so the row is the control's parent.
@@ -233,6 +260,8 @@ namespace Host
         {
             { "GachaEntryUIHandler.OnClick_EnterGacha", "_gamePool" },
             { "SelectListUIObj.OnToggle", "_toggle" },
+            { "SelectListUIObj.OnClick_Locked", "_lockedRoot" },
+            { "SelectListUIHandler.OnClick_BackBtn", "_pageTitleUI.BackBtn" },
             { "GachaUIHandler.OnClick_StartGacha1", "_btnRoot_1" },
             { "GachaUIHandler.OnClick_StartGacha10", "_btnRoot_10" },
             { "GachaUIHandler.OnClick_Skip", "_skipBtnRoot" },
@@ -282,6 +311,7 @@ namespace Host
             { "SpecialExchangeStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
             { "CarStyleFilterUI.FilterAry", "[{Style:-1,NameKey:'Style0'},{Style:0,NameKey:'Style1'},{Style:1,NameKey:'Style2'},{Style:2,NameKey:'Style3'},{Style:3,NameKey:'Style4'}]" },
             { "BuyDiamondStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
+            { "CarStorePaintListUI/ScrollViewSnap.pageSelectionContainer", "null" },
         };
 
         /// <summary>Pages whose window opens with a tween (page asset → its seconds); the others open at once.</summary>
@@ -346,7 +376,8 @@ namespace Host
             foreach (MonoBehaviour c in GameComponents(root))
             {
                 foreach (FieldInfo f in SerializedFields(c).Where(f => fieldsHiddenAtStart.Contains(c.GetType().Name + "." + f.Name)))
-                    ObjectOf(f.GetValue(c)).SetActive(false);
+                foreach (object part in f.GetValue(c) as Array ?? new[] { f.GetValue(c) })
+                    ObjectOf(part).SetActive(false);
             }
             foreach (WindowHandler window in root.GetComponentsInChildren<WindowHandler>(true))
                 PutContentUnderPanel(window);
@@ -373,6 +404,12 @@ namespace Host
                     string method;
                     if (listenerByField.TryGetValue(c.GetType().Name + "." + f.Name, out method))
                         InspectorListeners.Bind(f.GetValue(c) as GameObject ?? ((Component)f.GetValue(c)).gameObject, c, method, f.FieldType == typeof(Toggle));
+                    string[] call;
+                    if (listenerWithArgumentByField.TryGetValue(c.GetType().Name + "." + f.Name, out call))
+                    {
+                        for (int i = 0; i < ((Array)f.GetValue(c)).Length; i++)
+                            InspectorListeners.Bind(ObjectOf(((Array)f.GetValue(c)).GetValue(i)), c, call[0], false, call[i + 1]);
+                    }
                 }
                 if (closedByButton.Contains(c.GetType().Name))
                     InspectorListeners.Add(Panel(c.GetComponent<WindowHandler>()), "closeBtn", c.GetComponent<WindowHandler>(), "Hide");
@@ -474,11 +511,20 @@ namespace Host
             foreach (FieldInfo f in SerializedFields(c))
             {
                 string[] content;
-                if (!contentUnder.TryGetValue(c.GetType().Name + "." + f.Name, out content))
+                if (!contentUnder.TryGetValue(c.GetType().Name + "." + f.Name, out content) && !contentUnder.TryGetValue(f.DeclaringType.Name + "." + f.Name, out content))
                     continue;
                 Transform holder = ObjectOf(f.GetValue(c)).transform;
                 foreach (string name in content)
                     ObjectOf(SerializedFields(c).First(x => x.Name == name).GetValue(c)).transform.SetParent(holder, false);
+            }
+            foreach (FieldInfo f in SerializedFields(c))
+            {
+                string contentField;
+                if (!scrollContentByField.TryGetValue(c.GetType().Name + "." + f.Name, out contentField))
+                    continue;
+                ScrollRect scroll = ObjectOf(f.GetValue(c)).GetComponent<ScrollRect>();
+                UnityEngine.Object.DestroyImmediate(scroll.content.gameObject);
+                scroll.content = (RectTransform)ObjectOf(SerializedFields(c).First(x => x.Name == contentField).GetValue(c)).transform;
             }
         }
 
@@ -494,6 +540,16 @@ namespace Host
                     foreach (Toggle toggle in TogglesOf(SerializedFields(c).First(f => f.Name == name).GetValue(c)))
                         toggle.group = group;
                 }
+            }
+            foreach (FieldInfo f in SerializedFields(c))
+            {
+                string toggleField;
+                if (!rowToggleGroups.TryGetValue(c.GetType().Name + "." + f.Name, out toggleField))
+                    continue;
+                GameObject row = ((GamePool)f.GetValue(c)).Prefab;
+                ToggleGroup group = row.transform.parent.gameObject.AddComponent<ToggleGroup>();
+                MonoBehaviour part = row.GetComponents<MonoBehaviour>().First(m => SerializedFields(m).Any(x => x.Name == toggleField));
+                ((Toggle)SerializedFields(part).First(x => x.Name == toggleField).GetValue(part)).group = group;
             }
         }
 
@@ -544,6 +600,8 @@ namespace Host
     {
         public MonoBehaviour Target;
         public string Method;
+        /// <summary>The string the listener passes, if it passes one.</summary>
+        public string Argument;
 
         void Awake()
         {
@@ -552,7 +610,7 @@ namespace Host
             if (toggle != null)
                 toggle.onValueChanged.AddListener(isOn => method.Invoke(Target, method.GetParameters().Length == 0 ? new object[0] : new object[] { isOn }));
             else
-                GetComponent<Button>().onClick.AddListener(() => method.Invoke(Target, method.GetParameters().Select(p => p.DefaultValue).ToArray()));
+                GetComponent<Button>().onClick.AddListener(() => method.Invoke(Target, Argument != null ? new object[] { Argument } : method.GetParameters().Select(p => p.DefaultValue).ToArray()));
         }
 
         /// <summary>
@@ -572,6 +630,14 @@ namespace Host
                     continue;
                 string key = Normalize(m.Name.Substring(click ? "OnClick".Length : "OnToggle".Length));
                 string named = PrefabContent.FieldOfListener(handler.GetType(), m.Name);
+                if (named != null && named.Contains("."))
+                {
+                    // A control that a part of the handler holds ("part.Field"), e.g. its title bar's back button.
+                    string[] names = named.Split('.');
+                    object part = PrefabContent.SerializedFields(handler).First(f => f.Name == names[0]).GetValue(handler);
+                    Bind(((Component)part.GetType().GetField(names[1]).GetValue(part)).gameObject, handler, m.Name, toggle);
+                    continue;
+                }
                 GameObject target = null;
                 foreach (FieldInfo f in PrefabContent.SerializedFields(handler))
                 {
@@ -607,7 +673,7 @@ namespace Host
             Bind(go, target, method, toggle);
         }
 
-        public static void Bind(GameObject go, MonoBehaviour target, string method, bool toggle)
+        public static void Bind(GameObject go, MonoBehaviour target, string method, bool toggle, string argument = null)
         {
             if (!toggle && go.GetComponent<Button>() == null)
                 go.AddComponent<Button>();
@@ -616,6 +682,7 @@ namespace Host
             InspectorListeners listener = go.AddComponent<InspectorListeners>();
             listener.Target = target;
             listener.Method = method;
+            listener.Argument = argument;
         }
 
         static string Normalize(string name)

@@ -57,7 +57,7 @@ namespace Host
                 app.Settle();
                 string shown = app.Screen();
                 System.Console.WriteLine(shown);
-                System.Console.WriteLine("commands: click PATH | toggle PATH | type PATH TEXT | wait SECONDS | screen | quit");
+                System.Console.WriteLine("commands: click PATH | toggle PATH | type PATH TEXT | wait SECONDS | screen | back | quit");
                 while (!lines.IsCompleted)
                 {
                     string line;

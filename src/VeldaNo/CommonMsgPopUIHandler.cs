@@ -416,8 +416,6 @@ namespace VeldaNo
             _button_Black.onClick.RemoveAllListeners();
             _blockBtn.onClick.RemoveAllListeners();
             _contentBlockBtn.onClick.RemoveAllListeners();
-            // The background buttons only close the window when closeIfClickBlack is set.
-            // Otherwise clicking them does nothing, because their listeners were just cleared.
             if (closeIfClickBlack)
             {
                 if (onClick_Close != null)
@@ -425,18 +423,18 @@ namespace VeldaNo
                     _button_Black.onClick.AddListener(onClick_Close);
                 }
                 _button_Black.onClick.AddListener(Hide);
+            }
 
-                // 如果目前沒有任何按鈕，按空白處這個視窗就會直接關閉。
-                if (string.IsNullOrEmpty(btnL_text) && string.IsNullOrEmpty(btnR_text) && !hasClose)
+            // 如果目前沒有任何按鈕，按空白處這個視窗就會直接關閉。
+            if (string.IsNullOrEmpty(btnL_text) && string.IsNullOrEmpty(btnR_text) && !hasClose)
+            {
+                if (onClick_Close != null)
                 {
-                    if (onClick_Close != null)
-                    {
-                        _blockBtn.onClick.AddListener(onClick_Close);
-                        _contentBlockBtn.onClick.AddListener(onClick_Close);
-                    }
-                    _blockBtn.onClick.AddListener(Hide);
-                    _contentBlockBtn.onClick.AddListener(Hide);
+                    _blockBtn.onClick.AddListener(onClick_Close);
+                    _contentBlockBtn.onClick.AddListener(onClick_Close);
                 }
+                _blockBtn.onClick.AddListener(Hide);
+                _contentBlockBtn.onClick.AddListener(Hide);
             }
 
             // 沒有按鈕的時候把按鈕區域關掉。

@@ -48,7 +48,7 @@ namespace Game.Tests
         {
             var run = new HostRun(dataDir, options);
             run.WaitFor("The first start needs to download the game resources");
-            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
             run.WaitFor("guestLoginBtn");
             run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/guestLoginBtn");
             run.WaitFor("UIRoot/DailyRewardMsg/panel/closeBtn");

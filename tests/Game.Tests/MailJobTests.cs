@@ -12,7 +12,7 @@ namespace Game.Tests
     {
         const string Mail = "UIRoot/ArkUI_Mail(Clone)/";
         const string MailPop = "UIRoot/ArkUI_MailPop(Clone)/panel/";
-        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
+        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR";
         /// <summary>Profile's menu button, then one of the home menu's buttons.</summary>
         static string OpenFromHomeMenu(HostRun run, string button, string page)
         {

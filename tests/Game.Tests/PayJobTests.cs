@@ -13,7 +13,7 @@ namespace Game.Tests
     /// </summary>
     public class PayJobTests : DataFolderTest
     {
-        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
+        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR";
         const string Gacha = "UIRoot/ArkUI_Gacha(Clone)/panel/";
 
         /// <summary>
@@ -78,8 +78,8 @@ namespace Game.Tests
                 run.Send("click UIRoot/ArkUI_StoreEntry(Clone)/panel/EggBtn_ButtonRemind_Button");
                 run.WaitFor("_gamePool/00/OnClick_EnterGacha");
                 run.Send("click UIRoot/ArkUI_GachaEntry(Clone)/_gamePool/00/OnClick_EnterGacha");
-                run.WaitFor(Gacha + "_price_10: 9000");
-                run.Send("click " + Gacha + "_btnRoot_10");
+                run.WaitFor(Gacha + "_btnArea/_btnRoot_10/_price_10: 9000");
+                run.Send("click " + Gacha + "_btnArea/_btnRoot_10");
                 run.WaitFor("Pay 9000 SD coins?");
                 run.Send(PopOk);
                 run.WaitFor(Gacha + "_skipBtnRoot");

@@ -48,11 +48,11 @@ namespace Game.Tests
                 run.Send("click " + Profile + "_nameEditButton");
                 run.WaitFor(Pop + "_contentText: Rename cards held：1");
                 run.Send("type " + Pop + "_input_SingleLine Speedy");
-                run.Send("click " + Pop + "_btnR");
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
                 run.WaitFor(Pop + "_contentText: The driver name was changed!");
                 run.WaitFor(Profile + "_nameText: Speedy(Guest)");
 
-                run.Send("click " + Pop + "_btnR");
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
                 run.Send("click " + Profile + "_nameEditButton");
                 run.WaitFor(Pop + "_contentText: You have no rename card.");
             }
@@ -70,7 +70,7 @@ namespace Game.Tests
                 run.Send("click " + Profile + "_nameEditButton");
                 run.WaitFor(Pop + "_contentText: Rename cards held：1");
                 run.Send("type " + Pop + "_input_SingleLine admin");
-                run.Send("click " + Pop + "_btnR");
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
                 run.Send("click " + Pop + "_button_Close");
                 run.WaitFor(Pop + "_contentText: The name contains a word that is not allowed.");
                 Assert.DoesNotContain("appCmd_UseConsumeItem", run.Output);
@@ -137,7 +137,7 @@ namespace Game.Tests
                 run.WaitFor(Items + "_root/Prefab(Clone)/_nameText: SD coin boost");
                 run.Send("click " + Items + "_root/Prefab(Clone)/_button");
                 run.WaitFor(Pop + "_contentText: Earn 50% more SD coins in races.");
-                run.Send("click " + Pop + "_btnR");
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
                 run.WaitFor("[appCmd_SetConsumeItem]: {\"status\":true");
                 run.Send("click " + Items + "_closeBtn");
                 run.Send(BackToProfile);
@@ -159,13 +159,13 @@ namespace Game.Tests
                 run.WaitFor(Items + "_root/Prefab(Clone)#3/_nameText: Car level 30 card");
                 run.Send("click " + Items + "_root/Prefab(Clone)#3/_button");
                 run.WaitFor(Pop + "_contentText: Raises one car to level 30.");
-                run.Send("click " + Pop + "_btnR");
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
                 run.WaitFor("_nameText: Car 01");
                 run.Send("click " + Cars + "Prefab(Clone)");
                 run.WaitFor(Pop + "_contentText: Raise Car 01 to level 30?");
-                run.Send("click " + Pop + "_btnR");
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
                 run.WaitFor(Pop + "_contentText: The item was used!");
-                run.Send("click " + Pop + "_btnR");
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
                 string items = run.WaitFor(Items + "_root/Prefab(Clone)#3/_nameText: Partner top level card");
                 Assert.DoesNotContain("Car level 30 card", items.Substring(items.LastIndexOf("== page Item ==")));
             }

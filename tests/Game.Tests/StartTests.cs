@@ -9,7 +9,7 @@ namespace Game.Tests
     /// <summary>The jobs of the start, each run as a user runs the program.</summary>
     public class StartTests : DataFolderTest
     {
-        const string DownloadOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
+        const string DownloadOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR";
         [Fact]
         public void BootWalksTheFlowFromInitThroughSetLanguage()
         {
@@ -84,6 +84,54 @@ namespace Game.Tests
                 run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterLobbyBtn");
                 string lobby = run.WaitFor("== page Lobby ==");
                 Assert.Contains("/game/ark/oldPlayerLogin", lobby);
+            }
+        }
+
+        const string Lobby = "UIRoot/ArkUI_Lobby(Clone)/panel/";
+
+        /// <summary>The bottom bar's tabs switch each other off, so each opens its page again; a tab's first-page button leaves the pages opened from it.</summary>
+        [Fact]
+        public void EachLobbyTabOpensItsPageAgainAndTheFirstPageButtonGoesBackToIt()
+        {
+            using (HostRun run = HostRun.AtLobby(data))
+            {
+                run.Send("toggle " + Lobby + "goToStorePageToggle_Toggle");
+                run.WaitFor("== page StoreEntry ==");
+                run.Send("toggle " + Lobby + "goToTeamPageToggle");
+                run.WaitFor("== page TeamList ==");
+                run.Send("toggle " + Lobby + "goToStorePageToggle_Toggle");
+                run.WaitFor("== page StoreEntry ==");
+
+                run.Send("click UIRoot/ArkUI_StoreEntry(Clone)/panel/CarBtn_ButtonRemind_Button");
+                run.WaitFor("== page StoreNew ==");
+                run.Send("click UIRoot/ArkUI_StoreNew(Clone)/panel/buyCarBtn_ButtonRemind_Button");
+                run.WaitFor("== page CarStoreNew ==");
+                run.Send("click " + Lobby + "GoBackThisPageFirstPageBtns_3");
+                string store = run.WaitFor("== page StoreEntry ==");
+                Assert.DoesNotContain("== page StoreNew ==", store);
+
+                run.Send("toggle " + Lobby + "goToHomePageToggle_Toggle");
+                run.WaitFor("== page Profile ==");
+            }
+        }
+
+        [Fact]
+        public void TheBackKeyGoesBackAPageAndOnTheFirstPageAsksToQuit()
+        {
+            using (HostRun run = HostRun.AtLobby(data))
+            {
+                run.WaitFor("== page Profile ==");
+                run.Send("click UIRoot/ArkUI_Profile(Clone)/panel/_itemButton");
+                run.WaitFor("== page Item ==");
+                run.Send("back");
+                string profile = run.WaitFor("== page Profile ==");
+                Assert.DoesNotContain("== page Item ==", profile);
+
+                run.Send("back");
+                run.WaitFor("Do you want to quit the game?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnL_UI/_btnL");
+                string after = run.WaitFor("== page Profile ==");
+                Assert.DoesNotContain("quit the game", after);
             }
         }
     }

@@ -47,23 +47,24 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_APlayerBuysACarWithSDCoins()
+        public void J20_APlayerBuysACarInItsSecondPaintWithSDCoins()
         {
             using (HostRun run = AtStore())
             {
                 OpenCarStore(run);
+                run.Send("click " + CarStore + "curCarPaintListUI/paintRoot/Prefab(Clone)#2/button");
                 run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
                 run.WaitFor("Choose how to pay");
                 run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/_btnL");
                 run.WaitFor("Pay 8000 SD coins?");
-                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
                 run.WaitFor("Purchase completed!");
                 run.WaitFor("coinText: 2500");
             }
 
             JObject account = Account();
             JObject car = (JObject)account["Cars"].Single(c => (string)c["ModelName"] == "car04");
-            Assert.Equal("car04_paint01", (string)car["OutfitCurrent"]["Paint"]);
+            Assert.Equal("car04_paint02", (string)car["OutfitCurrent"]["Paint"]);
             Assert.Equal(2500, (int)account["Profile"]["sdCoin"]);
         }
 
@@ -79,9 +80,9 @@ namespace Game.Tests
                 run.WaitFor(Frames + "buyConfirmUI/buyConfirmBtn");
                 run.Send("click " + Frames + "buyConfirmUI/buyConfirmBtn");
                 run.WaitFor("Buy Gold frame?");
-                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
                 run.WaitFor("Put on Gold frame now?");
-                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
                 run.WaitFor("[appCmd_ChangeItem]: {\"status\":true");
             }
 
@@ -100,7 +101,7 @@ namespace Game.Tests
                 run.WaitFor(Props + "VIPStoreUIHandler/buyConfirmUI/buyConfirmBtn");
                 run.Send("click " + Props + "VIPStoreUIHandler/buyConfirmUI/buyConfirmBtn");
                 run.WaitFor("Buy 30-day VIP card?");
-                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
                 run.WaitFor("Purchase completed!");
                 run.WaitFor("VIPStoreUIHandler/VIPTime: 29 days left");
                 run.Send("click " + Props + "VIPStoreUIHandler/VIPBtn");
@@ -141,7 +142,7 @@ namespace Game.Tests
                     run.WaitFor(Frames + "buyConfirmUI/ddCoinText: 50");
                     run.Send("click " + Frames + "buyConfirmUI/buyConfirmBtn");
                     run.WaitFor("Buy Silver frame?");
-                    run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                    run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
                     run.WaitFor("Purchase completed!");
                     run.WaitFor("ArkUI_Lobby(Clone)/panel/ddCoinText: 50");
                 }

@@ -10,7 +10,7 @@ namespace Game.Tests
     public class TeamJobTests : IDisposable
     {
         const string TeamList = "UIRoot/ArkUI_TeamList(Clone)/";
-        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
+        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR";
         readonly string root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         readonly GameServer.Server server;
 
@@ -108,7 +108,7 @@ namespace Game.Tests
                 leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_ModifyTeamName");
                 leader.WaitFor("Rename the team");
                 leader.Send("type " + Pop + "_input_SingleLine Drifts");
-                leader.Send("click " + Pop + "_btnR");
+                leader.Send("click " + Pop + "_btnR_UI/_btnR");
                 string main = leader.WaitFor("_teamName: Drifts");
                 Assert.Contains("diamondText: 600", main);
                 leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamSetting");
@@ -118,7 +118,7 @@ namespace Game.Tests
                 Assert.Equal(1, (int)Team()["setting"]["join_type"]);
                 leader.Send("click " + Setting + "OnClick_QuitTeam");
                 leader.WaitFor("Leave the team?");
-                leader.Send("click " + Pop + "_btnR");
+                leader.Send("click " + Pop + "_btnR_UI/_btnR");
                 leader.WaitFor("== page TeamList ==");
             }
             Assert.Empty(State()["Teams"]);

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Input / Touch / KeyCode (Unity engine): no device is attached, so nothing is pressed or touched.
+// Stand-in for UnityEngine.Input / Touch / KeyCode (Unity engine): no device is attached, so nothing is touched; a key is down only
+// when the host presses it (PressKey).
 namespace UnityEngine
 {
 	public enum TouchPhase
@@ -43,6 +44,16 @@ namespace UnityEngine
 		public static Touch GetTouch(int index) { throw new System.ArgumentException("Index out of bounds."); }
 		public static float GetAxis(string axisName) { return 0f; }
 		public static bool GetButtonDown(string buttonName) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		static KeyCode s_PressedKey;
+		static int s_PressedFrame = -1;
+
+		/// <summary>The device presses a key (the host's typed `back` is the phone's back key, Escape): it is down in the next frame only.</summary>
+		public static void PressKey(KeyCode key)
+		{
+			s_PressedKey = key;
+			s_PressedFrame = Time.frameCount + 1;
+		}
+
+		public static bool GetKeyDown(KeyCode key) { return key == s_PressedKey && Time.frameCount == s_PressedFrame; }
 	}
 }
