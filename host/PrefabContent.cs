@@ -213,9 +213,9 @@ namespace Host
         static readonly Dictionary<string, string[]> toggleGroups = new Dictionary<string, string[]>
         {
             { "GameSettingUIHandler.tabs", new[] { "_shortcutToggle", "_raceCarToggle" } },
-            { "LobbyUIHandler.tabs", new[] { "goToHomePageToggle", "goToSDHelperPageToggle", "goToTeamPageToggle", "goToStorePageToggle", "goToQRCodePageBtn" } },
             { "TeamListUIHandler.tabs", new[] { "_teamListToggle", "_createTeamToggle" } },
             { "TeamMemberListUIHandler.tabs", new[] { "_memberToggle", "_pendingToggle" } },
+            { "LobbyUIHandler.bottomBar", new[] { "goToHomePageToggle", "goToSDHelperPageToggle", "goToTeamPageToggle", "goToStorePageToggle", "goToQRCodePageBtn" } },
             { "CarOutfitListUIHandler.slots", new[] { "outfitBtns" } },
             { "CarModifyUIHandler.categories", new[] { "outwardToggle", "outfitToggle" } },
             { "CarModifyUIHandler.outward", new[] { "paintToggle", "patternToggle", "stickerToggle", "windshieldToggle" } },
