@@ -65,28 +65,6 @@ namespace Game.Tests
                 Assert.Equal(file.Value, File.GetLastWriteTimeUtc(file.Key));
         }
 
-        [Fact]
-        public void GuestSignsInToTheLobbyAndTheNextStartSignsTheSamePlayerIn()
-        {
-            using (var run = new HostRun(data))
-            {
-                FirstStartToLoginMenu(run);
-                run.WaitFor("guestLoginBtn");
-                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/guestLoginBtn");
-                string lobby = run.WaitFor("diamondText");
-                JObject profile = (JObject)Account()["Profile"];
-                Assert.Contains("coinText: " + (int)profile["sdCoin"], lobby);
-                Assert.Contains("diamondText: " + (int)profile["diamond"], lobby);
-            }
-            using (var run = new HostRun(data))
-            {
-                run.WaitFor("enterLobbyBtn");
-                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterLobbyBtn");
-                string lobby = run.WaitFor("== page Lobby ==");
-                Assert.Contains("/game/ark/oldPlayerLogin", lobby);
-            }
-        }
-
         const string Lobby = "UIRoot/ArkUI_Lobby(Clone)/panel/";
 
         /// <summary>The bottom bar's tabs switch each other off, so each opens its page again; a tab's first-page button leaves the pages opened from it.</summary>
@@ -132,6 +110,28 @@ namespace Game.Tests
                 run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnL_UI/_btnL");
                 string after = run.WaitFor("== page Profile ==");
                 Assert.DoesNotContain("quit the game", after);
+            }
+        }
+
+        [Fact]
+        public void GuestSignsInToTheLobbyAndTheNextStartSignsTheSamePlayerIn()
+        {
+            using (var run = new HostRun(data))
+            {
+                FirstStartToLoginMenu(run);
+                run.WaitFor("guestLoginBtn");
+                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/guestLoginBtn");
+                string lobby = run.WaitFor("diamondText");
+                JObject profile = (JObject)Account()["Profile"];
+                Assert.Contains("coinText: " + (int)profile["sdCoin"], lobby);
+                Assert.Contains("diamondText: " + (int)profile["diamond"], lobby);
+            }
+            using (var run = new HostRun(data))
+            {
+                run.WaitFor("enterLobbyBtn");
+                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterLobbyBtn");
+                string lobby = run.WaitFor("== page Lobby ==");
+                Assert.Contains("/game/ark/oldPlayerLogin", lobby);
             }
         }
     }
