@@ -9,7 +9,7 @@ namespace Game.Tests
     {
         const string Arcade = "UIRoot/ArkUI_ArcadeLogin(Clone)/";
         const string Camera = Arcade + "panel/qRDecode/camera";
-        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR";
+        const string PopOk = "click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR";
 
         static void OpenQRTab(HostRun run)
         {
