@@ -44,6 +44,8 @@ namespace Host
             { "TeamChallengeUIHandler._gamePool", "TeamChallengeRankUIObj" },
             { "TeamLevelUIHandler._gamePool_MemberListObj", "TeamLevelUIObj" },
             { "TeamListUIHandler._gamePool_ListObj", "TeamListUIObj" },
+            { "TeamLogoUIHandler.GamePoolElementListObj", "TeamElementUIObj" },
+            { "TeamLogoUIHandler.GamePoolColorListObj", "TeamColorUIObj" },
             { "TeamMemberListUIHandler._gamePool_MemberListObj", "TeamMemberListUIObj" },
             { "TeamMemberListUIHandler._gamePool_PendingListObj", "TeamPendingListUIObj" },
             { "TimingGradeUIHandler._gridPool", "TimingGradeGrid" },
@@ -98,6 +100,8 @@ namespace Host
             { "CarOutfitListUIHandler.outfitBtns", 3 },
             { "PartnerUI._stars", 5 },
             { "PartnerUI._starsDark", 5 },
+            { "TeamLogoUIHandler.ToggleGroup", 4 },
+            { "TeamLogoUIHandler.TweenPlayToggleGroup", 4 },
         };
 
         public static int CollectionCount(Type owner, string field)
@@ -194,7 +198,7 @@ namespace Host
 
         /// <summary>
         /// Toggles that share a ToggleGroup ("Owner.group" → the toggle fields; a field holding
-        /// ToggleRemind-like parts, or an array of them, gives their "Toggle").
+        /// ToggleRemind-like parts, or an array or list of them, gives their "Toggle").
         /// </summary>
         static readonly Dictionary<string, string[]> toggleGroups = new Dictionary<string, string[]>
         {
@@ -206,6 +210,8 @@ namespace Host
             { "CarModifyUIHandler.outward", new[] { "paintToggle", "patternToggle", "stickerToggle", "windshieldToggle" } },
             { "CarModifyUIHandler.outfit", new[] { "headLightToggle", "tailLightToggle", "wheelToggle", "wingToggle", "ledPatternToggle", "ledColorToggle",
                 "licensePlateToggle", "speedometerToggle", "tachometerToggle" } },
+            { "TeamLogoUIHandler.tabs", new[] { "ToggleGroup" } },
+            { "TeamSettingUIHandler.joinTypes", new[] { "_joinSetting_NeedCheck_Toggle", "_joinSetting_DirectlyJoin_Toggle", "_joinSetting_NoJoin_Toggle" } },
         };
 
         static bool OnOtherObject(Type owner, string field)
@@ -213,7 +219,7 @@ namespace Host
             return onOtherObject.Contains(owner.Name + "." + field);
         }
 
-        /// <summary>Buttons and toggles whose Inspector listener calls a handler method not named OnClick_/OnToggle_ ("Owner.field" → method).</summary>
+        /// <summary>Buttons and toggles whose Inspector listener calls a handler method not named OnClick_/OnToggle_ ("Owner.field" → method); a name that is no field of the owner gets a button of its own.</summary>
         static readonly Dictionary<string, string> listenerByField = new Dictionary<string, string>
         {
             { "GameSettingUIHandler._shortcutToggle", "OnChangeToShortcutSetting" },
@@ -221,13 +227,25 @@ namespace Host
             { "TeamListUIObj._teamName", "ShowJoinWindow" },
             { "TeamMemberListUIObj._name", "ShowInfoWindow" },
             { "TeamPendingListUIObj._name", "ShowInfoWindow" },
+            { "TeamLogoUIHandler.ToggleGroup", "OnTabClick" },
+            { "TeamElementUIObj.image", "OnSelect" },
+            { "TeamColorUIObj.img", "OnSelect" },
+            { "TeamLogoUIHandler.OnCheckConfirm", "OnCheckConfirm" },
+            { "TeamLogoUIHandler.OnResetToDefault", "OnResetToDefault" },
             { "StoreEntryUIHandler.GiftCarBtn", "OnGiftCar" },
             { "VIPStoreUIHandler.VIPBtn", "OnConsumeProgress" },
         };
 
+        /// <summary>Switches whose change the Inspector joins to a handler method ("Owner.field" → method); a tap on the switch flips it.</summary>
+        static readonly Dictionary<string, string> switches = new Dictionary<string, string>
+        {
+            { "TeamChallengeUIHandler._setting_EvaluateSwitch", "OnValueChanged_EvaluateSwitch" },
+        };
+
         /// <summary>
         /// OnClick_/OnToggle_ methods whose control is a field not named after them ("Owner.method" →
-        /// field); a list's pool field puts the control in each row, so the row is the control's parent.
+        /// field); a list's pool field puts the control in each row, so the row is the control's parent,
+        /// a window ("part.field") puts it on the window's panel.
         /// </summary>
         static readonly Dictionary<string, string> fieldByListenerMethod = new Dictionary<string, string>
         {
@@ -236,6 +254,10 @@ namespace Host
             { "GachaUIHandler.OnClick_StartGacha1", "_btnRoot_1" },
             { "GachaUIHandler.OnClick_StartGacha10", "_btnRoot_10" },
             { "GachaUIHandler.OnClick_Skip", "_skipBtnRoot" },
+            { "TeamBuffUIObj.OnClick_Buy", "_buyBtnRoot" },
+            { "TeamMemberListUIHandler.OnClick_BuyMemberMax", "_buyMemberMaxBtnRoot" },
+            { "TeamMemberListUIHandler.OnClick_Agree", "_pendingInfoWindow._window" },
+            { "TeamMemberListUIHandler.OnClick_Reject", "_pendingInfoWindow._window" },
         };
 
         public static string FieldOfListener(Type owner, string method)
@@ -304,6 +326,49 @@ namespace Host
         /// <summary>Content that a page fills before its panel opens (in OnShowBefore), so it sits beside the panel ("Owner.field").</summary>
         static readonly string[] besidePanel = { "GachaEntryUIHandler._gamePool", "TitleUIHandler._titleFilterUI", "BuffUIHandler._filterUI" };
 
+        /// <summary>Parts that a page holds beside its panel ("Owner" → "name:component type"), e.g. the Team page's off-screen logo capture.</summary>
+        static readonly Dictionary<string, string> partByOwner = new Dictionary<string, string>
+        {
+            { "TeamUIHandler", "CaptureLogoCanvas:TeamLogoCapture" },
+        };
+
+        /// <summary>GameObject fields whose object carries an image ("Owner.field"), e.g. a highlight frame.</summary>
+        static readonly string[] imageOn = { "TeamLogoUIHandler.ElementsSelectBox", "TeamLogoUIHandler.ColorsSelectBox" };
+
+        /// <summary>
+        /// The table a LocalizationText reads, by a part above it: "Owner.object" for the text's
+        /// object, else "Owner" for all its texts; the others read the default ItemTypeTextConfig.
+        /// </summary>
+        static readonly Dictionary<string, VeldaNo.UIConfigType> textTables = new Dictionary<string, VeldaNo.UIConfigType>
+        {
+            { "TeamMainUIHandler", VeldaNo.UIConfigType.TeamConfig },
+            { "TeamMainUIHandler._location", VeldaNo.UIConfigType.LocationConfig },
+            { "TeamListUIHandler", VeldaNo.UIConfigType.TeamConfig },
+            { "TeamListUIHandler._text_Create_Location_Value", VeldaNo.UIConfigType.LocationConfig },
+            { "TeamListUIHandler._join_Location", VeldaNo.UIConfigType.LocationConfig },
+            { "TeamPendingListUIObj._location", VeldaNo.UIConfigType.LocationConfig },
+            { "TeamMemberListUIHandler", VeldaNo.UIConfigType.TeamConfig },
+            { "TeamMemberListUIHandler._pendingInfoWindow__location", VeldaNo.UIConfigType.LocationConfig },
+            { "TeamMemberListUIHandler._pendingInfoWindow__title", VeldaNo.UIConfigType.TitleConfig },
+            { "TeamMemberInfoUIHandler", VeldaNo.UIConfigType.TeamConfig },
+            { "TeamChallengeUIHandler", VeldaNo.UIConfigType.TeamConfig },
+        };
+
+        static void SetTextTable(VeldaNo.LocalizationTextBase text)
+        {
+            for (Transform t = text.transform.parent; t != null; t = t.parent)
+            {
+                foreach (MonoBehaviour owner in t.GetComponents<MonoBehaviour>())
+                {
+                    foreach (string key in new[] { owner.GetType().Name + "." + text.name, owner.GetType().Name })
+                    {
+                        if (textTables.TryGetValue(key, out text.Type))
+                            return;
+                    }
+                }
+            }
+        }
+
         /// <summary>References to a component of an object above the owner ("Owner.field"), e.g. a part's page handler.</summary>
         static readonly string[] inParent = { "GachaPlayer._gachaUIHandler" };
 
@@ -311,6 +376,19 @@ namespace Host
         {
             foreach (MonoBehaviour c in GameComponents(root))
                 MakeTabs(c);
+            string part;
+            foreach (MonoBehaviour c in GameComponents(root))
+            {
+                if (!partByOwner.TryGetValue(c.GetType().Name, out part))
+                    continue;
+                GameObject go = EngineAssets.BuildPrefab(part.Split(':')[0], typeof(WindowHandler).Assembly.GetTypes().First(t => t.Name == part.Split(':')[1]), typeof(Canvas));
+                go.transform.SetParent(c.transform, false);
+            }
+            foreach (MonoBehaviour c in GameComponents(root))
+            {
+                foreach (FieldInfo f in SerializedFields(c).Where(f => imageOn.Contains(c.GetType().Name + "." + f.Name)))
+                    ((GameObject)f.GetValue(c)).AddComponent<Image>();
+            }
             foreach (MonoBehaviour c in GameComponents(root))
                 SetInspectorValues(c);
             float showSeconds;
@@ -354,7 +432,11 @@ namespace Host
             {
                 foreach (FieldInfo f in SerializedFields(c).Where(f => besidePanel.Contains(c.GetType().Name + "." + f.Name)))
                     ((Component)f.GetValue(c)).transform.SetParent(c.transform, false);
+                if (partByOwner.TryGetValue(c.GetType().Name, out part))
+                    c.GetComponentsInChildren<Transform>(true).First(t => t.name == part.Split(':')[0]).SetParent(c.transform, false);
             }
+            foreach (VeldaNo.LocalizationTextBase text in root.GetComponentsInChildren<VeldaNo.LocalizationTextBase>(true))
+                SetTextTable(text);
             foreach (IArkTween tween in root.GetComponentsInChildren<IArkTween>(true))
             {
                 GameObject go = tween.gameObject;
@@ -372,8 +454,19 @@ namespace Host
                 {
                     string method;
                     if (listenerByField.TryGetValue(c.GetType().Name + "." + f.Name, out method))
-                        InspectorListeners.Bind(f.GetValue(c) as GameObject ?? ((Component)f.GetValue(c)).gameObject, c, method, f.FieldType == typeof(Toggle));
+                    {
+                        foreach (GameObject go in f.GetValue(c) is System.Collections.IList ? TogglesOf(f.GetValue(c)).Select(t => t.gameObject) : new[] { ObjectOf(f.GetValue(c)) })
+                            InspectorListeners.Bind(go, c, method, go.GetComponent<Toggle>() != null);
+                    }
+                    if (switches.TryGetValue(c.GetType().Name + "." + f.Name, out method))
+                    {
+                        var sw = (VeldaNo.SwitchUI)f.GetValue(c);
+                        InspectorListeners.Bind(sw.gameObject, sw, "Toggle", false);
+                        InspectorListeners.Bind(sw.gameObject, c, method, false).Source = sw;
+                    }
                 }
+                foreach (var own in listenerByField.Where(e => e.Key.StartsWith(c.GetType().Name + ".") && SerializedFields(c).All(f => c.GetType().Name + "." + f.Name != e.Key)))
+                    InspectorListeners.Add(c.gameObject, own.Key.Substring(own.Key.IndexOf('.') + 1), c, own.Value);
                 if (closedByButton.Contains(c.GetType().Name))
                     InspectorListeners.Add(Panel(c.GetComponent<WindowHandler>()), "closeBtn", c.GetComponent<WindowHandler>(), "Hide");
             }
@@ -501,8 +594,8 @@ namespace Host
         {
             if (value is Toggle)
                 return new[] { (Toggle)value };
-            if (value is Array)
-                return ((Array)value).Cast<object>().SelectMany(TogglesOf);
+            if (value is System.Collections.IList)
+                return ((System.Collections.IList)value).Cast<object>().SelectMany(TogglesOf);
             return new[] { (Toggle)value.GetType().GetField("Toggle").GetValue(value) };
         }
 
@@ -511,7 +604,7 @@ namespace Host
             return value is GameObject ? (GameObject)value : value is Component ? ((Component)value).gameObject : TogglesOf(value).First().gameObject;
         }
 
-        static GameObject Panel(WindowHandler window)
+        internal static GameObject Panel(WindowHandler window)
         {
             return (GameObject)typeof(WindowHandler).GetField("panel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(window);
         }
@@ -537,19 +630,23 @@ namespace Host
     }
 
     /// <summary>
-    /// A listener set in the Inspector: a button's click or a toggle's change calls a method of a
-    /// handler by name. It is a component, so a clone of a page calls its own handler.
+    /// A listener set in the Inspector: a button's click, a toggle's change or a Source part's
+    /// OnValueChanged calls a method of a handler by name (of its overloads, the one of fewest
+    /// parameters). It is a component, so a clone of a page calls its own handler.
     /// </summary>
     public class InspectorListeners : MonoBehaviour
     {
         public MonoBehaviour Target;
         public string Method;
+        public VeldaNo.SwitchUI Source;
 
         void Awake()
         {
-            MethodInfo method = Target.GetType().GetMethod(Method);
+            MethodInfo method = Target.GetType().GetMethods().Where(m => m.Name == Method).OrderBy(m => m.GetParameters().Length).First();
             Toggle toggle = GetComponent<Toggle>();
-            if (toggle != null)
+            if (Source != null)
+                Source.OnValueChanged.AddListener(isOn => method.Invoke(Target, new object[] { isOn }));
+            else if (toggle != null)
                 toggle.onValueChanged.AddListener(isOn => method.Invoke(Target, method.GetParameters().Length == 0 ? new object[0] : new object[] { isOn }));
             else
                 GetComponent<Button>().onClick.AddListener(() => method.Invoke(Target, method.GetParameters().Select(p => p.DefaultValue).ToArray()));
@@ -573,6 +670,14 @@ namespace Host
                 string key = Normalize(m.Name.Substring(click ? "OnClick".Length : "OnToggle".Length));
                 string named = PrefabContent.FieldOfListener(handler.GetType(), m.Name);
                 GameObject target = null;
+                if (named != null && named.Contains('.'))
+                {
+                    object value = handler;
+                    foreach (string name in named.Split('.'))
+                        value = FieldOf(value.GetType(), name).GetValue(value);
+                    Add(PrefabContent.Panel((WindowHandler)value), m.Name, handler, m.Name, toggle);
+                    continue;
+                }
                 foreach (FieldInfo f in PrefabContent.SerializedFields(handler))
                 {
                     object value = f.GetValue(handler);
@@ -607,7 +712,7 @@ namespace Host
             Bind(go, target, method, toggle);
         }
 
-        public static void Bind(GameObject go, MonoBehaviour target, string method, bool toggle)
+        public static InspectorListeners Bind(GameObject go, MonoBehaviour target, string method, bool toggle)
         {
             if (!toggle && go.GetComponent<Button>() == null)
                 go.AddComponent<Button>();
@@ -616,6 +721,19 @@ namespace Host
             InspectorListeners listener = go.AddComponent<InspectorListeners>();
             listener.Target = target;
             listener.Method = method;
+            return listener;
+        }
+
+        /// <summary>A field of the type or of a class it derives from.</summary>
+        static FieldInfo FieldOf(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo f = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f != null)
+                    return f;
+            }
+            return null;
         }
 
         static string Normalize(string name)

@@ -357,7 +357,9 @@ namespace VeldaNo
             btnR_bg = btnBGColor ?? namedR_bg ?? btnR_bg;
             onClick_BtnR = namedR_action ?? onClick_BtnR;
             btnR_Sound = acceptPlayAudio == false ? string.Empty : acceptAudioName ?? btnR_Sound;
-            closeIfClickBtnR = hideOnClickBtn2BG ?? closeIfClickBtnR;
+            // A caller that names btn2Event closes the popup itself (on the reply) unless it says
+            // hideOnClickBtn2BG, so the popup and a message shown over it stay until then.
+            closeIfClickBtnR = hideOnClickBtn2BG ?? (btn2Event == null && closeIfClickBtnR);
             hasClose = closeBtn ?? (hasClose || onCloseBtnClick != null || onCloseBtnClick_1 != null);
             onClick_Close += closeBtnCB;
             onClick_Close += onCloseBtnClick;

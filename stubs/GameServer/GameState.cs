@@ -68,6 +68,9 @@ namespace GameServer
 
 		public readonly List<Team> Teams = new List<Team>();
 
+		/// <summary>Team logo images (base64 PNG) by the logo's six parts ("frame-frame_color-...").</summary>
+		public readonly Dictionary<string, string> LogoImages = new Dictionary<string, string>();
+
 		private int nextAutoId = 1;
 
 		public Account ByDevice(string deviceId)
@@ -144,11 +147,11 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Writes the accounts and teams to a file, so a restarted server knows its players again.
+		/// Writes the accounts, teams and logo images to a file, so a restarted server knows its players again.
 		/// </summary>
 		public void Save(string path)
 		{
-			File.WriteAllText(path, JsonConvert.SerializeObject(new { Accounts, Teams, NextAutoId = nextAutoId }));
+			File.WriteAllText(path, JsonConvert.SerializeObject(new { Accounts, Teams, LogoImages, NextAutoId = nextAutoId }));
 		}
 
 		public void Load(string path)
@@ -156,6 +159,8 @@ namespace GameServer
 			JObject saved = JObject.Parse(File.ReadAllText(path));
 			Accounts.AddRange(saved["Accounts"].ToObject<List<Account>>());
 			Teams.AddRange(saved["Teams"].ToObject<List<Team>>());
+			foreach (var image in saved["LogoImages"]?.ToObject<Dictionary<string, string>>() ?? new Dictionary<string, string>())
+				LogoImages.Add(image.Key, image.Value);
 			nextAutoId = (int)saved["NextAutoId"];
 		}
 

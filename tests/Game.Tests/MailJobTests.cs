@@ -44,14 +44,14 @@ namespace Game.Tests
                 Assert.Contains("goodsText: Diamonds Diamond x50 / SD coins SdCoin x1000", pop);
 
                 run.Send("click " + MailPop + "receiveAnnexBtn");
-                Assert.Contains("50 diamonds / 1000 SD coins", run.WaitFor("diamondText: 150"));
+                Assert.Contains("50 diamonds / 1000 SD coins", run.WaitFor("diamondText: 850"));
                 run.Send(PopOk);
                 run.Send("click " + MailPop + "deleteBtn");
                 run.WaitFor("totalMailText: 0");
             }
             JObject account = Account();
             Assert.Empty(account["Mails"]);
-            Assert.Equal(150, (int)account["Profile"]["diamond"]);
+            Assert.Equal(850, (int)account["Profile"]["diamond"]);
         }
 
         [Fact]
@@ -121,7 +121,7 @@ namespace Game.Tests
                 JObject saved = Account();
                 Assert.Equal("car01", (string)saved["Mails"].Single()["goods"][0]["id"]);
                 Assert.Equal(30, (int)saved["Profile"]["dd_coin"]);
-                Assert.Equal(150, (int)saved["Profile"]["diamond"]);
+                Assert.Equal(850, (int)saved["Profile"]["diamond"]);
             }
             finally
             {

@@ -44,8 +44,8 @@ namespace Game.Tests
                     Assert.True(server.MarkOrderPaid(order));
                     run.Send("screen");
                     run.WaitFor("Purchase completed!");
-                    run.WaitFor("diamondText: 160");
-                    Assert.Equal(160, (int)Account()["Profile"]["diamond"]);
+                    run.WaitFor("diamondText: 860");
+                    Assert.Equal(860, (int)Account()["Profile"]["diamond"]);
                 }
             }
             finally
@@ -62,9 +62,9 @@ namespace Game.Tests
                 BuyFirstDiamondPack(run);
                 run.Send("screen");
                 run.WaitFor("\"ErrorCode\":100202");
-                Assert.Contains("diamondText: 100", run.WaitFor("diamondText: "));
+                Assert.Contains("diamondText: 800", run.WaitFor("diamondText: "));
                 Assert.DoesNotContain("Purchase completed!", run.Output);
-                Assert.Equal(100, (int)Account()["Profile"]["diamond"]);
+                Assert.Equal(800, (int)Account()["Profile"]["diamond"]);
             }
         }
 

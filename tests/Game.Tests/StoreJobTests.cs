@@ -12,9 +12,9 @@ namespace Game.Tests
         const string Entry = "UIRoot/ArkUI_StoreEntry(Clone)/panel/";
         const string CarStore = "UIRoot/ArkUI_CarStoreNew(Clone)/panel/";
         /// <summary>A signed-in player opens the store tab and waits for its banner.</summary>
-        HostRun AtStore()
+        HostRun AtStore(params string[] options)
         {
-            HostRun run = HostRun.AtLobby(data);
+            HostRun run = HostRun.AtLobby(data, options);
             run.Send("toggle UIRoot/ArkUI_Lobby(Clone)/panel/goToStorePageToggle_Toggle");
             run.WaitFor(Entry + "activityRoot/Prefab(Clone)/linkBtn");
             return run;
@@ -116,7 +116,7 @@ namespace Game.Tests
             }
 
             JObject account = Account();
-            Assert.Equal(40, (int)account["Profile"]["diamond"]);
+            Assert.Equal(740, (int)account["Profile"]["diamond"]);
             Assert.True((long)account["VipExpire"] > DateTimeOffset.UtcNow.AddDays(29).ToUnixTimeSeconds());
         }
 
@@ -161,17 +161,29 @@ namespace Game.Tests
         [InlineData("_btnR", "Not enough diamonds")]
         public void ACarThePlayerCannotAffordIsNotBought(string payButton, string message)
         {
-            using (HostRun run = AtStore())
+            // New players start with fewer diamonds than Car 05's 200.
+            var settings = GameServer.ServerSettings.Load();
+            settings.Root["new_account"]["profile"]["diamond"] = 100;
+            var server = new GameServer.Server(settings);
+            server.Start(0, StateFile);
+            try
             {
-                OpenCarStore(run);
-                run.Send("toggle " + CarStore + "carProductRoot/Prefab(Clone)#2/toggle");
-                run.WaitFor("NameText: Car 05");
-                run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
-                run.WaitFor("Choose how to pay");
-                run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/" + payButton);
-                run.WaitFor(message);
+                using (HostRun run = AtStore("--no-server", "--port", server.Port.ToString()))
+                {
+                    OpenCarStore(run);
+                    run.Send("toggle " + CarStore + "carProductRoot/Prefab(Clone)#2/toggle");
+                    run.WaitFor("NameText: Car 05");
+                    run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
+                    run.WaitFor("Choose how to pay");
+                    run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/" + payButton);
+                    run.WaitFor(message);
 
-                Assert.DoesNotContain("appCmd_BuyItem", run.Output);
+                    Assert.DoesNotContain("appCmd_BuyItem", run.Output);
+                }
+            }
+            finally
+            {
+                server.Stop();
             }
             Assert.DoesNotContain(Account()["Cars"], c => (string)c["ModelName"] == "car05");
         }

@@ -17,9 +17,7 @@ namespace Game.Tests
         public TeamJobTests()
         {
             Directory.CreateDirectory(root);
-            // New players start with enough diamonds to found a team.
             var settings = GameServer.ServerSettings.Load();
-            settings.Root["new_account"]["profile"]["diamond"] = 1000;
             // A team of one may buy team buffs.
             settings.Root["team_config"]["sale_buff_member_need"] = 1;
             server = new GameServer.Server(settings);
@@ -54,7 +52,8 @@ namespace Game.Tests
             run.Send(PopOk);
             run.WaitFor("Your team has been created.");
             run.Send(PopOk);
-            run.WaitFor("== page TeamMain ==");
+            // The team page shows the team's region.
+            run.WaitFor("_location/Target: North");
         }
 
         /// <summary>What the server stand-in keeps in its state file, once it has stopped.</summary>
@@ -77,7 +76,7 @@ namespace Game.Tests
             using (HostRun leader = Player("a"))
             {
                 CreateTeam(leader, "Racers");
-                Assert.Contains("diamondText: 700", leader.WaitFor("diamondText"));
+                Assert.Contains("diamondText: 500", leader.WaitFor("diamondText"));
             }
             using (HostRun other = Player("b"))
             {
@@ -110,12 +109,16 @@ namespace Game.Tests
                 leader.Send("type " + Pop + "_input_SingleLine Drifts");
                 leader.Send("click " + Pop + "_btnR");
                 string main = leader.WaitFor("_teamName: Drifts");
-                Assert.Contains("diamondText: 600", main);
+                Assert.Contains("diamondText: 400", main);
                 leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamSetting");
                 leader.WaitFor("== page TeamSetting ==");
                 leader.Send("toggle " + Setting + "panel/_joinSetting_DirectlyJoin_Toggle");
                 leader.WaitFor("appCmd_UpdateTeamInfo]: {\"status\":true");
                 Assert.Equal(1, (int)Team()["setting"]["join_type"]);
+                // The join types share a group: one tap goes back to approval.
+                leader.Send("toggle " + Setting + "panel/_joinSetting_NeedCheck_Toggle");
+                leader.WaitFor("appCmd_UpdateTeamInfo]: {\"status\":true");
+                Assert.Equal(0, (int)Team()["setting"]["join_type"]);
                 leader.Send("click " + Setting + "OnClick_QuitTeam");
                 leader.WaitFor("Leave the team?");
                 leader.Send("click " + Pop + "_btnR");
@@ -159,8 +162,10 @@ namespace Game.Tests
                 leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToMemberList");
                 leader.WaitFor("== page TeamMemberList ==");
                 leader.Send("toggle " + Members + "panel/_pendingToggle");
-                leader.Send("click " + Button(leader.WaitFor("_gamePool_PendingListObj/Prefab(Clone)/_name: Guest0002"), "_gamePool_PendingListObj"));
-                leader.Send("click " + Members + "OnClick_Agree");
+                string pending = leader.WaitFor("_gamePool_PendingListObj/Prefab(Clone)/_name: Guest0002");
+                Assert.DoesNotContain("panel/OnClick_Agree", pending);
+                leader.Send("click " + Button(pending, "_gamePool_PendingListObj"));
+                leader.Send("click " + Button(leader.WaitFor("panel/OnClick_Agree"), "panel/OnClick_Agree"));
                 leader.WaitFor("appCmd_CheckRequest]: {\"status\":true");
                 leader.Send("toggle " + Members + "panel/_memberToggle");
                 string list = leader.WaitFor("_name: Guest0002");
@@ -185,7 +190,7 @@ namespace Game.Tests
             {
                 CreateTeam(leader, "Racers");
                 leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamBuff");
-                leader.Send("click " + Button(leader.WaitFor("SD coins +"), "OnClick_Buy"));
+                leader.Send("click " + Button(leader.WaitFor("SD coins +"), "_buyBtnRoot"));
                 leader.WaitFor("_buyWindow_Days: 1 days");
                 leader.Send("click " + Buff + "OnClick_SelectDays");
                 leader.WaitFor("== page SelectList ==");
@@ -193,7 +198,7 @@ namespace Game.Tests
                 leader.WaitFor("_buyWindow_Days: 3 days");
                 leader.Send("click " + Buff + "OnClick_Buy");
                 leader.WaitFor("appCmd_BuyTeamBuff]: {\"status\":true");
-                Assert.Contains("diamondText: 640", leader.WaitFor("_total_SDCoinUp: 10%"));
+                Assert.Contains("diamondText: 440", leader.WaitFor("_total_SDCoinUp: 10%"));
             }
             long expire = (long)State()["Teams"].Single()["Info"]["buy_buff"]["team_sd_coin"]["expire_time"];
             Assert.InRange(expire - DateTimeOffset.UtcNow.ToUnixTimeSeconds(), 3 * 86400 - 300, 3 * 86400);
@@ -223,9 +228,126 @@ namespace Game.Tests
                 leader.Send("click " + Challenge + "OnClick_StartChallenge");
                 leader.WaitFor("End the team challenge now?");
                 leader.Send(PopOk);
-                Assert.Contains("diamondText: 670", leader.WaitFor("No challenge is running."));
+                Assert.Contains("diamondText: 470", leader.WaitFor("No challenge is running."));
             }
             Assert.Null(State()["Teams"].Single()["Info"]["challenge"]);
+        }
+
+        /// <summary>
+        /// The leader edits the logo: the first change is free and its image is saved; the second,
+        /// charged change_logo_diamond, saves its own; going back to the first logo finds its image.
+        /// </summary>
+        [Fact]
+        public void J30_TheLeaderEditsTheTeamLogoAndItsImageIsSavedOnce()
+        {
+            const string Logo = "UIRoot/ArkUI_TeamLogo(Clone)/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToEditTeamLogo");
+                leader.WaitFor("appCmd_GetLogoList]: {\"status\":true");
+                foreach (string frame in new[] { "#2", "#3", "#2" })
+                {
+                    leader.Send("click " + Logo + "panel/GamePoolElementListObj/Prefab(Clone)" + frame + "/image");
+                    leader.Send("click " + Logo + "OnCheckConfirm");
+                    leader.WaitFor("commonMsgPopUI/panel/_btnR");
+                    leader.Send(PopOk);
+                    leader.WaitFor("appCmd_FindLogoImage]: {\"status\":true");
+                    leader.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_button_Black");
+                    leader.WaitFor("== page TeamLogo ==");
+                }
+                Assert.Contains("diamondText: 400", leader.WaitFor("diamondText"));
+                Assert.Equal(2, leader.Output.Split('\n').Count(l => l.Contains("appCmd_SaveLogoImage]: {\"status\":true")));
+                Assert.Contains("appCmd_FindLogoImage]: {\"status\":true,\"data\":\"iVBOR", leader.Output);
+            }
+            JObject state = State();
+            JToken team = state["Teams"].Single()["Info"];
+            Assert.Equal(1, (int)team["logo"]["frame"]);
+            Assert.Equal(-1, (int)team["logo"]["special"]);
+            Assert.Equal(1, (int)team["first_changed_logo"]);
+            Assert.Equal(2, ((JObject)state["LogoImages"]).Count);
+        }
+
+        /// <summary>
+        /// The leader buys member slots at buy_member_max's prices until the diamonds run short:
+        /// then the not-enough-diamonds message shows over the open confirm and nothing is sent.
+        /// </summary>
+        [Fact]
+        public void J31_TheLeaderBuysMemberSlotsUntilTheDiamondsRunShort()
+        {
+            const string Members = "UIRoot/ArkUI_TeamMemberList(Clone)/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToMemberList");
+                leader.WaitFor("== page TeamMemberList ==");
+                foreach (string max in new[] { "25", "30" })
+                {
+                    leader.Send("click " + Members + "panel/_buyMemberMaxBtnRoot");
+                    leader.WaitFor("Raise the member limit from");
+                    leader.Send(PopOk);
+                    leader.WaitFor("_memberCount: 1/" + max);
+                }
+                Assert.Contains("diamondText: 200", leader.WaitFor("diamondText"));
+                leader.Send("click " + Members + "panel/_buyMemberMaxBtnRoot");
+                leader.WaitFor("from 30 to 35?");
+                leader.Send(PopOk);
+                leader.WaitFor("SubMsg/panel/_contentText: You do not have enough diamonds.");
+                Assert.Equal(2, leader.Output.Split('\n').Count(l => l.Contains("[appCmd_BuyMemberMax]: {\"team_id\"")));
+            }
+            JToken team = State()["Teams"].Single()["Info"];
+            Assert.Equal(30, (int)team["member_max"]);
+            Assert.Equal(2, (int)team["buy_member_max"]["buy_times"]);
+        }
+
+        /// <summary>
+        /// With the evaluation switch on, a challenge is set with a goal time and a reward for the
+        /// first place, paid from the team's SD coins; the next start reads them back.
+        /// </summary>
+        [Fact]
+        public void J33_TheLeaderSetsAChallengesGoalTimeAndReward()
+        {
+            const string Challenge = "UIRoot/ArkUI_TeamChallenge(Clone)/";
+            const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamChallenge");
+                leader.WaitFor("== page TeamChallenge ==");
+                foreach (string pick in new[] { "SelectCar", "SelectStage", "SelectDurationDays", "SelectRewardRank" })
+                {
+                    if (pick == "SelectRewardRank")
+                        leader.Send("click " + Challenge + "panel/_setting_EvaluateSwitch");
+                    leader.Send("click " + Challenge + "OnClick_" + pick);
+                    leader.WaitFor("== page SelectList ==");
+                    leader.Send("toggle UIRoot/ArkUI_SelectList(Clone)/panel/_pool_ListObj/Prefab(Clone)#2/_toggle");
+                    leader.WaitFor("[ArkUI][Hide]:SelectList");
+                }
+                foreach (string[] input in new[] { new[] { "SetGoalTime", "150", "_setting_GoalTime: 2:30" }, new[] { "SetReward", "1500", "_setting_Reward: 1500" } })
+                {
+                    leader.Send("click " + Challenge + "OnClick_" + input[0]);
+                    leader.WaitFor(Pop + "_input_SingleLine");
+                    leader.Send("type " + Pop + "_input_SingleLine " + input[1]);
+                    leader.Send("click " + Pop + "_btnR");
+                    leader.WaitFor(input[2]);
+                }
+                leader.Send("click " + Challenge + "OnClick_StartChallenge");
+                leader.WaitFor("Start the team challenge?");
+                leader.Send(PopOk);
+                leader.WaitFor("appCmd_SetChallenge]: {\"status\":true");
+            }
+            using (HostRun leader = Again("a"))
+            {
+                OpenTeamPage(leader, "TeamMain");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamChallenge");
+                string page = leader.WaitFor("_setting_Reward: 1500");
+                Assert.Contains("_setting_GoalTime: 2:30", page);
+                Assert.Contains("_setting_TeamSDCoin: 500", page);
+            }
+            JToken challenge = State()["Teams"].Single()["Info"]["challenge"];
+            Assert.Equal(150, (int)challenge["rank_time"]);
+            Assert.Equal(1, (int)challenge["bonus_rank"]);
+            Assert.Equal(1500, (int)challenge["bonus"]);
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the game's server side (not the real server): cid "appCid_Team", the team ("car club")
 // settings, the player's team, member records and join requests: finding, creating and joining a
-// team, its settings, leaving, the members' positions, team buffs and the team challenge. Costs and
-// unlocks come from the settings' team_config, a new team from team_new.
+// team, its settings and logo, leaving, the members' positions, buying member slots, team buffs and
+// the team challenge. Costs and unlocks come from the settings' team_config, a new team from
+// team_new, the logo parts from team_logo.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -15,6 +16,8 @@ namespace GameServer
 		public const int AuthorityCheckRequest = 2;
 		public const int AuthorityKickMember = 3;
 		public const int AuthoritySetPosition = 4;
+		public const int AuthorityGetLogoList = 6;
+		public const int AuthorityBuyMemberMax = 7;
 		public const int AuthorityBuyTeamBuff = 8;
 		public const int AuthoritySetChallenge = 9;
 		public const int AuthorityCloseChallenge = 10;
@@ -22,6 +25,7 @@ namespace GameServer
 		public const int AuthoritySetLocation = 16;
 		public const int AuthoritySetIntroduction = 17;
 		public const int AuthoritySetBulletin = 18;
+		public const int AuthoritySetLogo = 19;
 		public const int AuthoritySetSetting = 20;
 
 		/// <summary>Error "EE": the player may not do this in the team (no popup on the client).</summary>
@@ -42,6 +46,13 @@ namespace GameServer
 		public const int ErrFewMembers = 61;
 		/// <summary>Error "EE": the team does not take join requests.</summary>
 		public const int ErrClosed = 46;
+		/// <summary>Error "EE": the member slots bought so far are not the count the request names.</summary>
+		public const int ErrBuyTimes = 69;
+		/// <summary>Error "EE": every member slot on sale is bought.</summary>
+		public const int ErrNoMoreSlots = 70;
+
+		/// <summary>The parts of a team logo, as the logo commands name them.</summary>
+		private static readonly string[] LogoParts = { "frame", "frame_color", "pattern", "pattern_color", "trimming", "trimming_color" };
 
 		/// <summary>setting.join_type of a team: 0 needs approval, 1 joins directly, 2 closed.</summary>
 		public const int JoinCheck = 0, JoinDirectly = 1, JoinClosed = 2;
@@ -51,6 +62,7 @@ namespace GameServer
 			On("appCmd_CreateTeam", 1, CreateTeam);
 			On("appCmd_GetTeamList", 2, GetTeamList);
 			On("appCmd_UpdateTeamInfo", 3, UpdateTeamInfo);
+			On("appCmd_GetLogoList", 4, GetLogoList);
 			On("appCmd_GetTeamInfo", 5, GetTeamInfo);
 			On("appCmd_LeaveTeam", 6, LeaveTeam);
 			On("appCmd_GetMemberList", 7, GetMemberList);
@@ -60,11 +72,14 @@ namespace GameServer
 			On("appCmd_CheckRequest", 11, CheckRequest);
 			On("appCmd_KickMember", 12, KickMember);
 			On("appCmd_SetPosition", 14, SetPosition);
+			On("appCmd_FindLogoImage", 15, FindLogoImage);
+			On("appCmd_SaveLogoImage", 16, SaveLogoImage);
 			On("appCmd_BuyTeamBuff", 17, BuyTeamBuff);
 			On("appCmd_GetChallenge", 18, GetChallenge);
 			On("appCmd_SetChallenge", 19, SetChallenge);
 			On("appCmd_GetChallengeRanking", 20, GetChallengeRanking);
 			On("appCmd_CloseChallenge", 23, CloseChallenge);
+			On("appCmd_BuyMemberMax", 24, BuyMemberMax);
 			On("appCmd_GetConfig", 25, GetConfig);
 			On("appCmd_GetMemberInfo", 26, GetMemberInfo);
 		}
@@ -205,8 +220,9 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// {team_id, one of name|location|bulletin|introduction|join_type}: the team's leaders change
-		/// its settings; a new name costs change_name_diamond diamonds.
+		/// {team_id, one of name|location|bulletin|introduction|join_type|the logo's parts}: the
+		/// team's leaders change its settings; a new name costs change_name_diamond diamonds, a new
+		/// logo change_logo_diamond after the first change.
 		/// </summary>
 		private JObject UpdateTeamInfo(Account account, JObject data)
 		{
@@ -227,6 +243,17 @@ namespace GameServer
 				reply["player_profile"] = Coins(account);
 				return Ok(reply);
 			}
+			if (data["frame"] != null)
+			{
+				Require(position, AuthoritySetLogo);
+				if ((int)team.Info["first_changed_logo"] != 0)
+					Pay(account, (int)Config["change_logo_diamond"]);
+				foreach (string part in LogoParts.Append("special"))
+					team.Info["logo"][part] = (int)Need(data, part);
+				team.Info["first_changed_logo"] = 1;
+				reply["player_profile"] = Coins(account);
+				return Ok(reply);
+			}
 			if (data["join_type"] != null)
 			{
 				Require(position, AuthoritySetSetting);
@@ -241,6 +268,70 @@ namespace GameServer
 				team.Info[keys[i]] = data[keys[i]].DeepClone();
 			}
 			return Ok(reply);
+		}
+
+		/// <summary>
+		/// {team_id}: the logo parts and colours of team_logo that the team may use, each part
+		/// {id: 1}.
+		/// </summary>
+		private JObject GetLogoList(Account account, JObject data)
+		{
+			Team team = MyTeam(account, (string)Need(data, "team_id"));
+			Require(team.Members[account.AppPlayerId], AuthorityGetLogoList);
+			var list = new JObject();
+			foreach (JProperty part in ((JObject)Settings["team_logo"]).Properties())
+				list[part.Name] = new JObject(part.Value.Select(id => new JProperty((string)id, 1)));
+			return Ok(list);
+		}
+
+		/// <summary>The key of a logo's image: its six parts.</summary>
+		private static string LogoKey(JObject data)
+		{
+			return string.Join("-", LogoParts.Select(part => (int)Need(data, part)));
+		}
+
+		/// <summary>{the logo's six parts}: the image saved for that logo, "" when none is.</summary>
+		private JObject FindLogoImage(Account account, JObject data)
+		{
+			string image;
+			server.State.LogoImages.TryGetValue(LogoKey(data), out image);
+			return Ok(image ?? "");
+		}
+
+		/// <summary>{the logo's six parts, data}: keeps the logo's image (base64 PNG) for all teams.</summary>
+		private JObject SaveLogoImage(Account account, JObject data)
+		{
+			server.State.LogoImages[LogoKey(data)] = (string)Need(data, "data");
+			return Ok();
+		}
+
+		/// <summary>
+		/// {team_id, buy_times}: buys the team's next member slots, buy_member_max's price and count
+		/// at the number of slots bought so far, which the request names.
+		/// </summary>
+		private JObject BuyMemberMax(Account account, JObject data)
+		{
+			Team team = MyTeam(account, (string)Need(data, "team_id"));
+			Require(team.Members[account.AppPlayerId], AuthorityBuyMemberMax);
+			var bought = (JObject)team.Info["buy_member_max"];
+			int times = (int)bought["buy_times"];
+			JToken sale = Config["buy_member_max"];
+			if ((int)Need(data, "buy_times") != times)
+				throw new BusinessError(ErrBuyTimes);
+			if (times >= sale["diamond"].Count())
+				throw new BusinessError(ErrNoMoreSlots);
+			Pay(account, (int)sale["diamond"][times]);
+			int members = (int)sale["members"][times];
+			bought["buy_times"] = times + 1;
+			bought["buy_counts"] = (int)bought["buy_counts"] + members;
+			team.Info["member_max"] = (int)team.Info["member_max"] + members;
+			return Ok(new JObject
+			{
+				["buy_times"] = bought["buy_times"],
+				["buy_counts"] = bought["buy_counts"],
+				["member_max"] = team.Info["member_max"],
+				["player_profile"] = Coins(account),
+			});
 		}
 
 		/// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Texture / Texture2D / RenderTexture / RenderBuffer (Unity engine): plain stored sizes and pixels, nothing is drawn.
+// Stand-in for UnityEngine.Texture / Texture2D / RenderTexture / RenderBuffer (Unity engine): plain stored sizes and pixels, nothing is drawn; a texture encodes its stored pixels as PNG.
 using System;
 
 namespace UnityEngine
@@ -76,8 +76,54 @@ namespace UnityEngine
 
 		public void ReadPixels(Rect source, int destX, int destY) { }
 
-		// Nothing is rendered, so the encoded image is an empty byte array.
-		public byte[] EncodeToPNG() { return new byte[0]; }
+		/// <summary>The stored pixels as a PNG file (8-bit RGBA, the top row first).</summary>
+		public byte[] EncodeToPNG()
+		{
+			var raw = new System.IO.MemoryStream();
+			using (var z = new System.IO.Compression.ZLibStream(raw, System.IO.Compression.CompressionLevel.Optimal, true))
+			{
+				for (int y = m_Height - 1; y >= 0; y--)
+				{
+					z.WriteByte(0);
+					for (int x = 0; x < m_Width; x++)
+					{
+						Color32 c = m_Pixels[y * m_Width + x];
+						z.Write(new[] { c.r, c.g, c.b, c.a }, 0, 4);
+					}
+				}
+			}
+			var header = new byte[13];
+			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header, m_Width);
+			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), m_Height);
+			header[8] = 8;
+			header[9] = 6;
+			var png = new System.IO.MemoryStream();
+			png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 }, 0, 8);
+			PngChunk(png, "IHDR", header);
+			PngChunk(png, "IDAT", raw.ToArray());
+			PngChunk(png, "IEND", new byte[0]);
+			return png.ToArray();
+		}
+
+		static void PngChunk(System.IO.Stream png, string type, byte[] data)
+		{
+			byte[] chunk = new byte[data.Length + 4];
+			System.Text.Encoding.ASCII.GetBytes(type, 0, 4, chunk, 0);
+			data.CopyTo(chunk, 4);
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in chunk)
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++)
+					crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+			}
+			var number = new byte[4];
+			System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(number, data.Length);
+			png.Write(number, 0, 4);
+			png.Write(chunk, 0, chunk.Length);
+			System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(number, ~crc);
+			png.Write(number, 0, 4);
+		}
 
 	}
 
