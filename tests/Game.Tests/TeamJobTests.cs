@@ -328,7 +328,7 @@ namespace Game.Tests
                     leader.Send("click " + Challenge + "OnClick_" + input[0]);
                     leader.WaitFor(Pop + "_input_SingleLine");
                     leader.Send("type " + Pop + "_input_SingleLine " + input[1]);
-                    leader.Send("click " + Pop + "_btnR");
+                    leader.Send("click " + Pop + "_btnR_UI/_btnR");
                     leader.WaitFor(input[2]);
                 }
                 leader.Send("click " + Challenge + "OnClick_StartChallenge");
