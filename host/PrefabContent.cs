@@ -729,21 +729,18 @@ namespace Host
                     continue;
                 string key = Normalize(m.Name.Substring(click ? "OnClick".Length : "OnToggle".Length));
                 string named = PrefabContent.FieldOfListener(handler.GetType(), m.Name);
-                if (named != null && named.Contains("."))
-                {
-                    // A control that a part of the handler holds ("part.Field"), e.g. its title bar's back button.
-                    string[] names = named.Split('.');
-                    object part = PrefabContent.SerializedFields(handler).First(f => f.Name == names[0]).GetValue(handler);
-                    Bind(((Component)part.GetType().GetField(names[1]).GetValue(part)).gameObject, handler, m.Name, toggle);
-                    continue;
-                }
                 GameObject target = null;
                 if (named != null && named.Contains('.'))
                 {
+                    // A control that a part of the handler holds ("part.Field"): the part's own control
+                    // (e.g. its title bar's back button), or a new one on a window's panel.
                     object value = handler;
                     foreach (string name in named.Split('.'))
                         value = FieldOf(value.GetType(), name).GetValue(value);
-                    Add(PrefabContent.Panel((WindowHandler)value), m.Name, handler, m.Name, toggle);
+                    if (value is WindowHandler)
+                        Add(PrefabContent.Panel((WindowHandler)value), m.Name, handler, m.Name, toggle);
+                    else
+                        Bind(((Component)value).gameObject, handler, m.Name, toggle);
                     continue;
                 }
                 foreach (FieldInfo f in PrefabContent.SerializedFields(handler))
