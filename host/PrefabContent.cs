@@ -303,6 +303,8 @@ namespace Host
             { "ItemUIHandler._itemSort", "['Buff_SdCoin_01','Buff_CarExp_01','Buff_PartnerExp_01','Buff_N2O_01','Buff_CarAllMax_01','Special_CarLevel_30','Special_PartnerLevel_5','Special_PlayerRename','CarTrial']" },
             { "GameModeFilterUI.FilterAry", "[{Mode:0,TextID:'57'},{Mode:2,TextID:'58'},{Mode:3,TextID:'59'},{Mode:4,TextID:'60'},{Mode:5,TextID:'61'}]" },
             { "TitleFilterUI.FilterAry", "[{Style:0,TextID:'55'},{Style:3,TextID:'91'},{Style:5,TextID:'92'},{Style:6,TextID:'93'}]" },
+            { "BindInfoUIHandler.CarNameColor", "{r:1,g:1,b:1,a:1}" },
+            { "BindInfoUIHandler.CarLvColor", "{r:1,g:0.8,b:0,a:1}" },
             { "VIPStoreUIHandler.itemType", "40" },
             { "BufferStoreUIHandler.itemType", "46" },
             { "SpecialItemStoreUIHandler.itemType", "49" },

@@ -11,7 +11,10 @@ namespace Ark
 /// a JSON POST under gameUrl (/ark/getKey, /ark/login, /ark/oldPlayerLogin, /ark/cmd) run as a
 /// coroutine on ArkUtility, so the callback always comes back on the frame loop. A reply is
 /// {"status":"&lt;ResultStatus&gt;","data":{...}}; no reply gives NetworkError, no reply within the
-/// timeout gives TimeOut. Outside sign-in services (WeChat, Facebook, Twitter, Tencent, DALVEREX)
+/// timeout gives TimeOut. WeChat and Facebook sign in through their own app: here the server
+/// stand-in stands in for that app's answer (POST {server}/signin/wechat or /signin/facebook gives an
+/// access token and the user's id, for the one stand-in user of each) and for WeChat's user-info
+/// address ({server}/signin/wechat/userinfo). The other outside services (Twitter, Tencent, DALVEREX)
 /// are not available: such a request reports ThirdPartyError on the next frame and sends nothing.
 /// </summary>
 public class LandeTo
@@ -105,9 +108,12 @@ public class LandeTo
 	private const string keyInviteCode = "ArkInviteCode";
 	private const string keyArkId = "ArkId";
 
+	/// <summary>
+	/// The WeChat app is stood in by the server stand-in, so it is always there.
+	/// </summary>
 	public static bool IsWXAppInstalled
 	{
-		get { return false; }
+		get { return true; }
 	}
 
 	public string Platform { get; set; }
@@ -148,20 +154,13 @@ public class LandeTo
 	}
 
 	/// <summary>
-	/// Guest and Device sign in on the game server by this device's id; every other type is an
-	/// outside service and ends in ThirdPartyError.
+	/// Guest and Device sign in on the game server by this device's id, WeChat and Facebook by the
+	/// id and token their app answers; every other type is an outside service and ends in
+	/// ThirdPartyError.
 	/// </summary>
 	public void Login(ArkCmdCallback callback, string gameUrl, LoginType loginType, float timeout, JSON extraLocalData, string fromId, string fromToken, string inviteCode, JSON extraData, Dictionary<LoginParam, object> loginParams)
 	{
 		this.gameUrl = gameUrl;
-		if (loginType != LoginType.Guest && loginType != LoginType.Device)
-		{
-			thirdPartyFailed("login", callback, gameUrl, extraLocalData);
-			return;
-		}
-
-		string type = loginType == LoginType.Guest ? "guest" : "android";
-		string id = string.IsNullOrEmpty(fromId) ? SystemInfo.deviceUniqueIdentifier : fromId;
 		JSON param = new JSON();
 		if (loginParams != null)
 		{
@@ -169,6 +168,22 @@ public class LandeTo
 				param[pair.Key.ToString()] = pair.Value;
 		}
 
+		if (loginType == LoginType.WeChat || loginType == LoginType.Facebook)
+		{
+			askThirdPartyApp(loginType, (cb, url, type, id, token, time, extra) => login(cb, loginType, type, id, token, inviteCode, param, time, extra), callback, gameUrl, timeout, extraLocalData);
+			return;
+		}
+		if (loginType != LoginType.Guest && loginType != LoginType.Device)
+		{
+			thirdPartyFailed("login", callback, gameUrl, extraLocalData);
+			return;
+		}
+
+		login(callback, loginType, loginType == LoginType.Guest ? "guest" : "android", string.IsNullOrEmpty(fromId) ? SystemInfo.deviceUniqueIdentifier : fromId, fromToken, inviteCode, param, timeout, extraLocalData);
+	}
+
+	private void login(ArkCmdCallback callback, LoginType loginType, string type, string id, string fromToken, string inviteCode, JSON param, float timeout, JSON extraLocalData)
+	{
 		JSON body = new JSON();
 		body["platform"] = Platform;
 		body["login_type"] = (int)loginType;
@@ -201,14 +216,30 @@ public class LandeTo
 		post("/ark/oldPlayerLogin", body, "oldPlayerLogin", null, timeout, extraLocalData, callback, onLogin);
 	}
 
+	/// <summary>
+	/// Sets the WeChat user that the WeChat app answers on the signed-in account (/ark/bind).
+	/// </summary>
 	public void Bind(ArkCmdCallback callback, BindType type)
 	{
-		thirdPartyFailed("bind", callback, gameUrl, null);
+		askThirdPartyApp(LoginType.WeChat, (cb, url, fromType, fromId, token, timeout, extra) =>
+		{
+			JSON body = new JSON();
+			body["ark_id"] = ArkId;
+			body["ark_token"] = arkToken;
+			body["from_type"] = fromType;
+			body["from_id"] = fromId;
+			body["from_token"] = token;
+			post("/ark/bind", body, "bind", null, timeout, extra, cb, null);
+		}, callback, gameUrl, DefaultTimeout, null);
 	}
 
+	/// <summary>
+	/// Asks the WeChat app for its user and reads the user info into GetWeChatParam(); reports OK.
+	/// </summary>
 	public void GetWeChatData(ArkCmdCallback callback, string gameUrl)
 	{
-		thirdPartyFailed("wechat", callback, gameUrl, null);
+		askThirdPartyApp(LoginType.WeChat, (cb, url, fromType, fromId, token, timeout, extra) =>
+			ArkUtility.StartAsync(reply("wechat", ResultStatus.OK, wechatParam.UserInfo, null, null, extra, cb)), callback, gameUrl, DefaultTimeout, null);
 	}
 
 	public WeChatLoginParam GetWeChatParam()
@@ -252,11 +283,55 @@ public class LandeTo
 	}
 
 	/// <summary>
-	/// Fetches the WeChat user info; never reached here, because WeChat sign-in is not available.
+	/// Fetches the WeChat user info, then replays the last third-party login or bind (LandeTo_SD5).
 	/// </summary>
 	protected virtual IEnumerator RetreveUserInfo(string url)
 	{
 		yield break;
+	}
+
+	/// <summary>
+	/// The outside app's answer to a sign-in (stood in by the server stand-in): an access token and
+	/// the user's id. WeChat then reads the user info, which carries on with loginOrBind; Facebook
+	/// carries on at once. No answer ends in ThirdPartyError.
+	/// </summary>
+	private void askThirdPartyApp(LoginType loginType, ThirdPartyLoginInput.LoginOrBind loginOrBind, ArkCmdCallback callback, string gameUrl, float timeout, JSON extraLocalData)
+	{
+		ThirdPartyLoginInput input = new ThirdPartyLoginInput();
+		input.loginOrBind = loginOrBind;
+		input.callback = callback;
+		input.gameUrl = gameUrl;
+		input.timeout = timeout;
+		input.extraLocalData = extraLocalData;
+		lastThirdPartyLoginInputParameter = input;
+		ArkUtility.StartAsync(thirdPartyAnswer(loginType == LoginType.WeChat ? "wechat" : "facebook", input));
+	}
+
+	private IEnumerator thirdPartyAnswer(string service, ThirdPartyLoginInput input)
+	{
+		string url = new Uri(new Uri(input.gameUrl), "/signin/" + service).ToString();
+		ArkConnModule connModule = new ArkConnModule(url, "{}", input.timeout);
+		yield return connModule;
+
+		JSON answer = new JSON();
+		if (connModule.error == null && !connModule.isTimeOut)
+			answer.serialized = connModule.text;
+		string token = answer.ToString("access_token");
+		if (string.IsNullOrEmpty(token))
+		{
+			thirdPartyFailed(service, input.callback, url, input.extraLocalData);
+			yield break;
+		}
+
+		if (service == "wechat")
+		{
+			wechatParam.AccessToken = token;
+			yield return RetreveUserInfo(url + "/userinfo?access_token=" + token + "&openid=" + answer.ToString("openid"));
+		}
+		else
+		{
+			input.loginOrBind(input.callback, input.gameUrl, service, answer.ToString("id"), token, input.timeout, input.extraLocalData);
+		}
 	}
 
 	// ========================================================================
@@ -303,7 +378,7 @@ public class LandeTo
 
 	private void thirdPartyFailed(string arkType, ArkCmdCallback callback, string url, JSON extraLocalData)
 	{
-		ArkDebug.LogWarning("LandeTo." + arkType + ": outside sign-in services are not available");
+		ArkDebug.LogWarning("LandeTo." + arkType + ": the outside sign-in service did not answer");
 		ArkUtility.StartAsync(reply(arkType, ResultStatus.ThirdPartyError, new JSON(), null, ArkConnModule.Failed(url, "ThirdPartyError"), extraLocalData, callback));
 	}
 

@@ -152,8 +152,9 @@ namespace VeldaNo
 					{
 						if (playerProfileOfWechat != null)
 						{
-							// The chooser reads the car counts from here, keyed by each profile's
-							// ArkId.
+							// The chooser reads the WeChat profile and the car counts from here, the
+							// latter keyed by each profile's ArkId.
+							ISingleton<DataMgr>.Inst.PlayerProfileOfWechat = playerProfileOfWechat;
 							ISingleton<DataMgr>.Inst.BindingCarsProfile = carsProfile;
 							ISingletonMono<ArkUIMgr>.Inst.Show(
 								UI.BindWechat,

@@ -1,3 +1,4 @@
+using Ark;
 using ValriZo;
 using UnityEngine;
 using UnityEngine.Events;
@@ -7,7 +8,7 @@ namespace VeldaNo
 {
     /// <summary>
     /// Menu opened from the profile page: mailbox, news, ranking and the garage, with the
-    /// unread-mail remind icon on the mail button.
+    /// unread-mail remind icon on the mail button, and for a guest the binding to WeChat.
     /// </summary>
     public class HomeMenuUIHandler : MonoBehaviour
     {
@@ -24,6 +25,8 @@ namespace VeldaNo
         [SerializeField]
         Button _garageButton;
         [SerializeField]
+        Button _bindButton;
+        [SerializeField]
         GameObject _remindIcon;
 
         UnityAction _onMailAction;
@@ -31,6 +34,9 @@ namespace VeldaNo
         UnityAction _onRankAction;
         UnityAction _onCloseAction;
         UnityAction _onGarageAction;
+        UnityAction _onBindAction;
+
+        BindWechatChecker _bindWechatChecker;
 
         void Start()
         {
@@ -47,6 +53,11 @@ namespace VeldaNo
                 carSelect.OnSelectCar = onGarageCarSelected;
             };
 
+            // Binding a guest to WeChat; once signed in as WeChat the game starts again.
+            _bindWechatChecker = new BindWechatChecker();
+            _onBindAction = () => { _bindWechatChecker.CheckWechatStatus(); };
+            _bindWechatChecker.OnLoginAfterBind += ISingletonMonoDynamic<GameManager>.Inst.ReStart;
+
             _window.OnShowBefore += onShowBefore;
 
             _mailButton.onClick.AddListener(_onMailAction);
@@ -54,6 +65,7 @@ namespace VeldaNo
             _rankButton.onClick.AddListener(_onRankAction);
             _closeButton.onClick.AddListener(_onCloseAction);
             _garageButton.onClick.AddListener(_onGarageAction);
+            _bindButton.onClick.AddListener(_onBindAction);
         }
 
         void OnDestroy()
@@ -62,10 +74,12 @@ namespace VeldaNo
         }
 
         /// <summary>
-        /// The icon follows the profile page's, which the unread-mail count sets.
+        /// Only a guest sees the bind button. The icon follows the profile page's, which the
+        /// unread-mail count sets.
         /// </summary>
         void onShowBefore()
         {
+            _bindButton.gameObject.SetActive(ISingletonMonoDynamic<GameManager>.Inst.LoginType == LandeTo.LoginType.Guest);
             ProfileUIHandler profileUI = ISingletonMono<ArkUIMgr>.Inst.GetUIComponent<ProfileUIHandler>(UI.Profile);
             if (profileUI)
             {

@@ -1,6 +1,6 @@
 // Stand-in for the game's server side (not the real server): the account (sign-in) service and the
 // command entry point that the client's Ark.LandeTo talks to (POST {gameUrl}/ark/getKey, login,
-// oldPlayerLogin, cmd). Replies are {"status":"<ResultStatus name>","data":{...}}.
+// oldPlayerLogin, bind, cmd). Replies are {"status":"<ResultStatus name>","data":{...}}.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
@@ -21,6 +21,7 @@ namespace GameServer
 			Store = new StoreService(server);
 			Add(new LoginService(server));
 			Add(new PlayerService(server));
+			Add(new WeChatBindService(server));
 			Add(new BackendLogService(server));
 			Add(new AchievementService(server));
 			Add(new GhostCarService(server));
@@ -62,6 +63,8 @@ namespace GameServer
 						return Login(body);
 					case "oldPlayerLogin":
 						return OldPlayerLogin(body);
+					case "bind":
+						return Bind(body);
 					case "cmd":
 						return Cmd(body);
 					default:
@@ -77,19 +80,41 @@ namespace GameServer
 
 		/// <summary>
 		/// Guest/device sign-in: finds the account of the device id or creates it; a new token each
-		/// time.
+		/// time. An outside sign-in (from_type wechat or facebook, with the token its app gave) finds
+		/// or creates the account of that user instead.
 		/// </summary>
 		private JObject Login(JObject body)
 		{
 			string deviceId = (string)body["device_id"];
+			string fromType = (string)body["from_type"], fromId = (string)body["from_id"];
 			if (string.IsNullOrEmpty(deviceId))
 				return Reply("InvalidToken", null);
+			bool outside = fromType == "wechat" || fromType == "facebook";
+			if (outside && !server.SignIn.Owns(fromType, fromId, (string)body["from_token"]))
+				return Reply("InvalidToken", null);
 
-			Account account = server.State.ByDevice(deviceId);
+			Account account = outside ? server.State.ByFrom(fromType, fromId) : server.State.ByDevice(deviceId);
 			bool isNew = account == null;
 			if (isNew)
-				account = server.State.Create(deviceId, (int?)body["login_type"] ?? 0, (string)body["from_type"], (string)body["from_id"], server.Settings);
+				account = server.State.Create(outside ? null : deviceId, (int?)body["login_type"] ?? 0, fromType, fromId, server.Settings);
 			return SignedIn(account, isNew);
+		}
+
+		/// <summary>
+		/// Binds the signed-in account to an outside sign-in user that no other account has.
+		/// </summary>
+		private JObject Bind(JObject body)
+		{
+			Account account = server.State.BySession((string)body["ark_id"], (string)body["ark_token"]);
+			string fromType = (string)body["from_type"], fromId = (string)body["from_id"];
+			if (account == null || !server.SignIn.Owns(fromType, fromId, (string)body["from_token"]))
+				return Reply("InvalidToken", null);
+			Account bound = server.State.ByFrom(fromType, fromId);
+			if (bound != null && bound != account)
+				return Reply("ThirdPartyError", null);
+			account.FromType = fromType;
+			account.FromId = fromId;
+			return Reply("Success", null);
 		}
 
 		/// <summary>

@@ -84,6 +84,12 @@ namespace GameServer
 			return Accounts.FirstOrDefault(a => a.DeviceId == deviceId);
 		}
 
+		/// <summary>The account that an outside sign-in ("wechat", "facebook") user is bound to.</summary>
+		public Account ByFrom(string fromType, string fromId)
+		{
+			return Accounts.FirstOrDefault(a => a.FromType == fromType && a.FromId == fromId);
+		}
+
 		public Account ByArkId(string arkId)
 		{
 			return Accounts.FirstOrDefault(a => a.ArkId == arkId);

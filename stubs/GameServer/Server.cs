@@ -1,6 +1,7 @@
 // Stand-in for the game's server side (not the real server): one HttpListener on 127.0.0.1 that serves
 // the lobby config and NG-word file (/lobby/), the bundles (/bundles/, through BundleHost), the
-// account, command and pay services (/game/ark/...) and the web pages of news and ranks (/game/web/).
+// account, command and pay services (/game/ark/...), the web pages of news and ranks (/game/web/) and
+// the sign-in stand-in (/signin/).
 // State is in memory, and in a file when one is given.
 using System;
 using System.IO;
@@ -26,6 +27,8 @@ namespace GameServer
 
 		public readonly GameState State = new GameState();
 
+		public SignInStandIn SignIn { get; private set; }
+
 		private HttpListener listener;
 		private string stateFile;
 		private LobbyHost lobbyHost;
@@ -46,6 +49,7 @@ namespace GameServer
 			if (stateFile != null && File.Exists(stateFile))
 				State.Load(stateFile);
 			lobbyHost = new LobbyHost(this);
+			SignIn = new SignInStandIn(this);
 			ark = new ArkEndpoint(this);
 
 			for (int attempt = 0; ; attempt++)
@@ -126,6 +130,10 @@ namespace GameServer
 				else if (path.StartsWith("/lobby/"))
 				{
 					lobbyHost.Handle(ctx, path.Substring("/lobby/".Length));
+				}
+				else if (path.StartsWith("/signin/"))
+				{
+					SignIn.Handle(ctx, path.Substring("/signin/".Length));
 				}
 				else if (path.StartsWith("/game/pay/"))
 				{
