@@ -46,11 +46,17 @@ namespace Game.Tests
         /// </summary>
         public static HostRun AtLobby(string dataDir, params string[] options)
         {
+            return AtLobbyBy("guestLoginBtn", dataDir, options);
+        }
+
+        /// <summary>The same, signed in with one of the login page's buttons (guestLoginBtn, wechatLoginBtn, fbLoginBtn).</summary>
+        public static HostRun AtLobbyBy(string loginButton, string dataDir, params string[] options)
+        {
             var run = new HostRun(dataDir, options);
             run.WaitFor("The first start needs to download the game resources");
             run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
-            run.WaitFor("guestLoginBtn");
-            run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/guestLoginBtn");
+            run.WaitFor(loginButton);
+            run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/" + loginButton);
             run.WaitFor("UIRoot/DailyRewardMsg/panel/closeBtn");
             run.Send("click UIRoot/DailyRewardMsg/panel/closeBtn");
             run.WaitFor("== page Lobby ==");
