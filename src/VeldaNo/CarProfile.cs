@@ -177,6 +177,8 @@ namespace VeldaNo
                 showType = CarSelectType.Trial;
             else if (Type.ToLower().Contains(((int) CarSelectType.TeamFullLv).ToString()))
                 showType = CarSelectType.TeamFullLv;
+            else if (Type.ToLower().Contains(((int) CarSelectType.Once).ToString()))
+                showType = CarSelectType.Once;
             else if (Type.ToLower().Contains(CarSelectType.Null.ToString().ToLower()) || string.IsNullOrEmpty(Type))
                 showType = CarSelectType.Null;
             return showType;

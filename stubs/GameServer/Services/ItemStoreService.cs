@@ -23,6 +23,12 @@ namespace GameServer
 		/// <summary>ItemType.Car and ItemType.VIP on the client.</summary>
 		public const int TypeCar = 1, TypeVip = 40;
 
+		/// <summary>ItemType.Buff and ItemType.Special on the client: consumables, held by count.</summary>
+		public const int TypeBuff = 46, TypeSpecial = 49;
+
+		/// <summary>CarSelectType on the client: Default (a car one may look at), Once (a car the player owns for good).</summary>
+		public const string CarDefault = "0", CarOnce = "6";
+
 		/// <summary>Error "EE": the item is owned already (or the VIP time is at its limit).</summary>
 		public const int ErrOwned = 20, ErrVipLimit = 22;
 
@@ -66,12 +72,28 @@ namespace GameServer
 				["secretary_all_owner"] = new JArray(Products.Where(p => (int)p["type"] == TypeSecretarySkin).Select(p => (string)p["owner"]).Distinct()),
 				["hint_icon_list"] = new JArray(hints2.Properties().Select(p => p.Name)),
 				["hint_icon_list2"] = hints2,
-				["car_select_list"] = new JArray(),
-				["exchange_car_list"] = new JArray(),
+				["car_select_list"] = CarList(account, account.Cars.Select(c => (string)c["ModelName"]).Concat(OwnersOf(10, 30))),
+				["exchange_car_list"] = CarList(account, OwnersOf(510, 530)),
 				["button_msg"] = buttonMsg,
 				["button_tag"] = buttonTag,
 				["vip_time"] = account.VipExpire > GameState.UnixNow ? account.VipExpire : 0,
 			});
+		}
+
+		/// <summary>The cars that products of the item types from..to fit (car parts: 10-30, exchange car parts: 510-530).</summary>
+		private IEnumerable<string> OwnersOf(int from, int to)
+		{
+			return Products.Where(p => (int)p["type"] >= from && (int)p["type"] <= to).Select(p => (string)p["owner"]);
+		}
+
+		/// <summary>[{car, own, type, counts, time}] of those cars, each once: own 1 for the player's cars.</summary>
+		private static JArray CarList(Account account, IEnumerable<string> cars)
+		{
+			return new JArray(cars.Where(c => !string.IsNullOrEmpty(c)).Distinct().Select(c =>
+			{
+				bool own = account.Cars.Any(x => (string)x["ModelName"] == c);
+				return new JObject { ["car"] = c, ["own"] = own ? 1 : 0, ["type"] = own ? CarOnce : CarDefault, ["counts"] = 0, ["time"] = 0 };
+			}));
 		}
 
 		/// <summary>
@@ -93,20 +115,22 @@ namespace GameServer
 			return Ok(new JObject { [type.ToString()] = items });
 		}
 
-		/// <summary>How many of the product's first item the player holds: cars in the garage, else inventory entries.</summary>
+		/// <summary>How many of the product's first item the player holds: cars in the garage, consumables by count, else inventory entries.</summary>
 		private static int OwnedCount(Account account, JToken product)
 		{
 			string itemId = (string)product["content"][0]["itemID"];
 			if ((int)product["type"] == TypeCar)
 				return account.Cars.Count(c => (string)c["ModelName"] == itemId);
+			if (IsConsumable((int)product["type"]))
+				return (int?)account.ConsumeItems[itemId]?["count"] ?? 0;
 			return account.Inventory.Count(i => (string)i["id"] == itemId && (string)i["owner"] == ((string)product["owner"] ?? ""));
 		}
 
 		/// <summary>
 		/// {item_list:[{id, owner?, paint}], use_currency2, ...} -> the product's sale price is paid
 		/// in its currency (currency2 when use_currency2) and its content given: a car to the garage
-		/// (in the chosen paint, else its first paint on sale), VIP days to the VIP end, anything
-		/// else to the inventory. Replies the balances, the inventory ids of that type and, for VIP,
+		/// (in the chosen paint, else its first paint on sale), VIP days to the VIP end, boosts and
+		/// special items to the consumables held, anything else (a part for its car, a cosmetic) to the inventory. Replies the balances, the inventory ids of that type and, for VIP,
 		/// vip_time.
 		/// </summary>
 		private JObject BuyItem(Account account, JObject data)
@@ -118,7 +142,7 @@ namespace GameServer
 			string field;
 			if (price == null || !currencyField.TryGetValue((int)price["currency"], out field))
 				throw new BusinessError(ErrBadRequest);
-			if (type != TypeVip && OwnedCount(account, product) > 0)
+			if (type != TypeVip && !IsConsumable(type) && OwnedCount(account, product) > 0)
 				throw new BusinessError(ErrOwned);
 			long days = product["content"].Sum(c => (long)c["itemCount"]);
 			if (type == TypeVip && System.Math.Max(account.VipExpire, GameState.UnixNow) + days * 86400 > GameState.UnixNow + (long)Settings["vip"]["max_days"] * 86400)
@@ -146,6 +170,12 @@ namespace GameServer
 					account.VipExpire = System.Math.Max(account.VipExpire, GameState.UnixNow) + (long)content["itemCount"] * 86400;
 					reply["vip_time"] = account.VipExpire;
 				}
+				else if (IsConsumable(type))
+				{
+					JObject held = (JObject)account.ConsumeItems[itemId] ?? new JObject { ["count"] = 0, ["auto_use"] = 0 };
+					held["count"] = (int)held["count"] + (int)content["itemCount"];
+					account.ConsumeItems[itemId] = held;
+				}
 				else
 					account.Inventory.Add(new JObject { ["id"] = itemId, ["type"] = ItemTypeOf(type), ["owner"] = (string)product["owner"] ?? "" });
 			}
@@ -154,6 +184,12 @@ namespace GameServer
 			reply["dd_coin"] = account.Profile["dd_coin"];
 			reply["inventory"] = new JArray(account.Inventory.Where(i => (int)i["type"] == ItemTypeOf(type)).Select(i => (string)i["id"]));
 			return Ok(reply);
+		}
+
+		/// <summary>Boosts and special items, bought in the store or the exchange.</summary>
+		private static bool IsConsumable(int productType)
+		{
+			return ItemTypeOf(productType) == TypeBuff || ItemTypeOf(productType) == TypeSpecial;
 		}
 
 		/// <summary>An exchange product's type (Exchange_X, 5xx) is its item's type X plus 500.</summary>
