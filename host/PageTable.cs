@@ -40,6 +40,7 @@ namespace Host
         /// <summary>Builds the page asset, with what its prefab would hold (PrefabContent).</summary>
         public static GameObject Build(UI page)
         {
+            PrefabContent.Building = page.ToString();
             return PrefabContent.Complete(EngineAssets.BuildPrefab("ArkUI_" + page, Components(page)));
         }
 

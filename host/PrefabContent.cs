@@ -75,6 +75,33 @@ namespace Host
             { "SecretarySkinExchangeStoreUIHandler/ItemUIListHandler.itemPool", "SecretarySkinProductUI" },
             { "BufferExchangeStoreUIHandler/ItemUIListHandler.itemPool", "BufferProductUI" },
             { "SpecialExchangeStoreUIHandler/ItemUIListHandler.itemPool", "SpecialProductUI" },
+            { "CarPaintStoreUIHandler/ItemUIListHandler.itemPool", "CarPaintItemUI" },
+            { "CarPatternStoreUIHandler/ItemUIListHandler.itemPool", "CarPatternItemUI" },
+            { "CarStickerStoreUIHandler/ItemUIListHandler.itemPool", "CarStickerItemUI" },
+            { "CarWindShieldStoreUIHandler/ItemUIListHandler.itemPool", "CarWindShieldItemUI" },
+            { "CarHeadLightStoreUIHandler/ItemUIListHandler.itemPool", "CarHeadLightItemUI" },
+            { "CarTailLightUIHandler/ItemUIListHandler.itemPool", "CarTailLightItemUI" },
+            { "CarWheelStoreUIHandler/ItemUIListHandler.itemPool", "CarWheelItemUI" },
+            { "CarWingStoreUIHandler/ItemUIListHandler.itemPool", "CarWingItemUI" },
+            { "CarLEDPatternStoreUIHandler/ItemUIListHandler.itemPool", "CarLEDPatternItemUI" },
+            { "CarLEDColorStoreUIHandler/ItemUIListHandler.itemPool", "CarLEDColorItemUI" },
+            { "CarLicensePlateStoreUIHandler/ItemUIListHandler.itemPool", "CarLicensePlateItemUI" },
+            { "CarSpeedometerStoreUIHandler/ItemUIListHandler.itemPool", "CarSpeedometerItemUI" },
+            { "CarTachometerStoreUIHandler/ItemUIListHandler.itemPool", "CarTachometerItemUI" },
+            { "CarTachometerStyleStoreUIHandler/ItemUIListHandler.itemPool", "CarTachometerStyleItemUI" },
+            { "PaintExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarPaintItemUI" },
+            { "PatternExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarPatternItemUI" },
+            { "StickerExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarStickerItemUI" },
+            { "WindShieldExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarWindShieldItemUI" },
+            { "HeadLightExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarHeadLightItemUI" },
+            { "TailLightExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarTailLightItemUI" },
+            { "WheelExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarWheelItemUI" },
+            { "WingExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarWingItemUI" },
+            { "LEDPatternExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarLEDPatternItemUI" },
+            { "LEDColorExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarLEDColorItemUI" },
+            { "LicensePlateExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarLicensePlateItemUI" },
+            { "SpeedometerExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarSpeedometerItemUI" },
+            { "TachometerStyleExchangeStoreUIHandler/ItemUIListHandler.itemPool", "CarTachometerStyleItemUI" },
         };
 
         /// <summary>The entries of an array or list of references that the code indexes ("Owner.field" → count; others get one).</summary>
@@ -104,11 +131,14 @@ namespace Host
             { "TeamLogoUIHandler.TweenPlayToggleGroup", 4 },
         };
 
+        /// <summary>The page (PageTable.Build) whose asset is being built: entries keyed "Page/Owner" hold what differs between pages with one handler class.</summary>
+        public static string Building;
+
         public static int CollectionCount(Type owner, string field)
         {
             int n;
             string[] tabs;
-            if (tabsByOwner.TryGetValue(owner.Name, out tabs) && tabFields.Contains(field))
+            if (TabsOf(owner.Name, out tabs) && tabFields.Contains(field))
                 return tabs.Length;
             return countByCollection.TryGetValue(owner.Name + "." + field, out n) ? n : -1;
         }
@@ -123,17 +153,32 @@ namespace Host
             { "SpecialStoreUIHandler", new[] { "Clothing:ClothingStoreUIHandler", "CDAlbum:CDStoreUIHandler", "PhotoFrame:HeadBoxStoreUIHandler",
                 "VictoryPerformance:SecretaryPerformStoreUIHandler", "SecretarySkin:SecretarySkinStoreUIHandler" } },
             { "ExchangeStoreProductUIHandler", new[] { "Exchange_Clothing:ClothingExchangeStoreUIHandler", "Exchange_CDAlbum:CDAlbumExchangeStoreUIHandler", "Exchange_PhotoFrame:HeadBoxExchangeStoreUIHandler", "Exchange_VictoryPerformance:SecretaryPerformExchangeStoreUIHandler", "Exchange_SecretarySkin:SecretarySkinExchangeStoreUIHandler", "Exchange_Buff:BufferExchangeStoreUIHandler", "Exchange_Special:SpecialExchangeStoreUIHandler" } },
+            { "CarOutwardStoreNew/CarOutfitStoreUIHandler", new[] { "Paint:CarPaintStoreUIHandler", "Pattern:CarPatternStoreUIHandler", "Sticker:CarStickerStoreUIHandler", "Windshield:CarWindShieldStoreUIHandler" } },
+            { "CarOutfitStoreNew/CarOutfitStoreUIHandler", new[] { "HeadLight:CarHeadLightStoreUIHandler", "TailLight:CarTailLightUIHandler", "Wheel:CarWheelStoreUIHandler", "Wing:CarWingStoreUIHandler",
+                "LEDPattern:CarLEDPatternStoreUIHandler", "LEDColor:CarLEDColorStoreUIHandler", "LicensePlate:CarLicensePlateStoreUIHandler", "Speedometer:CarSpeedometerStoreUIHandler",
+                "Tachometer:CarTachometerStoreUIHandler", "TachometerStyle:CarTachometerStyleStoreUIHandler" } },
+            { "ExchangeStoreUIHandler", new[] { "Exchange_Paint:PaintExchangeStoreUIHandler", "Exchange_Decal:PatternExchangeStoreUIHandler", "Exchange_Sticker:StickerExchangeStoreUIHandler",
+                "Exchange_Glass:WindShieldExchangeStoreUIHandler", "Exchange_HeadLight:HeadLightExchangeStoreUIHandler", "Exchange_TailLight:TailLightExchangeStoreUIHandler",
+                "Exchange_Wheel:WheelExchangeStoreUIHandler", "Exchange_Wing:WingExchangeStoreUIHandler", "Exchange_LEDPattern:LEDPatternExchangeStoreUIHandler",
+                "Exchange_LEDColor:LEDColorExchangeStoreUIHandler", "Exchange_LicensePlate:LicensePlateExchangeStoreUIHandler", "Exchange_Speedometer:SpeedometerExchangeStoreUIHandler",
+                "Exchange_TachometerStyle:TachometerStyleExchangeStoreUIHandler" } },
         };
+
+        static bool TabsOf(string owner, out string[] tabs)
+        {
+            return tabsByOwner.TryGetValue(Building + "/" + owner, out tabs) || tabsByOwner.TryGetValue(owner, out tabs);
+        }
 
         static readonly string[] tabFields = { "allItemToggles", "TweenPlayToggleGroup", "SoundPlayToggleGroup", "Panel" };
 
         static void MakeTabs(MonoBehaviour c)
         {
             string[] tabs;
-            if (!tabsByOwner.TryGetValue(c.GetType().Name, out tabs))
+            if (!TabsOf(c.GetType().Name, out tabs))
                 return;
             var toggles = (Array)c.GetType().GetField("allItemToggles", InstanceFields).GetValue(c);
             var panels = (Array)c.GetType().GetField("Panel", InstanceFields).GetValue(c);
+            FieldInfo carFilter = c.GetType().GetField("FilterselectCarUI", InstanceFields);
             for (int i = 0; i < tabs.Length; i++)
             {
                 string[] tab = tabs[i].Split(':');
@@ -142,7 +187,16 @@ namespace Host
                 toggles.SetValue(toggle, i);
                 GameObject panel = EngineAssets.BuildPrefab(tab[1], typeof(WindowHandler).Assembly.GetType("VeldaNo." + tab[1]));
                 panel.transform.SetParent(c.transform, false);
-                panels.SetValue(panel.GetComponent(panels.GetType().GetElementType()), i);
+                Component part = panel.GetComponent(panels.GetType().GetElementType());
+                panels.SetValue(part, i);
+                // A tab's panel shows while its tab is on; it lists the parts of the car picked in the page's own car filter.
+                panel.SetActive(false);
+                FieldInfo partFilter = carFilter == null ? null : SerializedFields(part).FirstOrDefault(f => f.Name == carFilter.Name);
+                if (partFilter != null)
+                {
+                    UnityEngine.Object.DestroyImmediate(((Component)partFilter.GetValue(part)).gameObject);
+                    partFilter.SetValue(part, carFilter.GetValue(c));
+                }
             }
         }
 
@@ -173,6 +227,9 @@ namespace Host
             "SelectListUIHandler._canvas_Block",
             "IBaseStoreUIHandler.window",
             "BuyDiamondStoreUIHandler.window" };
+
+        /// <summary>A part's window that is its page's own when the part is a page, and an object of its own on a panel inside another page ("Owner.field").</summary>
+        static readonly string[] windowOfPageOnly = { "IBaseItemStoreUIHandler.window" };
 
         /// <summary>Objects that sit under another field's object of the same component ("Owner.field" → its content), e.g. a tab's controls.</summary>
         static readonly Dictionary<string, string[]> contentUnder = new Dictionary<string, string[]>
@@ -233,6 +290,7 @@ namespace Host
         static readonly Dictionary<string, string> rowToggleGroups = new Dictionary<string, string>
         {
             { "SelectListUIHandler._pool_ListObj", "_toggle" },
+            { "FilterSelectCarUIHandler.GamePoolListObj", "_toggle" },
         };
 
         static bool OnOtherObject(Type owner, string field)
@@ -336,6 +394,22 @@ namespace Host
             { "CarStyleFilterUI.FilterAry", "[{Style:-1,NameKey:'Style0'},{Style:0,NameKey:'Style1'},{Style:1,NameKey:'Style2'},{Style:2,NameKey:'Style3'},{Style:3,NameKey:'Style4'}]" },
             { "BuyDiamondStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
             { "CarStorePaintListUI/ScrollViewSnap.pageSelectionContainer", "null" },
+            { "CarOutwardStoreNew/CarOutfitStoreUIHandler.thisUIName", "'CarOutwardStoreNew'" },
+            { "CarOutfitStoreNew/CarOutfitStoreUIHandler.thisUIName", "'CarOutfitStoreNew'" },
+            { "PaintExchangeStoreUIHandler.itemType", "510" },
+            { "PatternExchangeStoreUIHandler.itemType", "511" },
+            { "StickerExchangeStoreUIHandler.itemType", "512" },
+            { "WindShieldExchangeStoreUIHandler.itemType", "513" },
+            { "HeadLightExchangeStoreUIHandler.itemType", "520" },
+            { "TailLightExchangeStoreUIHandler.itemType", "521" },
+            { "WheelExchangeStoreUIHandler.itemType", "522" },
+            { "WingExchangeStoreUIHandler.itemType", "524" },
+            { "LEDPatternExchangeStoreUIHandler.itemType", "525" },
+            { "LEDColorExchangeStoreUIHandler.itemType", "526" },
+            { "LicensePlateExchangeStoreUIHandler.itemType", "527" },
+            { "SpeedometerExchangeStoreUIHandler.itemType", "528" },
+            { "TachometerStyleExchangeStoreUIHandler.itemType", "530" },
+            { "ExchangeStoreUIHandler/ItemUIListHandler.Mode", "'Product'" },
         };
 
         /// <summary>Pages whose window opens with a tween (page asset → its seconds); the others open at once.</summary>
@@ -356,7 +430,8 @@ namespace Host
         }
 
         /// <summary>Content that a page fills before its panel opens (in OnShowBefore), so it sits beside the panel ("Owner.field").</summary>
-        static readonly string[] besidePanel = { "GachaEntryUIHandler._gamePool", "TitleUIHandler._titleFilterUI", "BuffUIHandler._filterUI" };
+        static readonly string[] besidePanel = { "GachaEntryUIHandler._gamePool", "TitleUIHandler._titleFilterUI", "BuffUIHandler._filterUI",
+            "CarOutfitStoreUIHandler.FilterselectCarUI", "ExchangeStoreUIHandler.FilterselectCarUI" };
 
         /// <summary>Parts that a page holds beside its panel ("Owner" → "name:component type"), e.g. the Team page's off-screen logo capture.</summary>
         static readonly Dictionary<string, string> partByOwner = new Dictionary<string, string>
@@ -538,7 +613,7 @@ namespace Host
         static string ByOwner(Dictionary<string, string> table, MonoBehaviour c, string key)
         {
             string value;
-            if (table.TryGetValue(key, out value))
+            if (table.TryGetValue(key, out value) || table.TryGetValue(Building + "/" + key, out value))
                 return value;
             for (Transform t = c.transform.parent; t != null; t = t.parent)
             {
@@ -585,7 +660,7 @@ namespace Host
                 if (fresh == null || fresh.gameObject == c.gameObject || fresh.transform.parent != c.transform)
                     continue;
                 Component own = c.GetComponent(f.FieldType);
-                if (own == null && fresh is WindowHandler)
+                if (own == null && fresh is WindowHandler && !windowOfPageOnly.Contains(f.DeclaringType.Name + "." + f.Name))
                 {
                     own = c.gameObject.AddComponent<WindowHandler>();
                     GameObject panel = Panel((WindowHandler)fresh);

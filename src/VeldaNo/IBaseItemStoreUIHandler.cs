@@ -96,6 +96,16 @@ namespace VeldaNo
         }
 
         /// <summary>
+        /// A part page of its own (CarModify shows one with itself as the parent) opens and closes
+        /// its list with its window, for the page it was opened from.
+        /// </summary>
+        private void Start()
+        {
+            window.OnShowBefore += () => onShowEnter(ArkUIMgr.Inst.PreUIName);
+            window.OnHideBefore += OnHideEnter;
+        }
+
+        /// <summary>
         /// Runs once, on the first show and not in Awake, so the CarModify entity can be looked up
         /// after the UI manager has built it.
         /// </summary>
