@@ -193,7 +193,8 @@ namespace VeldaNo
         /// The UI id chooses the mode. Store screens list products for sale and use the "Sale"
         /// timer; CarModify lists owned items and uses the "Owning" timer. Both timers are found by
         /// building a Data enum name from the item type, for example "Sale" + Wheel, so every
-        /// ItemType used must have matching Data members or Enum.Parse throws. Any other UI leaves
+        /// ItemType used must have matching Data members or Enum.Parse throws. Store screens take the
+        /// car from their car filter, CarModify from the car it edits. Any other UI leaves
         /// the mode and timer as they were.
         /// </summary>
         private void onShowBefore(UI ui)
@@ -212,7 +213,7 @@ namespace VeldaNo
                 case UI.CarModify:
                     dataTimer = DataTimerMgr.Inst.GetDataTimer((Data)Enum.Parse(typeof(Data), "Owning" + itemType));
                     itemUIList.Mode = ItemUIListHandler.ItemMode.OwningItem;
-                    selectingCarId = FilterselectCarUI.RecentSelectingCarId;
+                    selectingCarId = carModifyUI.SelectingCarId;
                     itemUIList.OnSelectOwningItemAction += onSelectOwningItem;
                     break;
             }

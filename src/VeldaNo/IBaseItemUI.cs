@@ -230,15 +230,15 @@ namespace VeldaNo
         }
         protected abstract void setName(ProductProfile data,string itemId);
         /// <summary>
-        /// Shows only the name and picture of the first item of the profile already bound, so data
-        /// must be set before the call. Afterwards data is null. Later SetLock, SetOwn and SetTip
-        /// calls then only change the tile, and the parameterless RefreshUI returns early.
+        /// Shows only the name and picture of an owned item, with no profile: afterwards data is
+        /// null. Later SetLock, SetOwn and SetTip calls then only change the tile, and the
+        /// parameterless RefreshUI returns early.
         /// </summary>
         public void RefreshUI(string itemId)
         {
             ItemID = itemId;
-            setName(null, data.Items[0].ItemID);
-            setPictureImage(null, data.Items[0].ItemID);
+            setName(null, itemId);
+            setPictureImage(null, itemId);
             data = null;
         }
 
@@ -330,9 +330,9 @@ namespace VeldaNo
         /// </summary>
         public virtual void SetBoughtState()
         {
-            // Throws when data is null. SetOwn calls this only when isEquip is true, so an
-            // equipped tile needs a bound profile.
-            if (string.IsNullOrEmpty(data.ID))
+            // The tile of no item (the unequip card) shows no bought icon; an owned item's tile
+            // has no profile bound, so the tile's own item id decides.
+            if (string.IsNullOrEmpty(ItemID))
             {
                 isBoughtIcon.SetActive(false);
             }
