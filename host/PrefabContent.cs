@@ -224,6 +224,8 @@ namespace Host
             "TeamListUIHandler._join_Window",
             "TeamListUIHandler._join_Canvas",
             "TeamBuffUIHandler._buyWindow",
+            "BufferStoreUIHandler._buyWindow",
+            "SpecialItemStoreUIHandler._buyWindow",
             "SelectListUIHandler._canvas_Block",
             "IBaseStoreUIHandler.window",
             "BuyDiamondStoreUIHandler.window" };
@@ -236,6 +238,8 @@ namespace Host
         {
             { "TeamListUIHandler._join_Window", new[] { "_join_Logo", "_join_TeamName", "_join_TeamLevel", "_join_Location", "_join_LeaderName", "_join_Introduction", "_join_JoinBtn" } },
             { "TeamBuffUIHandler._buyWindow", new[] { "_buyWindow_BuffIcon", "_buyWindow_BuffDesc", "_buyWindow_BuffDescNum", "_buyWindow_Days", "_buyWindow_NeedCost" } },
+            { "BufferStoreUIHandler._buyWindow", new[] { "_bufferBuyUIHandler", "buyConfirmUI" } },
+            { "SpecialItemStoreUIHandler._buyWindow", new[] { "_bufferBuyUIHandler", "buyConfirmUI" } },
             { "GameSettingUIHandler._shortcutSetting", new[] { "_mainSwitchOn", "_carSelectOn", "_gearSelectOn", "_driveAssistOn", "_adjustOn", "_hudOn", "_headPictureOn",
                 "_opponentHeadFrontOn", "_opponentHeadBackOn", "_atmt", "_currentCar", "_gameFlowMask", "_gameInterfaceMask", "_playerHeadMask", "_mainSwitchButton",
                 "_carSelectButton", "_gearSelectButton", "_driveAssistButton", "_adjustButton", "_hudButton", "_headPictureButton", "_opponentHeadFrontButton", "_opponentHeadBackButton" } },
@@ -347,6 +351,8 @@ namespace Host
             { "TeamMemberListUIHandler.OnClick_BuyMemberMax", "_buyMemberMaxBtnRoot" },
             { "TeamMemberListUIHandler.OnClick_Agree", "_pendingInfoWindow._window" },
             { "TeamMemberListUIHandler.OnClick_Reject", "_pendingInfoWindow._window" },
+            { "BufferStoreUIHandler.OnClick_BuyWindow", "BuyWindowBtnObj" },
+            { "SpecialItemStoreUIHandler.OnClick_BuyWindow", "BuyWindowBtnObj" },
         };
 
         public static string FieldOfListener(Type owner, string method)

@@ -115,14 +115,12 @@ namespace GameServer
 			return Ok(new JObject { [type.ToString()] = items });
 		}
 
-		/// <summary>How many of the product's first item the player holds: cars in the garage, consumables by count, else inventory entries.</summary>
+		/// <summary>How many of the product's first item the player holds: cars in the garage, else inventory entries.</summary>
 		private static int OwnedCount(Account account, JToken product)
 		{
 			string itemId = (string)product["content"][0]["itemID"];
 			if ((int)product["type"] == TypeCar)
 				return account.Cars.Count(c => (string)c["ModelName"] == itemId);
-			if (IsConsumable((int)product["type"]))
-				return (int?)account.ConsumeItems[itemId]?["count"] ?? 0;
 			return account.Inventory.Count(i => (string)i["id"] == itemId && (string)i["owner"] == ((string)product["owner"] ?? ""));
 		}
 
@@ -142,7 +140,7 @@ namespace GameServer
 			string field;
 			if (price == null || !currencyField.TryGetValue((int)price["currency"], out field))
 				throw new BusinessError(ErrBadRequest);
-			if (type != TypeVip && !IsConsumable(type) && OwnedCount(account, product) > 0)
+			if (type != TypeVip && OwnedCount(account, product) > 0)
 				throw new BusinessError(ErrOwned);
 			long days = product["content"].Sum(c => (long)c["itemCount"]);
 			if (type == TypeVip && System.Math.Max(account.VipExpire, GameState.UnixNow) + days * 86400 > GameState.UnixNow + (long)Settings["vip"]["max_days"] * 86400)
