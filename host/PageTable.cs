@@ -25,6 +25,7 @@ namespace Host
             { UI.StoreNew, "StoreUIHandler" },
             { UI.CarStoreNew, "CarStoreUIHandler" },
             { UI.ConsumeDiamondGiveCar, "DiamondConsumeUIHandler" },
+            { UI.SelectCar, "CarSelectUIHandler" },
         };
 
         /// <summary>The component types of a page asset: WindowHandler, the page's Canvas, the handler.</summary>

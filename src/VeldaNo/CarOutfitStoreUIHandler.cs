@@ -260,6 +260,17 @@ namespace VeldaNo
 
                 CheckIsNeedSendChangeOutfit();
                 ISingletonMono<ArkUIMgr>.Inst.Show(UI.SelectCar, ISingletonMono<ArkUIMgr>.Inst.CurUIName, false);
+                // The car picked there becomes the store's car: the filter takes it and the tab
+                // opens again for it.
+                CarSelectUIHandler carSelect = ISingletonMono<ArkUIMgr>.Inst.GetUIComponent<CarSelectUIHandler>(UI.SelectCar);
+                carSelect.SetRaceCarList(ISingleton<DataMgr>.Inst.PlayerProfile.RaceListCar);
+                carSelect.OnSelectCar = (carId, carSort, carLevel) =>
+                {
+                    ISingletonMono<ArkUIMgr>.Inst.BackPreUI();
+                    ISingleton<DataMgr>.Inst.CurSelectingStoreCar = carId;
+                    toggleGroup.SetAllTogglesOff();
+                    checkUIData();
+                };
             };
 
             onAllItemToggleActions = new UnityAction<bool>[allItemToggles.Length];
