@@ -565,9 +565,9 @@ namespace VeldaNo
         }
 
         /// <summary>
-        /// Unsubscribes first, so the handler fires once per request. The type key comes from the
-        /// first product, so an empty list writes nothing to the cache. The timer is still marked
-        /// fresh, and checkUIData will then find no cache entry and request again.
+        /// Unsubscribes first, so the handler fires once per request. The list is cached under the
+        /// type asked for, an empty one too, so checkUIData then builds it and a car with no parts of
+        /// this type is not asked for again.
         /// </summary>
         private void onGetProductListResponse(bool success, List<ProductProfile> data)
         {
@@ -575,14 +575,7 @@ namespace VeldaNo
 
             if (success)
             {
-                if (null != data)
-                {
-                    if (data.Count > 0)
-                    {
-                        var tmp = data[0].Type;
-                        DataMgr.Inst.SalingCarOutfitProductsSetData(selectingCarId, tmp, data);
-                    }                   
-                }
+                DataMgr.Inst.SalingCarOutfitProductsSetData(selectingCarId, itemType, data);
                 dataTimer.ShouldRefresh = false;
                 isDataChanged = true;
                 checkUIData();

@@ -105,6 +105,45 @@ namespace Game.Tests
             Assert.Equal("car03_paint02", (string)car["OutfitCurrent"]["Paint"]);
         }
 
+        [Fact]
+        public void J22_APlayerFitsAnOwnedPartInACustomSlotAndPutsTheSlotOnTheCar()
+        {
+            const string Paints = "UIRoot/ArkUI_CarPaintStore(Clone)/panel/";
+            // An earlier visit to the store bought a paint for car01.
+            HostRun.AtLobby(data).Dispose();
+            JObject state = JObject.Parse(File.ReadAllText(StateFile));
+            ((JArray)state["Accounts"][0]["Inventory"]).Add(new JObject { ["id"] = "car01_paint02", ["type"] = 10, ["owner"] = "car01" });
+            File.WriteAllText(StateFile, state.ToString());
+
+            var run = new HostRun(data);
+            run.WaitFor("enterLobbyBtn");
+            run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterLobbyBtn");
+            run.WaitFor("UIRoot/ArkUI_Profile(Clone)/panel/_menuButton");
+            run.Send("click UIRoot/ArkUI_Profile(Clone)/panel/_menuButton");
+            run.WaitFor("_garageButton");
+            run.Send("click UIRoot/ArkUI_HomeMenu(Clone)/panel/_garageButton");
+            run.WaitFor(CarSelect + "Prefab(Clone)/_nameText: Car 01");
+            run.Send("click " + CarSelect + "Prefab(Clone)");
+            run.WaitFor(OutfitList + "outfitBtns_1_Toggle");
+            run.Send("toggle " + OutfitList + "outfitBtns_1_Toggle");
+            run.WaitFor(OutfitList + "selectBtn");
+            run.Send("click " + OutfitList + "selectBtn");
+            run.WaitFor(Paints + "itemUIList/itemRoot/Prefab(Clone)/nameText: Racing red");
+            run.Send("toggle " + Paints + "itemUIList/itemRoot/Prefab(Clone)/toggle");
+            run.WaitFor(Paints + "ViewName: Racing red");
+            run.Send("click " + Paints + "equipConfirmBtn");
+            run.Send("click UIRoot/ArkUI_CarModify(Clone)/panel/closeBtn");
+            run.WaitFor("[appCmd_SetCustomOutfit]: {\"status\":true");
+            run.Send("toggle " + OutfitList + "outfitBtns_1_Toggle");
+            run.WaitFor(OutfitList + "setToCurrentBtn");
+            run.Send("click " + OutfitList + "setToCurrentBtn");
+            run.WaitFor("[appCmd_UseCustomOutfit]: {\"status\":true");
+
+            JObject car = (JObject)Account(run)["Cars"].Single(c => (string)c["ModelName"] == "car01");
+            Assert.Equal("car01_paint02", (string)car["OutfitList"][1]["Paint"]);
+            Assert.Equal("car01_paint02", (string)car["OutfitCurrent"]["Paint"]);
+        }
+
         /// <summary>A server stand-in with one new account (cars car01..car03, line-up car01, car02).</summary>
         static (Server, Account) NewAccount()
         {

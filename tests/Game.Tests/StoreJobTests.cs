@@ -68,6 +68,71 @@ namespace Game.Tests
             Assert.Equal(2500, (int)account["Profile"]["sdCoin"]);
         }
 
+        /// <summary>Buys the part in a row of a part panel with SD coins and fits it on the car at once, or not.</summary>
+        static void BuyPart(HostRun run, string panel, string row, string name, bool fit)
+        {
+            run.Send("toggle " + panel + "itemUIList/itemRoot/" + row + "/toggle");
+            run.WaitFor(panel + "ViewName: " + name);
+            run.Send("click " + panel + "confirmInfoUI/buyConfirmBtn");
+            run.WaitFor("Buy " + name + "?");
+            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+            run.WaitFor("Fit " + name + " on the car now?");
+            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/" + (fit ? "_btnR" : "_btnL"));
+            if (fit)
+                run.WaitFor("[appCmd_SetCurrentOutfit]: {\"status\":true");
+        }
+
+        [Fact]
+        public void J21_APlayerBuysPartsForTwoCarsAndFitsThem()
+        {
+            const string Outward = "UIRoot/ArkUI_CarOutwardStoreNew(Clone)/";
+            const string Paints = Outward + "panel/CarPaintStoreUIHandler/";
+            const string Outfit = "UIRoot/ArkUI_CarOutfitStoreNew(Clone)/";
+            const string Wheels = Outfit + "panel/CarWheelStoreUIHandler/";
+            using (HostRun run = AtStore())
+            {
+                run.Send("click " + Entry + "CarBtn_ButtonRemind_Button");
+                run.WaitFor("== page StoreNew ==");
+                run.Send("click UIRoot/ArkUI_StoreNew(Clone)/panel/buyCarOutwardBtn_ButtonRemind_Button");
+                run.WaitFor(Paints + "itemUIList/itemRoot/Prefab(Clone)/nameText: Racing red");
+                // Gold leaf costs more SD coins than the player has: the store says so and sends nothing.
+                run.Send("toggle " + Paints + "itemUIList/itemRoot/Prefab(Clone)#2/toggle");
+                run.WaitFor(Paints + "ViewName: Gold leaf");
+                run.Send("click " + Paints + "confirmInfoUI/buyConfirmBtn");
+                run.WaitFor("Not enough SD coins.");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_blockBtn");
+                BuyPart(run, Paints, "Prefab(Clone)", "Racing red", true);
+
+                run.Send("click " + Outward + "FilterselectCarUI/chooseFilterBtn");
+                run.WaitFor("ContentListPanel/Prefab(Clone)#2/_text: Lv1 Car 02");
+                run.Send("toggle " + Outward + "FilterselectCarUI/ContentListPanel/Prefab(Clone)#2");
+                run.WaitFor(Paints + "itemUIList/itemRoot/Prefab(Clone)/nameText: Lime green");
+                BuyPart(run, Paints, "Prefab(Clone)", "Lime green", false);
+                run.Send("click " + Outward + "panel/closeBtn");
+                run.WaitFor("== page StoreNew ==");
+
+                // The parts store opens on the car picked last; the wheels are for car01.
+                run.Send("click UIRoot/ArkUI_StoreNew(Clone)/panel/buyCarOutfitBtn_ButtonRemind_Button");
+                run.WaitFor(Outfit + "FilterselectCarUI/curFilterText: Style : Car 02");
+                run.Send("click " + Outfit + "FilterselectCarUI/chooseFilterBtn");
+                run.WaitFor("ContentListPanel/Prefab(Clone)/_text: Lv1 Car 01");
+                run.Send("toggle " + Outfit + "FilterselectCarUI/ContentListPanel/Prefab(Clone)");
+                run.WaitFor(Wheels + "itemUIList/itemRoot/Prefab(Clone)/nameText: Five-spoke wheels");
+                BuyPart(run, Wheels, "Prefab(Clone)", "Five-spoke wheels", true);
+                run.Send("click " + Outfit + "panel/closeBtn");
+                run.WaitFor("== page StoreNew ==");
+
+                Assert.DoesNotContain("[appCmd_BuyItem]: {\"item_list\":[{\"id\":\"car01_paint03\"", run.Output);
+            }
+
+            JObject account = Account();
+            JObject car = (JObject)account["Cars"].Single(c => (string)c["ModelName"] == "car01");
+            Assert.Equal("car01_paint02", (string)car["OutfitCurrent"]["Paint"]);
+            Assert.Equal("wheel01", (string)car["OutfitCurrent"]["Wheel"]);
+            Assert.Contains(account["Inventory"], i => (string)i["id"] == "car02_paint02" && (string)i["owner"] == "car02");
+            Assert.Equal(6500, (int)account["Profile"]["sdCoin"]);
+        }
+
         [Fact]
         public void J23_APlayerBuysAPhotoFrameAndPutsItOn()
         {
@@ -121,11 +186,12 @@ namespace Game.Tests
             Assert.True((long)account["VipExpire"] > DateTimeOffset.UtcNow.AddDays(29).ToUnixTimeSeconds());
         }
 
-        [Fact]
-        public void J26_APlayerRedeemsAPhotoFrameWithDDCoins()
+        /// <summary>
+        /// A player who starts with 100 DD coins to redeem (new players get them from the test's
+        /// own server stand-in) goes from the store tab to the exchange entry and runs the job.
+        /// </summary>
+        void AtExchangeEntry(Action<HostRun> job)
         {
-            const string Frames = "UIRoot/ArkUI_ExchangeStoreProduct(Clone)/panel/HeadBoxExchangeStoreUIHandler/";
-            // New players start with DD coins to redeem.
             var settings = GameServer.ServerSettings.Load();
             settings.Root["new_account"]["profile"]["dd_coin"] = 100;
             var server = new GameServer.Server(settings);
@@ -138,22 +204,58 @@ namespace Game.Tests
                     run.WaitFor("== page StoreEntry ==");
                     run.Send("click " + Entry + "ExchangeBtn_ButtonRemind_Button");
                     run.WaitFor("== page ExchangeEntry ==");
-                    run.Send("click UIRoot/ArkUI_ExchangeEntry(Clone)/panel/ProductBtn_ButtonRemind_Button");
-                    run.WaitFor(Frames + "buyConfirmUI/ddCoinText: 50");
-                    run.Send("click " + Frames + "buyConfirmUI/buyConfirmBtn");
-                    run.WaitFor("Buy Silver frame?");
-                    run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
-                    run.WaitFor("Purchase completed!");
-                    run.WaitFor("ArkUI_Lobby(Clone)/panel/ddCoinText: 50");
+                    job(run);
                 }
             }
             finally
             {
                 server.Stop();
             }
+        }
+
+        [Fact]
+        public void J26_APlayerRedeemsAPhotoFrameWithDDCoins()
+        {
+            const string Frames = "UIRoot/ArkUI_ExchangeStoreProduct(Clone)/panel/HeadBoxExchangeStoreUIHandler/";
+            AtExchangeEntry(run =>
+            {
+                run.Send("click UIRoot/ArkUI_ExchangeEntry(Clone)/panel/ProductBtn_ButtonRemind_Button");
+                run.WaitFor(Frames + "buyConfirmUI/ddCoinText: 50");
+                run.Send("click " + Frames + "buyConfirmUI/buyConfirmBtn");
+                run.WaitFor("Buy Silver frame?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.WaitFor("Purchase completed!");
+                run.WaitFor("ArkUI_Lobby(Clone)/panel/ddCoinText: 50");
+            });
             JObject account = Account();
             Assert.Equal(50, (int)account["Profile"]["dd_coin"]);
             Assert.Contains(account["Inventory"], i => (string)i["id"] == "PhotoFrame_02" && (int)i["type"] == 48);
+        }
+
+        [Fact]
+        public void J26_APlayerRedeemsTwoCarPaintsWithDDCoins()
+        {
+            const string Paints = "UIRoot/ArkUI_ExchangeStore(Clone)/panel/PaintExchangeStoreUIHandler/";
+            AtExchangeEntry(run =>
+            {
+                run.Send("click UIRoot/ArkUI_ExchangeEntry(Clone)/panel/CarBtn_ButtonRemind_Button");
+                run.WaitFor(Paints + "buyConfirmUI/ddCoinText: 30");
+                run.Send("click " + Paints + "buyConfirmUI/buyConfirmBtn");
+                run.WaitFor("Buy Midnight blue?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.WaitFor("Purchase completed!");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_blockBtn");
+                run.Send("toggle " + Paints + "productUIList/itemRoot/Prefab(Clone)#2/toggle");
+                run.WaitFor(Paints + "buyConfirmUI/ddCoinText: 40");
+                run.Send("click " + Paints + "buyConfirmUI/buyConfirmBtn");
+                run.WaitFor("Buy Pearl white?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.WaitFor("ArkUI_Lobby(Clone)/panel/ddCoinText: 30");
+            });
+            JObject account = Account();
+            Assert.Equal(30, (int)account["Profile"]["dd_coin"]);
+            Assert.Equal(new[] { "car01_paint04", "car01_paint05" },
+                account["Inventory"].Where(i => (int)i["type"] == 10 && (string)i["owner"] == "car01").Select(i => (string)i["id"]));
         }
 
         /// <summary>The balance is checked before anything is sent: too few coins or diamonds for Car 05 stop the purchase.</summary>
