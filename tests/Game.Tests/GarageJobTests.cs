@@ -72,14 +72,15 @@ namespace Game.Tests
             Assert.Equal(new[] { "car03", "car02" }, Account(run)["Profile"]["RaceListCar"].Select(c => (string)c));
         }
 
-        [Fact]
-        public void J22_APlayerPutsACustomOutfitSlotOnTheCarAndOpensItInTheEditor()
+        /// <summary>
+        /// A player whose account an earlier visit changed (in the server's state file) signs in
+        /// again and opens the garage from the driver menu, which lists the cars.
+        /// </summary>
+        HostRun AtGarage(Action<JObject> earlierVisit)
         {
-            // An earlier visit left parts in the second custom slot of car03.
             HostRun.AtLobby(data).Dispose();
             JObject state = JObject.Parse(File.ReadAllText(StateFile));
-            JObject car = (JObject)state["Accounts"][0]["Cars"].Single(c => (string)c["ModelName"] == "car03");
-            car["OutfitList"][1]["Paint"] = "car03_paint02";
+            earlierVisit((JObject)state["Accounts"][0]);
             File.WriteAllText(StateFile, state.ToString());
 
             var run = new HostRun(data);
@@ -89,6 +90,14 @@ namespace Game.Tests
             run.Send("click UIRoot/ArkUI_Profile(Clone)/panel/_menuButton");
             run.WaitFor("_garageButton");
             run.Send("click UIRoot/ArkUI_HomeMenu(Clone)/panel/_garageButton");
+            return run;
+        }
+
+        [Fact]
+        public void J22_APlayerPutsACustomOutfitSlotOnTheCarAndOpensItInTheEditor()
+        {
+            // An earlier visit left parts in the second custom slot of car03.
+            HostRun run = AtGarage(account => account["Cars"].Single(c => (string)c["ModelName"] == "car03")["OutfitList"][1]["Paint"] = "car03_paint02");
             run.WaitFor(CarSelect + "Prefab(Clone)#3/_nameText: Car 03");
             run.Send("click " + CarSelect + "Prefab(Clone)#3");
             run.WaitFor(OutfitList + "outfitBtns_1_Toggle");
@@ -101,7 +110,7 @@ namespace Game.Tests
             run.Send("click UIRoot/ArkUI_CarModify(Clone)/panel/closeBtn");
             run.WaitFor("== page CarOutfitList ==");
 
-            car = (JObject)Account(run)["Cars"].Single(c => (string)c["ModelName"] == "car03");
+            JObject car = (JObject)Account(run)["Cars"].Single(c => (string)c["ModelName"] == "car03");
             Assert.Equal("car03_paint02", (string)car["OutfitCurrent"]["Paint"]);
         }
 
@@ -110,18 +119,7 @@ namespace Game.Tests
         {
             const string Paints = "UIRoot/ArkUI_CarPaintStore(Clone)/panel/";
             // An earlier visit to the store bought a paint for car01.
-            HostRun.AtLobby(data).Dispose();
-            JObject state = JObject.Parse(File.ReadAllText(StateFile));
-            ((JArray)state["Accounts"][0]["Inventory"]).Add(new JObject { ["id"] = "car01_paint02", ["type"] = 10, ["owner"] = "car01" });
-            File.WriteAllText(StateFile, state.ToString());
-
-            var run = new HostRun(data);
-            run.WaitFor("enterLobbyBtn");
-            run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterLobbyBtn");
-            run.WaitFor("UIRoot/ArkUI_Profile(Clone)/panel/_menuButton");
-            run.Send("click UIRoot/ArkUI_Profile(Clone)/panel/_menuButton");
-            run.WaitFor("_garageButton");
-            run.Send("click UIRoot/ArkUI_HomeMenu(Clone)/panel/_garageButton");
+            HostRun run = AtGarage(account => ((JArray)account["Inventory"]).Add(new JObject { ["id"] = "car01_paint02", ["type"] = 10, ["owner"] = "car01" }));
             run.WaitFor(CarSelect + "Prefab(Clone)/_nameText: Car 01");
             run.Send("click " + CarSelect + "Prefab(Clone)");
             run.WaitFor(OutfitList + "outfitBtns_1_Toggle");
