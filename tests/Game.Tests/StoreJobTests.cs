@@ -75,9 +75,9 @@ namespace Game.Tests
             run.WaitFor(panel + "ViewName: " + name);
             run.Send("click " + panel + "confirmInfoUI/buyConfirmBtn");
             run.WaitFor("Buy " + name + "?");
-            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
             run.WaitFor("Fit " + name + " on the car now?");
-            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/" + (fit ? "_btnR" : "_btnL"));
+            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/" + (fit ? "_btnR_UI/_btnR" : "_btnL_UI/_btnL"));
             if (fit)
                 run.WaitFor("[appCmd_SetCurrentOutfit]: {\"status\":true");
         }
@@ -223,7 +223,7 @@ namespace Game.Tests
                 run.WaitFor(Frames + "buyConfirmUI/ddCoinText: 50");
                 run.Send("click " + Frames + "buyConfirmUI/buyConfirmBtn");
                 run.WaitFor("Buy Silver frame?");
-                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
                 run.WaitFor("Purchase completed!");
                 run.WaitFor("ArkUI_Lobby(Clone)/panel/ddCoinText: 50");
             });
@@ -242,14 +242,14 @@ namespace Game.Tests
                 run.WaitFor(Paints + "buyConfirmUI/ddCoinText: 30");
                 run.Send("click " + Paints + "buyConfirmUI/buyConfirmBtn");
                 run.WaitFor("Buy Midnight blue?");
-                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
                 run.WaitFor("Purchase completed!");
                 run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_blockBtn");
                 run.Send("toggle " + Paints + "productUIList/itemRoot/Prefab(Clone)#2/toggle");
                 run.WaitFor(Paints + "buyConfirmUI/ddCoinText: 40");
                 run.Send("click " + Paints + "buyConfirmUI/buyConfirmBtn");
                 run.WaitFor("Buy Pearl white?");
-                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
                 run.WaitFor("ArkUI_Lobby(Clone)/panel/ddCoinText: 30");
             });
             JObject account = Account();
