@@ -128,8 +128,8 @@ namespace GameServer
 		/// {item_list:[{id, owner?, paint}], use_currency2, ...} -> the product's sale price is paid
 		/// in its currency (currency2 when use_currency2) and its content given: a car to the garage
 		/// (in the chosen paint, else its first paint on sale), VIP days to the VIP end, boosts and
-		/// special items to the consumables held, anything else (a part for its car, a cosmetic) to the inventory. Replies the balances, the inventory ids of that type and, for VIP,
-		/// vip_time.
+		/// special items to the consumables held, anything else (a part for its car, a cosmetic) to
+		/// the inventory. Replies the balances, the inventory ids of that type and, for VIP, vip_time.
 		/// </summary>
 		private JObject BuyItem(Account account, JObject data)
 		{
