@@ -25,6 +25,7 @@ namespace Host
             { UI.StoreNew, "StoreUIHandler" },
             { UI.CarStoreNew, "CarStoreUIHandler" },
             { UI.ConsumeDiamondGiveCar, "DiamondConsumeUIHandler" },
+            { UI.SelectCar, "CarSelectUIHandler" },
         };
 
         /// <summary>The component types of a page asset: WindowHandler, the page's Canvas, the handler.</summary>
@@ -40,6 +41,7 @@ namespace Host
         /// <summary>Builds the page asset, with what its prefab would hold (PrefabContent).</summary>
         public static GameObject Build(UI page)
         {
+            PrefabContent.Building = page.ToString();
             return PrefabContent.Complete(EngineAssets.BuildPrefab("ArkUI_" + page, Components(page)));
         }
 

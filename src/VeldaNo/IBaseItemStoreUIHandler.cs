@@ -96,6 +96,16 @@ namespace VeldaNo
         }
 
         /// <summary>
+        /// A part page of its own (CarModify shows one with itself as the parent) opens and closes
+        /// its list with its window, for the page it was opened from.
+        /// </summary>
+        private void Start()
+        {
+            window.OnShowBefore += () => onShowEnter(ArkUIMgr.Inst.PreUIName);
+            window.OnHideBefore += OnHideEnter;
+        }
+
+        /// <summary>
         /// Runs once, on the first show and not in Awake, so the CarModify entity can be looked up
         /// after the UI manager has built it.
         /// </summary>
@@ -183,7 +193,8 @@ namespace VeldaNo
         /// The UI id chooses the mode. Store screens list products for sale and use the "Sale"
         /// timer; CarModify lists owned items and uses the "Owning" timer. Both timers are found by
         /// building a Data enum name from the item type, for example "Sale" + Wheel, so every
-        /// ItemType used must have matching Data members or Enum.Parse throws. Any other UI leaves
+        /// ItemType used must have matching Data members or Enum.Parse throws. Store screens take the
+        /// car from their car filter, CarModify from the car it edits. Any other UI leaves
         /// the mode and timer as they were.
         /// </summary>
         private void onShowBefore(UI ui)
@@ -202,7 +213,7 @@ namespace VeldaNo
                 case UI.CarModify:
                     dataTimer = DataTimerMgr.Inst.GetDataTimer((Data)Enum.Parse(typeof(Data), "Owning" + itemType));
                     itemUIList.Mode = ItemUIListHandler.ItemMode.OwningItem;
-                    selectingCarId = FilterselectCarUI.RecentSelectingCarId;
+                    selectingCarId = carModifyUI.SelectingCarId;
                     itemUIList.OnSelectOwningItemAction += onSelectOwningItem;
                     break;
             }
@@ -554,9 +565,9 @@ namespace VeldaNo
         }
 
         /// <summary>
-        /// Unsubscribes first, so the handler fires once per request. The type key comes from the
-        /// first product, so an empty list writes nothing to the cache. The timer is still marked
-        /// fresh, and checkUIData will then find no cache entry and request again.
+        /// Unsubscribes first, so the handler fires once per request. The list is cached under the
+        /// type asked for, an empty one too, so checkUIData then builds it and a car with no parts of
+        /// this type is not asked for again.
         /// </summary>
         private void onGetProductListResponse(bool success, List<ProductProfile> data)
         {
@@ -564,14 +575,7 @@ namespace VeldaNo
 
             if (success)
             {
-                if (null != data)
-                {
-                    if (data.Count > 0)
-                    {
-                        var tmp = data[0].Type;
-                        DataMgr.Inst.SalingCarOutfitProductsSetData(selectingCarId, tmp, data);
-                    }                   
-                }
+                DataMgr.Inst.SalingCarOutfitProductsSetData(selectingCarId, itemType, data);
                 dataTimer.ShouldRefresh = false;
                 isDataChanged = true;
                 checkUIData();
