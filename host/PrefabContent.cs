@@ -441,6 +441,9 @@ namespace Host
         static readonly string[] besidePanel = { "GachaEntryUIHandler._gamePool", "TitleUIHandler._titleFilterUI", "BuffUIHandler._filterUI",
             "CarOutfitStoreUIHandler.FilterselectCarUI", "ExchangeStoreUIHandler.FilterselectCarUI" };
 
+        /// <summary>Of those, content that the page hides with its panel alone (its window's Hide(false) keeps the page's canvas on): it goes under the panel once started.</summary>
+        static readonly string[] underPanelOnceStarted = { "BuffUIHandler._filterUI" };
+
         /// <summary>Parts that a page holds beside its panel ("Owner" → "name:component type"), e.g. the Team page's off-screen logo capture.</summary>
         static readonly Dictionary<string, string> partByOwner = new Dictionary<string, string>
         {
@@ -547,7 +550,13 @@ namespace Host
             foreach (MonoBehaviour c in GameComponents(root))
             {
                 foreach (FieldInfo f in SerializedFields(c).Where(f => besidePanel.Contains(c.GetType().Name + "." + f.Name)))
-                    ((Component)f.GetValue(c)).transform.SetParent(c.transform, false);
+                {
+                    Transform content = ((Component)f.GetValue(c)).transform;
+                    Transform panel = content.parent;
+                    content.SetParent(c.transform, false);
+                    if (underPanelOnceStarted.Contains(c.GetType().Name + "." + f.Name))
+                        content.gameObject.AddComponent<UnderPanelOnceStarted>().Panel = panel;
+                }
                 if (partByOwner.TryGetValue(c.GetType().Name, out part))
                     c.GetComponentsInChildren<Transform>(true).First(t => t.name == part.Split(':')[0]).SetParent(c.transform, false);
             }
@@ -767,6 +776,18 @@ namespace Host
                     child.SetAsFirstSibling();
                 }
             }
+        }
+    }
+
+    /// <summary>A part that has to start before its page first shows, and then sits under the page's panel, a frame later.</summary>
+    public class UnderPanelOnceStarted : MonoBehaviour
+    {
+        public Transform Panel;
+
+        System.Collections.IEnumerator Start()
+        {
+            yield return null;
+            transform.SetParent(Panel, false);
         }
     }
 
