@@ -265,6 +265,13 @@ namespace Host
             { "BaseFilterUI.RootPanel", new[] { "ContentListPanel" } },
         };
 
+        /// <summary>Buttons of their own under a field's object ("Owner.field" → "method:its content's fields", each), e.g. a second set of a page's buttons; each calls the handler's method of its name.</summary>
+        static readonly Dictionary<string, string[]> buttonsUnder = new Dictionary<string, string[]>
+        {
+            { "GachaUIHandler._btnRoot_PlayGacha", new[] { "OnClick_StartGacha1:_btn_PlayGacha_CurrencyIcon_1,_btn_PlayGacha_Price_1",
+                "OnClick_StartGacha10:_btn_PlayGacha_CurrencyIcon_10,_btn_PlayGacha_Price_10" } },
+        };
+
         /// <summary>Scroll views whose content is another field's object ("Owner.scrollView" → the content's field), e.g. where a list's rows are made.</summary>
         static readonly Dictionary<string, string> scrollContentByField = new Dictionary<string, string>
         {
@@ -295,6 +302,7 @@ namespace Host
         {
             { "SelectListUIHandler._pool_ListObj", "_toggle" },
             { "FilterSelectCarUIHandler.GamePoolListObj", "_toggle" },
+            { "TimingGradeFilterUI.GamePoolListObj", "_toggle" },
         };
 
         static bool OnOtherObject(Type owner, string field)
@@ -336,7 +344,7 @@ namespace Host
         /// <summary>
         /// OnClick_/OnToggle_ methods whose control is a field not named after them ("Owner.method" →
         /// field); a list's pool field puts the control in each row, so the row is the control's parent,
-        /// a window ("part.field") puts it on the window's panel.
+        /// a window ("field" or "part.field") puts it on the window's panel.
         /// </summary>
         static readonly Dictionary<string, string> fieldByListenerMethod = new Dictionary<string, string>
         {
@@ -348,6 +356,8 @@ namespace Host
             { "GachaUIHandler.OnClick_StartGacha10", "_btnRoot_10" },
             { "GachaUIHandler.OnClick_Skip", "_skipBtnRoot" },
             { "TeamBuffUIObj.OnClick_Buy", "_buyBtnRoot" },
+            { "TeamBuffUIHandler.OnClick_SelectDays", "_buyWindow" },
+            { "TeamBuffUIHandler.OnClick_Buy", "_buyWindow" },
             { "TeamMemberListUIHandler.OnClick_BuyMemberMax", "_buyMemberMaxBtnRoot" },
             { "TeamMemberListUIHandler.OnClick_Agree", "_pendingInfoWindow._window" },
             { "TeamMemberListUIHandler.OnClick_Reject", "_pendingInfoWindow._window" },
@@ -706,6 +716,19 @@ namespace Host
             }
             foreach (FieldInfo f in SerializedFields(c))
             {
+                string[] buttons;
+                if (!buttonsUnder.TryGetValue(c.GetType().Name + "." + f.Name, out buttons))
+                    continue;
+                foreach (string[] button in buttons.Select(b => b.Split(':', ',')))
+                {
+                    InspectorListeners.Add(ObjectOf(f.GetValue(c)), button[0], c, button[0]);
+                    Transform holder = ObjectOf(f.GetValue(c)).transform.Find(button[0]);
+                    foreach (string name in button.Skip(1))
+                        ObjectOf(SerializedFields(c).First(x => x.Name == name).GetValue(c)).transform.SetParent(holder, false);
+                }
+            }
+            foreach (FieldInfo f in SerializedFields(c))
+            {
                 string contentField;
                 if (!scrollContentByField.TryGetValue(c.GetType().Name + "." + f.Name, out contentField))
                     continue;
@@ -834,10 +857,10 @@ namespace Host
                 string key = Normalize(m.Name.Substring(click ? "OnClick".Length : "OnToggle".Length));
                 string named = PrefabContent.FieldOfListener(handler.GetType(), m.Name);
                 GameObject target = null;
-                if (named != null && named.Contains('.'))
+                if (named != null && (named.Contains('.') || FieldOf(handler.GetType(), named).GetValue(handler) is WindowHandler))
                 {
                     // A control that a part of the handler holds ("part.Field"): the part's own control
-                    // (e.g. its title bar's back button), or a new one on a window's panel.
+                    // (e.g. its title bar's back button), or a new one on a (handler's or part's) window's panel.
                     object value = handler;
                     foreach (string name in named.Split('.'))
                         value = FieldOf(value.GetType(), name).GetValue(value);

@@ -58,7 +58,8 @@ namespace Host
                 string shown = app.Screen();
                 System.Console.WriteLine(shown);
                 System.Console.WriteLine("commands: click PATH | toggle PATH | type PATH TEXT | wait SECONDS | screen | back | quit");
-                while (!lines.IsCompleted)
+                // The game may end itself (Application.Quit, e.g. OK on the back key's quit question), as a phone app ends.
+                while (!lines.IsCompleted && !EngineLoop.HasQuit)
                 {
                     string line;
                     if (lines.TryTake(out line))

@@ -94,6 +94,12 @@ namespace Game.Tests
             process.StandardInput.WriteLine(command);
         }
 
+        /// <summary>Whether the program ends by itself within the seconds.</summary>
+        public bool Exits(int seconds)
+        {
+            return process.WaitForExit(seconds * 1000);
+        }
+
         public void Dispose()
         {
             if (!process.HasExited)

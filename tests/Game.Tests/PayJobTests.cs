@@ -69,7 +69,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TenDrawsFromTheCoinMachineChargeTheCoinsAndGiveTheCardsShown()
+        public void TenDrawsFromTheCoinMachineChargeTheCoinsAndGiveTheCardsShownAndTheDrawAgainButtonDrawsOne()
         {
             using (var run = HostRun.AtLobby(data))
             {
@@ -94,7 +94,16 @@ namespace Game.Tests
                 Assert.InRange(newCars, 0, 2);
                 Assert.True((int)account["Profile"]["dd_coin"] >= 10 * (10 - newCars));
                 Assert.Contains("ddCoinText: " + account["Profile"]["dd_coin"], shown);
+
+                // The page shows the draw again buttons once the cards are shown.
+                run.Send("click " + Gacha + "_btnRoot_PlayGacha/OnClick_StartGacha1");
+                run.WaitFor("Pay 1000 SD coins?");
+                run.Send(PopOk);
+                run.WaitFor(Gacha + "_skipBtnRoot");
+                run.Send("click " + Gacha + "_skipBtnRoot");
+                Assert.Contains("coinText: 500", run.WaitFor("_gachaCardObj_1/_awardName: Car / Car 0"));
             }
+            Assert.Equal(500, (int)Account()["Profile"]["sdCoin"]);
         }
 
         /// <summary>A draw the player cannot have is refused with the code the client handles, and charges nothing.</summary>

@@ -119,12 +119,25 @@ namespace Game.Tests
             using (HostRun run = AtProfile())
             {
                 const string Grades = "UIRoot/ArkUI_TimingGrade(Clone)/panel/_contentRoot/";
+                const string Filter = "UIRoot/ArkUI_TimingGrade(Clone)/panel/_filterUI/";
                 run.Send("click " + Profile + "_timeButton");
                 string grades = run.WaitFor(Grades + "Prefab(Clone)#5/_trackText: Mountain pass");
                 Assert.Contains(Grades + "Prefab(Clone)/_levelText: Course 1", grades);
                 Assert.Contains(Grades + "Prefab(Clone)#2/_gradeText: 1'23\"456", grades);
                 Assert.Contains(Grades + "Prefab(Clone)#2/_carNameText: Car 01", grades);
                 Assert.Contains(Grades + "Prefab(Clone)#3/_carNameText: ---", grades);
+                Assert.Contains(Filter + "curFilterText: All cars", grades);
+
+                // The filter shows one car's records, and all cars' again in one tap.
+                run.Send("click " + Filter + "chooseFilterBtn");
+                run.Send("toggle " + Filter + "RootPanel/ContentListPanel/Prefab(Clone)#3");
+                run.WaitFor(Grades + "Prefab(Clone)#2/_carNameText: Car 02");
+                run.Send("click " + Filter + "chooseFilterBtn");
+                run.WaitFor(Filter + "RootPanel/ContentListPanel/Prefab(Clone)/_text: All cars");
+                run.Send("toggle " + Filter + "RootPanel/ContentListPanel/Prefab(Clone)");
+                string all = run.WaitFor(Grades + "Prefab(Clone)#2/_carNameText: Car 01");
+                Assert.Contains(Grades + "Prefab(Clone)#2/_gradeText: 1'23\"456", all);
+                Assert.Contains(Filter + "curFilterText: All cars", all);
             }
         }
 

@@ -110,6 +110,12 @@ namespace Game.Tests
                 run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnL_UI/_btnL");
                 string after = run.WaitFor("== page Profile ==");
                 Assert.DoesNotContain("quit the game", after);
+
+                // OK ends the program.
+                run.Send("back");
+                run.WaitFor("Do you want to quit the game?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
+                Assert.True(run.Exits(30));
             }
         }
 

@@ -185,12 +185,17 @@ namespace Game.Tests
         [Fact]
         public void J32_TheLeaderBuysATeamBuffForThreeDays()
         {
-            const string Buff = "UIRoot/ArkUI_TeamBuff(Clone)/";
+            const string Buff = "UIRoot/ArkUI_TeamBuff(Clone)/panel/_buyWindow/panel/";
             using (HostRun leader = Player("a"))
             {
                 CreateTeam(leader, "Racers");
                 leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamBuff");
-                leader.Send("click " + Button(leader.WaitFor("SD coins +"), "_buyBtnRoot"));
+                string page = leader.WaitFor("SD coins +");
+                // The buy window's own buttons show only once it is open.
+                Assert.DoesNotContain("OnClick_SelectDays", page);
+                Assert.DoesNotContain("OnClick_Buy", page);
+                leader.Send("click " + Button(page, "_buyBtnRoot"));
+                leader.WaitFor(Buff + "OnClick_Buy");
                 leader.WaitFor("_buyWindow_Days: 1 days");
                 leader.Send("click " + Buff + "OnClick_SelectDays");
                 leader.WaitFor("== page SelectList ==");

@@ -141,10 +141,13 @@ namespace UnityEngine
 
 		static void DestroyEverything()
 		{
+			// Each scene's objects go newest first, so the pages (under the UI root) go before the
+			// managers placed ahead of them, which their OnDestroy hooks still call.
 			foreach (SceneData s in SceneManager.AllScenes())
 			{
-				foreach (GameObject go in s.roots.ToArray())
-					go.DestroyNow();
+				GameObject[] roots = s.roots.ToArray();
+				for (int i = roots.Length - 1; i >= 0; i--)
+					roots[i].DestroyNow();
 			}
 		}
 
