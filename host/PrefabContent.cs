@@ -265,6 +265,18 @@ namespace Host
             { "BaseFilterUI.RootPanel", new[] { "ContentListPanel" } },
         };
 
+        /// <summary>References that name the object another field of the component names ("Owner.field" → that field), e.g. the confirm panel's bought view, its own-item part until the code points it elsewhere.</summary>
+        static readonly Dictionary<string, string> sameObjectAs = new Dictionary<string, string>
+        {
+            { "StoreItemConfirmInfoUI.isBoughtUI", "isOwnItem" },
+        };
+
+        /// <summary>Controls that sit in an object a part of the component holds ("Owner.field" → "part.field"), e.g. the part stores' equip button in the confirm panel's own-item part.</summary>
+        static readonly Dictionary<string, string> inPartOf = new Dictionary<string, string>
+        {
+            { "IBaseItemStoreUIHandler.equipConfirmBtn", "confirmInfoUI.isOwnItem" },
+        };
+
         /// <summary>Scroll views whose content is another field's object ("Owner.scrollView" → the content's field), e.g. where a list's rows are made.</summary>
         static readonly Dictionary<string, string> scrollContentByField = new Dictionary<string, string>
         {
@@ -695,6 +707,22 @@ namespace Host
 
         static void PutContentUnder(MonoBehaviour c)
         {
+            foreach (FieldInfo f in SerializedFields(c))
+            {
+                string other;
+                if (sameObjectAs.TryGetValue(f.DeclaringType.Name + "." + f.Name, out other))
+                {
+                    UnityEngine.Object.DestroyImmediate(ObjectOf(f.GetValue(c)));
+                    f.SetValue(c, SerializedFields(c).First(x => x.Name == other).GetValue(c));
+                }
+                if (inPartOf.TryGetValue(f.DeclaringType.Name + "." + f.Name, out other))
+                {
+                    object holder = c;
+                    foreach (string name in other.Split('.'))
+                        holder = SerializedFields((Component)holder).First(x => x.Name == name).GetValue(holder);
+                    ObjectOf(f.GetValue(c)).transform.SetParent(ObjectOf(holder).transform, false);
+                }
+            }
             foreach (FieldInfo f in SerializedFields(c))
             {
                 string[] content;

@@ -103,6 +103,16 @@ namespace VeldaNo
                     curPaintUIList[i].RefreshUI(paints[i]);
                     curPaintUIList[i].Button.onClick.AddListener(curPaintUIActionList[i]);
                 }
+                // Rows beyond this product's paints (left from a product with more) go back to the
+                // pool, hidden at once so the snap below does not count one the pool destroys.
+                for (int i = curPaintUIList.Count - 1; i >= paints.Length; i--)
+                {
+                    curPaintUIList[i].Button.onClick.RemoveListener(curPaintUIActionList[i]);
+                    curPaintUIList[i].gameObject.SetActive(false);
+                    paintPool.Despawn(curPaintUIList[i].gameObject);
+                    curPaintUIList.RemoveAt(i);
+                    curPaintUIActionList.RemoveAt(i);
+                }
                 paintScrollViewSnap.Init();
                 paintScrollViewSnap.Refresh(true);
                 // The reset to page 0 is deferred one frame, presumably so the layout of the new

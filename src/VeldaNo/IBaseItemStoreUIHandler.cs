@@ -97,11 +97,12 @@ namespace VeldaNo
 
         /// <summary>
         /// A part page of its own (CarModify shows one with itself as the parent) opens and closes
-        /// its list with its window, for the page it was opened from.
+        /// its list with its window, for the page it was opened from, once its panel is active (as
+        /// the stores do), so the list can start its coroutines.
         /// </summary>
         private void Start()
         {
-            window.OnShowBefore += () => onShowEnter(ArkUIMgr.Inst.PreUIName);
+            window.OnAfterShow += () => onShowEnter(ArkUIMgr.Inst.PreUIName);
             window.OnHideBefore += OnHideEnter;
         }
 

@@ -127,15 +127,21 @@ namespace Game.Tests
             run.WaitFor(OutfitList + "selectBtn");
             run.Send("click " + OutfitList + "selectBtn");
             run.WaitFor(Paints + "itemUIList/itemRoot/Prefab(Clone)/nameText: Racing red");
+            // Back from another part page, the paints listed already are shown again at once.
+            run.Send("toggle UIRoot/ArkUI_CarModify(Clone)/panel/outwardScrollRect/patternToggle_Toggle");
+            run.WaitFor("== page CarPatternStore ==");
+            run.Send("toggle UIRoot/ArkUI_CarModify(Clone)/panel/outwardScrollRect/paintToggle_Toggle");
+            run.WaitFor(Paints + "itemUIList/itemRoot/Prefab(Clone)/nameText: Racing red");
             run.Send("toggle " + Paints + "itemUIList/itemRoot/Prefab(Clone)/toggle");
             run.WaitFor(Paints + "ViewName: Racing red");
-            run.Send("click " + Paints + "equipConfirmBtn");
+            run.Send("click " + Paints + "confirmInfoUI/isOwnItem/equipConfirmBtn");
             run.Send("click UIRoot/ArkUI_CarModify(Clone)/panel/closeBtn");
             run.WaitFor("[appCmd_SetCustomOutfit]: {\"status\":true");
             run.Send("toggle " + OutfitList + "outfitBtns_1_Toggle");
             run.WaitFor(OutfitList + "setToCurrentBtn");
             run.Send("click " + OutfitList + "setToCurrentBtn");
             run.WaitFor("[appCmd_UseCustomOutfit]: {\"status\":true");
+            Assert.DoesNotContain("Coroutine couldn't be started", run.Output);
 
             JObject car = (JObject)Account(run)["Cars"].Single(c => (string)c["ModelName"] == "car01");
             Assert.Equal("car01_paint02", (string)car["OutfitList"][1]["Paint"]);

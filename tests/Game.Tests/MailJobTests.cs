@@ -86,8 +86,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// "Receive all" gives what it can and reports the rest (a car the player owns); "delete
-        /// read" then removes only the mails with nothing left to claim.
+        /// "Receive all" gives what it can (currencies, a car part, a boost) and reports the rest (a
+        /// car the player owns); "delete read" then removes only the mails with nothing left to claim.
         /// </summary>
         [Fact]
         public void ReceiveAllReportsWhatItCouldNotGiveAndDeleteReadKeepsThoseMails()
@@ -101,20 +101,21 @@ namespace Game.Tests
                     lock (server.State)
                     {
                         GameServer.Account account = server.State.Accounts.Single();
-                        foreach (var goods in new[] { new { id = "DdCoin", type = 72 }, new { id = "car01", type = 1 } })
+                        foreach (var goods in new[] { new { id = "DdCoin", type = 72, owner = "" }, new { id = "car01_paint02", type = 10, owner = "car01" },
+                            new { id = "Buff_N2O_01", type = 46, owner = "" }, new { id = "car01", type = 1, owner = "" } })
                         {
                             JObject mail = GameServer.MailService.WelcomeMail(server.Settings);
-                            mail["goods"] = new JArray(new JObject { ["id"] = goods.id, ["owner"] = "", ["count"] = 30, ["type"] = goods.type });
+                            mail["goods"] = new JArray(new JObject { ["id"] = goods.id, ["owner"] = goods.owner, ["count"] = 30, ["type"] = goods.type });
                             account.Mails.Add(mail);
                         }
                     }
                     OpenFromHomeMenu(run, "_mailButton", "Mail");
-                    run.WaitFor("totalMailText: 3");
+                    run.WaitFor("totalMailText: 5");
                     run.Send("click " + Mail + "panel/receiveAllAnnexBtn");
                     string result = run.WaitFor("Some items were not received because you already own them.");
                     Assert.Contains("30 DD coins", result);
                     run.Send(PopOk);
-                    run.WaitFor("totalMailText: 3");
+                    run.WaitFor("totalMailText: 5");
                     run.Send("click " + Mail + "panel/deleteReadMailBtn");
                     run.WaitFor("The mail has been deleted.");
                     run.Send(PopOk);
@@ -126,6 +127,8 @@ namespace Game.Tests
                 JObject saved = Account();
                 Assert.Equal("car01", (string)saved["Mails"].Single()["goods"][0]["id"]);
                 Assert.Equal(30, (int)saved["Profile"]["dd_coin"]);
+                Assert.Contains(saved["Inventory"], i => (string)i["id"] == "car01_paint02" && (string)i["owner"] == "car01");
+                Assert.Equal(30, (int)saved["ConsumeItems"]["Buff_N2O_01"]["count"]);
                 Assert.Equal(850, (int)saved["Profile"]["diamond"]);
             }
             finally

@@ -68,6 +68,46 @@ namespace Game.Tests
             Assert.Equal(2500, (int)account["Profile"]["sdCoin"]);
         }
 
+        /// <summary>
+        /// Car 05 (one paint) looked at after Car 04 (two) lists only its own paint and is bought in
+        /// it; the server takes no paint that a car is not sold in.
+        /// </summary>
+        [Fact]
+        public void ACarIsBoughtOnlyInAPaintItIsSoldIn()
+        {
+            var server = new GameServer.Server();
+            server.Start(0, StateFile);
+            try
+            {
+                using (HostRun run = AtStore("--no-server", "--port", server.Port.ToString()))
+                {
+                    OpenCarStore(run);
+                    run.Send("toggle " + CarStore + "carProductRoot/Prefab(Clone)#2/toggle");
+                    run.WaitFor("NameText: Car 05");
+                    run.Send("click " + CarStore + "curCarPaintListUI/paintRoot/Prefab(Clone)#2/button");
+                    run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
+                    run.WaitFor("Choose how to pay");
+                    run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/_btnR");
+                    run.WaitFor("Pay 200 diamonds?");
+                    run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
+                    run.WaitFor("Purchase completed!");
+                }
+                lock (server.State)
+                {
+                    GameServer.Account account = server.State.Accounts.Single();
+                    JObject reply = new GameServer.ItemStoreService(server).Handle(account, "appCmd_BuyItem",
+                        JObject.Parse("{item_list:[{id:'P_car04',paint:'car05_paint01'}]}"));
+                    Assert.Equal("1060501", (string)reply["error"]["code"]);
+                    Assert.Equal("car05_paint01", (string)account.Cars.Single(c => (string)c["ModelName"] == "car05")["OutfitCurrent"]["Paint"]);
+                    Assert.DoesNotContain(account.Cars, c => (string)c["ModelName"] == "car04");
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         /// <summary>Buys the part in a row of a part panel with SD coins and fits it on the car at once, or not.</summary>
         static void BuyPart(HostRun run, string panel, string row, string name, bool fit)
         {
@@ -184,6 +224,34 @@ namespace Game.Tests
             JObject account = Account();
             Assert.Equal(740, (int)account["Profile"]["diamond"]);
             Assert.True((long)account["VipExpire"] > DateTimeOffset.UtcNow.AddDays(29).ToUnixTimeSeconds());
+        }
+
+        /// <summary>The boosts and special items show the counts held; five N2O boosts bought at once cost five prices.</summary>
+        [Fact]
+        public void PropsStoreShowsTheCountsHeldAndSellsFiveBoostsAtOnce()
+        {
+            const string Props = "UIRoot/ArkUI_PropsStore(Clone)/panel/";
+            const string Boosts = Props + "BufferStoreUIHandler/";
+            using (HostRun run = AtStore())
+            {
+                run.Send("click " + Entry + "PropsBtn_ButtonRemind_Button");
+                run.WaitFor(Props + "allItemToggles_2_ToggleRemind_Toggle");
+                run.Send("toggle " + Props + "allItemToggles_2_ToggleRemind_Toggle");
+                run.WaitFor("SpecialItemStoreUIHandler/productInfo: Owned : 1");
+                run.Send("toggle " + Props + "allItemToggles_1_ToggleRemind_Toggle");
+                run.WaitFor(Boosts + "productText: N2O boost");
+                run.Send("click " + Boosts + "_btnOnShowBuyPanel");
+                run.Send("click " + Boosts + "_btnShowSelectList");
+                run.WaitFor("_pool_ListObj/Prefab(Clone)#2/_text: 5");
+                run.Send("toggle UIRoot/ArkUI_SelectList(Clone)/panel/_pool_ListObj/Prefab(Clone)#2/_toggle");
+                run.WaitFor(Boosts + "_buyWindow/panel/buyConfirmUI/sdCoinText: 4000");
+                run.Send("click " + Boosts + "_buyWindow/panel/buyConfirmUI/buyConfirmBtn");
+                run.WaitFor("Purchase completed!");
+            }
+
+            JObject account = Account();
+            Assert.Equal(5, (int)account["ConsumeItems"]["Buff_N2O_01"]["count"]);
+            Assert.Equal(6500, (int)account["Profile"]["sdCoin"]);
         }
 
         /// <summary>

@@ -115,32 +115,48 @@ namespace GameServer
 			return Ok(new JObject { [type.ToString()] = items });
 		}
 
-		/// <summary>How many of the product's first item the player holds: cars in the garage, else inventory entries.</summary>
+		/// <summary>How many of the product's first item the player holds.</summary>
 		private static int OwnedCount(Account account, JToken product)
 		{
-			string itemId = (string)product["content"][0]["itemID"];
-			if ((int)product["type"] == TypeCar)
+			return OwnedCount(account, ItemTypeOf((int)product["type"]), (string)product["content"][0]["itemID"], (string)product["owner"] ?? "");
+		}
+
+		/// <summary>How many of the item the player holds: cars in the garage, the count of a consumable held, else inventory entries.</summary>
+		public static int OwnedCount(Account account, int itemType, string itemId, string owner)
+		{
+			if (itemType == TypeCar)
 				return account.Cars.Count(c => (string)c["ModelName"] == itemId);
-			return account.Inventory.Count(i => (string)i["id"] == itemId && (string)i["owner"] == ((string)product["owner"] ?? ""));
+			if (IsConsumable(itemType))
+				return (int?)account.ConsumeItems[itemId]?["count"] ?? 0;
+			return account.Inventory.Count(i => (string)i["id"] == itemId && (string)i["owner"] == owner);
+		}
+
+		/// <summary>Whether the player holds the item already and can have it only once: anything but VIP days, consumables and currencies.</summary>
+		public static bool OwnsOnce(Account account, int itemType, string itemId, string owner)
+		{
+			return !IsConsumable(itemType) && OwnedCount(account, itemType, itemId, owner) > 0;
 		}
 
 		/// <summary>
-		/// {item_list:[{id, owner?, paint}], use_currency2, ...} -> the product's sale price is paid
-		/// in its currency (currency2 when use_currency2) and its content given: a car to the garage
-		/// (in the chosen paint, else its first paint on sale), VIP days to the VIP end, boosts and
-		/// special items to the consumables held, anything else (a part for its car, a cosmetic) to
-		/// the inventory. Replies the balances, the inventory ids of that type and, for VIP, vip_time.
+		/// {item_list:[{id, owner?, paint}], use_currency2, ...} -> the product (or one of its
+		/// count_select_list amounts) is paid in its currency (currency2 when use_currency2) at its
+		/// sale price and its content given (Give); a car's paint must be one of its car_paint, by
+		/// default the first. Replies the balances, the inventory ids of that type and, for VIP, vip_time.
 		/// </summary>
 		private JObject BuyItem(Account account, JObject data)
 		{
 			JObject wanted = (JObject)((JArray)Need(data, "item_list")).FirstOrDefault() ?? throw new BusinessError(ErrBadRequest);
-			JObject product = (JObject)Products.FirstOrDefault(p => (string)p["id"] == (string)wanted["id"]) ?? throw new BusinessError(ErrBadRequest);
+			JObject product = (JObject)Products.Concat(Products.SelectMany(p => p["count_select_list"] ?? new JArray()))
+				.FirstOrDefault(p => (string)p["id"] == (string)wanted["id"]) ?? throw new BusinessError(ErrBadRequest);
 			int type = (int)product["type"];
 			JToken price = (bool?)data["use_currency2"] == true ? product["currency2"] : product;
 			string field;
 			if (price == null || !currencyField.TryGetValue((int)price["currency"], out field))
 				throw new BusinessError(ErrBadRequest);
-			if (type != TypeVip && OwnedCount(account, product) > 0)
+			string paint = (string)wanted["paint"];
+			if (type == TypeCar && !string.IsNullOrEmpty(paint) && !(product["car_paint"]?.Any(p => (string)p == paint) ?? false))
+				throw new BusinessError(ErrBadRequest);
+			if (OwnsOnce(account, ItemTypeOf(type), (string)product["content"][0]["itemID"], (string)product["owner"] ?? ""))
 				throw new BusinessError(ErrOwned);
 			long days = product["content"].Sum(c => (long)c["itemCount"]);
 			if (type == TypeVip && System.Math.Max(account.VipExpire, GameState.UnixNow) + days * 86400 > GameState.UnixNow + (long)Settings["vip"]["max_days"] * 86400)
@@ -152,37 +168,52 @@ namespace GameServer
 			account.Profile[field] = (long)account.Profile[field] - cost;
 			if (field == "diamond")
 				account.Profile["diamond_Consume"] = (long)account.Profile["diamond_Consume"] + cost;
-			var reply = new JObject();
+			if (type == TypeCar && string.IsNullOrEmpty(paint))
+				paint = (string)product["car_paint"]?.FirstOrDefault();
 			foreach (JToken content in product["content"])
-			{
-				string itemId = (string)content["itemID"];
-				if (type == TypeCar)
-				{
-					JObject car = GameState.NewCar(itemId, Settings);
-					string paint = (string)wanted["paint"];
-					car["OutfitCurrent"]["Paint"] = string.IsNullOrEmpty(paint) ? (string)product["car_paint"]?.FirstOrDefault() ?? "" : paint;
-					account.Cars.Add(car);
-				}
-				else if (type == TypeVip)
-				{
-					account.VipExpire = System.Math.Max(account.VipExpire, GameState.UnixNow) + (long)content["itemCount"] * 86400;
-					reply["vip_time"] = account.VipExpire;
-				}
-				else if (IsConsumable(type))
-				{
-					JObject held = (JObject)account.ConsumeItems[itemId] ?? new JObject { ["count"] = 0, ["auto_use"] = 0 };
-					held["count"] = (int)held["count"] + (int)content["itemCount"];
-					account.ConsumeItems[itemId] = held;
-				}
-				else
-					account.Inventory.Add(new JObject { ["id"] = itemId, ["type"] = ItemTypeOf(type), ["owner"] = (string)product["owner"] ?? "" });
-			}
+				Give(account, Settings, ItemTypeOf(type), (string)content["itemID"], (string)product["owner"] ?? "", (long)content["itemCount"], paint);
+			var reply = new JObject();
+			if (type == TypeVip)
+				reply["vip_time"] = account.VipExpire;
 			reply["sDCoin"] = account.Profile["sdCoin"];
 			reply["diamond"] = account.Profile["diamond"];
 			reply["dd_coin"] = account.Profile["dd_coin"];
 			reply["inventory"] = new JArray(account.Inventory.Where(i => (int)i["type"] == ItemTypeOf(type)).Select(i => (string)i["id"]));
 			return Ok(reply);
 		}
+
+		/// <summary>
+		/// Gives count of an item of that item type, as the store and the mail give it: a car to the
+		/// garage (in the paint, when one is given), count VIP days to the VIP end, count boosts or
+		/// special items to the consumables held, a currency's count to its profile field, anything
+		/// else (a part for the owner car, a cosmetic) to the inventory.
+		/// </summary>
+		public static void Give(Account account, ServerSettings settings, int itemType, string itemId, string owner, long count, string paint = null)
+		{
+			string field;
+			if (itemType == TypeCar)
+			{
+				JObject car = GameState.NewCar(itemId, settings);
+				if (!string.IsNullOrEmpty(paint))
+					car["OutfitCurrent"]["Paint"] = paint;
+				account.Cars.Add(car);
+			}
+			else if (itemType == TypeVip)
+				account.VipExpire = System.Math.Max(account.VipExpire, GameState.UnixNow) + count * 86400;
+			else if (IsConsumable(itemType))
+			{
+				JObject held = (JObject)account.ConsumeItems[itemId] ?? new JObject { ["count"] = 0, ["auto_use"] = 0 };
+				held["count"] = (long)held["count"] + count;
+				account.ConsumeItems[itemId] = held;
+			}
+			else if (currencyByItemType.TryGetValue(itemType, out field))
+				account.Profile[field] = (long)account.Profile[field] + count;
+			else
+				account.Inventory.Add(new JObject { ["id"] = itemId, ["type"] = itemType, ["owner"] = owner });
+		}
+
+		/// <summary>Profile field of each currency item type (Diamond 70, SdCoin 71, DdCoin 72).</summary>
+		static readonly Dictionary<int, string> currencyByItemType = new Dictionary<int, string> { { 70, "diamond" }, { 71, "sdCoin" }, { 72, "dd_coin" } };
 
 		/// <summary>Boosts and special items, bought in the store or the exchange.</summary>
 		private static bool IsConsumable(int productType)

@@ -21,16 +21,8 @@ namespace GameServer
 		public const int ErrNothingToClaim = 11;
 		/// <summary>Error "EE": a mail with goods left to claim cannot be deleted.</summary>
 		public const int ErrGoodsLeft = 12;
-		/// <summary>Error "EE": goods of a kind this server cannot hand out.</summary>
-		public const int ErrUnknownGoods = 13;
-		/// <summary>Error "EE": the player owns the car already (the client's "already owned" 14-17).</summary>
-		public const int ErrCarOwned = 14;
-
-		/// <summary>ItemType.Car.</summary>
-		const int CarType = 1;
-
-		/// <summary>Profile field of each currency item type (Diamond 70, SdCoin 71, DdCoin 72).</summary>
-		static readonly Dictionary<int, string> currencyField = new Dictionary<int, string> { { 70, "diamond" }, { 71, "sdCoin" }, { 72, "dd_coin" } };
+		/// <summary>Error "EE": the player owns the item already (the client's "already owned" 14-17).</summary>
+		public const int ErrOwned = 14;
 
 		const int GetGoodsNumber = 5;
 
@@ -208,30 +200,19 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// Adds the mail's goods to the account (currencies to the profile, cars to the garage) and
-		/// marks the mail OpenAndRead; the error "EE", or 0. Nothing is given when one item cannot be.
+		/// Gives the mail's goods to the account as the store gives its items (ItemStoreService.Give)
+		/// and marks the mail OpenAndRead; the error "EE", or 0. Nothing is given when the player
+		/// holds one of the items already and can have it only once.
 		/// </summary>
 		private int Claim(Account account, JObject mail)
 		{
 			JArray goods = (JArray)mail["goods"];
 			if (goods.Count == 0 || (int)mail["status"] == StatusOpenAndRead)
 				return ErrNothingToClaim;
+			if (goods.Any(g => ItemStoreService.OwnsOnce(account, (int)g["type"], (string)g["id"], (string)g["owner"] ?? "")))
+				return ErrOwned;
 			foreach (JToken g in goods)
-			{
-				int type = (int)g["type"];
-				if (type == CarType && account.Cars.Any(c => (string)c["ModelName"] == (string)g["id"]))
-					return ErrCarOwned;
-				if (type != CarType && !currencyField.ContainsKey(type))
-					return ErrUnknownGoods;
-			}
-			foreach (JToken g in goods)
-			{
-				int type = (int)g["type"];
-				if (type == CarType)
-					account.Cars.Add(GameState.NewCar((string)g["id"], Settings));
-				else
-					account.Profile[currencyField[type]] = (long)account.Profile[currencyField[type]] + (long)g["count"];
-			}
+				ItemStoreService.Give(account, Settings, (int)g["type"], (string)g["id"], (string)g["owner"] ?? "", (long)g["count"]);
 			mail["status"] = StatusOpenAndRead;
 			return 0;
 		}
