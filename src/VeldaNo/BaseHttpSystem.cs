@@ -53,7 +53,9 @@ namespace VeldaNo
             ClearMyCallback();
 
             // 清空 OnError 回呼 資料.
-            _onErrorCallbackByCmdName.Clear();
+            // The table is gone once this system's finalizer has run, which may come before that
+            // of an owner calling here from its own finalizer (BindWechatChecker).
+            _onErrorCallbackByCmdName?.Clear();
         }
 
         protected abstract void ClearMyCallback();

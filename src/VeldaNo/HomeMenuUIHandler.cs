@@ -57,6 +57,8 @@ namespace VeldaNo
             _bindWechatChecker = new BindWechatChecker();
             _onBindAction = () => { _bindWechatChecker.CheckWechatStatus(); };
             _bindWechatChecker.OnLoginAfterBind += ISingletonMonoDynamic<GameManager>.Inst.ReStart;
+            // A bind in the chooser keeps the game running, so the bind button goes when it ends.
+            ISingletonMono<ArkUIMgr>.Inst.GetUIComponent<BindWechatUIHandler>(UI.BindWechat).OnBindFinished += onShowBefore;
 
             _window.OnShowBefore += onShowBefore;
 

@@ -542,9 +542,10 @@ namespace VeldaNo
             if (CheckSendDailyReward())
                 SendDailyReward();
 
-            // A pending QR team id takes priority over opening the profile page, and the
-            // first-entry flag stays set.
-            if (string.IsNullOrEmpty(ISingleton<DataMgr>.Inst.TeamIDByQRCode) == false)
+            // A pending QR team id takes priority over opening the profile page, but not on the
+            // first entry: there the profile page loads the player's data first and then opens
+            // the team page (ProfileUIHandler.onCheckUIDataOver), once the tabs listen.
+            if (checkUIDataByEnterLobby == false && string.IsNullOrEmpty(ISingleton<DataMgr>.Inst.TeamIDByQRCode) == false)
             {
                 GoToJoinTeamByQRCode();
                 return;

@@ -388,6 +388,9 @@ namespace VeldaNo {
                 _mailSystem.SendGetUnReadCount();
 
                 LobbyUIHandler.PlayerProfileUpdated = true;
+                // A team id scanned on the login page opens the team search once the data is in.
+                if (!string.IsNullOrEmpty(ISingleton<DataMgr>.Inst.TeamIDByQRCode))
+                    ISingletonMonoDynamic<GameManager>.Inst.LobbyUI.GoToJoinTeamByQRCode();
                 // This is set only here, after a successful batch. It drives both the avatar
                 // blanking in onShowBefore and the third argument of MultiCmdAddEnd.
                 _firstUIDataChecked = true;

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The arcade sign-in by QR code from the lobby's QR tab, run as a user runs the program.</summary>
+    /// <summary>The arcade sign-in by QR code from the lobby's QR tab (and a team id from the login page's), run as a user runs the program.</summary>
     public class ArcadeLoginJobTests : DataFolderTest
     {
         const string Arcade = "UIRoot/ArkUI_ArcadeLogin(Clone)/";
@@ -49,10 +49,15 @@ namespace Game.Tests
 
             using (var run = new HostRun(data))
             {
-                run.WaitFor("enterLobbyBtn");
-                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterLobbyBtn");
-                run.WaitFor("== page Lobby ==");
-                // A team id goes to the team search instead.
+                // A team id scanned from the login page enters the lobby with the player's data
+                // and opens the team search.
+                run.WaitFor("enterArcadeLoginBtn");
+                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterArcadeLoginBtn");
+                run.WaitFor(Camera);
+                run.Send("type " + Camera + " C1122334455");
+                run.WaitFor("UIRoot/ArkUI_TeamList(Clone)/panel/_inputField_Search = \"C1122334455\"");
+                Assert.Contains("UIRoot/ArkUI_Lobby(Clone)/panel/coinText: " + account["Profile"]["sdCoin"], run.Output);
+                // A team id from the lobby's QR tab goes to the team search too.
                 OpenQRTab(run);
                 run.Send("type " + Camera + " A1234567890");
                 run.WaitFor("UIRoot/ArkUI_TeamList(Clone)/panel/_inputField_Search = \"A1234567890\"");

@@ -13,6 +13,8 @@ namespace Game.Tests
     public class WeChatJobTests : IDisposable
     {
         const string Chooser = "UIRoot/ArkUI_BindWechat(Clone)/panel/";
+        const string Profile = "UIRoot/ArkUI_Profile(Clone)/panel/";
+        const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
         readonly string root = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         readonly GameServer.Server server = new GameServer.Server();
 
@@ -76,17 +78,44 @@ namespace Game.Tests
             run.Send("click UIRoot/ArkUI_HomeMenu(Clone)/panel/_bindButton");
         }
 
-        [Fact]
-        public void J4_AGuestBindsToWeChatAndAnotherGuestChoosesWhichProfileTheWeChatUserKeeps()
+        /// <summary>
+        /// A renamed guest binds, the game restarts, and the player enters the lobby again as the
+        /// WeChat player; opening the home menu then unloads what the restart dropped, the bind
+        /// checker too, whose finalizer must not end the program.
+        /// </summary>
+        static void RenameBindAndEnterAgain(string folder, params string[] options)
         {
-            string unionId = UserId("wechat", "unionid");
-            using (HostRun run = HostRun.AtLobby(Path.Combine(root, "a"), Options))
+            using (HostRun run = HostRun.AtLobby(folder, options))
             {
+                run.Send("click " + Profile + "_nameEditButton");
+                run.WaitFor(Pop + "_contentText: Rename cards held：1");
+                run.Send("type " + Pop + "_input_SingleLine Speedy");
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
+                run.WaitFor(Profile + "_nameText: Speedy(Guest)");
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
                 Bind(run);
                 string bound = run.WaitFor("enterLobbyBtn");
                 Assert.Contains("/game/ark/bind", bound);
                 Assert.Contains("[Flow] WaitReset -> Reset", bound);
+
+                run.Send("click UIRoot/ArkUI_LoginMenu(Clone)/panel/enterLobbyBtn");
+                run.WaitFor(Profile + "_nameText: Speedy");
+                run.Send("click " + Profile + "_menuButton");
+                Assert.DoesNotContain("_bindButton", run.WaitFor("== page HomeMenu =="));
+                run.Send("screen");
+                run.WaitFor("== page HomeMenu ==");
             }
+        }
+
+        [Fact]
+        public void J4_AGuestBindsToWeChatAndAnotherGuestChoosesWhichProfileTheWeChatUserKeeps()
+        {
+            string unionId = UserId("wechat", "unionid");
+            // The order in which the collector finalizes the checker and its player system varies,
+            // so the path runs twice more, each time with a server of its own.
+            RenameBindAndEnterAgain(Path.Combine(root, "a"), Options);
+            RenameBindAndEnterAgain(Path.Combine(root, "a2"));
+            RenameBindAndEnterAgain(Path.Combine(root, "a3"));
             GameServer.Account first = BoundTo("wechat", unionId);
             lock (server.State)
                 Assert.Same(server.State.Accounts.Single(), first);
@@ -118,6 +147,8 @@ namespace Game.Tests
                 run.Send("click " + Chooser + "confirmBtn");
                 Assert.Contains("appCmd_Rebind", run.WaitFor("Your account is now bound to WeChat."));
                 Assert.Same(second, BoundTo("wechat", unionId));
+                run.Send("click " + Pop + "_btnR_UI/_btnR");
+                Assert.DoesNotContain("_bindButton", run.WaitFor("== page HomeMenu =="));
             }
             Assert.Null(first.FromId);
         }

@@ -374,8 +374,11 @@ namespace UnityEngine
 			return LoadAll<Object>(path);
 		}
 
+		/// <summary>As Unity's, it runs a full garbage collection; here the finalizers of what the game dropped run before the call returns.</summary>
 		public static AsyncOperation UnloadUnusedAssets()
 		{
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
 			AsyncOperation op = new AsyncOperation();
 			op.SetDone();
 			return op;
