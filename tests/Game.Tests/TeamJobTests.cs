@@ -342,6 +342,7 @@ namespace Game.Tests
                 leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamChallenge");
                 string page = leader.WaitFor("_setting_Reward: 1500");
                 Assert.Contains("_setting_GoalTime: 2:30", page);
+                Assert.Contains("_setting_RewardRank: Top 1", page);
                 Assert.Contains("_setting_TeamSDCoin: 500", page);
             }
             JToken challenge = State()["Teams"].Single()["Info"]["challenge"];
