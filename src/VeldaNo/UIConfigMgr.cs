@@ -108,7 +108,7 @@ namespace VeldaNo
             AddHandler(new BaseTextConfigHandler(UIConfigType.DEVEConfig,true));
             AddHandler(new BaseTextConfigHandler(UIConfigType.LocalMsg,true));
             AddHandler(new BaseTextConfigHandler(UIConfigType.TeamConfig,true));
-            AddHandler(new BaseUIConfigHandler(UIConfigType.PhotoFrameConfig,true,"PlayerUI",string.Empty));
+            AddHandler(new BaseUIConfigHandler(UIConfigType.PhotoFrameConfig,true,"PlayerUI","PlayerUI"));
             AddHandler(new BaseUIConfigHandler(UIConfigType.CDConfig,true,"GameUI","GameRes"));
             AddHandler(new BaseUIConfigHandler(UIConfigType.BuffEffectConfig,true,"Buff",string.Empty));
             AddHandler(new BaseUIConfigHandler(UIConfigType.ItemConfig,true,"Item",string.Empty));
