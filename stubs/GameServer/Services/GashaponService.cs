@@ -18,12 +18,6 @@ namespace GameServer
 		/// <summary>Error "EE": the player does not meet the machine's limit (1: in a team).</summary>
 		public const int ErrLimit = 8;
 
-		/// <summary>ItemType.Car on the client.</summary>
-		public const int TypeCar = 1;
-
-		/// <summary>The profile field of each CurrencyType (1 SD coin, 2 diamond, 3 DD coin).</summary>
-		static readonly string[] currencyField = { null, "sdCoin", "diamond", "dd_coin" };
-
 		public GashaponService(Server server) : base(server, "appCid_Gashapon", 17)
 		{
 			On("appCmd_GetGashaonMachines", 1, GetMachines);
@@ -101,7 +95,7 @@ namespace GameServer
 			if ((int)machine["limit"] == 1 && server.State.TeamOf(account) == null)
 				throw new BusinessError(ErrLimit);
 
-			string field = currencyField[(int)machine["currency_type"]];
+			string field = ItemStoreService.CurrencyField[(int)machine["currency_type"]];
 			long cost = (long)prices[priceId]["amount"];
 			if ((long)account.Profile[field] < cost)
 				throw new BusinessError(ErrNotEnough);
@@ -138,17 +132,17 @@ namespace GameServer
 					["replace_currency"] = 0,
 					["replace_amount"] = 0,
 				};
-				if (Owns(account, prize))
+				if (ItemStoreService.OwnsOnce(account, (int)prize["type"], (string)prize["id"], (string)prize["owner"] ?? ""))
 				{
 					int currency = (int)replace["currency_type"];
 					long amount = (long)replace["amount_by_rare"][rare];
-					account.Profile[currencyField[currency]] = (long)account.Profile[currencyField[currency]] + amount;
+					account.Profile[ItemStoreService.CurrencyField[currency]] = (long)account.Profile[ItemStoreService.CurrencyField[currency]] + amount;
 					reward["replace_currency"] = currency;
 					reward["replace_amount"] = amount;
 				}
 				else
 				{
-					Give(account, prize);
+					ItemStoreService.Give(account, Settings, (int)prize["type"], (string)prize["id"], (string)prize["owner"] ?? "", 1);
 					reward["is_new"] = true;
 				}
 				rewards.Add(reward);
@@ -166,22 +160,6 @@ namespace GameServer
 					["dd_coin"] = account.Profile["dd_coin"],
 				},
 			});
-		}
-
-		private static bool Owns(Account account, JToken prize)
-		{
-			string id = (string)prize["id"];
-			if ((int)prize["type"] == TypeCar)
-				return account.Cars.Any(c => (string)c["ModelName"] == id);
-			return account.Inventory.Any(i => (string)i["id"] == id && (int)i["type"] == (int)prize["type"] && (string)i["owner"] == (string)prize["owner"]);
-		}
-
-		private void Give(Account account, JToken prize)
-		{
-			if ((int)prize["type"] == TypeCar)
-				account.Cars.Add(GameState.NewCar((string)prize["id"], Settings));
-			else
-				account.Inventory.Add(new JObject { ["id"] = prize["id"], ["type"] = prize["type"], ["owner"] = prize["owner"] });
 		}
 	}
 }

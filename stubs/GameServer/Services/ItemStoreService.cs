@@ -36,7 +36,7 @@ namespace GameServer
 		public const int ErrNotEnoughMoney = 35;
 
 		/// <summary>Profile field of each price currency (ProductProfile.PriceType: 1 SD coin, 2 diamond, 3 DD coin).</summary>
-		static readonly Dictionary<int, string> currencyField = new Dictionary<int, string> { { 1, "sdCoin" }, { 2, "diamond" }, { 3, "dd_coin" } };
+		public static readonly IReadOnlyDictionary<int, string> CurrencyField = new Dictionary<int, string> { { 1, "sdCoin" }, { 2, "diamond" }, { 3, "dd_coin" } };
 
 		/// <summary>The catalogue (ServerSettings.json "store_products"): the client's product fields plus type, owner, hint.</summary>
 		private JArray Products { get { return (JArray)Settings["store_products"]; } }
@@ -121,14 +121,14 @@ namespace GameServer
 			return OwnedCount(account, ItemTypeOf((int)product["type"]), (string)product["content"][0]["itemID"], (string)product["owner"] ?? "");
 		}
 
-		/// <summary>How many of the item the player holds: cars in the garage, the count of a consumable held, else inventory entries.</summary>
+		/// <summary>How many of the item the player holds: cars in the garage, the count of a consumable held, else inventory entries of its type.</summary>
 		public static int OwnedCount(Account account, int itemType, string itemId, string owner)
 		{
 			if (itemType == TypeCar)
 				return account.Cars.Count(c => (string)c["ModelName"] == itemId);
 			if (IsConsumable(itemType))
 				return (int?)account.ConsumeItems[itemId]?["count"] ?? 0;
-			return account.Inventory.Count(i => (string)i["id"] == itemId && (string)i["owner"] == owner);
+			return account.Inventory.Count(i => (string)i["id"] == itemId && (int)i["type"] == itemType && (string)i["owner"] == owner);
 		}
 
 		/// <summary>Whether the player holds the item already and can have it only once: anything but VIP days, consumables and currencies.</summary>
@@ -151,7 +151,7 @@ namespace GameServer
 			int type = (int)product["type"];
 			JToken price = (bool?)data["use_currency2"] == true ? product["currency2"] : product;
 			string field;
-			if (price == null || !currencyField.TryGetValue((int)price["currency"], out field))
+			if (price == null || !CurrencyField.TryGetValue((int)price["currency"], out field))
 				throw new BusinessError(ErrBadRequest);
 			string paint = (string)wanted["paint"];
 			if (type == TypeCar && !string.IsNullOrEmpty(paint) && !(product["car_paint"]?.Any(p => (string)p == paint) ?? false))
