@@ -724,15 +724,10 @@ namespace Host
                 if (sameObjectAs.TryGetValue(f.DeclaringType.Name + "." + f.Name, out other))
                 {
                     UnityEngine.Object.DestroyImmediate(ObjectOf(f.GetValue(c)));
-                    f.SetValue(c, SerializedFields(c).First(x => x.Name == other).GetValue(c));
+                    f.SetValue(c, InspectorListeners.ValueAt(c, other));
                 }
                 if (inPartOf.TryGetValue(f.DeclaringType.Name + "." + f.Name, out other))
-                {
-                    object holder = c;
-                    foreach (string name in other.Split('.'))
-                        holder = SerializedFields((Component)holder).First(x => x.Name == name).GetValue(holder);
-                    ObjectOf(f.GetValue(c)).transform.SetParent(ObjectOf(holder).transform, false);
-                }
+                    ObjectOf(f.GetValue(c)).transform.SetParent(ObjectOf(InspectorListeners.ValueAt(c, other)).transform, false);
             }
             foreach (FieldInfo f in SerializedFields(c))
             {
@@ -741,7 +736,7 @@ namespace Host
                     continue;
                 Transform holder = ObjectOf(f.GetValue(c)).transform;
                 foreach (string name in content)
-                    ObjectOf(SerializedFields(c).First(x => x.Name == name).GetValue(c)).transform.SetParent(holder, false);
+                    ObjectOf(InspectorListeners.ValueAt(c, name)).transform.SetParent(holder, false);
             }
             foreach (FieldInfo f in SerializedFields(c))
             {
@@ -753,7 +748,7 @@ namespace Host
                     InspectorListeners.Add(ObjectOf(f.GetValue(c)), button[0], c, button[0]);
                     Transform holder = ObjectOf(f.GetValue(c)).transform.Find(button[0]);
                     foreach (string name in button.Skip(1))
-                        ObjectOf(SerializedFields(c).First(x => x.Name == name).GetValue(c)).transform.SetParent(holder, false);
+                        ObjectOf(InspectorListeners.ValueAt(c, name)).transform.SetParent(holder, false);
                 }
             }
             foreach (FieldInfo f in SerializedFields(c))
@@ -763,7 +758,7 @@ namespace Host
                     continue;
                 ScrollRect scroll = ObjectOf(f.GetValue(c)).GetComponent<ScrollRect>();
                 UnityEngine.Object.DestroyImmediate(scroll.content.gameObject);
-                scroll.content = (RectTransform)ObjectOf(SerializedFields(c).First(x => x.Name == contentField).GetValue(c)).transform;
+                scroll.content = (RectTransform)ObjectOf(InspectorListeners.ValueAt(c, contentField)).transform;
             }
         }
 
@@ -886,17 +881,15 @@ namespace Host
                 string key = Normalize(m.Name.Substring(click ? "OnClick".Length : "OnToggle".Length));
                 string named = PrefabContent.FieldOfListener(handler.GetType(), m.Name);
                 GameObject target = null;
-                if (named != null && (named.Contains('.') || FieldOf(handler.GetType(), named).GetValue(handler) is WindowHandler))
+                object part = named == null ? null : ValueAt(handler, named);
+                if (named != null && (named.Contains('.') || part is WindowHandler))
                 {
                     // A control that a part of the handler holds ("part.Field"): the part's own control
                     // (e.g. its title bar's back button), or a new one on a (handler's or part's) window's panel.
-                    object value = handler;
-                    foreach (string name in named.Split('.'))
-                        value = FieldOf(value.GetType(), name).GetValue(value);
-                    if (value is WindowHandler)
-                        Add(PrefabContent.Panel((WindowHandler)value), m.Name, handler, m.Name, toggle);
+                    if (part is WindowHandler)
+                        Add(PrefabContent.Panel((WindowHandler)part), m.Name, handler, m.Name, toggle);
                     else
-                        Bind(((Component)value).gameObject, handler, m.Name, toggle);
+                        Bind(((Component)part).gameObject, handler, m.Name, toggle);
                     continue;
                 }
                 foreach (FieldInfo f in PrefabContent.SerializedFields(handler))
@@ -947,6 +940,14 @@ namespace Host
         }
 
         /// <summary>A field of the type or of a class it derives from.</summary>
+        /// <summary>The value at a path of fields ("part.field") from an object, a base class's fields too.</summary>
+        public static object ValueAt(object owner, string path)
+        {
+            foreach (string name in path.Split('.'))
+                owner = FieldOf(owner.GetType(), name).GetValue(owner);
+            return owner;
+        }
+
         static FieldInfo FieldOf(Type type, string name)
         {
             for (; type != null; type = type.BaseType)
