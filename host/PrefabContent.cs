@@ -278,11 +278,11 @@ namespace Host
             { "StoreItemConfirmInfoUI.isBoughtUI", "isOwnItem" },
         };
 
-        /// <summary>Controls that sit in an object a part of the component holds ("Owner.field" → "part.field"), e.g. the stores' equip button in the confirm panel's own-item part.</summary>
+        /// <summary>Controls that sit in an object a part of the component holds ("Owner.field" → "part.field"), e.g. a store's equip button in the part of its confirm panel that shows an owned item.</summary>
         static readonly Dictionary<string, string> inPartOf = new Dictionary<string, string>
         {
             { "IBaseItemStoreUIHandler.equipConfirmBtn", "confirmInfoUI.isOwnItem" },
-            { "IBaseStoreUIHandler.equipConfirmBtn", "buyConfirmUI.isOwnItem" },
+            { "IBaseStoreUIHandler.equipConfirmBtn", "buyConfirmUI.isChangeItem" },
         };
 
         /// <summary>Scroll views whose content is another field's object ("Owner.scrollView" → the content's field), e.g. where a list's rows are made.</summary>

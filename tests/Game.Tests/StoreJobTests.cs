@@ -174,7 +174,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J23_APlayerBuysAPhotoFrameAndPutsItOn()
+        public void J23_APlayerBuysPhotoFramesAndPutsOneOnAgainLater()
         {
             const string Frames = "UIRoot/ArkUI_SpecialStore(Clone)/panel/HeadBoxStoreUIHandler/";
             using (HostRun run = AtStore())
@@ -189,11 +189,23 @@ namespace Game.Tests
                 run.WaitFor("Put on Gold frame now?");
                 run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
                 run.WaitFor("[appCmd_ChangeItem]: {\"status\":true");
+
+                // A frame bought and not put on is worn later through the owned item's equip button.
+                run.Send("toggle " + Frames + "productUIList/itemRoot/Prefab(Clone)#2/toggle");
+                run.Send("click " + Frames + "buyConfirmUI/buyConfirmBtn");
+                run.WaitFor("Buy Bronze frame?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
+                run.WaitFor("Put on Bronze frame now?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnL_UI/_btnL");
+                run.WaitFor(Frames + "buyConfirmUI/isChangeItem/equipConfirmBtn");
+                run.Send("click " + Frames + "buyConfirmUI/isChangeItem/equipConfirmBtn");
+                run.WaitFor("[appCmd_ChangeItem]: {\"id\":\"PhotoFrame_03\"");
+                run.WaitFor("[appCmd_ChangeItem]: {\"status\":true");
             }
 
             JObject account = Account();
-            Assert.Equal("PhotoFrame_01", (string)account["Profile"]["Avatar"]["photoframe"]);
-            Assert.Equal(9000, (int)account["Profile"]["sdCoin"]);
+            Assert.Equal("PhotoFrame_03", (string)account["Profile"]["Avatar"]["photoframe"]);
+            Assert.Equal(8000, (int)account["Profile"]["sdCoin"]);
         }
 
         [Fact]
