@@ -939,7 +939,6 @@ namespace Host
             return listener;
         }
 
-        /// <summary>A field of the type or of a class it derives from.</summary>
         /// <summary>The value at a path of fields ("part.field") from an object, a base class's fields too.</summary>
         public static object ValueAt(object owner, string path)
         {
@@ -948,6 +947,7 @@ namespace Host
             return owner;
         }
 
+        /// <summary>A field of the type or of a class it derives from.</summary>
         static FieldInfo FieldOf(Type type, string name)
         {
             for (; type != null; type = type.BaseType)
