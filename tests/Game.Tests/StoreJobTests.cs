@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -75,23 +74,16 @@ namespace Game.Tests
         [Fact]
         public void ACarIsBoughtOnlyInAPaintItIsSoldIn()
         {
-            var server = new GameServer.Server();
-            server.Start(0, StateFile);
-            try
+            AtStoreOfOwnServer(GameServer.ServerSettings.Load(), (run, server) =>
             {
-                using (HostRun run = AtStore("--no-server", "--port", server.Port.ToString()))
-                {
-                    OpenCarStore(run);
-                    run.Send("toggle " + CarStore + "carProductRoot/Prefab(Clone)#2/toggle");
-                    run.WaitFor("NameText: Car 05");
-                    run.Send("click " + CarStore + "curCarPaintListUI/paintRoot/Prefab(Clone)#2/button");
-                    run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
-                    run.WaitFor("Choose how to pay");
-                    run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/_btnR");
-                    run.WaitFor("Pay 200 diamonds?");
-                    run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
-                    run.WaitFor("Purchase completed!");
-                }
+                ShowCarFive(run);
+                run.Send("click " + CarStore + "curCarPaintListUI/paintRoot/Prefab(Clone)#2/button");
+                run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
+                run.WaitFor("Choose how to pay");
+                run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/_btnR");
+                run.WaitFor("Pay 200 diamonds?");
+                run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnR_UI/_btnR");
+                run.WaitFor("Purchase completed!");
                 lock (server.State)
                 {
                     GameServer.Account account = server.State.Accounts.Single();
@@ -101,11 +93,7 @@ namespace Game.Tests
                     Assert.Equal("car05_paint01", (string)account.Cars.Single(c => (string)c["ModelName"] == "car05")["OutfitCurrent"]["Paint"]);
                     Assert.DoesNotContain(account.Cars, c => (string)c["ModelName"] == "car04");
                 }
-            }
-            finally
-            {
-                server.Stop();
-            }
+            });
         }
 
         /// <summary>Buys the part in a row of a part panel with SD coins and fits it on the car at once, or not.</summary>
@@ -274,23 +262,39 @@ namespace Game.Tests
         {
             var settings = GameServer.ServerSettings.Load();
             settings.Root["new_account"]["profile"]["dd_coin"] = 100;
+            AtStoreOfOwnServer(settings, (run, server) =>
+            {
+                run.Send("click " + Entry + "ExchangeBtn_ButtonRemind_Button");
+                run.WaitFor("== page ExchangeEntry ==");
+                job(run);
+            });
+        }
+
+        /// <summary>
+        /// A player of a server stand-in the test starts with the settings (what new players hold)
+        /// opens the store tab and runs the job, with that server still up.
+        /// </summary>
+        void AtStoreOfOwnServer(GameServer.ServerSettings settings, Action<HostRun, GameServer.Server> job)
+        {
             var server = new GameServer.Server(settings);
             server.Start(0, StateFile);
             try
             {
-                using (HostRun run = HostRun.AtLobby(Path.Combine(data, "player"), "--no-server", "--port", server.Port.ToString()))
-                {
-                    run.Send("toggle UIRoot/ArkUI_Lobby(Clone)/panel/goToStorePageToggle_Toggle");
-                    run.WaitFor("== page StoreEntry ==");
-                    run.Send("click " + Entry + "ExchangeBtn_ButtonRemind_Button");
-                    run.WaitFor("== page ExchangeEntry ==");
-                    job(run);
-                }
+                using (HostRun run = AtStore("--no-server", "--port", server.Port.ToString()))
+                    job(run, server);
             }
             finally
             {
                 server.Stop();
             }
+        }
+
+        /// <summary>The car store with Car 05 (one paint, 20000 SD coins or 200 diamonds) selected.</summary>
+        static void ShowCarFive(HostRun run)
+        {
+            OpenCarStore(run);
+            run.Send("toggle " + CarStore + "carProductRoot/Prefab(Clone)#2/toggle");
+            run.WaitFor("NameText: Car 05");
         }
 
         [Fact]
@@ -347,27 +351,16 @@ namespace Game.Tests
             // New players start with fewer diamonds than Car 05's 200.
             var settings = GameServer.ServerSettings.Load();
             settings.Root["new_account"]["profile"]["diamond"] = 100;
-            var server = new GameServer.Server(settings);
-            server.Start(0, StateFile);
-            try
+            AtStoreOfOwnServer(settings, (run, server) =>
             {
-                using (HostRun run = AtStore("--no-server", "--port", server.Port.ToString()))
-                {
-                    OpenCarStore(run);
-                    run.Send("toggle " + CarStore + "carProductRoot/Prefab(Clone)#2/toggle");
-                    run.WaitFor("NameText: Car 05");
-                    run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
-                    run.WaitFor("Choose how to pay");
-                    run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/" + payButton);
-                    run.WaitFor(message);
+                ShowCarFive(run);
+                run.Send("click " + CarStore + "confirmInfoUI/buyConfirmBtn");
+                run.WaitFor("Choose how to pay");
+                run.Send("click " + CarStore + "confirmInfoUI/MsgPopUIHandler/panel/" + payButton);
+                run.WaitFor(message);
 
-                    Assert.DoesNotContain("appCmd_BuyItem", run.Output);
-                }
-            }
-            finally
-            {
-                server.Stop();
-            }
+                Assert.DoesNotContain("appCmd_BuyItem", run.Output);
+            });
             Assert.DoesNotContain(Account()["Cars"], c => (string)c["ModelName"] == "car05");
         }
     }
