@@ -1288,6 +1288,7 @@ namespace Ark
 				// instead of blocking the queue.
 				index = this.data.Dequeue();
 				dataJsonStr = m_logLS.GetString(index);
+				m_logLS.DeleteKey(index);
 				if(string.IsNullOrEmpty(dataJsonStr))
 				{
 					throw new ArkException("no log data correspond to the index: " + index);
