@@ -376,7 +376,7 @@ public class LandeTo
 		SavePlayerData();
 	}
 
-	private void thirdPartyFailed(string arkType, ArkCmdCallback callback, string url, JSON extraLocalData)
+	protected void thirdPartyFailed(string arkType, ArkCmdCallback callback, string url, JSON extraLocalData)
 	{
 		ArkDebug.LogWarning("LandeTo." + arkType + ": the outside sign-in service did not answer");
 		ArkUtility.StartAsync(reply(arkType, ResultStatus.ThirdPartyError, new JSON(), null, ArkConnModule.Failed(url, "ThirdPartyError"), extraLocalData, callback));

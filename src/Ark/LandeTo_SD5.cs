@@ -12,6 +12,11 @@ namespace Ark {
             ArkDebug.Log("WeChatLogin RetreveUserInfo");
             WWW retreveUserInfoFromWeChat = new WWW(url);
             yield return retreveUserInfoFromWeChat;
+            if (!string.IsNullOrEmpty(retreveUserInfoFromWeChat.error)) {
+                ArkDebug.Log("WeChatLogin RetreveUserInfo error: " + retreveUserInfoFromWeChat.error);
+                thirdPartyFailed("wechat", lastThirdPartyLoginInputParameter.callback, url, lastThirdPartyLoginInputParameter.extraLocalData);
+                yield break;
+            }
             JSON resultData = new JSON();
             resultData.serialized = retreveUserInfoFromWeChat.text;
 
