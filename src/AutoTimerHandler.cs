@@ -73,6 +73,7 @@ public class AutoTimerHandler : MonoBehaviour
 
         if (_timerDict.Count == 0)
         {
+            _lateDeleteKeyList.Clear();
             return;
         }
 
