@@ -110,6 +110,11 @@ public class CarLightRenderer : CarBaseRenderer, IEventListener
         {
             projector.enabled = enabled;
         }
+
+        foreach (UnityEngine.Light light in _lights)
+        {
+            light.enabled = enabled;
+        }
     }
 
     public void SetLightColor(UnityEngine.Light light, UnityEngine.Color color, float intensity)
