@@ -64,8 +64,8 @@ public class CarMgr : MonoSingleton<CarMgr>
         var car = GameObject.Instantiate(clone);
         var car_script = car.GetComponent<Car>();
         car_script.CarModel.CreationFlag = CarCreationFlag.EnableLED;
-        // Always dressed with the profile's current outfit.
-        car_script.SetCar(profile, -1);
+        // Dressed with the given outfit, or the profile's current outfit by default.
+        car_script.SetCar(profile, outfitIndex);
         return car;
     }
 
@@ -74,7 +74,7 @@ public class CarMgr : MonoSingleton<CarMgr>
         var car = GameObject.Instantiate(clone);
         var car_script = car.GetComponent<Car>();
         car_script.CarModel.CreationFlag = CarCreationFlag.GhostCar;
-        car_script.SetCar(profile, -1);
+        car_script.SetCar(profile, outfitIndex);
         car_script.CarModelRenderer.SetGhostCar();
         return car;
     }
