@@ -325,6 +325,7 @@ public class CarModelRenderer : MonoBehaviour
         if(_led != null)
         {
             _led.Clear();
+            _led = null;
         }
 
         _car = car;
@@ -336,6 +337,7 @@ public class CarModelRenderer : MonoBehaviour
         if (_sticker != null)
         {
             _sticker.Clear();
+            _sticker = null;
         }
         _stickerTrans = carTransform.Find("sticker");
         if(_stickerTrans)
@@ -405,6 +407,7 @@ public class CarModelRenderer : MonoBehaviour
         UnityEngine.Transform transform = refAsset.transform;
         // The prefab's local position is used as the offset under the new car.
         UnityEngine.GameObject reflectionObject = UnityEngine.Object.Instantiate(refAsset, transform.localPosition, UnityEngine.Quaternion.identity, _car.transform);
+        reflectionObject.transform.localPosition = transform.localPosition;
         _reflection = reflectionObject.GetComponent<UnityEngine.ReflectionProbe>();
 
         // The probe is made the anchor for every mesh renderer under this object, wheels included.
