@@ -303,7 +303,7 @@ public class CommandWindow : CWindow
             _sumFPS = 0;
             _fpsCount = 0;
             _maxFPS = 0;
-            _minFPS = 0;
+            _minFPS = 1000;
 
             _fpsRecord.Clear();
         }
@@ -349,7 +349,7 @@ public class CommandWindow : CWindow
         buttonWidth = 0.15f * Screen.width;
         paramsLabelWidth = 0.45f * Screen.width;
         // Widths are recomputed each draw so the columns track the current screen width.
-        GUILayout.BeginScrollView(ScrollPosition);
+        ScrollPosition = GUILayout.BeginScrollView(ScrollPosition);
 
         //Check Match
         TempMap = CmdMap;
