@@ -83,6 +83,7 @@ public class Console : MonoSingleton<Console>
     /// </summary>
     public override void Awake()
     {
+        Init();
         enabled = false;
     }
 
