@@ -43,6 +43,7 @@ public class CustomSerializationDictionary<TKey, TValue>
     {
         // If the lists differ in length, the extra keys or values are dropped. The indexer lets a
         // repeated key keep its later value instead of throwing.
+        Clear();
         int minSize = Mathf.Min(_serializedKeys.Count, _serializedValues.Count);
         for (int i = 0; i < minSize; ++i)
         {
