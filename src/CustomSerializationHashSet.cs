@@ -35,6 +35,7 @@ public class CustomSerializationHashSet<TKey>
     public void OnAfterDeserialize()
     {
         // A key repeated in the saved list throws ArgumentException, as Dictionary.Add does.
+        Clear();
         for (int i = 0, cnt = _serialized.Count; i < cnt; ++i)
             Add(_serialized[i]);
     }
