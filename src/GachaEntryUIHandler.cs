@@ -162,6 +162,7 @@ public class GachaEntryUIHandler : MonoBehaviour
             // of sending again.
             _gachaDataTimer.ShouldRefresh = false;
             ISingleton<DataMgr>.Inst.GachaInfos = gachaInfos;
+            _gachaInfos = gachaInfos;
             CheckUIData();
         }
         else
