@@ -31,6 +31,10 @@ public class GameRestartTool : MonoBehaviour
 
 		this.StopAllCoroutines();   // 停止一切协程
 
+		if (MonoSingleton<GameTimerMgr>.One != null)
+			GameTimerMgr.UnPauseAll(); // 清除静态暂停请求
+		Time.timeScale = 1f;        // 恢复默认时间流速
+
 		UnityEngine.SceneManagement.SceneManager.LoadScene("MainScene"); // 加载游戏正常场景
 	}
 
