@@ -205,7 +205,7 @@ public class GraphicsUtils
                 _cubemapDir.Set(x, 1.0f, y);
                 break;
             case CubemapFace.NegativeY:
-                _cubemapDir.Set(x, -1.0f, y);
+                _cubemapDir.Set(x, -1.0f, -y);
                 break;
             case CubemapFace.PositiveZ:
                 _cubemapDir.Set(x, -y, 1.0f);
