@@ -504,6 +504,8 @@ public abstract class HFSMImpl<HFSMStateList> : HFSMBase, IEventListener where H
     protected virtual void LockState()
     {
         _gotoStates.Clear();
+        _stateChange = false;
+        _changeFrom = null;
         _isStateLocked = true;
     }
     
@@ -573,6 +575,7 @@ public abstract class HFSMImpl<HFSMStateList> : HFSMBase, IEventListener where H
             // Pending requests are applied before Execute, so the new chain runs in the same
             // frame.
             _stateChange = false;
+            _changeFrom = null;
         }
         
         for (int i = 0; i < _curStates.Count; i++)
