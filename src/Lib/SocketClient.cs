@@ -432,6 +432,7 @@ namespace Lib
                 }
                 List<byte> cache = new List<byte>();//缓存
                 String strCache = String.Empty;
+                Decoder utf8Decoder = Encoding.UTF8.GetDecoder();
                 Int32 iPackage_len_size = m_sPackageLenFormat.Length;
 
                 //连接成功则不断 监听服务器发来的消息
@@ -452,7 +453,8 @@ namespace Lib
                         {
 
                             //拼接新接受的
-                            strCache += System.Text.Encoding.UTF8.GetString(buffer, 0, dataLen);
+                            char[] decodedChars = new char[utf8Decoder.GetCharCount(buffer, 0, dataLen)];
+                            strCache += new string(decodedChars, 0, utf8Decoder.GetChars(buffer, 0, dataLen, decodedChars, 0));
                             bool need_more = true;//标记是否需要从包头继续解析         
                             bool error = false;//解析数据包时出错
                             while (need_more && strCache.Length > iPackage_len_size)
@@ -618,7 +620,7 @@ namespace Lib
         {
             try
             {
-                if (isConnected)
+                if (mClientWebSocket != null || mClientSocket != null)
                 {
                     if (m_bIsWebSocket)
                     {
