@@ -41,12 +41,15 @@ public class MonoSingleton<T> : MonoBehaviour where T: MonoBehaviour, new()
 	}
 
     /// <summary>
-    /// Any instance being destroyed clears the reference, including a duplicate that was just
-    /// rejected.
+    /// Only the current singleton instance clears the reference when it is destroyed; a rejected
+    /// duplicate leaves it intact.
     /// </summary>
     public virtual void OnDestroy()
     {
-        _singleton = null;
+        if (_singleton != null && _singleton.Target == this as T)
+        {
+            _singleton = null;
+        }
     }
 
 }
