@@ -215,6 +215,10 @@ public class MyNetwork : MonoSingleton<MyNetwork>
                     }
             }
         }
+        byte disconnectError;
+        if (isConnected) NetworkTransport.Disconnect(recHostId, connectionId, out disconnectError);
+        NetworkTransport.RemoveHost(m_GenericHostId);
+        isConnected = false;
         resetFlag = false;
         isReceiving = false;
     }

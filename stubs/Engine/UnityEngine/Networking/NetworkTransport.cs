@@ -75,6 +75,7 @@ namespace UnityEngine.Networking
 
 		public static int AddHost(HostTopology topology, int port) { return s_NextHost++; }
 		public static int AddHost(HostTopology topology, int port, string ip) { return s_NextHost++; }
+		public static bool RemoveHost(int hostId) { return hostId >= 0 && hostId < s_NextHost; }
 
 		public static int Connect(int hostId, string address, int port, int exeptionConnectionId, out byte error)
 		{
