@@ -194,6 +194,8 @@ public class ObjectUI
             // Every non-null element's members go into one flat list, so an array of 3 objects
             // with 2 fields each gives 6 rows with no index grouping.
             Array arr = (Array)this.Value;
+            if (arr == null)
+                return;
 
             foreach (var obj in arr)
             {
