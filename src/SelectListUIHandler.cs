@@ -119,14 +119,12 @@ public class SelectListUIHandler : MonoBehaviour
         {
             for (var i = 0; i < categoryList.Count; i++)
             {
-                if (categoryList[i] == string.Empty)
-                    continue;
-
                 List<ListContentData> list = null;
                 if (!categoryMap.TryGetValue(categoryList[i], out list))
                     continue;
 
-                _pool_CategoryObj.Spawn(_pool_CategoryObj.Prefab.transform.parent).GetComponent<Text>().text = categoryList[i];
+                if (categoryList[i] != string.Empty)
+                    _pool_CategoryObj.Spawn(_pool_CategoryObj.Prefab.transform.parent).GetComponent<Text>().text = categoryList[i];
 
                 for (var j = 0; j < list.Count; j++)
                 {
