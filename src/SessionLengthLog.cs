@@ -138,10 +138,14 @@ public class SessionLengthLog
         // Read before clearing, since ClearAllPlayerPrefs removes the start time and SetStartTime
         // overwrites it.
         int _tempStartTime= GetStartTime();
+        int _tempEndTime= GetEndTime();
        ClearAllPlayerPrefs();
        SetStartTime();
-       // Runs after the clear, so the interval computed from the previous start stays stored for
-       // this session.
-       SetIntervals(_tempStartTime);
+       // Runs after the clear, so the interval from the previous start to its saved end stays
+       // stored for this session.
+       if (_tempStartTime != 0 && _tempEndTime >= _tempStartTime)
+       {
+           PlayerPrefs.SetInt(SessionType.Intervals.ToString(), _tempEndTime - _tempStartTime);
+       }
     }
 }
