@@ -43,7 +43,7 @@ namespace ValriZo
         protected override void excuteAnimation()
         {
             // 使用Math.Round會將半值變為偶數,好像不是我們要的四捨五入
-            tempValue = Mathf.RoundToInt((To - From) * curveValue) + From;
+            tempValue = (long)System.Math.Round((To - From) * (decimal)curveValue, System.MidpointRounding.AwayFromZero) + From;
             uguiText.text = tempValue.ToString(Format);
         }
     }
