@@ -12,12 +12,12 @@ namespace ValriZo
 
         protected override void resetViewToFrom()
         {
-            selfTransform.eulerAngles = From;
+            selfTransform.localEulerAngles = From;
         }
 
         protected override void resetViewToTo()
         {
-            selfTransform.eulerAngles = To;
+            selfTransform.localEulerAngles = To;
         }
 
         protected override void init()
