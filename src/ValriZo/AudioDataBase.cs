@@ -59,7 +59,7 @@ namespace ValriZo
         {
             // Existing keys are kept, so a name cannot be replaced without calling RemoveClip
             // first.
-            if (!clipDic.ContainsKey(clip.name))
+            if (clip != null && !clipDic.ContainsKey(clip.name))
             {
                 clipDic.Add(clip.name, clip);
             }
@@ -89,7 +89,7 @@ namespace ValriZo
         public void RemoveClip(AudioClip clip)
         {
             // Removes by name, so this also drops a different clip registered under the same name.
-            if (clipDic.ContainsKey(clip.name))
+            if (clip != null && clipDic.ContainsKey(clip.name))
             {
                 clipDic.Remove(clip.name);
             }
