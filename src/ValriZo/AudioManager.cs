@@ -40,8 +40,9 @@ namespace ValriZo
                 // Only negative values are clamped; values above 1 are passed on to AudioSource
                 // unchanged.
                 bgmVol = value < 0 ? 0 : value;
-                // Throws if called before the first PlayBGM, because the source is created lazily.
-                bgmAudioSource.volume = bgmVol;
+                // The source is created lazily, so it is updated only once it exists.
+                if (bgmAudioSource != null)
+                    bgmAudioSource.volume = bgmVol;
             }
         }
 
@@ -80,7 +81,8 @@ namespace ValriZo
             set
             {
                 muteBgm = value;
-                bgmAudioSource.mute = muteBgm;
+                if (bgmAudioSource != null)
+                    bgmAudioSource.mute = muteBgm;
             }
         }
 
@@ -208,6 +210,10 @@ namespace ValriZo
                     // each frame until it reaches BgmVol.
                     bgmAudioSource.volume = 0;
                 }
+                else
+                {
+                    bgmAudioSource.volume = bgmVol;
+                }
 
                 bgmAudioSource.Stop();
                 // Cancels a fade-out still running, so it does not stop the new track.
@@ -245,6 +251,8 @@ namespace ValriZo
         /// </summary>
         public void PauseBGM()
         {
+            if (bgmAudioSource == null)
+                return;
             bgmAudioSource.Pause();
         }
 
@@ -253,6 +261,8 @@ namespace ValriZo
         /// </summary>
         public void UnPauseBGM()
         {
+            if (bgmAudioSource == null)
+                return;
             bgmAudioSource.UnPause();
         }
 
@@ -267,16 +277,17 @@ namespace ValriZo
             {
                 AudioSource audioSource;
 
-                // Reused sources are still in playingSoundAudioSources when dequeued, so they are
-                // not added again.
+                // Reused sources were removed from playingSoundAudioSources when queued, so they
+                // are added back.
                 if (unPlayingSoundAudioSources.Count > 0)
                 {
                     audioSource = unPlayingSoundAudioSources.Dequeue();
+                    playingSoundAudioSources.Add(audioSource);
                 }
                 else
                 {
                     audioSource = audioPlayerPool.Spawn(audioSourceRoot).GetComponent<AudioSource>();
-                    // Only newly spawned sources are added to the tracking list.
+                    // Newly spawned sources are added to the tracking list.
                     playingSoundAudioSources.Add(audioSource);
                 }                
                 
