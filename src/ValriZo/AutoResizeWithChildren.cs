@@ -39,12 +39,12 @@ namespace ValriZo
             float newSizeX = 0;
             float newSizeY = 0;
 
-            // Needs at least one direct child, as Max throws on an empty list. Example: five
-            // children 100 wide give ceil(5/2) = 3, so width 300 from the first three.
+            // Needs at least one direct child, as Max throws on an empty list. Example: with
+            // PerLineCount 2, five children 100 wide give ceil(5/2) = 3, so width 300 from the first three.
             if (IsHorizental)
             {
                 newSizeY = children.Max(m => m.sizeDelta.y);
-                int maxCol = Mathf.CeilToInt(children.Count / 2f);
+                int maxCol = Mathf.CeilToInt(children.Count / (float)PerLineCount);
                 for (int x = 0; x < maxCol; x++)
                 {
                     newSizeX += children[x].sizeDelta.x;
@@ -53,7 +53,7 @@ namespace ValriZo
             else
             {
                 newSizeX = children.Max(m => m.sizeDelta.x);
-                int maxRow = Mathf.CeilToInt(children.Count / 2f);
+                int maxRow = Mathf.CeilToInt(children.Count / (float)PerLineCount);
                 for (int y = 0; y < maxRow; y++)
                 {
                     newSizeY += children[y].sizeDelta.y;
