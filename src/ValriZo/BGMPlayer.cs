@@ -145,9 +145,9 @@ namespace ValriZo
 
         private IEnumerator playAudioList()
         {
-            // The playlist only advances while loop is true; with loop off the coroutine ends
-            // without playing anything.
-            while (loop)
+            // The playlist repeats while loop is true; with loop off it plays through to the end
+            // of the list once.
+            while (true)
             {
                 var tempAudioInfo = AudioInfos[curPlayAudioIndex];
                 yield return new WaitForSeconds(tempAudioInfo.StartInterval);
@@ -170,6 +170,10 @@ namespace ValriZo
                 if (curPlayAudioIndex > AudioInfos.Length - 1)
                 {
                     curPlayAudioIndex = 0;
+                    if (!loop)
+                    {
+                        yield break;
+                    }
                 }
             }
         }
