@@ -169,7 +169,7 @@ namespace ValriZo
         /// </summary>
         public void Stop()
         {
-            PlayedDuration = Duration;
+            PlayedDuration = IsPlayForward ? Duration : 0;
             playedTimes = PlayTimes;
         }
 
