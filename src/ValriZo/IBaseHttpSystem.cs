@@ -274,6 +274,12 @@ namespace ValriZo
 			//如果網路沒開就不讓送
 			if (Application.internetReachability == NetworkReachability.NotReachable)
 			{
+				//處理完回拿取消送包監測
+				packetRetryTimesDic [cmdName].Remove (sn);
+				//解訂重送機制
+				sentPacketJsonDic.Remove (sn);
+				//對EventSystem註記沒有回應，解鎖。
+				ISingleton<CmdHandler>.Inst.OnCmdCallback(false, sn);
 				//定義錯誤訊息回傳
 				if (OnError != null)
 					OnError (Ark.LandeTo.ResultStatus.NetworkError, CmdId, cmdName);	
@@ -363,6 +369,10 @@ namespace ValriZo
 			//如果網路沒開就不讓送
 			if (Application.internetReachability == NetworkReachability.NotReachable)
 			{
+				//處理完回拿取消送包監測
+				drtPacketRetryTimesDic [cmdName].Remove (sn);
+				//解訂重送機制
+				drtSentPacketJsonDic.Remove (sn);
 				//定義錯誤訊息回傳
 				if (OnError != null)
 					OnError (Ark.LandeTo.ResultStatus.NetworkError, CmdId, cmdName);	
