@@ -23,9 +23,8 @@ namespace ValriZo
 		void Awake ()
 		{
 			if (instance == null) {
-				// Takes the first object of type T found in the scene, which may not be this
-				// component.
-				instance = FindObjectOfType<T> ();
+				// Stores this component as the instance.
+				instance = this as T;
 				init ();
 			} else {
 				// A later duplicate destroys its whole GameObject, not only this component.
