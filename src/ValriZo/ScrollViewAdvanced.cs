@@ -82,13 +82,17 @@ namespace ValriZo {
         }
 
         public void SetPage(int pageIndex) {
-            // With zero pages the upper bound is -1 and the pagePositions lookup fails.
+            // With zero pages the upper bound is -1 and there is no page to show.
+            if (pageCount == 0)
+                return;
             pageIndex = Mathf.Clamp(pageIndex, 0, pageCount - 1);
             container.anchoredPosition = pagePositions[pageIndex];
             currentPage = pageIndex;
         }
 
         public void LerpToPage(int pageIndex) {
+            if (pageCount == 0)
+                return;
             pageIndex = Mathf.Clamp(pageIndex, 0, pageCount - 1);
             lerpTo = pagePositions[pageIndex];
             isLerp = true;
@@ -132,15 +136,15 @@ namespace ValriZo {
             if (isHorizontal)
                 delta = onBeginDragPosition.x - container.anchoredPosition.x;
             else
-                delta = onBeginDragPosition.y - container.anchoredPosition.y;
+                delta = container.anchoredPosition.y - onBeginDragPosition.y;
             float deltaABS = Mathf.Abs(delta);
             // A fast swipe must be quick, farther than the minimum and shorter than one page;
             // otherwise it snaps to the nearest page.
             if (Time.unscaledTime - onBeginDragTimeStamp < FastSwipeThresholdTime &&
                 deltaABS > FastSwipeThresholdDistance &&
                 deltaABS < fastSwipeThresholdMaxLimit) {
-                // A positive delta means the content moved toward negative, so the next page
-                // follows.
+                // A positive delta means the content moved toward the next page's position, so the
+                // next page follows.
                 if (delta > 0)
                     GoToNextPage();
                 else
@@ -220,10 +224,11 @@ namespace ValriZo {
             showPageSelection = pageSelectionContainer &&
                                 unSelectedPageSelectionSp && selectedPageSelectionSp;
             if (showPageSelection) {
-                // Dots are only wired when their count matches the page count; setPageSelection
-                // below still runs.
+                // Dots are only wired when their count matches the page count; otherwise the
+                // selection display is turned off.
                 if (pageSelectionContainer.childCount != pageCount) {
                     Debug.LogWarning("Page seletion 數量與 Page 數量不一致。");
+                    showPageSelection = false;
                 } else {
                     previousPageSelectionIndex = -1;
                     pageSelectionImages = new List<Image>();
@@ -250,7 +255,8 @@ namespace ValriZo {
                     }
                 }
 
-                setPageSelection(StartPage);
+                if (showPageSelection)
+                    setPageSelection(StartPage);
             }
         }
 
