@@ -170,8 +170,9 @@ namespace ValriZo {
                 FastSwipeThresholdTime &&
                 deltaABS > FastSwipeThresholdDistance &&
                 deltaABS < fastSwipeThresholdMaxLimit) {
-                // Dragging content toward negative moves to the next page.
-                if (delta > 0)
+                // Horizontally, dragging content toward negative x moves to the next page;
+                // vertically, dragging content toward positive y does.
+                if (isHorizontal ? delta > 0 : delta < 0)
                     GoToNextPage();
                 else
                     GoToPreviousPage();
@@ -272,11 +273,11 @@ namespace ValriZo {
             showPageSelection = pageSelectionContainer && unSelectedPageSelectionSp &&
                                 selectedPageSelectionSp;
             if (showPageSelection) {
+                previousPageSelectionIndex = -1;
+                pageSelectionImages = new List<Image>();
                 if (pageSelectionContainer.childCount != pageCount) {
                     Debug.LogWarning("Page selection 數量與 Page 數量不一致。");
                 } else {
-                    previousPageSelectionIndex = -1;
-                    pageSelectionImages = new List<Image>();
                     for (int i = 0; i < pageSelectionContainer.childCount; i++) {
                         // Copied per iteration so each click listener jumps to its own page.
                         int index = i;
@@ -306,7 +307,8 @@ namespace ValriZo {
         void setPageSelection(int pageIndex) {
             if (previousPageSelectionIndex == pageIndex)
                 return;
-            if (previousPageSelectionIndex >= 0) {
+            if (previousPageSelectionIndex >= 0 &&
+                previousPageSelectionIndex < pageSelectionImages.Count) {
                 pageSelectionImages[previousPageSelectionIndex].sprite =
                     unSelectedPageSelectionSp;
                 pageSelectionImages[previousPageSelectionIndex].SetNativeSize();
