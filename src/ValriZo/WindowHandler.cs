@@ -32,7 +32,11 @@ namespace ValriZo {
 
         public WindowAnimType HideAnimType {
             get { return hideAnimType; }
-            set { hideAnimType = value; }
+            set {
+                hideAnimType = value;
+                if (isInit && value == WindowAnimType.ReverseShowTween)
+                    onHideTween = onShowTween;
+            }
         }
 
         /// <summary>
@@ -84,14 +88,17 @@ namespace ValriZo {
             if (parentCanvas != null)
                 parentCanvas.enabled = true;
             // Ignored while already open or opening, so the events fire only once.
-            if (panel.activeSelf || IsShowing)
+            if (!IsHiding && (panel.activeSelf || IsShowing))
                 return;
 
             IsShowing = true;
             // A running hide tween is stopped so its finish callback cannot close the panel after
             // it opens.
-            if (isPlayingAnim && onHideTween != null)
+            if (isPlayingAnim && onHideTween != null) {
                 onHideTween.Stop();
+                onHideTween.RemoveOnFinished(hideAction);
+                isPlayingAnim = false;
+            }
             if (OnShowBefore != null)
                 OnShowBefore();
 
@@ -120,12 +127,15 @@ namespace ValriZo {
             if (parentCanvas != null)
                 parentCanvas.enabled = true;
 
-            if (panel.activeSelf || IsShowing)
+            if (!IsHiding && (panel.activeSelf || IsShowing))
                 return;
 
             IsShowing = true;
-            if (isPlayingAnim && onHideTween != null)
+            if (isPlayingAnim && onHideTween != null) {
                 onHideTween.Stop();
+                onHideTween.RemoveOnFinished(hideAction);
+                isPlayingAnim = false;
+            }
             if (OnShowBefore != null)
                 OnShowBefore();
 
@@ -210,7 +220,7 @@ namespace ValriZo {
             IsShowing = panel.activeSelf;
             IsHiding = !panel.activeSelf;
 
-            if (showAnimType == WindowAnimType.Tween) {
+            if (showAction == null) {
                 showAction = () => {
                     if (OnAfterShow != null)
                         OnAfterShow();
@@ -220,8 +230,7 @@ namespace ValriZo {
                 };
             }
 
-            if (hideAnimType == WindowAnimType.Tween ||
-                hideAnimType == WindowAnimType.ReverseShowTween) {
+            if (hideAction == null) {
                 if (hideAnimType == WindowAnimType.ReverseShowTween)
                     onHideTween = onShowTween;
                 hideAction = () => {
