@@ -328,6 +328,10 @@ namespace VeldaNo
                             }
                         }
                     }
+                    else
+                    {
+                        CurUIName = UI.None;
+                    }
                 }
                 else
                 {
@@ -396,8 +400,8 @@ namespace VeldaNo
             if (!IsMainPage())
             {
                 //關閉當前頁面
-                WindowHandler curWindow = UIsDic[CurUIName];
-                if (curWindow != null)
+                WindowHandler curWindow;
+                if (UIsDic.TryGetValue(CurUIName, out curWindow) && curWindow != null)
                 {
                     curWindow.Hide(parentHide);
                     if (OnHideUI != null)
