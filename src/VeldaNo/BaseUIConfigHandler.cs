@@ -112,6 +112,10 @@ namespace VeldaNo
                     resKey = GetIcon(id);
                 }
             }
+            else
+            {
+                resKey = string.Empty;
+            }
 
             return resKey;
         }
