@@ -78,7 +78,11 @@ namespace VeldaNo
 		public void FocusSelection()
 		{
 			// Uses whichever card was toggled last; if neither toggle has fired, selectingInfo is
-			// null and the tween calls fail.
+			// null and nothing happens.
+			if (selectingInfo == null)
+			{
+				return;
+			}
 			if (selectingInfo == LocalPlayerProfileInfo)
 			{
 				WechatPlayerProfileInfo.BindInfoUI.gameObject.SetActive(false);
