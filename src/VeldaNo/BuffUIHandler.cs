@@ -99,9 +99,9 @@ namespace VeldaNo
             _pool.DespawnAll();
             bool hasBuff = false;
             List<Buff> dataList;
-            // _buffDic must be set before this runs; a mode missing from it shows the empty-state
-            // object.
-            if (_buffDic.TryGetValue(_filterUI.SelectingMode, out dataList))
+            // While _buffDic is not yet set, or for a mode missing from it, the empty-state
+            // object is shown.
+            if (_buffDic != null && _buffDic.TryGetValue(_filterUI.SelectingMode, out dataList))
             {
                 foreach (var info in dataList)
                 {
