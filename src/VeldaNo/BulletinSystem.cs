@@ -51,6 +51,8 @@ namespace VeldaNo
             OnGetBulletinUrlResponse = null;
 
             OnGetOfficialPageUrlResponse = null;
+
+            OnGetUrlResponse = null;
         }
 
         /// <summary>
