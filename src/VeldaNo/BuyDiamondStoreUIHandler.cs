@@ -172,11 +172,13 @@ namespace VeldaNo
 
             if (isSuccess)
             {
-                ISingleton<DataMgr>.Inst.DiamondProducts = data;
+                curDiamondProducts = data ?? new List<ProductProfile>();
+                ISingleton<DataMgr>.Inst.DiamondProducts = curDiamondProducts;
                 diamondDataTimer.ShouldRefresh = false;
-                // After a successful fetch the cache holds data and the timer is cleared, so this
-                // second pass takes the drawing branch.
-                checkUIData();
+                // After a successful fetch the cache holds the reply and the timer is cleared, and
+                // the list is drawn directly from it.
+                productUIList.UpdateProducts(curDiamondProducts, ISingleton<UIConfigMgr>.Inst.DiamondConfig);
+                StartCoroutine(updateui());
             }
             else
             {
