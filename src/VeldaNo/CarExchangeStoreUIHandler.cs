@@ -341,6 +341,7 @@ namespace VeldaNo {
                 curCarPaintListUI.SwitchEmpty(false);
                 curCarInfoUI.SwitchEmpty(false);
             } else {
+                selectingCarIndex = Mathf.Max(0, showingProductUIList.IndexOf(productUI));
                 if (productUI.IsLock) {
                     confirmInfoUI.ToggleUI(true);
                     confirmInfoUI.SetStatus(StoreItemConfirmInfoUI.State.Lock);
