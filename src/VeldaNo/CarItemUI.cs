@@ -32,7 +32,7 @@ namespace VeldaNo
                 return;
             }
             this.nameText.text = UIConfigMgr.Inst.CarUIConfig.GetName(itemId);
-            this.Style = UIConfigMgr.Inst.CarInfoConfig.GetInfo(this.ItemID).Style;
+            this.Style = UIConfigMgr.Inst.CarInfoConfig.GetInfo(itemId).Style;
         }
 
         protected override void setPictureImage(ProductProfile data, string itemId)
