@@ -1044,8 +1044,8 @@ namespace VeldaNo
 
         /// <summary>
         /// Detaches itself first, so a later send can subscribe again without the handler running
-        /// twice. isSuccess is not read here: the edited values are copied into the saved outfit
-        /// slot either way.
+        /// twice. The edited values are copied into the saved outfit slot only when isSuccess is
+        /// true.
         /// </summary>
         private void onSetCustomOutfitResponse(bool isSuccess)
         {
@@ -1053,7 +1053,8 @@ namespace VeldaNo
 
             // This copy makes the saved outfit match the edited one, so the next comparison finds
             // no difference for these slots.
-            ValriZo.ISingleton<DataMgr>.Inst.EditingCarOutfit.CopyDataTo(selectingCarProfile.OutfitIDProfileList[OutfitIndex]);
+            if (isSuccess)
+                ValriZo.ISingleton<DataMgr>.Inst.EditingCarOutfit.CopyDataTo(selectingCarProfile.OutfitIDProfileList[OutfitIndex]);
             // Every id collected in waitingIdList is passed in one call, including ids pushed for
             // the other request.
             ValriZo.ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(waitingIdList);
@@ -1067,7 +1068,8 @@ namespace VeldaNo
         {
             carSystem.OnRemoveOutfitResponse -= onRemoveOutfitResponse;
 
-            ValriZo.ISingleton<DataMgr>.Inst.EditingCarOutfit.CopyDataTo(selectingCarProfile.OutfitIDProfileList[OutfitIndex]);
+            if (isSuccess)
+                ValriZo.ISingleton<DataMgr>.Inst.EditingCarOutfit.CopyDataTo(selectingCarProfile.OutfitIDProfileList[OutfitIndex]);
             ValriZo.ISingletonMonoDynamic<WaitingUIHandler>.Inst.Hide(waitingIdList);
         }
 
