@@ -500,6 +500,7 @@ namespace VeldaNo
             }
             else
             {
+                curCarOutfit = null;
                 LoadCarProfile();
                 AppCarMgr.Inst.SetCarStoreProfile(carDiaplayLists, curCarProfileDic);
             }
@@ -587,6 +588,7 @@ namespace VeldaNo
                     }
                     else
                     {
+                        curCarOutfit = null;
                         AppCarMgr.Inst.SetCarStoreProfile(carDiaplayLists, curCarProfileDic);
                     }
                 }
