@@ -440,6 +440,10 @@ namespace VeldaNo
             // 沒有按鈕的時候把按鈕區域關掉。
             _btnRoot.SetActive(!string.IsNullOrEmpty(btnL_text) || !string.IsNullOrEmpty(btnR_text));
 
+            if (_onAfterHideForUser != null)
+            {
+                OnAfterHide -= _onAfterHideForUser;
+            }
             _onAfterHideForUser = onAfterHide;
             // The callback is added to the public event and removed again after it fires once in
             // MyOnAfterHide. Other subscribers stay on the event.
@@ -552,20 +556,6 @@ namespace VeldaNo
 
         private void MyOnAfterHide()
         {
-            // This runs before the listeners are cleared, so a user callback can call Show again.
-            // That Show replaces _onAfterHideForUser before it is removed, and the newly added
-            // callback is then removed from the event in its place.
-            if (OnAfterHide != null)
-            {
-                OnAfterHide();
-
-                if (_onAfterHideForUser != null)
-                {
-                    OnAfterHide -= _onAfterHideForUser;
-                    _onAfterHideForUser = null;
-                }
-            }
-
             // 避免快速按鈕時會導致功能被呼叫到兩次。
             _btnL.onClick.RemoveAllListeners();
             _btnR.onClick.RemoveAllListeners();
@@ -580,6 +570,21 @@ namespace VeldaNo
             // The shown code does not show what the argument to WindowHandler.Hide controls. Here
             // it is true only when a sub message was created.
             _window.Hide(_subMsg != null);
+
+            // This runs after the listeners are cleared, so a user callback can call Show again.
+            // The user callback is removed from the event before the handlers run, so a callback
+            // added by such a Show stays subscribed.
+            var handlers = OnAfterHide;
+            if (handlers != null)
+            {
+                if (_onAfterHideForUser != null)
+                {
+                    OnAfterHide -= _onAfterHideForUser;
+                    _onAfterHideForUser = null;
+                }
+
+                handlers();
+            }
         }
 
         //
