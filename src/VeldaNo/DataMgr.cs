@@ -235,9 +235,11 @@ namespace VeldaNo
                 // 沒滿的話就直接加入清單
                 if (playerProfile.RaceListCar.Count < RaceCarMax)
                 {
-                    // Duplicates are not checked while there is room, so an id already in the list
-                    // can be added again.
-                    playerProfile.RaceListCar.Add(carId);
+                    // An id already in the list is skipped.
+                    if (!playerProfile.RaceListCar.Contains(carId))
+                    {
+                        playerProfile.RaceListCar.Add(carId);
+                    }
                 }
                 // 如果滿了，彈出設定個數的提示
                 else
