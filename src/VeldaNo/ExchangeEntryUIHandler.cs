@@ -173,6 +173,7 @@ namespace VeldaNo
             if (success)
             {
                 isLastStoreInfo = true;
+                updateStoreStatus();
             }
             else
             {
