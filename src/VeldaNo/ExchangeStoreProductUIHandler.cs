@@ -377,7 +377,7 @@ namespace VeldaNo
 						itemTypeToggle.ToggleRemind.RemindUI.HideRemind();
 					}
 				}
-				else if (ISingleton<DataMgr>.Inst.StoreInfo.GetHitDisplayIsItem(itemTypeToggle.ItemType) && itemTypeToggle.ToggleRemind.Toggle.isOn == false)
+				else if (ISingleton<DataMgr>.Inst.StoreInfo != null && ISingleton<DataMgr>.Inst.StoreInfo.GetHitDisplayIsItem(itemTypeToggle.ItemType) && itemTypeToggle.ToggleRemind.Toggle.isOn == false)
 				{
 					itemTypeToggle.ToggleRemind.RemindUI.ShowRemind();
 				}

@@ -308,7 +308,7 @@ namespace VeldaNo
                         toggleCom.ToggleRemind.RemindUI.HideRemind();
                     }
                 }
-                else if (ISingleton<DataMgr>.Inst.StoreInfo.GetHitDisplayIsItem(type) && !toggleCom.ToggleRemind.Toggle.isOn)
+                else if (ISingleton<DataMgr>.Inst.StoreInfo != null && ISingleton<DataMgr>.Inst.StoreInfo.GetHitDisplayIsItem(type) && !toggleCom.ToggleRemind.Toggle.isOn)
                 {
                     toggleCom.ToggleRemind.RemindUI.ShowRemind();
                 }

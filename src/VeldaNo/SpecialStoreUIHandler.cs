@@ -433,7 +433,7 @@ namespace VeldaNo
                         itemToggle.ToggleRemind.RemindUI.HideRemind();
                     }
                 }
-                else if (DataMgr.Inst.StoreInfo.GetHitDisplayIsItem(itemToggle.ItemType) && !itemToggle.ToggleRemind.Toggle.isOn)
+                else if (DataMgr.Inst.StoreInfo != null && DataMgr.Inst.StoreInfo.GetHitDisplayIsItem(itemToggle.ItemType) && !itemToggle.ToggleRemind.Toggle.isOn)
                 {
                     itemToggle.ToggleRemind.RemindUI.ShowRemind();
                 }
