@@ -431,9 +431,14 @@ namespace VeldaNo
             }
             else
             {
-                // On failure isListPreGeting stays true, so later car selections only record the
-                // new car and wait for a response that does not come.
+                // On failure the busy flag is cleared, so a pending or later car selection starts
+                // a new request chain.
                 Debug.LogWarning("取得 : " + preGetItemType + " 列表失敗");
+                isListPreGeting = false;
+                if (isCarChange)
+                {
+                    ChangeCar();
+                }
             }
         }
 
