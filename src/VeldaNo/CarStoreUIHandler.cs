@@ -727,11 +727,14 @@ namespace VeldaNo
             {
                 return;
             }
-            // Only the hint request has a response handler; both lists are cleared there, so
-            // unlock views are dropped when only unlock views were sent.
-            if (viewHintList.Count > 0)
+            // The response handler is added whenever either list has entries to send; both lists
+            // are cleared there.
+            if (viewHintList.Count > 0 || viewUnlockNewList.Count > 0)
             {
                 storeSystem.OnSetViewLogReplyResponse += onSetViewLogReplyResponse;
+            }
+            if (viewHintList.Count > 0)
+            {
                 storeSystem.SendSetViewLogReply(ViewType.Hint, viewHintList);
             }
             if (viewUnlockNewList.Count > 0)

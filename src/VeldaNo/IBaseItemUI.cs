@@ -706,12 +706,13 @@ namespace VeldaNo
             // Nothing is sent before Init. The lists keep growing until a report succeeds.
             if (storeSystem != null)
             {
+                if (viewHintList.Count > 0 || viewUnlockNewList.Count > 0)
+                {
+                    // The response handler is added whenever either list has entries to send.
+                    storeSystem.OnSetViewLogReplyResponse += onSetViewLogReplyResponse;
+                }
                 if (viewHintList.Count > 0)
                 {
-                    // The response handler is added only when there are hints to send. An
-                    // unlock-only report is therefore never answered here, and its list is cleared
-                    // only by a later successful hint reply.
-                    storeSystem.OnSetViewLogReplyResponse += onSetViewLogReplyResponse;
                     storeSystem.SendSetViewLogReply(ViewType.Hint, viewHintList);
                 }
                 if (viewUnlockNewList.Count > 0)
