@@ -443,11 +443,11 @@ namespace VeldaNo
             storeSystem.OnGetListResponse -= onGetListResponse;
             if (isSuccess)
             {
-                if (data != null && data.Count > 0)
+                if (data != null)
                 {
                     // The type is taken from the response, not from the field. An empty response
-                    // caches nothing, yet it still clears the refresh flag.
-                    ItemType itemType = data[0].Type;
+                    // is cached under the field's type, so it is not requested again.
+                    ItemType itemType = data.Count > 0 ? data[0].Type : this.itemType;
                     string saleCarOutfit = string.IsNullOrEmpty(selectingCarId) ? itemType.ToString() : selectingCarId;
                     DataMgr.Inst.SalingCarOutfitProductsSetData(saleCarOutfit, itemType, data);
                 }
