@@ -281,7 +281,7 @@ namespace VeldaNo
             }
 
             // 空白物件
-            _noItemObj.SetActive(_itemList.Count == 0);
+            _noItemObj.SetActive(_itemUIList.Count == 0);
         }
 
         /// <summary>
