@@ -175,10 +175,10 @@ namespace VeldaNo
                     if (configHandler.Check(profile.Items[0].ItemID))
                     {
                         //檢查現在是否有UI物件
-                        if (currentItemUIs.Count > i)
+                        if (currentItemUIs.Count > itemUIList.Count)
                         {
-                            itemUI = currentItemUIs[i];
-                            itemUI.Toggle.onValueChanged.RemoveListener(currentItemActions[i]);
+                            itemUI = currentItemUIs[itemUIList.Count];
+                            itemUI.Toggle.onValueChanged.RemoveListener(currentItemActions[itemUIList.Count]);
                         }
                         else
                         {
@@ -230,6 +230,7 @@ namespace VeldaNo
                     if (itemUIList.Count < currentItemUIs.Count)
                     {
                         itemUI = currentItemUIs[itemUIList.Count];
+                        itemUI.Toggle.onValueChanged.RemoveListener(currentItemActions[itemUIList.Count]);
                     }
                     else
                     {
@@ -251,6 +252,7 @@ namespace VeldaNo
             for (int i = itemUIList.Count; i < currentItemUIs.Count; i++)
             {
                 IBaseItemUI itemUI = currentItemUIs[i];
+                itemUI.Toggle.onValueChanged.RemoveListener(currentItemActions[i]);
                 itemPool.Despawn(itemUI.gameObject);
             }
 
@@ -395,10 +397,13 @@ namespace VeldaNo
                     if (configHandler.Check(itemID))
                     {
                         //檢查現在是否有UI物件
-                        if (currentItemUIs.Count > i)
+                        if (currentItemUIs.Count > itemUIList.Count)
                         {
-                            itemUI = currentItemUIs[i];
-                            itemUI.Toggle.onValueChanged.RemoveListener(currentItemActions[i]);
+                            itemUI = currentItemUIs[itemUIList.Count];
+                            if (currentItemActions.Count > itemUIList.Count)
+                            {
+                                itemUI.Toggle.onValueChanged.RemoveListener(currentItemActions[itemUIList.Count]);
+                            }
                         }
                         else
                         {
@@ -640,15 +645,15 @@ namespace VeldaNo
                     break;
             }
             
+            // 開啟Toggle
+            toggleGroup.SetAllTogglesOff();
+            itemUI.Toggle.isOn = true;
             SelectingProductId = id;
             SelectingItemIndex = currentItemUIs.IndexOf(itemUI);
             
             // 套用ScrollView位置
             float pos = (Mathf.Ceil((SelectingItemIndex + 1) / (float)rowCount) - 1) / (Mathf.Ceil(currentItemUIs.Count / (float)rowCount) - 1);
             StartCoroutine(setScrollRectReposition(currentItemUIs.Count > 6, pos));
-            // 開啟Toggle
-            toggleGroup.SetAllTogglesOff();
-            itemUI.Toggle.isOn = true;
             IsReadyOk = true;
             return true;
         }
@@ -664,7 +669,7 @@ namespace VeldaNo
             selectionEffectUI.SetParent(tweenCanvas);
             currentProductProfiles.Clear();
             // Loops over actions, not cards, because owning-mode padding cards have no action
-            // entry. Note that currentOwningItems is not cleared here.
+            // entry.
             for (int i = 0; i < currentItemActions.Count; i++)
             {
                 currentItemUIs[i].Toggle.onValueChanged.RemoveListener(currentItemActions[i]);
@@ -677,6 +682,7 @@ namespace VeldaNo
             currentProductProfiles.Clear();
             currentProductIndexDic.Clear();
             currentOwningItemIndexDic.Clear();
+            currentOwningItems.Clear();
         }
 
         /// <summary>
