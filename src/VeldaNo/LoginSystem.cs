@@ -139,11 +139,23 @@ namespace VeldaNo
 
         private void onGetQRCode(JSON json)
         {
-            // No status check is made here, so the reply is assumed to always carry a data object.
-            JSON subJson = json.ToJSON("data");
+            // The data object is read only on success; on failure subscribers receive null and 0.
+            bool status = json.ToBoolean("status");
 
-            string qrCode = subJson.ToString("qrcode");
-            int expiredTime = subJson.ToInt("expired_seconds");
+            string qrCode = null;
+            int expiredTime = 0;
+
+            if (status)
+            {
+                JSON subJson = json.ToJSON("data");
+
+                qrCode = subJson.ToString("qrcode");
+                expiredTime = subJson.ToInt("expired_seconds");
+            }
+            else
+            {
+                GameManager.Inst.GameCmdError(json, false);
+            }
 
             if (OnGetQRCodeResponse != null) OnGetQRCodeResponse(qrCode, expiredTime);
         }
