@@ -304,14 +304,15 @@ namespace VeldaNo
             bool doAgain = false;
 
             int nCount = 0;
+            int nStart = 0;
             string tmps = string.Empty;
             // Each pass handles only the first closing brace it finds, replaces every occurrence
-            // of that placeholder with string.Replace, and then rescans from the start, because
-            // the content string has changed length.
+            // of that placeholder with string.Replace, and then rescans from just after the last
+            // placeholder left unreplaced, because the content string has changed length.
             do
             {
                 doAgain = false;
-                for (int i = 0; i < content.Length; i++)
+                for (int i = nStart; i < content.Length; i++)
                 {
                     if (content[i] == '{')
                     {
@@ -323,6 +324,7 @@ namespace VeldaNo
                     }
                     if (content[i] == '}')
                     {
+                        string before = content;
                         // 替换
                         string[] ss = tmps.Split(':');
                         // A placeholder with no colon is always treated as a car id.
@@ -440,6 +442,7 @@ namespace VeldaNo
                                     content = content.Replace("{" + tmps + "}", newstr);
                             }
                         }
+                        if (content == before) nStart = i + 1;
                         bBeg = false;
                         doAgain = true;
                         nCount++;
