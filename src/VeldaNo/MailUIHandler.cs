@@ -253,6 +253,7 @@ namespace VeldaNo
 
             // Any mails opened during this visit are reported in one batch when the window hides.
             // After that the rows are made non-interactive.
+            CancelInvoke("RefreshTimeDurationUI");
             checkSendOpenMail();
 
             foreach (MailUI mailUI in curMailUIs)
@@ -301,8 +302,9 @@ namespace VeldaNo
                 curMailInfoList = data;
                 curMailCount = curMailInfoList.Count;
                 RefreshTimeDurationUI();
-                // Each successful list response starts another repeating call to
+                // Each successful list response restarts the single repeating call to
                 // RefreshTimeDurationUI every second, on top of the Update timer.
+                CancelInvoke("RefreshTimeDurationUI");
                 InvokeRepeating("RefreshTimeDurationUI", 0, 1);
 
                 checkUIData();
