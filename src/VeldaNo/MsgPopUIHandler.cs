@@ -211,6 +211,10 @@ namespace VeldaNo
 
             // A per-call after-hide callback. It is removed again in MyOnAfterHide, so it fires
             // once.
+            if (_onAfterHideForUser != null)
+            {
+                OnAfterHide -= _onAfterHideForUser;
+            }
             _onAfterHideForUser = onAfterHide;
             if (_onAfterHideForUser != null)
             {
