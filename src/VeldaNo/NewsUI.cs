@@ -33,9 +33,9 @@ namespace VeldaNo
         #region UpdateUI
         public void SwitchStatus(Status status)
         {
-            // Only the New icon is toggled; hotIcon is never set here, so a Hot status leaves the
-            // entry looking Normal.
+            // Each icon is shown only for its own status; a Normal status shows neither.
             newIcon.SetActive(status == Status.New);
+            hotIcon.SetActive(status == Status.Hot);
         }
 
         public void RefreshUI(NewsInfo data)
