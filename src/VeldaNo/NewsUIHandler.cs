@@ -189,6 +189,11 @@ namespace VeldaNo
         private void onAfterShow()
         {
             closeBtn.onClick.AddListener(onCloseAction);
+            if (curActivityUIs.Count > 0)
+            {
+                StopCoroutine("loopScrollActivity");
+                StartCoroutine("loopScrollActivity");
+            }
         }
 
         private void onHideBefore()
@@ -223,6 +228,7 @@ namespace VeldaNo
             if (newsDataTimer.ShouldRefresh && !_newsLoadingUI.IsShow())
             {
                 _newsLoadingUI.Show();
+                clearNewsUI();
                 // 向伺服器請求資料
                 SendGetBulletinList();
             }
@@ -293,6 +299,7 @@ namespace VeldaNo
             curActivityUIs.Clear();
             curOnActivityActions.Clear();
             activityPool.DespawnAll();
+            activitySelectionPool.DespawnAll();
             curActivityData = null;
         }
 
@@ -320,8 +327,7 @@ namespace VeldaNo
                 UnityEngine.Events.UnityAction action = () =>
                 {
                     // The reply does not carry an ID, so this field tells the handler which entry
-                    // to cache the URL under; a second tap before the reply overwrites it.
-                    tempRequestingURLNewsID = item.ID;
+                    // to cache the URL under; it is set only while no request is pending.
                     //if url not been called yet, try to get it from server
                     if (curNewsLinkUrlData.ContainsKey(item.ID))
                     {
@@ -334,10 +340,11 @@ namespace VeldaNo
                             openWebview(url);
                         }
                     }
-                    else
+                    else if (tempRequestingURLNewsID == null)
                     {
-                        // Subscribes on each uncached tap; the handler unsubscribes itself, but
-                        // several taps before a reply stack several subscriptions.
+                        // Subscribes on an uncached tap when no URL request is pending; the
+                        // handler unsubscribes itself.
+                        tempRequestingURLNewsID = item.ID;
                         bulletinSystem.OnGetBulletinUrlResponse += onGetBulletinUrlResponseAndOpenActWeb;
                         bulletinSystem.SendGetBulletinUrl(item.ID, GameManager.Inst.CurLanguage);
                     }
@@ -388,6 +395,7 @@ namespace VeldaNo
                     openWebview(url);
                 }
             }
+            tempRequestingURLNewsID = null;
         }
 
         private void onGetBulletinUrlResponseAndOpenNewsWeb(bool success, string url)
@@ -404,6 +412,7 @@ namespace VeldaNo
                 showWebviewPanel();
                 openWebview(url);
             }
+            tempRequestingURLNewsID = null;
         }
 
         private void selectFirstActivity(int index)
@@ -479,7 +488,6 @@ namespace VeldaNo
 
                 UnityEngine.Events.UnityAction action = () =>
                 {
-                    tempRequestingURLNewsID = item.ID;
                     // Sets the panel title type before showWebviewPanel reads _curWebViewType.
                     _curWebViewType = data.Type;
                     //if url not been called yet, try to get it from server
@@ -488,8 +496,9 @@ namespace VeldaNo
                         if (isShowWebviewPanel) { showWebviewPanel(); }
                         openWebview(cacheURL);
                     }
-                    else
+                    else if (tempRequestingURLNewsID == null)
                     {
+                        tempRequestingURLNewsID = item.ID;
                         // The waiting id is kept so the URL reply or the page callbacks can hide
                         // this overlay.
                         waitingIdList.Add(ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show("取得webviewURL", GameManager.Inst.LocalConfig.SendCmdWaitingUIDuration));
