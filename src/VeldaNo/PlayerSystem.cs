@@ -78,7 +78,7 @@ namespace VeldaNo
         /// <summary>
         /// Drops every subscriber so listeners from an earlier screen are not invoked.
         /// OnChangePlayerNameResponse, OnGetPartnerListResponse, OnGetVIPInfoResponse and
-        /// OnUpdateAppInfo are not reset here, so their subscribers remain.
+        /// OnUpdateAppInfo are reset here as well.
         /// </summary>
         protected override void ClearMyCallback() 
         {
@@ -94,6 +94,10 @@ namespace VeldaNo
             OnSetTitleResponse = null;
             OnGetAppPlayerIDResponse = null;
             OnSetScenarioInfoResponse = null;
+            OnChangePlayerNameResponse = null;
+            OnGetPartnerListResponse = null;
+            OnGetVIPInfoResponse = null;
+            OnUpdateAppInfo = null;
 
             DebugOnGetProfileRes = null;
             DebugOnSetProfileRes = null;
