@@ -560,7 +560,7 @@ namespace VeldaNo {
                 return;
             }
 
-            setLocation(selectedIdx.ToString());
+            setLocation(ISingleton<DataMgr>.Inst.LocationData[selectedIdx].ToString());
         }
 
         void OnModifyLocationEnd(int selectedIdx) {
