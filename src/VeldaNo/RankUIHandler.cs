@@ -74,7 +74,8 @@ namespace VeldaNo
 
         private void OnDestroy()
         {
-            // OnShowBefore and the ArkUIMgr OnShowUI subscription are not removed here.
+            // OnShowBefore is not removed here.
+            ISingletonMono<ArkUIMgr>.Inst.OnShowUI -= onMgrShowUI;
             window.OnAfterShow -= onAfterShow;
             window.OnHideBefore -= onHideBefore;
 
@@ -127,7 +128,8 @@ namespace VeldaNo
         }
         private void onAfterShow()
         {
-            // Subscribed on every show and never removed, so each reopen adds another handler.
+            // Removed first so each reopen keeps a single handler.
+            ISingletonMono<ArkUIMgr>.Inst.OnShowUI -= onMgrShowUI;
             ISingletonMono<ArkUIMgr>.Inst.OnShowUI += onMgrShowUI;
             hideWebviewPanel();
             // Clears any web view left from an earlier visit before the buttons become live.
