@@ -201,7 +201,7 @@ namespace VeldaNo
             }
 
             // Runs on cached StoreInfo right away, so buttons reflect the previous info until a
-            // new response arrives; the info response does not itself call this.
+            // new response arrives; a successful info response calls this again.
             updateStoreStatus();
 
             PreGetData();
@@ -253,6 +253,7 @@ namespace VeldaNo
             if (success)
             {
                 isLastStoreInfo = true;
+                updateStoreStatus();
             }
             else
             {
