@@ -367,7 +367,7 @@ namespace VeldaNo
             // 60.
             if (_temp_GoalTime < 0)//若是還沒訂定過目標用時要預先設定為最小值
             {
-                _temp_GoalTime = _GoalTime_Setting_Minimum;
+                _temp_GoalTimeForInput = _GoalTime_Setting_Minimum.ToString();
             }
 
             string l_Msg = ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "challenge_38")//請設定目標用時。
@@ -376,7 +376,10 @@ namespace VeldaNo
 
             string l_SubMsg = ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "challenge_8");//(秒)
 
-            _temp_GoalTimeForInput = _temp_GoalTime.ToString();
+            if (_temp_GoalTime >= 0)
+            {
+                _temp_GoalTimeForInput = _temp_GoalTime.ToString();
+            }
 
             ISingletonMono<PopMsgUIHandler>.Inst.Show(
                 l_Msg, l_SubMsg,
