@@ -646,7 +646,7 @@ namespace VeldaNo
             // 檢查是否有指定id
             if (!string.IsNullOrEmpty(DataMgr.Inst.TeamIDByQRCode))
             {
-                for (int i = 0; i < _teamInfoList.Length; ++i)
+                for (int i = 0; _teamInfoList != null && i < _teamInfoList.Length; ++i)
                 {
                     if (_teamInfoList[i].TeamID != DataMgr.Inst.TeamIDByQRCode) continue;
 
