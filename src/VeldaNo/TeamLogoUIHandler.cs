@@ -198,7 +198,11 @@ namespace VeldaNo
 
                     // Refreshes the spawned row at the same position so the icon and lock show as
                     // soon as this entry is ready.
-                    GamePoolElementListObj.GetUseObjects()[countIndex].GetComponent<TeamElementUIObj>().UpdateInfo();
+                    List<GameObject> useObjects = GamePoolElementListObj.GetUseObjects();
+                    if ((int)teamLogoPart == (int)toggleState && countIndex < useObjects.Count)
+                    {
+                        useObjects[countIndex].GetComponent<TeamElementUIObj>().UpdateInfo();
+                    }
                     countIndex++;
                     // Yields once per icon to spread the loading over several frames.
                     yield return null;
