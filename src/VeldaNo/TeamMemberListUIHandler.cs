@@ -36,6 +36,7 @@ namespace VeldaNo
 
             protected void ShowWindow()
             {
+                _canvas.enabled = true;
                 _window.Show();
             }
 
