@@ -408,6 +408,7 @@ namespace VeldaNo
 
             // 設置加入條件
             _temp_TeamJoinSetting = TeamJoinSetting.Check;
+            _temp_TeamIntroduction = _teamIntroduction.text;
 
             // 顯示訊息
             _waitingID = ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
@@ -432,6 +433,7 @@ namespace VeldaNo
 
             // 設置加入條件
             _temp_TeamJoinSetting = TeamJoinSetting.Directly;
+            _temp_TeamIntroduction = _teamIntroduction.text;
 
             // 顯示訊息
             _waitingID = ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
@@ -456,6 +458,7 @@ namespace VeldaNo
 
             // 設置加入條件
             _temp_TeamJoinSetting = TeamJoinSetting.No_Or_NoLimit;
+            _temp_TeamIntroduction = _teamIntroduction.text;
 
             // 顯示訊息
             _waitingID = ISingletonMonoDynamic<WaitingUIHandler>.Inst.Show(
@@ -578,8 +581,10 @@ namespace VeldaNo
             else
             {
                 // On failure the screen is rebuilt from the stored team data, which resets the
-                // toggles and pending values.
+                // toggles and pending values; listeners are detached meanwhile so no request is sent.
+                OnHideBefore();
                 SetupUIByTeamInfo();
+                OnAfterShow();
 
                 // For these two codes the player's own member data is fetched again when the
                 // message closes.
