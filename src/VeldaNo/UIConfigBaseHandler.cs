@@ -51,6 +51,11 @@ namespace VeldaNo
                 }
             }
 
+            if (asset == null)
+            {
+                return this;
+            }
+
             // The flag is set before parsing, so a failed parse is not retried automatically.
             _inited = true;
             // Old data is cleared before parsing, so a reload never stacks onto the previous
