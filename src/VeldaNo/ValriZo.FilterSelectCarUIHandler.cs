@@ -137,8 +137,8 @@ namespace VeldaNo
 
 		public void SetShowingCarData(List<CarSelectItem> cars, List<string> racingCars, bool showAllCarBtn = false)
 		{
-			CarSelectListDatas = cars;
-			RacingCarsDatas = racingCars;
+			CarSelectListDatas = cars != null ? new List<CarSelectItem>(cars) : new List<CarSelectItem>();
+			RacingCarsDatas = racingCars != null ? new List<string>(racingCars) : new List<string>();
 
 			// A racing car takes priority as the default selection, then the first listed car,
 			// else empty.
@@ -183,12 +183,20 @@ namespace VeldaNo
 
 		private void UpdateUI()
 		{
+			foreach (var aKey in curCarUIs.Keys)
+			{
+				curCarUIs[aKey].GetComponent<Toggle>().onValueChanged.RemoveListener(curCarUIActions[aKey]);
+			}
+			curCarUIs.Clear();
+			curCarUIActions.Clear();
+			GamePoolListObj.DespawnAll();
+
 			for (var i = 0; i < CarSelectListDatas.Count; i++)
 			{
 				var carId = CarSelectListDatas[i].CarName;
 				FilterSelectListUIObj aCarUI = null;
-				// A row is built only once per car id; later updates reuse it and keep its
-				// listener and label.
+				// Rows are rebuilt on each update; a repeated car id reuses the row already
+				// built for it.
 				if (!curCarUIs.ContainsKey(carId))
 				{
 					aCarUI =  GamePoolListObj.Spawn(ContentListPanel.transform).GetComponent<FilterSelectListUIObj>();
