@@ -55,9 +55,14 @@ namespace Game.Tests
                 HttpListenerContext ctx;
                 try { ctx = http.GetContext(); } catch { return; }
                 var body = new JSON();
-                body.serialized = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                string text = new StreamReader(ctx.Request.InputStream).ReadToEnd();
+                if (text != string.Empty)
+                    body.serialized = text;
                 lock (Requests) Requests.Add((clock.Elapsed.TotalSeconds, body));
-                byte[] bytes = Encoding.UTF8.GetBytes(reply(ctx.Request.Url.AbsolutePath, body));
+                string answer = reply(ctx.Request.Url.AbsolutePath, body);
+                if (answer == null)
+                    ctx.Response.StatusCode = 500; // a null answer is a server error with an empty object
+                byte[] bytes = Encoding.UTF8.GetBytes(answer ?? "{}");
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.Close();
             }
@@ -129,6 +134,33 @@ namespace Game.Tests
             Assert.Equal("appCmd_Echo", sent.ToString("cmd"));
             Assert.Equal("appCmd_Echo7", sent.ToString("sn"));
             Assert.False(sent.ToBoolean("direct"));
+        }
+
+        [Fact]
+        public void WeChat_user_info_that_fails_signs_in_no_empty_user_and_ends_in_ThirdPartyError()
+        {
+            var paths = new List<string>();
+            using var server = new TinyServer((path, body) =>
+            {
+                lock (paths) paths.Add(path);
+                if (path.EndsWith("/signin/wechat"))
+                    return "{\"access_token\":\"t1\",\"openid\":\"o1\"}";
+                if (path.EndsWith("/userinfo"))
+                    return null;
+                return "{\"status\":\"InvalidToken\",\"data\":{}}";
+            });
+
+            var client = new LandeTo_SD5();
+            LandeTo.ResultStatus? status = null;
+            client.Login((t, s, d, sn, c, x) => status = s, server.Url + "game", LandeTo.LoginType.WeChat, 5f, null, null, null, null, null, null);
+
+            Assert.True(Drive(() => status != null));
+            Assert.Equal(LandeTo.ResultStatus.ThirdPartyError, status);
+            lock (paths)
+            {
+                Assert.Contains(paths, p => p.EndsWith("/userinfo"));
+                Assert.DoesNotContain(paths, p => p.EndsWith("/ark/login"));
+            }
         }
     }
 
