@@ -71,5 +71,17 @@ namespace Game.Tests
             Assert.Equal(signedIn, result);
             Assert.Equal(signedIn, lobby.IsLogin);
         }
+
+        [Fact]
+        public void A_first_session_keeps_no_session_length_from_the_epoch()
+        {
+            var sessionLog = new SessionLengthLog();
+            sessionLog.ClearAllPlayerPrefs(); // a first start: no earlier session saved
+
+            sessionLog.CheckSessionDataAndSendData();
+
+            Assert.Equal(0, sessionLog.GettimeIntervals());
+            sessionLog.ClearAllPlayerPrefs();
+        }
     }
 }
