@@ -289,5 +289,33 @@ namespace Game.Tests
                 Assert.Equal(firstCode, system.Replies[0].ToJSON("error").ToString("code"));
             }
         }
+
+        [Fact]
+        public void A_retry_that_finds_the_network_gone_stops_waiting_for_the_reply()
+        {
+            using var server = new TinyServer((path, body) =>
+            {
+                if (!path.EndsWith("/ark/cmd"))
+                    return "{\"status\":\"Success\",\"data\":{\"key\":\"k1\"}}";
+                Application.internetReachability = NetworkReachability.NotReachable; // the network drops with the first try
+                return null;
+            });
+            var client = new LandeTo();
+            bool keyed = false;
+            client.getKey((t, s, d, sn, c, x) => keyed = true, server.Url + "game", null, 5f);
+            Assert.True(game.App.RunUntil(() => keyed, 10));
+
+            var system = new EchoSystem(client);
+            try
+            {
+                system.Send();
+                Assert.True(game.App.RunUntil(() => Application.internetReachability == NetworkReachability.NotReachable, 6));
+                Assert.True(game.App.RunUntil(() => !system.IsWaitForResponse(), 6));
+            }
+            finally
+            {
+                Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            }
+        }
     }
 }
