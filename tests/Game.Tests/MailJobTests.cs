@@ -85,6 +85,32 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A brace pair that names nothing stays as written, and the car named after it still gets its name.</summary>
+        [Fact]
+        public void AMailTitleWithABraceNoteStillNamesTheCarAfterIt()
+        {
+            var server = new GameServer.Server();
+            server.Start(0, StateFile);
+            try
+            {
+                using (HostRun run = HostRun.AtLobby(Path.Combine(data, "player"), "--no-server", "--port", server.Port.ToString()))
+                {
+                    lock (server.State)
+                    {
+                        JObject mail = GameServer.MailService.WelcomeMail(server.Settings);
+                        mail["title"] = "{Cup:Spring} prize: {car01}";
+                        server.State.Accounts.Single().Mails.Add(mail);
+                    }
+                    OpenFromHomeMenu(run, "_mailButton", "Mail");
+                    Assert.Contains("titleText: {Cup:Spring} prize: Car 01", run.WaitFor("totalMailText: 2"));
+                }
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
         /// <summary>
         /// "Receive all" gives what it can (currencies, a car part, a boost) and reports the rest (a
         /// car the player owns); "delete read" then removes only the mails with nothing left to claim.
