@@ -71,6 +71,27 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>News opened again once its data is stale (a minute, the data timers' refresh time) still opens an announcement.</summary>
+        [Fact]
+        public void NewsOpenedAgainAfterAMinuteStillOpensAnAnnouncement()
+        {
+            using (HostRun run = HostRun.AtLobby(data))
+            {
+                OpenFromHomeMenu(run, "_newsButton", "News");
+                run.WaitFor("titleText: Weekend time attack");
+                run.Send("click UIRoot/ArkUI_News(Clone)/panel/closeBtn");
+                run.WaitFor("== page Lobby ==");
+                run.Send("click UIRoot/ArkUI_Lobby(Clone)/panel/GoBackThisPageFirstPageBtns_0");
+                run.WaitFor("== page Profile ==");
+                run.Send("wait 62");
+                run.WaitFor("== page Profile ==");
+                OpenFromHomeMenu(run, "_newsButton", "News");
+                run.WaitFor("appCmd_GetBulletinList");
+                run.Send("click UIRoot/ArkUI_News(Clone)/panel/newsRoots_0/Prefab(Clone)/linkbtn");
+                Assert.Contains("Welcome to the companion app", WebViewPage(run.WaitFor("WebViewFinishCallback", 30)));
+            }
+        }
+
         [Fact]
         public void J16_APlayerOpensTheTimeAttackLeaderboardAndFindsThemself()
         {
