@@ -238,6 +238,36 @@ namespace Game.Tests
             Assert.Null(State()["Teams"].Single()["Info"]["challenge"]);
         }
 
+        /// <summary>A goal time popup closed without OK leaves the challenge without a goal time.</summary>
+        [Fact]
+        public void J33_AGoalTimeLeftUnconfirmedIsNotSent()
+        {
+            const string Challenge = "UIRoot/ArkUI_TeamChallenge(Clone)/";
+            const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamChallenge");
+                leader.WaitFor("== page TeamChallenge ==");
+                foreach (string pick in new[] { "SelectCar", "SelectStage", "SelectDurationDays" })
+                {
+                    leader.Send("click " + Challenge + "OnClick_" + pick);
+                    leader.WaitFor("== page SelectList ==");
+                    leader.Send("toggle UIRoot/ArkUI_SelectList(Clone)/panel/_pool_ListObj/Prefab(Clone)#2/_toggle");
+                    leader.WaitFor("[ArkUI][Hide]:SelectList");
+                }
+                leader.Send("click " + Challenge + "panel/_setting_EvaluateSwitch");
+                leader.Send("click " + Challenge + "OnClick_SetGoalTime");
+                leader.WaitFor(Pop + "_input_SingleLine");
+                leader.Send("click " + Pop + "_button_Close");
+                leader.Send("click " + Challenge + "OnClick_StartChallenge");
+                leader.WaitFor("Start the team challenge?");
+                leader.Send(PopOk);
+                leader.WaitFor("appCmd_SetChallenge]: {\"status\":true");
+                Assert.Null(Team()["challenge"]["rank_time"]);
+            }
+        }
+
         /// <summary>
         /// The leader edits the logo: the first change is free and its image is saved; the second,
         /// charged change_logo_diamond, saves its own; going back to the first logo finds its image.
