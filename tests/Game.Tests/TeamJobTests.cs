@@ -268,6 +268,31 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>A notice refused for a banned word is not shown once the join setting changes.</summary>
+        [Fact]
+        public void J29_ARefusedNoticeStaysUnshownAfterAJoinSettingChange()
+        {
+            const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
+            const string Setting = "UIRoot/ArkUI_TeamSetting(Clone)/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamSetting");
+                leader.WaitFor("== page TeamSetting ==");
+                leader.Send("click " + Setting + "OnClick_ModifyIntroduction");
+                leader.WaitFor(Pop + "_input_MultiLineRoot/_input_MultiLine");
+                leader.Send("type " + Pop + "_input_MultiLineRoot/_input_MultiLine admin");
+                leader.Send("click " + Pop + "_btnR_UI/_btnR");
+                leader.Send("click " + Pop + "_button_Close");
+                leader.WaitFor(Pop + "_contentText: The name contains a word that is not allowed.");
+                leader.Send("click " + Pop + "_btnL_UI/_btnL");
+                leader.Send("toggle " + Setting + "panel/_joinSetting_DirectlyJoin_Toggle");
+                leader.WaitFor("appCmd_UpdateTeamInfo]: {\"status\":true");
+                leader.Send("screen");
+                Assert.DoesNotContain("_teamIntroduction: admin", leader.WaitFor(Setting + "OnClick_QuitTeam"));
+            }
+        }
+
         /// <summary>
         /// The leader edits the logo: the first change is free and its image is saved; the second,
         /// charged change_logo_diamond, saves its own; going back to the first logo finds its image.
