@@ -77,6 +77,9 @@ namespace Game.Tests
             {
                 CreateTeam(leader, "Racers");
                 Assert.Contains("diamondText: 500", leader.WaitFor("diamondText"));
+                // From the team's page a member goes on to the list of teams, and finds the team there.
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamList");
+                leader.WaitFor("_gamePool_ListObj/Prefab(Clone)/_teamName: Racers");
             }
             using (HostRun other = Player("b"))
             {
