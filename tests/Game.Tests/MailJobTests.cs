@@ -71,6 +71,27 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>News opened again once its data is stale (a minute, the data timers' refresh time) still opens an announcement.</summary>
+        [Fact]
+        public void NewsOpenedAgainAfterAMinuteStillOpensAnAnnouncement()
+        {
+            using (HostRun run = HostRun.AtLobby(data))
+            {
+                OpenFromHomeMenu(run, "_newsButton", "News");
+                run.WaitFor("titleText: Weekend time attack");
+                run.Send("click UIRoot/ArkUI_News(Clone)/panel/closeBtn");
+                run.WaitFor("== page Lobby ==");
+                run.Send("click UIRoot/ArkUI_Lobby(Clone)/panel/GoBackThisPageFirstPageBtns_0");
+                run.WaitFor("== page Profile ==");
+                run.Send("wait 62");
+                run.WaitFor("== page Profile ==");
+                OpenFromHomeMenu(run, "_newsButton", "News");
+                run.WaitFor("appCmd_GetBulletinList");
+                run.Send("click UIRoot/ArkUI_News(Clone)/panel/newsRoots_0/Prefab(Clone)/linkbtn");
+                Assert.Contains("Welcome to the companion app", WebViewPage(run.WaitFor("WebViewFinishCallback", 30)));
+            }
+        }
+
         [Fact]
         public void J16_APlayerOpensTheTimeAttackLeaderboardAndFindsThemself()
         {
@@ -82,6 +103,32 @@ namespace Game.Tests
                 string page = WebViewPage(run.WaitFor("載入成功"));
                 Assert.Contains("Global time attack", page);
                 Assert.Contains("Guest0001", page);
+            }
+        }
+
+        /// <summary>A brace pair that names nothing stays as written, and the car named after it still gets its name.</summary>
+        [Fact]
+        public void AMailTitleWithABraceNoteStillNamesTheCarAfterIt()
+        {
+            var server = new GameServer.Server();
+            server.Start(0, StateFile);
+            try
+            {
+                using (HostRun run = HostRun.AtLobby(Path.Combine(data, "player"), "--no-server", "--port", server.Port.ToString()))
+                {
+                    lock (server.State)
+                    {
+                        JObject mail = GameServer.MailService.WelcomeMail(server.Settings);
+                        mail["title"] = "{Cup:Spring} prize: {car01}";
+                        server.State.Accounts.Single().Mails.Add(mail);
+                    }
+                    OpenFromHomeMenu(run, "_mailButton", "Mail");
+                    Assert.Contains("titleText: {Cup:Spring} prize: Car 01", run.WaitFor("totalMailText: 2"));
+                }
+            }
+            finally
+            {
+                server.Stop();
             }
         }
 

@@ -77,6 +77,9 @@ namespace Game.Tests
             {
                 CreateTeam(leader, "Racers");
                 Assert.Contains("diamondText: 500", leader.WaitFor("diamondText"));
+                // From the team's page a member goes on to the list of teams, and finds the team there.
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamList");
+                leader.WaitFor("_gamePool_ListObj/Prefab(Clone)/_teamName: Racers");
             }
             using (HostRun other = Player("b"))
             {
@@ -236,6 +239,61 @@ namespace Game.Tests
                 Assert.Contains("diamondText: 470", leader.WaitFor("No challenge is running."));
             }
             Assert.Null(State()["Teams"].Single()["Info"]["challenge"]);
+        }
+
+        /// <summary>A goal time popup closed without OK leaves the challenge without a goal time.</summary>
+        [Fact]
+        public void J33_AGoalTimeLeftUnconfirmedIsNotSent()
+        {
+            const string Challenge = "UIRoot/ArkUI_TeamChallenge(Clone)/";
+            const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamChallenge");
+                leader.WaitFor("== page TeamChallenge ==");
+                foreach (string pick in new[] { "SelectCar", "SelectStage", "SelectDurationDays" })
+                {
+                    leader.Send("click " + Challenge + "OnClick_" + pick);
+                    leader.WaitFor("== page SelectList ==");
+                    leader.Send("toggle UIRoot/ArkUI_SelectList(Clone)/panel/_pool_ListObj/Prefab(Clone)#2/_toggle");
+                    leader.WaitFor("[ArkUI][Hide]:SelectList");
+                }
+                leader.Send("click " + Challenge + "panel/_setting_EvaluateSwitch");
+                leader.Send("click " + Challenge + "OnClick_SetGoalTime");
+                leader.WaitFor(Pop + "_input_SingleLine");
+                leader.Send("click " + Pop + "_button_Close");
+                leader.Send("click " + Challenge + "OnClick_StartChallenge");
+                leader.WaitFor("Start the team challenge?");
+                leader.Send(PopOk);
+                leader.WaitFor("appCmd_SetChallenge]: {\"status\":true");
+                Assert.Null(Team()["challenge"]["rank_time"]);
+            }
+        }
+
+        /// <summary>A notice refused for a banned word is not shown once the join setting changes.</summary>
+        [Fact]
+        public void J29_ARefusedNoticeStaysUnshownAfterAJoinSettingChange()
+        {
+            const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
+            const string Setting = "UIRoot/ArkUI_TeamSetting(Clone)/";
+            using (HostRun leader = Player("a"))
+            {
+                CreateTeam(leader, "Racers");
+                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamSetting");
+                leader.WaitFor("== page TeamSetting ==");
+                leader.Send("click " + Setting + "OnClick_ModifyIntroduction");
+                leader.WaitFor(Pop + "_input_MultiLineRoot/_input_MultiLine");
+                leader.Send("type " + Pop + "_input_MultiLineRoot/_input_MultiLine admin");
+                leader.Send("click " + Pop + "_btnR_UI/_btnR");
+                leader.Send("click " + Pop + "_button_Close");
+                leader.WaitFor(Pop + "_contentText: The name contains a word that is not allowed.");
+                leader.Send("click " + Pop + "_btnL_UI/_btnL");
+                leader.Send("toggle " + Setting + "panel/_joinSetting_DirectlyJoin_Toggle");
+                leader.WaitFor("appCmd_UpdateTeamInfo]: {\"status\":true");
+                leader.Send("screen");
+                Assert.DoesNotContain("_teamIntroduction: admin", leader.WaitFor(Setting + "OnClick_QuitTeam"));
+            }
         }
 
         /// <summary>
