@@ -27,7 +27,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J3_APlayerShowsTheirCodeAndSignsIntoTwoCabinetsByScanning()
+        public void APlayerShowsTheirCodeAndSignsIntoTwoCabinetsByScanning()
         {
             string shown;
             using (HostRun run = HostRun.AtLobby(data))

@@ -34,7 +34,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_APlayerSetsTheQuickStartCarAndGearAndSavesThem()
+        public void APlayerSetsTheQuickStartCarAndGearAndSavesThem()
         {
             HostRun run = AtGameSetting();
             run.Send("toggle " + Setting + "_shortcutToggle");
@@ -59,7 +59,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J18_APlayerPutsAnotherCarFirstInTheRaceLineUp()
+        public void APlayerPutsAnotherCarFirstInTheRaceLineUp()
         {
             HostRun run = AtGameSetting();
             run.Send("click " + RaceCars + "Prefab(Clone)/_frame/_changeButton");
@@ -94,7 +94,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J22_APlayerPutsACustomOutfitSlotOnTheCarAndOpensItInTheEditor()
+        public void APlayerPutsACustomOutfitSlotOnTheCarAndOpensItInTheEditor()
         {
             // An earlier visit left parts in the second custom slot of car03.
             HostRun run = AtGarage(account => account["Cars"].Single(c => (string)c["ModelName"] == "car03")["OutfitList"][1]["Paint"] = "car03_paint02");
@@ -115,7 +115,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J22_APlayerFitsAnOwnedPartInACustomSlotAndPutsTheSlotOnTheCar()
+        public void APlayerFitsAnOwnedPartInACustomSlotAndPutsTheSlotOnTheCar()
         {
             const string Paints = "UIRoot/ArkUI_CarPaintStore(Clone)/panel/";
             // An earlier visit to the store bought a paint for car01.

@@ -32,7 +32,7 @@ namespace Game.Tests
 
 
         [Fact]
-        public void J14_ANewPlayerReadsTheWelcomeMailClaimsItsGiftAndDeletesIt()
+        public void ANewPlayerReadsTheWelcomeMailClaimsItsGiftAndDeletesIt()
         {
             using (HostRun run = HostRun.AtLobby(data))
             {
@@ -58,7 +58,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J15_APlayerReadsTheNewsAndOpensAnAnnouncement()
+        public void APlayerReadsTheNewsAndOpensAnAnnouncement()
         {
             using (HostRun run = HostRun.AtLobby(data))
             {
@@ -93,7 +93,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J16_APlayerOpensTheTimeAttackLeaderboardAndFindsThemself()
+        public void APlayerOpensTheTimeAttackLeaderboardAndFindsThemself()
         {
             using (HostRun run = HostRun.AtLobby(data))
             {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Buying diamonds with real money (J25) and drawing from a gacha machine (J27), each run as a
+    /// Buying diamonds with real money and drawing from a gacha machine, each run as a
     /// user runs the program; then the rules of the draw the server stand-in applies.
     /// </summary>
     public class PayJobTests : DataFolderTest

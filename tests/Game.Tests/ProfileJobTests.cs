@@ -24,7 +24,7 @@ namespace Game.Tests
 
         /// <summary>The player's account as the server stand-in keeps it, read after the program has ended.</summary>
         [Fact]
-        public void J6_TheProfileShowsTheDriverAndItsMenuButtonOpensTheHomeMenu()
+        public void TheProfileShowsTheDriverAndItsMenuButtonOpensTheHomeMenu()
         {
             using (HostRun run = AtProfile())
             {
@@ -41,7 +41,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_TheRenameCardChangesTheDriverNameOnce()
+        public void TheRenameCardChangesTheDriverNameOnce()
         {
             using (HostRun run = AtProfile())
             {
@@ -63,7 +63,7 @@ namespace Game.Tests
 
         /// <summary>The client refuses a banned word and spends no card; its message follows the closed rename dialog.</summary>
         [Fact]
-        public void J7_ABannedNameSpendsNoCard()
+        public void ABannedNameSpendsNoCard()
         {
             using (HostRun run = AtProfile())
             {
@@ -81,7 +81,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J8_APickedRegionIsTheDriversHomeRegion()
+        public void APickedRegionIsTheDriversHomeRegion()
         {
             using (HostRun run = AtProfile())
             {
@@ -95,7 +95,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J9_AnOwnedTitleBecomesTheDisplayedTitle()
+        public void AnOwnedTitleBecomesTheDisplayedTitle()
         {
             using (HostRun run = AtProfile())
             {
@@ -114,7 +114,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J10_TheTimeAttackRecordsListEachStageWithTheBestTime()
+        public void TheTimeAttackRecordsListEachStageWithTheBestTime()
         {
             using (HostRun run = AtProfile())
             {
@@ -142,7 +142,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J11_ABoostOnAutomaticUseShowsAmongTheActiveBoosts()
+        public void ABoostOnAutomaticUseShowsAmongTheActiveBoosts()
         {
             using (HostRun run = AtProfile())
             {
@@ -163,7 +163,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J12_TheCarLevelCardRaisesAPickedCarToLevel30()
+        public void TheCarLevelCardRaisesAPickedCarToLevel30()
         {
             using (HostRun run = AtProfile())
             {
@@ -188,7 +188,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J13_ThePartnersShowTheOwnedOneAndHowToGetTheOthers()
+        public void ThePartnersShowTheOwnedOneAndHowToGetTheOthers()
         {
             using (HostRun run = AtProfile())
             {

@@ -30,7 +30,7 @@ namespace Game.Tests
 
         /// <summary>The player's account as the server stand-in saved it (read after the program has quit).</summary>
         [Fact]
-        public void J19_TheStoreHubLeadsToTheCarShopsAndItsBannerToTheCarOnSale()
+        public void TheStoreHubLeadsToTheCarShopsAndItsBannerToTheCarOnSale()
         {
             using (HostRun run = AtStore())
             {
@@ -46,7 +46,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_APlayerBuysACarInItsSecondPaintWithSDCoins()
+        public void APlayerBuysACarInItsSecondPaintWithSDCoins()
         {
             using (HostRun run = AtStore())
             {
@@ -111,7 +111,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J21_APlayerBuysPartsForTwoCarsAndFitsThem()
+        public void APlayerBuysPartsForTwoCarsAndFitsThem()
         {
             const string Outward = "UIRoot/ArkUI_CarOutwardStoreNew(Clone)/";
             const string Paints = Outward + "panel/CarPaintStoreUIHandler/";
@@ -162,7 +162,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J23_APlayerBuysPhotoFramesAndPutsOneOnAgainLater()
+        public void APlayerBuysPhotoFramesAndPutsOneOnAgainLater()
         {
             const string Frames = "UIRoot/ArkUI_SpecialStore(Clone)/panel/HeadBoxStoreUIHandler/";
             using (HostRun run = AtStore())
@@ -197,7 +197,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J24_APlayerBuysVIPWithDiamondsAndSeesTheDiamondsSpent()
+        public void APlayerBuysVIPWithDiamondsAndSeesTheDiamondsSpent()
         {
             const string Props = "UIRoot/ArkUI_PropsStore(Clone)/panel/";
             using (HostRun run = AtStore())
@@ -298,7 +298,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J26_APlayerRedeemsAPhotoFrameWithDDCoins()
+        public void APlayerRedeemsAPhotoFrameWithDDCoins()
         {
             const string Frames = "UIRoot/ArkUI_ExchangeStoreProduct(Clone)/panel/HeadBoxExchangeStoreUIHandler/";
             AtExchangeEntry(run =>
@@ -317,7 +317,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J26_APlayerRedeemsTwoCarPaintsWithDDCoins()
+        public void APlayerRedeemsTwoCarPaintsWithDDCoins()
         {
             const string Paints = "UIRoot/ArkUI_ExchangeStore(Clone)/panel/PaintExchangeStoreUIHandler/";
             AtExchangeEntry(run =>

@@ -71,7 +71,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J28_APlayerCreatesATeamAndAnotherFindsItAndAsksToJoin()
+        public void APlayerCreatesATeamAndAnotherFindsItAndAsksToJoin()
         {
             using (HostRun leader = Player("a"))
             {
@@ -100,7 +100,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J29_TheLeaderRenamesTheTeamOpensItToAllAndLeavesIt()
+        public void TheLeaderRenamesTheTeamOpensItToAllAndLeavesIt()
         {
             const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
             const string Setting = "UIRoot/ArkUI_TeamSetting(Clone)/";
@@ -147,7 +147,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J31_TheLeaderAcceptsAJoinRequestAndMakesTheNewMemberACadre()
+        public void TheLeaderAcceptsAJoinRequestAndMakesTheNewMemberACadre()
         {
             const string Members = "UIRoot/ArkUI_TeamMemberList(Clone)/";
             using (HostRun leader = Player("a"))
@@ -186,7 +186,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J32_TheLeaderBuysATeamBuffForThreeDays()
+        public void TheLeaderBuysATeamBuffForThreeDays()
         {
             const string Buff = "UIRoot/ArkUI_TeamBuff(Clone)/panel/_buyWindow/panel/";
             using (HostRun leader = Player("a"))
@@ -213,7 +213,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J33_TheLeaderStartsATeamChallengeAndEndsIt()
+        public void TheLeaderStartsATeamChallengeAndEndsIt()
         {
             const string Challenge = "UIRoot/ArkUI_TeamChallenge(Clone)/";
             using (HostRun leader = Player("a"))
@@ -243,7 +243,7 @@ namespace Game.Tests
 
         /// <summary>A goal time popup closed without OK leaves the challenge without a goal time.</summary>
         [Fact]
-        public void J33_AGoalTimeLeftUnconfirmedIsNotSent()
+        public void AGoalTimeLeftUnconfirmedIsNotSent()
         {
             const string Challenge = "UIRoot/ArkUI_TeamChallenge(Clone)/";
             const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
@@ -273,7 +273,7 @@ namespace Game.Tests
 
         /// <summary>A notice refused for a banned word is not shown once the join setting changes.</summary>
         [Fact]
-        public void J29_ARefusedNoticeStaysUnshownAfterAJoinSettingChange()
+        public void ARefusedNoticeStaysUnshownAfterAJoinSettingChange()
         {
             const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
             const string Setting = "UIRoot/ArkUI_TeamSetting(Clone)/";
@@ -301,7 +301,7 @@ namespace Game.Tests
         /// charged change_logo_diamond, saves its own; going back to the first logo finds its image.
         /// </summary>
         [Fact]
-        public void J30_TheLeaderEditsTheTeamLogoAndItsImageIsSavedOnce()
+        public void TheLeaderEditsTheTeamLogoAndItsImageIsSavedOnce()
         {
             const string Logo = "UIRoot/ArkUI_TeamLogo(Clone)/";
             using (HostRun leader = Player("a"))
@@ -336,7 +336,7 @@ namespace Game.Tests
         /// then the not-enough-diamonds message shows over the open confirm and nothing is sent.
         /// </summary>
         [Fact]
-        public void J31_TheLeaderBuysMemberSlotsUntilTheDiamondsRunShort()
+        public void TheLeaderBuysMemberSlotsUntilTheDiamondsRunShort()
         {
             const string Members = "UIRoot/ArkUI_TeamMemberList(Clone)/";
             using (HostRun leader = Player("a"))
@@ -368,7 +368,7 @@ namespace Game.Tests
         /// first place, paid from the team's SD coins; the next start reads them back.
         /// </summary>
         [Fact]
-        public void J33_TheLeaderSetsAChallengesGoalTimeAndReward()
+        public void TheLeaderSetsAChallengesGoalTimeAndReward()
         {
             const string Challenge = "UIRoot/ArkUI_TeamChallenge(Clone)/";
             const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";

@@ -48,7 +48,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J2_WeChatAndFacebookSignInMakeTheirOwnAccountAndTheNextStartEntersTheSamePlayer()
+        public void WeChatAndFacebookSignInMakeTheirOwnAccountAndTheNextStartEntersTheSamePlayer()
         {
             foreach (var way in new[] { new { button = "wechatLoginBtn", type = "wechat", id = UserId("wechat", "unionid") },
                 new { button = "fbLoginBtn", type = "facebook", id = UserId("facebook", "id") } })
@@ -108,7 +108,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J4_AGuestBindsToWeChatAndAnotherGuestChoosesWhichProfileTheWeChatUserKeeps()
+        public void AGuestBindsToWeChatAndAnotherGuestChoosesWhichProfileTheWeChatUserKeeps()
         {
             string unionId = UserId("wechat", "unionid");
             // The order in which the collector finalizes the checker and its player system varies,
