@@ -115,9 +115,19 @@ namespace Game.Tests
                 Assert.Contains("diamondText: 400", main);
                 leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamSetting");
                 leader.WaitFor("== page TeamSetting ==");
+                // A notice refused for a banned word is not shown once the join setting changes.
+                leader.Send("click " + Setting + "OnClick_ModifyIntroduction");
+                leader.WaitFor(Pop + "_input_MultiLineRoot/_input_MultiLine");
+                leader.Send("type " + Pop + "_input_MultiLineRoot/_input_MultiLine admin");
+                leader.Send("click " + Pop + "_btnR_UI/_btnR");
+                leader.Send("click " + Pop + "_button_Close");
+                leader.WaitFor(Pop + "_contentText: The name contains a word that is not allowed.");
+                leader.Send("click " + Pop + "_btnL_UI/_btnL");
                 leader.Send("toggle " + Setting + "panel/_joinSetting_DirectlyJoin_Toggle");
                 leader.WaitFor("appCmd_UpdateTeamInfo]: {\"status\":true");
                 Assert.Equal(1, (int)Team()["setting"]["join_type"]);
+                leader.Send("screen");
+                Assert.DoesNotContain("_teamIntroduction: admin", leader.WaitFor(Setting + "OnClick_QuitTeam"));
                 // The join types share a group: one tap goes back to approval.
                 leader.Send("toggle " + Setting + "panel/_joinSetting_NeedCheck_Toggle");
                 leader.WaitFor("appCmd_UpdateTeamInfo]: {\"status\":true");
@@ -228,72 +238,23 @@ namespace Game.Tests
                     leader.Send("toggle UIRoot/ArkUI_SelectList(Clone)/panel/_pool_ListObj/Prefab(Clone)#2/_toggle");
                     leader.WaitFor("[ArkUI][Hide]:SelectList");
                 }
+                // With evaluation on, a goal time popup closed without OK leaves no goal time.
+                leader.Send("click " + Challenge + "panel/_setting_EvaluateSwitch");
+                leader.Send("click " + Challenge + "OnClick_SetGoalTime");
+                leader.WaitFor("UIRoot/PopMsg/commonMsgPopUI/panel/_input_SingleLine");
+                leader.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_button_Close");
                 leader.Send("click " + Challenge + "OnClick_StartChallenge");
                 leader.WaitFor("Start the team challenge?");
                 leader.Send(PopOk);
                 Assert.Contains("_setting_Stage: Mountain pass", leader.WaitFor("Time left in the challenge"));
                 Assert.Equal("car02", (string)Team()["challenge"]["car"]);
+                Assert.Null(Team()["challenge"]["rank_time"]);
                 leader.Send("click " + Challenge + "OnClick_StartChallenge");
                 leader.WaitFor("End the team challenge now?");
                 leader.Send(PopOk);
                 Assert.Contains("diamondText: 470", leader.WaitFor("No challenge is running."));
             }
             Assert.Null(State()["Teams"].Single()["Info"]["challenge"]);
-        }
-
-        /// <summary>A goal time popup closed without OK leaves the challenge without a goal time.</summary>
-        [Fact]
-        public void AGoalTimeLeftUnconfirmedIsNotSent()
-        {
-            const string Challenge = "UIRoot/ArkUI_TeamChallenge(Clone)/";
-            const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
-            using (HostRun leader = Player("a"))
-            {
-                CreateTeam(leader, "Racers");
-                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamChallenge");
-                leader.WaitFor("== page TeamChallenge ==");
-                foreach (string pick in new[] { "SelectCar", "SelectStage", "SelectDurationDays" })
-                {
-                    leader.Send("click " + Challenge + "OnClick_" + pick);
-                    leader.WaitFor("== page SelectList ==");
-                    leader.Send("toggle UIRoot/ArkUI_SelectList(Clone)/panel/_pool_ListObj/Prefab(Clone)#2/_toggle");
-                    leader.WaitFor("[ArkUI][Hide]:SelectList");
-                }
-                leader.Send("click " + Challenge + "panel/_setting_EvaluateSwitch");
-                leader.Send("click " + Challenge + "OnClick_SetGoalTime");
-                leader.WaitFor(Pop + "_input_SingleLine");
-                leader.Send("click " + Pop + "_button_Close");
-                leader.Send("click " + Challenge + "OnClick_StartChallenge");
-                leader.WaitFor("Start the team challenge?");
-                leader.Send(PopOk);
-                leader.WaitFor("appCmd_SetChallenge]: {\"status\":true");
-                Assert.Null(Team()["challenge"]["rank_time"]);
-            }
-        }
-
-        /// <summary>A notice refused for a banned word is not shown once the join setting changes.</summary>
-        [Fact]
-        public void ARefusedNoticeStaysUnshownAfterAJoinSettingChange()
-        {
-            const string Pop = "UIRoot/PopMsg/commonMsgPopUI/panel/";
-            const string Setting = "UIRoot/ArkUI_TeamSetting(Clone)/";
-            using (HostRun leader = Player("a"))
-            {
-                CreateTeam(leader, "Racers");
-                leader.Send("click UIRoot/ArkUI_TeamMain(Clone)/OnClick_GoToTeamSetting");
-                leader.WaitFor("== page TeamSetting ==");
-                leader.Send("click " + Setting + "OnClick_ModifyIntroduction");
-                leader.WaitFor(Pop + "_input_MultiLineRoot/_input_MultiLine");
-                leader.Send("type " + Pop + "_input_MultiLineRoot/_input_MultiLine admin");
-                leader.Send("click " + Pop + "_btnR_UI/_btnR");
-                leader.Send("click " + Pop + "_button_Close");
-                leader.WaitFor(Pop + "_contentText: The name contains a word that is not allowed.");
-                leader.Send("click " + Pop + "_btnL_UI/_btnL");
-                leader.Send("toggle " + Setting + "panel/_joinSetting_DirectlyJoin_Toggle");
-                leader.WaitFor("appCmd_UpdateTeamInfo]: {\"status\":true");
-                leader.Send("screen");
-                Assert.DoesNotContain("_teamIntroduction: admin", leader.WaitFor(Setting + "OnClick_QuitTeam"));
-            }
         }
 
         /// <summary>
