@@ -64,21 +64,7 @@ namespace Game.Tests
             {
                 OpenFromHomeMenu(run, "_newsButton", "News");
                 run.WaitFor("titleText: Weekend time attack");
-                run.Send("click UIRoot/ArkUI_News(Clone)/panel/newsRoots_0/Prefab(Clone)/linkbtn");
-                string shown = run.WaitFor("WebViewFinishCallback");
-                Assert.Contains("Welcome to the companion app", WebViewPage(shown));
-                Assert.Contains(": Announcement", run.WaitFor("closeWebviewBtn"));
-            }
-        }
-
-        /// <summary>News opened again once its data is stale (a minute, the data timers' refresh time) still opens an announcement.</summary>
-        [Fact]
-        public void NewsOpenedAgainAfterAMinuteStillOpensAnAnnouncement()
-        {
-            using (HostRun run = HostRun.AtLobby(data))
-            {
-                OpenFromHomeMenu(run, "_newsButton", "News");
-                run.WaitFor("titleText: Weekend time attack");
+                // Opened again once its data is stale (a minute, the data timers' refresh time), the news still opens an announcement.
                 run.Send("click UIRoot/ArkUI_News(Clone)/panel/closeBtn");
                 run.WaitFor("== page Lobby ==");
                 run.Send("click UIRoot/ArkUI_Lobby(Clone)/panel/GoBackThisPageFirstPageBtns_0");
@@ -88,7 +74,9 @@ namespace Game.Tests
                 OpenFromHomeMenu(run, "_newsButton", "News");
                 run.WaitFor("appCmd_GetBulletinList");
                 run.Send("click UIRoot/ArkUI_News(Clone)/panel/newsRoots_0/Prefab(Clone)/linkbtn");
-                Assert.Contains("Welcome to the companion app", WebViewPage(run.WaitFor("WebViewFinishCallback", 30)));
+                string shown = run.WaitFor("WebViewFinishCallback", 30);
+                Assert.Contains("Welcome to the companion app", WebViewPage(shown));
+                Assert.Contains(": Announcement", run.WaitFor("closeWebviewBtn"));
             }
         }
 
@@ -103,32 +91,6 @@ namespace Game.Tests
                 string page = WebViewPage(run.WaitFor("載入成功"));
                 Assert.Contains("Global time attack", page);
                 Assert.Contains("Guest0001", page);
-            }
-        }
-
-        /// <summary>A brace pair that names nothing stays as written, and the car named after it still gets its name.</summary>
-        [Fact]
-        public void AMailTitleWithABraceNoteStillNamesTheCarAfterIt()
-        {
-            var server = new GameServer.Server();
-            server.Start(0, StateFile);
-            try
-            {
-                using (HostRun run = HostRun.AtLobby(Path.Combine(data, "player"), "--no-server", "--port", server.Port.ToString()))
-                {
-                    lock (server.State)
-                    {
-                        JObject mail = GameServer.MailService.WelcomeMail(server.Settings);
-                        mail["title"] = "{Cup:Spring} prize: {car01}";
-                        server.State.Accounts.Single().Mails.Add(mail);
-                    }
-                    OpenFromHomeMenu(run, "_mailButton", "Mail");
-                    Assert.Contains("titleText: {Cup:Spring} prize: Car 01", run.WaitFor("totalMailText: 2"));
-                }
-            }
-            finally
-            {
-                server.Stop();
             }
         }
 
@@ -153,11 +115,13 @@ namespace Game.Tests
                         {
                             JObject mail = GameServer.MailService.WelcomeMail(server.Settings);
                             mail["goods"] = new JArray(new JObject { ["id"] = goods.id, ["owner"] = goods.owner, ["count"] = 30, ["type"] = goods.type });
+                            // A brace pair that names nothing stays as written, and the car named after it still gets its name.
+                            mail["title"] = "{Cup:Spring} prize: {car01}";
                             account.Mails.Add(mail);
                         }
                     }
                     OpenFromHomeMenu(run, "_mailButton", "Mail");
-                    run.WaitFor("totalMailText: 5");
+                    Assert.Contains("titleText: {Cup:Spring} prize: Car 01", run.WaitFor("totalMailText: 5"));
                     run.Send("click " + Mail + "panel/receiveAllAnnexBtn");
                     string result = run.WaitFor("Some items were not received because you already own them.");
                     Assert.Contains("30 DD coins", result);
