@@ -390,7 +390,7 @@ public class AssetLoader {
 
     public static void Unload(UnityEngine.Object asset)
     {
-        Resources.UnloadAsset(asset as UnityEngine.Object);
+        Resources.UnloadAsset(asset);
     }
 
     public static void UnloadAssetBundle(string assetBundleName, bool destroyLoadedObjects = false, bool clearRefCount = false)

@@ -64,9 +64,9 @@ public class BoostConfig : ScriptableObject
     /// </summary>
     public BoostConfig CreateInstance(Transform parent) {
         return new BoostConfig() {
-            _startEffect = Instantiate(_startEffect, parent) as GameObject,
-            _loopEffect = Instantiate(_loopEffect, parent) as GameObject,
-            _endEffect = Instantiate(_endEffect, parent) as GameObject,
+            _startEffect = Instantiate(_startEffect, parent),
+            _loopEffect = Instantiate(_loopEffect, parent),
+            _endEffect = Instantiate(_endEffect, parent),
         };
     }
 

@@ -92,7 +92,7 @@ public class CarLicenseRenderer : CarBaseRenderer
         if (IsBuilt) return;
 
         //1. create license plate
-        _plateTrans = UnityEngine.Object.Instantiate(_refLicense.transform.Find("license_plate"), _root.transform) as UnityEngine.Transform;
+        _plateTrans = UnityEngine.Object.Instantiate(_refLicense.transform.Find("license_plate"), _root.transform);
         _plateTrans.name = "license_plate";
 
         _plateTrans.localRotation = UnityEngine.Quaternion.identity;
@@ -115,7 +115,7 @@ public class CarLicenseRenderer : CarBaseRenderer
 
         // The dash is added first, so it is child 0. The material assignment after the loop
         // targets that child.
-        UnityEngine.Transform dash = UnityEngine.Object.Instantiate(_refLicense.transform.Find("license_dash"), _numTrans) as UnityEngine.Transform;
+        UnityEngine.Transform dash = UnityEngine.Object.Instantiate(_refLicense.transform.Find("license_dash"), _numTrans);
         dash.name = "license_dash";
 
         string indexName = string.Empty;
@@ -127,7 +127,7 @@ public class CarLicenseRenderer : CarBaseRenderer
         {
             indexName = "w_" + _licenseIdx.Substring(a, 1).ToLower();
 
-            UnityEngine.Transform objtrans = UnityEngine.Object.Instantiate(_refNum.transform.Find(indexName).transform, _numTrans) as UnityEngine.Transform;
+            UnityEngine.Transform objtrans = UnityEngine.Object.Instantiate(_refNum.transform.Find(indexName).transform, _numTrans);
             // Character a sits at the plate reference's child a + 1. The index must not be longer
             // than the plate has slots, or GetChild throws.
             objtrans.localPosition = _refLicense.transform.GetChild(a + 1).localPosition;

@@ -308,7 +308,7 @@ public class CarModelRenderer : MonoBehaviour
             UnityEngine.MonoBehaviour.Destroy(_car);
         }
 
-        UnityEngine.GameObject car = UnityEngine.MonoBehaviour.Instantiate(obj) as UnityEngine.GameObject;
+        UnityEngine.GameObject car = UnityEngine.MonoBehaviour.Instantiate(obj);
         UnityEngine.Transform carTransform = car.transform;
         car.name = obj.name;
         carTransform.parent = transform;

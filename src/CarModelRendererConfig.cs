@@ -111,7 +111,7 @@ public class CarModelRendererConfig
         {
             foreach (KeyValuePair<string, TextureConfigShaderValue> kvp in texDict)
             {
-                Texture tex = (Texture)CarDataLoader.LoadCachedData<Texture>(kvp.Value.TextureName);
+                Texture tex = CarDataLoader.LoadCachedData<Texture>(kvp.Value.TextureName);
                 data.Add(kvp.Key, new TextureShaderValue(tex, kvp.Value.Scale));
             }
         }

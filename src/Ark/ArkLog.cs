@@ -338,7 +338,7 @@ namespace Ark
 				data["SysVer"] = ArkUtility.StringToUTF8(os);
 
 				data["Resolution"] = ArkUtility.StringToUTF8(ArkLog.GetResolution());
-				data["Network"] = (int)ArkLog.GetNetwork();
+				data["Network"] = ArkLog.GetNetwork();
 
 				data["MAC"] = ArkUtility.StringToUTF8(ArkUtility.MacIDFV);
 
@@ -609,7 +609,7 @@ namespace Ark
 				data["Country"] = ArkUtility.StringToUTF8(country);
 				data["Region"] = ArkUtility.StringToUTF8(region);
 				data["Channel"] = ArkUtility.StringToUTF8(channel);
-				data["Distributor"] = (int)distributor;
+				data["Distributor"] = distributor;
 				data["PublishVer"] = ArkUtility.StringToUTF8(publishVer);
 
 				// Device info at time
@@ -618,7 +618,7 @@ namespace Ark
 				data["SysVer"] = ArkUtility.StringToUTF8(os);
 
 				data["Resolution"] = ArkUtility.StringToUTF8(ArkLog.GetResolution());
-				data["Network"] = (int)ArkLog.GetNetwork();
+				data["Network"] = ArkLog.GetNetwork();
 
 				data["ChargePoint"] = chargePoint;
 				data["Stage"] = Inst.Stage.StageCode;
@@ -1068,7 +1068,7 @@ namespace Ark
 					data["DEV"] = ArkUtility.DeviceModel;
 					data["SysVer"] = os;
 					data["Resolution"] = ArkLog.GetResolution();
-					data["Network"] = (int)ArkLog.GetNetwork();
+					data["Network"] = ArkLog.GetNetwork();
 
 					data["Stage"] = Stage.StageCode;
 					data["LV"] = level;

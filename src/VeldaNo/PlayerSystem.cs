@@ -676,7 +676,7 @@ namespace VeldaNo
                     vipInfo.ConsumeTabList = new List<long>();
                     for(int i = 0; i < diamond_consume_tab.Length; ++i)
                     {
-                        vipInfo.ConsumeTabList.Add((long)diamond_consume_tab[i]);
+                        vipInfo.ConsumeTabList.Add(diamond_consume_tab[i]);
                     }
                 }
                 if(sd_item_discount!=null)

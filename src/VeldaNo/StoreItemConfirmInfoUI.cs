@@ -423,10 +423,10 @@ namespace VeldaNo
             };
 
 
-            ((UnityEvent)buyConfirmBtn.onClick).AddListener(onBuyConfirmAction); // 點擊價格按鈕
+            buyConfirmBtn.onClick.AddListener(onBuyConfirmAction); // 點擊價格按鈕
             if (buyConfirmBtnforbuff)
             {
-                ((UnityEvent)buyConfirmBtnforbuff.onClick).AddListener(onBuyConfirmAction);
+                buyConfirmBtnforbuff.onClick.AddListener(onBuyConfirmAction);
             }
             if (sdCoinText != null)
             {

@@ -244,7 +244,7 @@ namespace VeldaNo
             ISingletonMono<PopMsgUIHandler>.Inst.Show
             (
                 ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "setting_10"),
-                (string)null, 
+                null, 
                 TextAnchor.MiddleCenter,
                 null,
                 null, 
@@ -361,7 +361,7 @@ namespace VeldaNo
             ISingletonMono<PopMsgUIHandler>.Inst.Show
             (
                 ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.TeamConfig, "common_13"),
-                (string)null,
+                null,
                 TextAnchor.MiddleCenter,
                 null,
                 null,
@@ -596,7 +596,7 @@ namespace VeldaNo
 
                     ISingletonMono<PopMsgUIHandler>.Inst.Show(
                         ISingleton<UIConfigMgr>.Inst.LocalMsgConfig.GetText(48.ToString()),
-                        (string)null,
+                        null,
                         TextAnchor.MiddleCenter,
                         null,
                         null,
