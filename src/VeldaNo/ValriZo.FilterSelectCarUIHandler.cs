@@ -116,15 +116,7 @@ namespace VeldaNo
 
 		public void CleanCachUI()
 		{
-			foreach (var aKey in curCarUIs.Keys)
-			{
-				// Every cached row has a matching action under the same key; both maps are filled
-				// together in UpdateUI.
-				curCarUIs[aKey].GetComponent<Toggle>().onValueChanged.RemoveListener(curCarUIActions[aKey]);
-			}
-			curCarUIs.Clear();
-			curCarUIActions.Clear();
-			GamePoolListObj.DespawnAll();
+			despawnCarUIs();
 
 			CarSelectListDatas.Clear();
 			RacingCarsDatas.Clear();
@@ -181,15 +173,25 @@ namespace VeldaNo
 			curFilterText.text = ISingleton<UIConfigMgr>.Inst.GetText(UIConfigType.WorkshopConfig, "12").Replace("\\n", "\n") + " : " + logoConfig.GetName(RecentSelectingCarId);
 		}
 
-		private void UpdateUI()
+		/// <summary>
+		/// Takes every row's listener off and returns the rows to the pool.
+		/// </summary>
+		private void despawnCarUIs()
 		{
 			foreach (var aKey in curCarUIs.Keys)
 			{
+				// Every cached row has a matching action under the same key; both maps are filled
+				// together in UpdateUI.
 				curCarUIs[aKey].GetComponent<Toggle>().onValueChanged.RemoveListener(curCarUIActions[aKey]);
 			}
 			curCarUIs.Clear();
 			curCarUIActions.Clear();
 			GamePoolListObj.DespawnAll();
+		}
+
+		private void UpdateUI()
+		{
+			despawnCarUIs();
 
 			for (var i = 0; i < CarSelectListDatas.Count; i++)
 			{
