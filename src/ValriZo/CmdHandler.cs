@@ -25,6 +25,9 @@ namespace ValriZo
         /// <summary> 紀錄多重命令數量 </summary>
         private int _multiCmdCount = 0;
 
+        /// <summary> 多重命令 所有回應皆成功 </summary>
+        private bool _isMultiCmdSuccess = true;
+
         /// <summary> Waiting ui id </summary>
         private int _waitingUIId = 0;
 
@@ -42,13 +45,14 @@ namespace ValriZo
         /// </summary>
         public void MultiCmdAddStart()
         {
-            // Opens a batch. It resets the count, the sn list and the end callback, so any batch
-            // still running is dropped.
+            // Opens a batch. It resets the count, the result, the sn list and the end callback, so
+            // any batch still running is dropped.
             Debug.Log("MultiCmdAddStart");
 
             _isMultiCmdAddStart = true;
             _isMultiCmdSendStart = true;
             _multiCmdCount = 0;
+            _isMultiCmdSuccess = true;
             _multiCmdSnList.Clear();
             onMultiCmdEnd = null;
         }
@@ -134,11 +138,16 @@ namespace ValriZo
                 _multiCmdSnList.Remove(sn);
 
                 _multiCmdCount--;
+                _isMultiCmdSuccess &= isSuccess;
                 Debug.Log("MultiCmdCount-- = " + _multiCmdCount);
-                // The batch ends on the last reply. Its isSuccess is reported for the whole batch.
-                // For example, replies fail, ok, ok end with true.
+                // The batch ends on the last reply and succeeds only if every reply did. For
+                // example, replies fail, ok, ok end with false.
                 if (_multiCmdCount <= 0)
                 {
+                    // Cleared first, so a reply arriving afterwards does nothing until a new batch
+                    // starts, and a batch that the end callback starts is tracked.
+                    _isMultiCmdSendStart = false;
+
                     if(_showLoadingUI)
                     {
                         // 隱藏WaitingUI.
@@ -156,12 +165,8 @@ namespace ValriZo
                     {
                         Debug.Log("onMultiCmdEnd");
                         // 回應已完成
-                        onMultiCmdEnd(isSuccess);
+                        onMultiCmdEnd(_isMultiCmdSuccess);
                     }
-
-                    // Cleared last, so a reply arriving afterwards does nothing until a new batch
-                    // starts.
-                    _isMultiCmdSendStart = false;
                 }
             }
         }

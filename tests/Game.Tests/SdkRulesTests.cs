@@ -291,6 +291,42 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void A_batch_with_a_failed_command_ends_failed_and_a_batch_its_end_starts_ends_too()
+        {
+            int cmds = 0;
+            using var server = new TinyServer((path, body) =>
+            {
+                if (!path.EndsWith("/ark/cmd"))
+                    return "{\"status\":\"Success\",\"data\":{\"key\":\"k1\"}}";
+                if (Interlocked.Increment(ref cmds) == 1)
+                    return "{\"status\":\"InvalidToken\",\"data\":{}}"; // the first command fails at once
+                Thread.Sleep(300); // the others succeed after it
+                return "{\"status\":\"Ok\",\"data\":{\"status\":true,\"data\":{}}}";
+            });
+            var client = new LandeTo();
+            bool keyed = false;
+            client.getKey((t, s, d, sn, c, x) => keyed = true, server.Url + "game", null, 5f);
+            Assert.True(game.App.RunUntil(() => keyed, 10));
+
+            var system = new EchoSystem(client);
+            CmdHandler batches = ISingleton<CmdHandler>.Inst;
+            var ends = new List<bool>();
+            batches.MultiCmdAddStart();
+            system.Send();
+            system.Send();
+            batches.MultiCmdAddEnd(ok =>
+            {
+                ends.Add(ok);
+                batches.MultiCmdAddStart();
+                system.Send();
+                batches.MultiCmdAddEnd(ends.Add, null, false);
+            }, null, false);
+
+            Assert.True(game.App.RunUntil(() => ends.Count == 2, 10));
+            Assert.Equal(new[] { false, true }, ends);
+        }
+
+        [Fact]
         public void A_retry_that_finds_the_network_gone_stops_waiting_for_the_reply()
         {
             using var server = new TinyServer((path, body) =>
