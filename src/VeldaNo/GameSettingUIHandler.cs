@@ -648,10 +648,9 @@ namespace VeldaNo
 
 		private void SetOrigRaceCarList()
 		{
-			// PlayerRacingCarsId is given the working list itself, while the profile gets a copy.
-			// Later edits to _tempRaceCarList therefore also change PlayerRacingCarsId until the
-			// list is reloaded.
-			ISingleton<DataMgr>.Inst.PlayerRacingCarsId = _tempRaceCarList;
+			// PlayerRacingCarsId and the profile each get a copy, so later edits to
+			// _tempRaceCarList stay unsaved until the next save.
+			ISingleton<DataMgr>.Inst.PlayerRacingCarsId = new List<string>(_tempRaceCarList);
 			ISingleton<DataMgr>.Inst.PlayerProfile.RaceListCar = new List<string>(_tempRaceCarList);
 		}
 

@@ -58,16 +58,35 @@ namespace Game.Tests
             Assert.Equal(34, (int)shortcut["GearType"]);
         }
 
+        /// <summary>The first race slot's change button, then the third car of the car list.</summary>
+        static void PutTheThirdListedCarFirst(HostRun run, string carName)
+        {
+            run.Send("click " + RaceCars + "Prefab(Clone)/_frame/_changeButton");
+            run.WaitFor(CarSelect + "Prefab(Clone)#3/_nameText: " + carName);
+            run.Send("click " + CarSelect + "Prefab(Clone)#3");
+            run.WaitFor(RaceCars + "Prefab(Clone)/_nameText: " + carName);
+        }
+
         [Fact]
         public void APlayerPutsAnotherCarFirstInTheRaceLineUp()
         {
             HostRun run = AtGameSetting();
-            run.Send("click " + RaceCars + "Prefab(Clone)/_frame/_changeButton");
-            run.WaitFor(CarSelect + "Prefab(Clone)#3/_nameText: Car 03");
-            run.Send("click " + CarSelect + "Prefab(Clone)#3");
-            run.WaitFor(RaceCars + "Prefab(Clone)/_nameText: Car 03");
+            PutTheThirdListedCarFirst(run, "Car 03");
             run.Send("click " + Setting + "_saveButton");
             run.WaitFor("The changes were saved.");
+
+            // A later edit that the player discards leaves the saved line-up as the race cars: the
+            // quick-start page, with no default car, names the first of them.
+            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_button_Black");
+            PutTheThirdListedCarFirst(run, "Car 01");
+            run.Send("toggle " + Setting + "_shortcutToggle");
+            run.WaitFor("Your race-car line-up is not saved. Save it?");
+            run.Send("click UIRoot/PopMsg/commonMsgPopUI/panel/_btnL_UI/_btnL");
+            run.WaitFor(RaceCars + "Prefab(Clone)/_nameText: Car 03");
+            run.Send("toggle " + Setting + "_shortcutToggle");
+            run.WaitFor(Shortcut + "_carSelectButton");
+            run.Send("click " + Shortcut + "_carSelectButton");
+            Assert.Contains(Shortcut + "_currentCar/_carNameText: Car 03", run.WaitFor(Shortcut + "_currentCar/_carNameText"));
 
             Assert.Equal(new[] { "car03", "car02" }, Account(run)["Profile"]["RaceListCar"].Select(c => (string)c));
         }
