@@ -87,6 +87,7 @@ namespace VeldaNo
         private const int DEF_UNLOAD_LIMIT = 10;
         private ItemType preGetItemType;
         private DataTimer preDataTimer;
+        private bool isPreLoading = false;
 
         private void Awake()
         {
@@ -407,10 +408,15 @@ namespace VeldaNo
         /// calls this method again and moves on to the next type whose timer still says refresh. It
         /// covers ItemType values 10 to 13 and 20 to 30 and skips the current type, which the main
         /// path handles. The car id is captured so that responses are filed under the car they were
-        /// asked for, even if the selection changes in the meantime.
+        /// asked for, even if the selection changes in the meantime; while a request is in flight a
+        /// new call waits for its response, which goes on with the selected car.
         /// </summary>
         private void PreLoadList()
         {
+            if (isPreLoading)
+            {
+                return;
+            }
             preLoadCarId = selectingCarId;
             for (int i = 10; i <= 13; i++)
             {
@@ -421,6 +427,7 @@ namespace VeldaNo
                 {
                     if (preDataTimer.ShouldRefresh)
                     {
+                        isPreLoading = true;
                         preLoadStoreSystem.OnGetListResponse += onPreGetProductListResponse;
                         preLoadStoreSystem.SendGetList((ItemType)i, GameManager.Inst.GetCashType(), selectingCarId);
                         return;
@@ -436,6 +443,7 @@ namespace VeldaNo
                 {
                     if (preDataTimer.ShouldRefresh)
                     {
+                        isPreLoading = true;
                         preLoadStoreSystem.OnGetListResponse += onPreGetProductListResponse;
                         preLoadStoreSystem.SendGetList((ItemType)i, GameManager.Inst.GetCashType(), selectingCarId);
                         return;
@@ -594,6 +602,7 @@ namespace VeldaNo
         private void onPreGetProductListResponse(bool success, List<ProductProfile> data)
         {
             preLoadStoreSystem.OnGetListResponse -= onPreGetProductListResponse;
+            isPreLoading = false;
 
             if (success)
             {
