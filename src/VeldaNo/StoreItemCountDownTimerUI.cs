@@ -34,8 +34,8 @@ namespace VeldaNo
             }
             if (isShow) {
                 showCountDownTimerUI.SetActive(true);
-                countDownCoroutine = StartCoroutine(countDown(endTimeStamp));
                 timesUpAction = onTimesUp;
+                countDownCoroutine = StartCoroutine(countDown(endTimeStamp));
             }
             else {
                 showCountDownTimerUI.SetActive(false);                
