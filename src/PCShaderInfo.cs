@@ -147,10 +147,9 @@ public class UIShaderInfoBase : MonoBehaviour
         // "ui_girl_02" gives "girl_02", which must name a PCCharacter value.
         var spliter = '_';
         var parents =  transform.parent.name.Split(spliter);
-        // If neither token is found, level stays 0 and the first two tokens are parsed, so
-        // Enum.Parse throws for a name that does not match any value.
-        int level = 0;
-        for (int i = 0; i < parents.Length; i++)
+        // If no such token is found, the FocusCharacter set by the caller is kept.
+        int level = -1;
+        for (int i = 0; i < parents.Length - 1; i++)
         {
             if(parents[i].CompareTo("boy") == 0 || parents[i].CompareTo("girl") == 0)
             {
@@ -158,9 +157,10 @@ public class UIShaderInfoBase : MonoBehaviour
                 break;
             }
         }
-        // Overwrites any FocusCharacter set by the caller, so the parent name decides which preset
-        // asset is read.
-        FocusCharacter = (PCCharacter)System.Enum.Parse(typeof(PCCharacter), parents[level] + spliter.ToString() + parents[level + 1]);
+        // Otherwise it overwrites any FocusCharacter set by the caller, so the parent name decides
+        // which preset asset is read.
+        if (level >= 0)
+            FocusCharacter = (PCCharacter)System.Enum.Parse(typeof(PCCharacter), parents[level] + spliter.ToString() + parents[level + 1]);
         SettingCur = AssetLoader.Load<Object>("GameRes", $"{FocusCharacter.ToString()}.asset") as PCShaderInfoSetting;
     }
 
@@ -494,7 +494,7 @@ public class PCShaderInfo : UIShaderInfoBase
                 pc = target.gameObject.AddComponent<PCShaderInfo>();
             }
 
-            // LoadData then replaces this value with one parsed from the parent object's name.
+            // LoadData replaces this value with one parsed from the parent object's name, if it has one.
             pc.FocusCharacter = pCCharacterInfo;
             pc.LoadData();
             pc.HasCharacterLoad = true;
